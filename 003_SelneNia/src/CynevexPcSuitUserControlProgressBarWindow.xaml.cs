@@ -1,0 +1,10 @@
+namespace SelneNia
+{
+    public partial class ProgressBarWindow : System.Windows.Window
+    {
+        public ProgressBarWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

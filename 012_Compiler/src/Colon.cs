@@ -1,0 +1,12 @@
+namespace Compiler
+{
+    /// <summary>
+    /// :
+    /// </summary>
+    internal class Colon : Token
+    {
+        public Colon(string value) : base(value)
+        {
+        }
+    }
+}

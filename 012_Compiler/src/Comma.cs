@@ -1,0 +1,16 @@
+namespace Compiler
+{
+    /// <summary>
+    /// Repersent the "," char
+    /// </summary>
+    internal class Comma : Token
+    {
+        /// <summary>
+        /// Separates function arguments.
+        /// </summary>
+        public Comma(string value)
+            : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Compiler
+{
+    /// <summary>
+    /// Token for the "else" keyword.
+    /// </summary>
+    class Else : Token
+    {
+        public Else(string value)
+            : base(value)
+        {
+        }
+    }
+}

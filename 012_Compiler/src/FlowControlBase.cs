@@ -1,0 +1,12 @@
+namespace Compiler
+{
+    internal abstract class FlowControlBase : Token
+    {
+        public FlowControlBase(string value) : base(value)
+        {
+            FlowControlHeaderFound = false;
+        }
+
+        public bool FlowControlHeaderFound { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Compiler
+{
+    /// <summary>
+    /// Token for the "continue" keyword.
+    /// </summary>
+    class LoopContinue : Token
+    {
+        public LoopContinue(string entry)
+            : base(entry)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Compiler
+{
+    /// <summary>
+    /// Marks operators that take one operand; OperatorBase handles them separately.
+    /// </summary>
+    internal abstract class OneOperandOperator : OperatorBase
+    {
+        public OneOperandOperator(string value) : base(value)
+        {
+        }
+    }
+
+}

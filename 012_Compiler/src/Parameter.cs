@@ -1,0 +1,90 @@
+namespace Compiler
+{
+    using GeneralServicesForTools;
+
+    /// <summary>
+    /// Repersent a Parameter in the program that represent a mnimonic consy value - no
+    /// will need to be exchange to value - x -> 10
+    /// </summary>
+    internal class Parameter : NumberBase
+    {
+        #region Members
+
+        /// <summary>
+        /// Save the parameter name related property
+        /// </summary>
+        public string ParameterName { get; set; }
+
+        /// <summary>
+        /// Always 0 here; the real value is resolved later through defines or the message list, not
+        /// through this property.
+        /// </summary>
+        public override int Value
+        {
+            get
+            {
+                return 0;
+            }
+        }
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Initialize a new instance of the <see cref="Parameter"/> class.
+        /// </summary>
+        /// <param name="value">The parameter's name.</param>
+        public Parameter(string value)
+            : base(value)
+        {
+            // Starts equal to the entry, but callers may overwrite it after construction to keep
+            // the original name.
+            this.ParameterName = value;
+        }
+
+        #endregion
+
+        #region Setters
+
+        /// <summary>
+        /// The function get parameter with the mnimonic name and exchange it to the mentinned value
+        /// </summary>
+        /// <param name="fileDependencyData">fileDependencyData </param>
+        /// <param name="token">Token to repalce true value </param>
+        public void SetTrueValueToParameter(FileDependencyData fileDependencyData, ref Token token)
+        {
+            // Throws InvalidCastException if the token passed in is not a Parameter.
+            Parameter parameter = (Parameter)token;
+
+            // A define may replace the parameter with a new Parameter whose name is the define's
+            // value.
+            LowLevelHandleDefines lowLevelHandleDefines = new LowLevelHandleDefines();
+            lowLevelHandleDefines.ChangeParameterAcordingToDefine(fileDependencyData, ref parameter);
+
+            // Names shorter than two characters cannot hold an axis letter plus a mnemonic; a
+            // one-digit define value such as "5" also lands here.
+            if (parameter.ParameterName.Length < 2)
+            {
+                throw new LowLevelExpressionBuilder_ParameterDontHaveAxisLetter_Exception(token.TokenIndex, token.Entry);
+            }
+            
+            double derivedVariableValue;
+            
+            //If it is a number - convert the token to number
+            bool isDouble = double.TryParse(parameter.ParameterName, out derivedVariableValue);
+            // A define that resolves to a numeric text, e.g. "12.5", becomes a Number token;
+            // anything else stays a Parameter.
+            if (isDouble)
+            {
+                token = new Number(derivedVariableValue);
+            }
+            else
+            {
+                token = parameter;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,118 @@
+/*
+ * Loads a two-column comma-separated master/slave table into a SimpleTable grid and the caller's
+ * lists, and writes the grid back as the same text. Both methods show a modal error dialog and do
+ * nothing when the path is empty, and they return silently when the grid is null. Reading and
+ * writing both stop at the first line or row whose two fields are empty.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media;
+using SelneNia;
+using GeneralServicesForTools;
+using BraroFen;
+
+namespace DrawLib
+{
+    public class MasterSlaveFileHandler
+    {
+        public void ReadMasterSlaveFile(string filePath, SimpleTable simpleTable_MasterSlave, ref List<double> master, ref List<double> slave)  
+        {
+            if (filePath == "")
+            {
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)EUIHeadersDescriptions.EUIHeaders.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)EUIDataDescriptions.EDataDescriptions.Err_NoFilesFound), EDialogTheme.ok, "", "");
+            }
+            else
+            {
+                if (simpleTable_MasterSlave == null)
+                    return;
+
+                // Only the grid is cleared. master and slave are only appended to, so they match
+                // the file only if the caller passes them in empty.
+                simpleTable_MasterSlave.DeleteAllRow();
+                using (StreamReader MyStreamR = new StreamReader(filePath))
+                {
+                    string TempLine = MyStreamR.ReadLine();
+                    int rowIndex = 0;
+
+
+                    while (TempLine != null)
+                    {
+                        char[] delimiterChars = { ',' };
+                        string[] words = TempLine.Split(delimiterChars);
+                        // A blank pair ends reading; returning leaves the using block, which still
+                        // closes the reader.
+                        if (words[0] == "" && words[1] == "")
+                        {
+                            return;
+                        }
+                        // A row is added for every non-blank line, but rowIndex advances only for
+                        // a parsed pair. After a bad line, the next good pair fills the row added
+                        // for it, and the unfilled rows gather at the end of the grid.
+                        simpleTable_MasterSlave.AddRow();
+
+                        double num = 0;
+                        // Parsing and Convert.ToString use the current culture, so the cell text
+                        // follows that culture's number format.
+                        bool bResult = double.TryParse(words[0], out num);
+
+                        if (bResult)
+                        {
+                            double num2 = 0;
+                            bResult = double.TryParse(words[1], out num2);
+                            if (bResult)
+                            {
+                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 0, Convert.ToString(num));
+                                simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.RoyalBlue.A, Colors.RoyalBlue.R, Colors.RoyalBlue.G, Colors.RoyalBlue.B);
+
+                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 1, Convert.ToString(num2));
+                                simpleTable_MasterSlave.SetCellForeColor(rowIndex, 1, Colors.RoyalBlue.A, Colors.RoyalBlue.R, Colors.RoyalBlue.G, Colors.RoyalBlue.B);
+
+                                // The first valid row must have a master value of 0. Otherwise its
+                                // cell turns red and ArgumentException reaches the caller, which
+                                // leaves the grid partly filled and that row out of the lists.
+                                if (rowIndex == 0 && (num != 0))
+                                {
+                                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)EUIHeadersDescriptions.EUIHeaders.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)EUIDataDescriptions.EDataDescriptions.Err_MasterSlaveFirstVal0), EDialogTheme.ok, "", "");
+                                    simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
+
+                                    throw new System.ArgumentException(); 
+                                }
+
+                                master.Add(num);
+                                slave.Add(num2);
+                                rowIndex++;
+                            }
+                        }
+
+                        TempLine = MyStreamR.ReadLine();
+                    }
+                }
+            }
+        }//ReadMasterSlaveFile
+
+        public void WriteMasterSlaveFile(string filePath, SimpleTable simpleTable_MasterSlave)
+        {
+            if (filePath == "")
+            {
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)EUIHeadersDescriptions.EUIHeaders.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)EUIDataDescriptions.EDataDescriptions.Err_NoFilesFound), EDialogTheme.ok, "", "");
+                return;
+            }
+            if (simpleTable_MasterSlave == null)
+                return;
+
+            // Replaces any existing file. Each cell is written as its raw grid text, with one row
+            // per line.
+            StreamWriter MyStreamW = new StreamWriter(filePath);
+            List<List<string>> table = simpleTable_MasterSlave.GetTableTexts();
+            foreach (List<string> row in table)
+            {
+                if (row[0] == "" && row[1] == "")
+                    break;
+
+                MyStreamW.WriteLine(row[0] + "," + row[1]);
+            }
+            MyStreamW.Close();
+        }//WriteMasterSlaveFile
+    }//class
+}//namespace

@@ -1,0 +1,15 @@
+using System;
+
+namespace IdentificationLib
+{
+    //Object that used for setting the excitation table to device
+    public class ExcitationTableData
+    {
+        /// <summary>
+        /// One row of the excitation table; amplitude in mA, settling time in ms.
+        /// </summary>
+        public double Frequency;
+        public double Amplitude;
+        public double SettingTime;
+    }
+}

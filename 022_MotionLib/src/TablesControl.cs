@@ -1,0 +1,6 @@
+namespace MotionLib
+{
+    // #################################### Обработчик события ########################################
+
+    public delegate void ECAM_TableDataEvent(object sender, ECAM_TableDataEvent_Args e);
+}

@@ -1,0 +1,4 @@
+namespace SocketServices
+{
+    public delegate void SocketReceiveEvent(object sender, SocketReceiveEventArgs e);
+}

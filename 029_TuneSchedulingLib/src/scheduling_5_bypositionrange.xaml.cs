@@ -1,0 +1,262 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using GeneralServices;
+using GeneralServicesForTools;
+
+namespace TuneSchedulingLib
+{
+    /// <summary>
+    /// Interaction logic for scheduling_5_bypositionrange.xaml
+    /// </summary>
+    public partial class Scheduling_ByPositionRange  : UserControl, SubToolInterface , CynevexPageBaseInterface
+    {
+        // to notify TuneClass of upload events
+        public event SimpleEvent UploadEndedEvent;
+        /// <summary>
+        /// DownloadEndedEvent is raised only after a download started by BTN_ApplyChanges_Click
+        /// ends. ErrorEvent is raised for errors from both the uploader and the downloader.
+        /// </summary>
+        public event SimpleEvent DownloadEndedEvent;
+        public event SimpleEvent ErrorEvent;
+
+        // variables
+
+        List<string> m_CommandsList = null;                                           // used for upload and download
+        /// <summary>
+        /// This maps each SchedulePos command string to its text box. Both collections are null
+        /// until InitCommandList runs.
+        /// </summary>
+        Dictionary<string, Control> m_CommandStringToControl = null;                  // used for upload and download
+        UIDataControlsInteractionWithController.DataControlsUploader m_DataControlsUploader = null;
+        /// <summary>
+        /// This is false from the first edit keystroke in any of the four boxes until an upload or
+        /// download ends. An error does not reset it.
+        /// </summary>
+        bool m_IsCanExitPage;
+
+        public Scheduling_ByPositionRange()
+        {
+            InitializeComponent();
+
+            m_IsCanExitPage = true;
+
+            // initialize upload check
+            m_DataControlsUploader = new UIDataControlsInteractionWithController.DataControlsUploader();
+            // There is one uploader for the page's whole life, so these handlers are attached only
+            // once.
+            m_DataControlsUploader.UploadingEndedEvent += new SimpleEvent(this.UploadEndedEventHandler);
+            m_DataControlsUploader.ErrorEvent += new SimpleEvent(this.ErrorEventHandler);
+        }
+
+
+        //
+        // handling of the CynevexPage base interface
+        //
+
+        public bool IsCanExitPage()
+        {
+            // This returns false while any position box holds edits that have not been sent or
+            // reloaded.
+            return m_IsCanExitPage;
+        }
+
+        public bool IsDataChanged()
+        {
+            // This always returns false, so edits are reported only through IsCanExitPage.
+            return false;
+        }
+
+
+        //
+        // handling of the Cynevex PC SubTool Interface
+        //
+        public void Close()
+        {
+        }
+
+        public bool IsAllowedConnected()
+        {
+            return true;
+        }
+
+        public bool DoShowCommunicationCombo()
+        {
+            return true;
+        }
+
+        public bool DoShowGeneralButtons()
+        {
+            return true;
+        }
+
+        public bool DoShowAxisCombo()
+        {
+            // The axis comes from the Axis property, not from a combo on this page.
+            return false;
+        }
+
+        public void AxisChanged(string axis)
+        {
+        }
+
+        public void ViewChanged(string newView)
+        {
+        }
+
+        public bool CynevexWindoDoHandleCommunicationError()
+        {
+            return true;
+        }
+
+        public string Axis { get; set; }
+        public int MoreData { get; set; }
+
+
+        //
+        // Init Upload and Download Functions
+        //
+        public void InitCommandList()
+        {
+            // Fresh collections on each call keep the four entries from being added twice.
+            m_CommandsList = new List<string>();
+            m_CommandStringToControl = new Dictionary<string, Control>();
+
+            // add to communication list only uploadable UI controls 
+            UIDataControlsInteractionWithController.Services serv = new UIDataControlsInteractionWithController.Services();
+
+            // Indices 1 to 4 map one-to-one to the four boxes. The list order follows the order of
+            // these calls.
+            serv.AddToMessagesList("SchedulePos[1]", TBOX_SchedulePosition_1, false, ref m_CommandsList, ref m_CommandStringToControl);
+            serv.AddToMessagesList("SchedulePos[2]", TBOX_SchedulePosition_2, false, ref m_CommandsList, ref m_CommandStringToControl);
+            serv.AddToMessagesList("SchedulePos[3]", TBOX_SchedulePosition_3, false, ref m_CommandsList, ref m_CommandStringToControl);
+            serv.AddToMessagesList("SchedulePos[4]", TBOX_SchedulePosition_4, false, ref m_CommandsList, ref m_CommandStringToControl);
+
+        }
+
+        /// <summary>
+        /// InitCommandList must run first, or null collections are passed on.
+        /// </summary>
+        private void StartUploading()
+        {
+
+            string axisToSend = Axis;
+            // A null or empty Axis falls back to "A". For example, an unset Axis reads
+            // SchedulePos[1..4] of axis "A".
+            if (axisToSend == null || axisToSend == "")
+                axisToSend = "A";
+
+            // reqest data uploading from hardware 
+            m_DataControlsUploader.StartUploadingData(m_CommandsList, m_CommandStringToControl, axisToSend);
+
+            return;
+        }
+
+        private void StartDownloading()
+        {
+            // A new downloader is made for each apply, and its handlers are attached before the
+            // start call so its end event reaches this page.
+            UIDataControlsInteractionWithController.DataControlsDownloader downloader = new UIDataControlsInteractionWithController.DataControlsDownloader();
+
+            // config the onloader - we use simple download for download - we do not verify the downloaded data
+            // with the uploaded data
+            downloader.DownloadingEndedEvent += new SimpleEvent(DownloadEndedEventHandler);
+            downloader.ErrorEvent += new SimpleEvent(ErrorEventHandler);
+
+            // This uses the same "A" fallback as StartUploading, so all four positions go to the
+            // axis they were read from.
+            string axisToSend = Axis;
+            if (axisToSend == null || axisToSend == "")
+                axisToSend = "A";
+
+
+            // reqest data downloading to hardware 
+
+            downloader.StartDownloading(m_CommandsList, m_CommandStringToControl, axisToSend);
+
+            return;
+        }
+
+
+        //
+        // event handlers to confirm upload and download end
+        //
+
+
+        private void UploadEndedEventHandler(object sender, SimpleEvent_EventArgs e)
+        {
+            // All four boxes hold controller values again, so leaving the page is allowed.
+            m_IsCanExitPage = true;
+
+            // notify tune class
+            if (UploadEndedEvent != null)
+                UploadEndedEvent(sender, e);
+        }
+
+        private void DownloadEndedEventHandler(object sender, SimpleEvent_EventArgs e)
+        {
+            m_IsCanExitPage = true;
+
+            // notify tune class
+            if (DownloadEndedEvent != null)
+                DownloadEndedEvent(sender, e);
+        }
+        // error upload event handler
+        private void ErrorEventHandler(object sender, SimpleEvent_EventArgs e)
+        {
+            // notify tune class
+            if (ErrorEvent != null)
+                ErrorEvent(sender, e);
+        }
+
+
+        //
+        // general button handlers called from outside of tool - usually from TuneClass
+        //
+        public void BTN_CancelChanges_Click()
+        {
+            // Cancel rereads all four positions from the controller, discarding every edit on the
+            // page.
+            StartUploading();
+        }
+
+        public void BTN_ApplyChanges_Click()
+        {
+            StartDownloading();
+        }
+
+        public void BTN_OffLine_Click()
+        {
+
+        }
+
+        private void TextBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+
+          
+            // Tab and LeftShift only move focus between the four boxes, so they do not mark an
+            // edit.
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+                return;
+
+            Control ctrl;
+
+            ctrl = sender as Control;
+
+            if (ctrl == null)
+                return;
+
+            // Only the box that got the keystroke is marked. The exit flag, however, covers the
+            // whole page.
+            ctrl.Foreground = Brushes.RoyalBlue;
+
+            m_IsCanExitPage = false;
+
+        }
+
+    }
+}

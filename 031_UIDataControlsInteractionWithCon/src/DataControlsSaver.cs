@@ -1,0 +1,136 @@
+/*
+ * Sends one of two fixed commands, ASave or ASaveErrTab, through the communicator and turns the
+ * controller's reply into events. Save and SaveErrTab share one registration and one reply
+ * handler, so a reply does not show which of the two it answers. An ERR reply raises ErrorEvent,
+ * any other reply raises SaveEndedEvent, and Log4NetWrapper.Instance.SaveFinish is set for ERR and
+ * OK replies.
+ */
+using System;
+using System.Windows.Controls;
+
+using GeneralServicesForTools;
+using GeneralServices;
+
+using IxveDor;
+
+using Communication;
+namespace UIDataControlsInteractionWithController
+{
+    public class DataControlsSaver
+    {
+        #region Events
+
+        /// <summary>
+        /// Raised when the reply contains ERR; SaveEndedEvent is then not raised.
+        /// </summary>
+        public event SimpleEvent ErrorEvent;
+        /// <summary>
+        /// Raised for every reply without ERR, including replies that lack OK.
+        /// </summary>
+        public event SimpleEvent SaveEndedEvent;
+
+        #endregion
+
+        /// <summary>
+        /// Written by Register in the constructor and passed with both sends.
+        /// </summary>
+        private ulong m_CommunicatorId = 0;
+
+
+        public DataControlsSaver()
+        {
+            //Initiallize the DalvaTroCommunicator instance and also register to the communicator server
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
+        }
+
+        /// <summary>
+        /// The save command will send a special command,
+        /// all the data will saved in the controller
+        /// </summary>
+        public void Save()
+        {
+            //We need the connection handler for the communication instance
+            CommHandler commHandler = ConnHandlerList.Instance.GetConnection(ConnHandlerList.Instance.CurrentConnectionIndex);
+            // With no current connection nothing is sent and no event is raised.
+            if (commHandler == null)
+                return;
+
+            // 10000 is the wait limit passed with the command, longer than the 3500 used for each
+            // parameter download.
+            DalvaTroCommunicator.Instance.Send(m_CommunicatorId,
+                                                    "ASave\r",
+                                                    commHandler, 10000d);
+        }
+
+        /// <summary>
+        /// A special command to save error tab
+        /// </summary>
+        public void SaveErrTab()
+        {
+            //We need the connection handler for the communication instance
+            CommHandler commHandler = ConnHandlerList.Instance.GetConnection(ConnHandlerList.Instance.CurrentConnectionIndex);
+            if (commHandler == null)
+                return;
+
+            DalvaTroCommunicator.Instance.Send(m_CommunicatorId,
+                                                    "ASaveErrTab\r",
+                                                    commHandler, 10000d);
+        }
+
+
+        /// <summary>
+        /// The even of the DalvaTroCommunicator
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
+        {
+            // Timeouts fall to the default branch, so a save that gets no reply raises no event.
+            switch (e.TheEventType)
+            {
+                case DalvaTroCommunicatorEventArgs.EventType.AckFromController:
+                    {
+                        HandleReplayForSave(e);
+                        break;
+                    }
+                   
+                default:
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Handle the replay for save command
+        /// </summary>
+        /// <param name="e"></param>
+        private void HandleReplayForSave(DalvaTroCommunicatorEventArgs e)
+        {
+            // ERR is checked before OK, so a reply containing both counts as an error; Services
+            // gets null because no control is tied to a save.
+            if (e.MessageFromController.Contains("ERR"))
+            {
+                Services ServicesHandler = new Services();
+                ServicesHandler.HandlerErrorFromController(e, null);
+
+                if (ErrorEvent != null)
+                    ErrorEvent(this, new SimpleEvent_EventArgs());
+
+                // SaveFinish is set on error too, so it marks the save attempt as over rather than
+                // successful.
+                Log4NetWrapper.Instance.SaveFinish = true;
+
+                return;
+            }
+            else if (e.MessageFromController.Contains("OK"))
+            {
+                // A reply with neither ERR nor OK leaves SaveFinish unchanged but still raises
+                // SaveEndedEvent.
+                Log4NetWrapper.Instance.SaveFinish = true;
+            }
+
+
+            if (SaveEndedEvent != null)
+                SaveEndedEvent(this, new SimpleEvent_EventArgs());
+        }
+    }
+}
