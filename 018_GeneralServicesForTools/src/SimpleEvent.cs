@@ -1,0 +1,4 @@
+namespace GeneralServicesForTools
+{
+    public delegate void SimpleEvent(object sender, SimpleEvent_EventArgs e);
+}
