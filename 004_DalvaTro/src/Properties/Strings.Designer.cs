@@ -1,6 +1,6 @@
 namespace DalvaTro.Properties {
-    internal sealed class Strings {
-        public Strings() {
+    internal sealed partial class DalvaTro_Strings {
+        public DalvaTro_Strings() {
         }
 
         private void SettingChangingEventHandler(object sender, System.Configuration.SettingChangingEventArgs e) {
