@@ -301,12 +301,12 @@ namespace Communicator
                     // reach the socket client.
                     switch (messageConnectionData.m_CommType)
                     {
-                        case CommHandler.CommTypes.Rs232:
+                        case CommHandler.CommTypes.RS_232:
                             newCommunicator = new Rs232Communicator();
                             ((Rs232Communicator)newCommunicator).MsgReceivedEvent += MsgReceivEventHandler;
                             break;
 
-                        case CommHandler.CommTypes.Can:
+                        case CommHandler.CommTypes.CAN:
                             newCommunicator = new CanCommunicator.CanCommunicator_Manager();
                             ((CanCommunicator.CanCommunicator_Manager)newCommunicator).MsgReceivedEvent += MsgReceivEventHandler;
                             break;
@@ -335,12 +335,13 @@ namespace Communicator
                     return;
                 }
                 
+                // Add would throw on a duplicate key, but the ContainsKey check above has already
+                // returned for an existing connection. It comes before Open, whose open reply lets
+                // the client send at once; a failed Open removes it again below.
+                this.m_ConnDataDescToCommunicator.Add(messageConnectionData.GetImportantDataDescription(), newCommunicator);                
+
                 // open communication method  [RS-232 、CAN] 
                 newCommunicator.Open(messageConnectionData);
-
-                // Add would throw on a duplicate key, but the ContainsKey check above has already
-                // returned for an existing connection.
-                this.m_ConnDataDescToCommunicator.Add(messageConnectionData.GetImportantDataDescription(), newCommunicator);                
 
                 timeDebugEnd = DateTime.Now;
                 // Elapsed open time for the log, printed with two decimals, e.g. "12.50".
@@ -715,8 +716,8 @@ namespace Communicator
                 // order must match the enum order.
                 switch (this.comboTestComType.SelectedIndex)
                 {
-                    case (int)CommHandler.CommTypes.Rs232:
-                        messageConnectionData.m_CommType = CommHandler.CommTypes.Rs232;
+                    case (int)CommHandler.CommTypes.RS_232:
+                        messageConnectionData.m_CommType = CommHandler.CommTypes.RS_232;
                         string[] portNames = SerialPort.GetPortNames();
                         // Takes the first port name the system reports; with no ports this throws,
                         // and the general catch below shows the error.
@@ -731,8 +732,8 @@ namespace Communicator
                         ((Rs232Communicator)newCommunicator).MsgReceivedEvent += TestMsgReceivEventHandler;
                         break;
 
-                    case (int)CommHandler.CommTypes.Can:
-                        messageConnectionData.m_CommType = CommHandler.CommTypes.Can;
+                    case (int)CommHandler.CommTypes.CAN:
+                        messageConnectionData.m_CommType = CommHandler.CommTypes.CAN;
                         messageConnectionData.m_CAN_Channel = 0;
                         messageConnectionData.m_CAN_BaudRate = 1000000;
                         messageConnectionData.m_CAN_SendAddress = 0x40;
@@ -768,11 +769,11 @@ namespace Communicator
                 {
                     // The test handler is removed before Close, so later output from the port does
                     // not change m_TestReplay.
-                    case (int)CommHandler.CommTypes.Rs232:
+                    case (int)CommHandler.CommTypes.RS_232:
                         ((Rs232Communicator)newCommunicator).MsgReceivedEvent -= TestMsgReceivEventHandler;
                         break;
 
-                    case (int)CommHandler.CommTypes.Can:
+                    case (int)CommHandler.CommTypes.CAN:
                         ((CanCommunicator.CanCommunicator_Manager)newCommunicator).MsgReceivedEvent -= TestMsgReceivEventHandler;
                         break;
                 }

@@ -28,7 +28,7 @@ namespace IxveDor
         {
             // Registers with the shared queue, which routes replies for this id back to
             // CyneToEvent.
-            CyneTo.Instance.Register(new CyneToEvent(this.CyneToEvent), out this.m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(new DalvaTroCommunicatorEvent(this.CyneToEvent), ref this.m_CommunicatorId);
         }
 
         public void Refresh(CommHandler commHandler)
@@ -53,7 +53,7 @@ namespace IxveDor
             {
                 // Each query has its own 3.5 second timeout in the queue; a timeout raises
                 // ErrorEvent and stops the sequence.
-                CyneTo.Instance.Send(this.m_CommunicatorId, this.m_ParametersList[this.m_ParametersIndex], this.m_CommHandler, 3500.0);
+                DalvaTroCommunicator.Instance.Send(this.m_CommunicatorId, this.m_ParametersList[this.m_ParametersIndex], this.m_CommHandler, 3500.0);
             }
         }
 
@@ -82,7 +82,7 @@ namespace IxveDor
             return index;
         }
 
-        private void MessageReceived(CyneToEventArgs e)
+        private void MessageReceived(DalvaTroCommunicatorEventArgs e)
         {
             int messageIndex;
             if (e.MessageSend == "ACloseAll\r")
@@ -243,15 +243,15 @@ namespace IxveDor
             this.SendNextParameter();
         }
 
-        private void CyneToEvent(object sender, CyneToEventArgs e)
+        private void CyneToEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
             switch (e.TheEventType)
             {
-                case CyneToEventArgs.EventType.MessageReceived:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     this.MessageReceived(e);
                     return;
 
-                case CyneToEventArgs.EventType.Timeout:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     if (this.ErrorEvent != null)
                     {
                         this.ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));

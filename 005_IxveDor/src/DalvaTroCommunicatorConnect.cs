@@ -12,7 +12,7 @@ namespace IxveDor
     /// optionally set the bus delay, read identity, then optionally fetch the message description.
     /// Connect blocks until a handler sets m_ConnectEnded or the 10 second wait runs out.
     /// </summary>
-    public class CyneToConnect
+    public class DalvaTroCommunicatorConnect
     {
         private CommHandler m_CommHandler;
         private string m_CurrentMessage;
@@ -60,7 +60,7 @@ namespace IxveDor
             if (!this.m_ConnectEnded.WaitOne(10000))
             {
                 this.m_FailMessage = "Timeout on connect";
-                CyneTo.Instance.ClearQueue();
+                DalvaTroCommunicator.Instance.ClearQueue();
                 this.m_CommHandler.TimeoutMessage();
                 bool retryResult = false;
                 // m_ConnectiongCounter allows one recursive retry; it is reset to zero on every
@@ -104,7 +104,7 @@ namespace IxveDor
             if (((ControllerMessagesDataContainer.Instance != null) && (ControllerMessagesDataContainer.Instance.AllMessagesMnemonic != null)) && ((ControllerIdentityContainer.Instance.NumberOfMessages != -1) && (this.m_FullConnectProcess && (ControllerIdentityContainer.Instance.NumberOfMessages != ControllerMessagesDataContainer.Instance.AllMessagesMnemonic.Count))))
             {
                 this.m_FailMessage = global::CyneTo.Properties.CyneTo_Strings.Default.AboutFileDontMatchControllerData;
-                CyneTo.Instance.ClearQueue();
+                DalvaTroCommunicator.Instance.ClearQueue();
                 this.m_CommHandler.TimeoutMessage();
                 bool retryResult = false;
                 if (this.m_ConnectiongCounter < 1)
@@ -136,7 +136,7 @@ namespace IxveDor
             catch
             {
                 this.m_FailMessage = global::CyneTo.Properties.CyneTo_Strings.Default.InvalidIdentityData;
-                CyneTo.Instance.ClearQueue();
+                DalvaTroCommunicator.Instance.ClearQueue();
                 this.m_CommHandler.TimeoutMessage();
                 return false;
             }
@@ -153,7 +153,7 @@ namespace IxveDor
                     File.Delete(file);
                 }
                 this.m_FailMessage = global::CyneTo.Properties.CyneTo_Strings.Default.AboutFileCorrupetd;
-                CyneTo.Instance.ClearQueue();
+                DalvaTroCommunicator.Instance.ClearQueue();
                 this.m_CommHandler.TimeoutMessage();
                 return false;
             }

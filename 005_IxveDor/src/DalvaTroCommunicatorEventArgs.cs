@@ -6,13 +6,13 @@ namespace IxveDor
     /// Tells a registered client of the queue either the reply together with the command that
     /// caused it, or that the command timed out.
     /// </summary>
-    public class CyneToEventArgs : EventArgs
+    public class DalvaTroCommunicatorEventArgs : EventArgs
     {
-        public CyneToEventArgs.EventType TheEventType;
+        public DalvaTroCommunicatorEventArgs.EventType TheEventType;
         public string MessageFromController;
         public string MessageSend;
 
-        public CyneToEventArgs(CyneToEventArgs.EventType theEventType, string messageFromController, string messageSend)
+        public DalvaTroCommunicatorEventArgs(DalvaTroCommunicatorEventArgs.EventType theEventType, string messageFromController, string messageSend)
         {
             this.TheEventType = theEventType;
             this.MessageFromController = messageFromController;

@@ -6,14 +6,14 @@ namespace IxveDor
     /// A queued command: the client id that receives the reply, the text, the timeout in
     /// milliseconds and the link to use.
     /// </summary>
-    public class CyneToCurrentMessage
+    public class DalvaTroCommunicatorCurrentMessage
     {
         public ulong Id;
         public string Message;
         public double Timeout;
         public CommHandler TheCommHandler;
 
-        public CyneToCurrentMessage(ulong id, string message, double timeout, CommHandler commHandler)
+        public DalvaTroCommunicatorCurrentMessage(ulong id, string message, double timeout, CommHandler commHandler)
         {
             this.Id = id;
             this.Message = message;
