@@ -123,7 +123,7 @@ namespace Compiler
                         includeFileFolder = folder;
                     // Lookup is an exact string comparison, so differing case or separators make a
                     // listed file look absent from the project.
-                    string includeFilePath = includeFileFolder +@"\"+ includeFile;
+                    string includeFilePath = Path.Combine(includeFileFolder, includeFile);
                     int projectFileIndex = projectPuhFiles.IndexOf(includeFilePath);
                     if (projectFileIndex < 0)
                         throw new GetIncludeFiles_IncludeFileNotInProject_Exception(fileLine, filePath,includeFile);

@@ -106,13 +106,11 @@ namespace Compiler
                     HandleForLoopHeader((For)token, fileDependencyData, initialIndex, controllerMessagesDataContainer, ref postfix, ref lowLevelCode, ref userFunctionNameToIndex, ref lowLevelCodeLineToHighCodeLocation, ref logLevelCodeLine);
                 }
             }
-            // The function start index is bumped by one when code precedes it; calls subtract this
-            // one again.
+            // The function start index is bumped by one; calls subtract this one again.
             if (token is UserFunction)
             {
                 int index = lowLevelCode.Length;
-                if (index > 0)
-                    index++;
+                index++;
                 // The token after a function start is taken as its name, so a duplicate name
                 // throws from Dictionary.Add.
                 Token functionName = postfix.Dequeue();

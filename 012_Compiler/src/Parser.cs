@@ -166,11 +166,16 @@ namespace Compiler
                     break;
                 }
 
-                // "==" is skipped as a comparison; "<=", ">=" and "!=" are still treated as
-                // assignments.
+                // "==", "<=", ">=" and "!=" are skipped as comparisons.
                 if ((indexAssignment + 1) < toret.Length && toret[indexAssignment + 1] == '=')
                 {
                     startIndex = indexAssignment + 2;
+                    continue;
+                }
+
+                if (indexAssignment > 0 && "<>!".IndexOf(toret[indexAssignment - 1]) >= 0)
+                {
+                    startIndex = indexAssignment + 1;
                     continue;
                 }
 

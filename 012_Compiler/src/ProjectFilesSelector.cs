@@ -45,7 +45,7 @@ namespace Compiler
             projectPuhFiles = null;
             // The main file must be named after the project, e.g. "Proj" in "C:\P" gives
             // "C:\P\Proj.pup".
-            string mainFileName = projectDirectory + "\\" + projectName + ".pup";
+            string mainFileName = Path.Combine(projectDirectory, projectName + ".pup");
             // The match is exact and case sensitive, so the list must hold paths built the same
             // way.
             bool mainFound = this.IsMainProjectFileFound(mainFileName, projectFilesList);
@@ -108,7 +108,7 @@ namespace Compiler
                     string prettyPath = Path.GetFileName(file);
                     // Each header is looked up in the project directory whatever folder the list
                     // entry names, e.g. "D:\x\lib.puh" becomes "<projectDirectory>\lib.puh".
-                    prettyPath = projectDirectory + "\\" + prettyPath;
+                    prettyPath = Path.Combine(projectDirectory, prettyPath);
                     // A missing header stops selection at once with the full path in the message.
                     if (!File.Exists(prettyPath))
                     {

@@ -29,6 +29,9 @@ namespace Compiler
             RegisterToken<Switch>(x => Match(x, "switch"));
             RegisterToken<Case>(x => Match(x, "case"));
             RegisterToken<Default>(x => Match(x, "default"));
+            RegisterToken<UserFunction>(x => Match(x, "function"));
+            RegisterToken<Return>(x => Match(x, "return"));
+            RegisterToken<UserFunctionCall>(x => x == "()");
 
 
 
