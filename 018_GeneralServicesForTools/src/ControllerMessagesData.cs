@@ -41,7 +41,7 @@ namespace GeneralServicesForTools
             controllerMessagesDataContainer.CanCodeToData = new Dictionary<int, ControllerMessagesData>(); 
             controllerMessagesDataContainer.AllMessagesMnemonic = new List<string>();
 
-            if (!System.IO.File.Exists(controllerCommandsListFile))
+            if (!System.IO.File.Exists(controllerCommandsListFile.Replace('\\', System.IO.Path.DirectorySeparatorChar)))
             {
                 throw new System.IO.FileNotFoundException();
             }

@@ -46,10 +46,9 @@ namespace GeneralServicesForTools
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("he-IL");
             }
 
-            // Starts a new spreadsheet application process through COM, so every open needs a
-            // matching CloseFile or the process stays running.
-            m_ExcelApp = (Application)Activator.CreateInstance(
-            Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            // Starts a new spreadsheet application (with the interop assembly, a new process through
+            // COM), so every open needs a matching CloseFile or the process stays running.
+            m_ExcelApp = new Application();
             if (openApp)
             {
                 m_ExcelApp.Visible = true;
@@ -85,7 +84,7 @@ namespace GeneralServicesForTools
         {
             try
             {
-                m_ExcelApp = (Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                m_ExcelApp = new Application();
                 try
                 {
                     // A failed open is swallowed, so SaveAs then throws on the null workbook; the

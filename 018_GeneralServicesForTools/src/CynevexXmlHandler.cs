@@ -64,7 +64,7 @@ namespace GeneralServicesForTools
         {
             if (xmlFilePath == null || xmlFilePath == "")
                 return;
-            if (File.Exists(xmlFilePath) == true)
+            if (File.Exists(xmlFilePath.Replace('\\', Path.DirectorySeparatorChar)) == true)
             {
                     // Load parses the file directly, so unlike OpenXmlDocument a malformed file
                     // throws XmlException out of the constructor; a missing file just leaves the
@@ -78,7 +78,7 @@ namespace GeneralServicesForTools
             if (xmlFilePath == null || xmlFilePath == "")
                 return;
 
-            if (File.Exists(xmlFilePath) == true)
+            if (File.Exists(xmlFilePath.Replace('\\', Path.DirectorySeparatorChar)) == true)
             {
                 String xmlStrData = GetStrDataFromXmlFile(xmlFilePath);
                 

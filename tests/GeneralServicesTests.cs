@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GeneralServices;
+using GeneralServicesForTools;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Jobs of 018 GeneralServicesForTools and 017 GeneralServices, run on the data files that ship
+    /// in PcSuiteData next to the program.
+    /// </summary>
+    public class GeneralServicesTests
+    {
+        private static string DataFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", name);
+        }
+
+        [Fact]
+        public void Settings_ChangeSaveAndReload_MissingKeyThrows()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Settings.xml");
+            File.Copy(DataFile("Settings.xml"), file, true);
+            try
+            {
+                SettingsHandler settings = new SettingsHandler(file);
+                Assert.Equal("BasicStatuses", settings.GetSettingsData("Statuses"));
+                settings.SetSettingsData("Statuses", "StatusesLargeTerminal");
+                settings.SetSettingsData("StatusesCollectPeriodSec", "2.5");
+                settings.SetSettingsData("LastToolIndex", "7");
+                settings.Save();
+
+                SettingsHandler reloaded = new SettingsHandler(file);
+                Assert.Equal("StatusesLargeTerminal", reloaded.GetSettingsData("Statuses"));
+                Assert.Equal(2.5, reloaded.GetDoubleSettingsData("StatusesCollectPeriodSec"));
+                Assert.Equal(7, reloaded.GetInt32SettingsData("LastToolIndex"));
+                Assert.Equal(100000000L, reloaded.GetInt64SettingsData("RecordingData_NumberOfFiles"));
+                Assert.Throws<CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception>(() => reloaded.GetSettingsData("NoSuchKey"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void MessageBoxTexts_ByCode_UnknownCodeThrows()
+        {
+            MessBoxShowData texts = MessBoxShowData.Instance;
+            Assert.Equal("Error", texts.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR));
+            Assert.Equal("Some changes were not saved. Leave without saving?",
+                         texts.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DoYouAcceptToLosData));
+            Assert.Throws<MessBoxShowData_NoMessageDataFound_Exception>(() => texts.GetHeaderDescriptionByCode(126));
+            Assert.Throws<MessBoxShowData_NoMessageDataFound_Exception>(() => texts.GetDataDescriptionByCode(210));
+        }
+
+        [Fact]
+        public void MessageBoxTexts_CodeNotANumber_Throws()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Texts.xml");
+            File.WriteAllText(file, "<MessBoxShowData><Headers><Text Code=\"x\">Error</Text></Headers></MessBoxShowData>");
+            try
+            {
+                Assert.Throws<MessBoxShowData_InvalidDataInFile_Exception>(() => new MessBoxShowData(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ControllerError_CodeAndReplyToDescription()
+        {
+            ControllerErrorInterpreter errors = ControllerErrorInterpreter.Instance;
+            Assert.Equal(13, errors.GetErrorCodeFromErrorString("ERR 13>"));
+            Assert.Equal(6, errors.GetErrorCodeFromErrorString("PC Suite: ERR 6"));
+            Assert.Equal(-1, errors.GetErrorCodeFromErrorString("OK>"));
+            Assert.Equal("Unknown command", errors.GetErrorDescriptionByCode(errors.GetErrorCodeFromErrorString("ERR 13>")));
+            Assert.Equal(8, errors.GetErrorCodeByName("ASSIGNED_VALUE_INVALID"));
+            Assert.Throws<FormatException>(() => errors.GetErrorDescriptionByCode(999));
+        }
+
+        [Fact]
+        public void CommandTable_LoadFromDataFile_LookUpMnemonic()
+        {
+            ControllerMessagesDataContainer container = new ControllerMessagesDataContainer();
+            new ControllerMessagesDataHandler().InitCommandsList(DataFile("ControllerMessagesList.xml"), container);
+
+            ControllerMessagesData vel = container.GetDataFromMnemonic("Vel");
+            Assert.NotNull(vel);
+            Assert.Equal(ControllerMessagesData.BoolData.True, vel.IsArray);
+            Assert.Equal(ControllerMessagesData.BoolData.True, vel.ReadOnly);
+            Assert.Same(vel, container.CanCodeToData[vel.CANCode]);
+            Assert.Contains("IDENTITY", container.AllMessagesMnemonic);
+            Assert.Equal(ControllerMessagesData.BoolData.True, container.GetDataFromMnemonic("Begin").IsCommand);
+            Assert.Null(container.GetDataFromMnemonic("NoSuchCommand"));
+            Assert.Contains(container.CategoriesList, c => c.CategoryName == "Recording" && c.MessagesList.Contains("RecStart"));
+        }
+
+        [Fact]
+        public void CommandTable_MissingFile_Throws()
+        {
+            Assert.Throws<FileNotFoundException>(() =>
+                new ControllerMessagesDataHandler().InitCommandsList(DataFile("NoSuchFile.xml"), new ControllerMessagesDataContainer()));
+        }
+
+        [Fact]
+        public void Excel_CsvToXls_WritesTheCells()
+        {
+            string csv = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Graph.csv");
+            string xls = Path.ChangeExtension(csv, ".xls");
+            File.WriteAllText(csv, "Time,Vel\n1,2.5\n");
+            try
+            {
+                new CynevexExcelHandler().ConvertCsvToXls(csv);
+                Assert.Equal("Time\tVel\n1\t2.5\n", File.ReadAllText(xls).Replace("\r", ""));
+            }
+            finally
+            {
+                File.Delete(csv);
+                File.Delete(xls);
+            }
+        }
+    }
+}
