@@ -230,7 +230,7 @@ namespace DrawLib
                 }
             }
 
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> inv_mat1 = mat1.Inverse();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> inv_mat1 = mat1.Inverse();
 
 
             MathNet.Numerics.LinearAlgebra.Double.DenseMatrix mat2 = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(n, n);

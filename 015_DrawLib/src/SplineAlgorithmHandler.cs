@@ -44,6 +44,10 @@ namespace DrawLib
 
 
             masterSubs = GetMasterGapsList(master[0], master[master.Count - 1], masterGapStr);
+            if (masterSubs == null)
+            {
+                return null;
+            }
 
             CubicSpline cubicSpline = new CubicSpline();
             List<List<double>> result = cubicSpline.Calculate(master, _slave, masterSubs);

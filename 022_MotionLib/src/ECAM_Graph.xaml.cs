@@ -36,7 +36,7 @@ namespace MotionLib
 
             DalvaTroCommunicator.Instance.Register(
                 new DalvaTroCommunicatorEvent(DalvaTroCommunicatorEvent),
-                out m_CommunicatorId);
+                ref m_CommunicatorId);
 
             Charter.ChartData chart = new Charter.ChartData();
             chart.IsPropertiesEnabled = false;

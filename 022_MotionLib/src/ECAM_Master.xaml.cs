@@ -360,7 +360,7 @@ namespace MotionLib
                 canData.ParameterFullData = parameterSelection.ParameterData;
                 canData.ParameterAxis = parameterSelection.AxisLetter;
 
-                if (canData.ParameterFullData.IsArray == ControllerMessagesData.BoolData.Yes)
+                if (canData.ParameterFullData.IsArray == ControllerMessagesData.BoolData.True)
                 {
                     // Array parameters need an index from 1 to MaxArrayIndex inclusive. With
                     // MaxArrayIndex 8, an index of 0 or 9 shows an error dialog and leaves the

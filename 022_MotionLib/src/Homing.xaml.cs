@@ -168,8 +168,8 @@ namespace MotionLib
             // The time-out box is bound to a conversion of multiply by 16 and divide by 16, which
             // DataControlsUploader and DataControlsDownloader are expected to read from
             // DataContext.
-            MessageHandlingInstructions setting = new MessageHandlingInstructions(16, MessageHandlingInstructionsFactorTypes.multiply,
-                                                                                  16, MessageHandlingInstructionsFactorTypes.divide,
+            MessageHandlingInstructions setting = new MessageHandlingInstructions(16, MessageHandlingInstructionsFactorTypes.DuplicateByFactor,
+                                                                                  16, MessageHandlingInstructionsFactorTypes.DivideByFactor,
                                                                                   "");
 
             #region  data binding

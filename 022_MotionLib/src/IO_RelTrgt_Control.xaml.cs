@@ -12,11 +12,9 @@ using GeneralServices;
 using GeneralServicesForTools;
 using StatusesLibrary;
 using Microsoft.Win32;
-using TuningLib;
 using UIDataControlsInteractionWithController;
 using BraroFen;
 using SelneNia;
-using CharterLib;
 using DataRecordingLibrary;
 
 namespace MotionLib

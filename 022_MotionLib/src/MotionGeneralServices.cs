@@ -23,7 +23,7 @@ namespace MotionLib
         {
             // Registration yields the id that every Send below passes, so replies to this
             // instance's commands come back through DalvaTroCommunicatorEvent.
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
         }
         /// <summary>
         /// Any reply containing "ERR" is treated as an error. The order is Before, then handling,
@@ -43,7 +43,7 @@ namespace MotionLib
                 // A new Services object is built for each error, so no error state is kept between
                 // replies on this side.
                 Services services = new Services();
-                services.HandlerErrorFromController(e);
+                services.HandlerErrorFromController(e, null);
                 if (AfterErrorHandlingEvent != null)
                 {
                     AfterErrorHandlingEvent(this, new SimpleEvent_EventArgs());
@@ -70,12 +70,12 @@ namespace MotionLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.RecievedMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 
                     MessageReceived(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.SendError:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
 
                 default:

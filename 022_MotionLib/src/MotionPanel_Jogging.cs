@@ -276,7 +276,7 @@ namespace MotionLib
             switch (e.TheEventType)
             {
                 // Only received replies move the chain forward.
-                case DalvaTroCommunicatorEventArgs.EventType.ReceiveEvent:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 
                     {
 
@@ -286,7 +286,7 @@ namespace MotionLib
 
                     }
 
-                case DalvaTroCommunicatorEventArgs.EventType.TimeOutEvent:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     // A timeout is ignored: nothing is sent and no event is raised.
                     break;
 

@@ -49,7 +49,7 @@ namespace MotionLib
             m_MessagesList.Add(axis + "AbsTrgt=" + absoluteTarget + "\r");
             m_MessagesList.Add(axis + "RptWait=" + repetitiveWaitTime + "\r");
 
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
 
             CommHandler txtCommHandler = ConnHandlerList.Instance.GetConnection(ConnHandlerList.Instance.CurrentConnectionIndex);
             if (txtCommHandler == null)
@@ -65,7 +65,7 @@ namespace MotionLib
             if (e.MessageFromController.Contains("ERR"))
             {
                 Services services = new Services();
-                services.HandlerErrorFromController(e);
+                services.HandlerErrorFromController(e, null);
                 if (ErrorEvent != null)
                 {
                     ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -152,12 +152,12 @@ namespace MotionLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.RecievedMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 
                     MessageReceived(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.SendError:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
 
                 default:

@@ -55,7 +55,7 @@ namespace MotionLib
             m_MessagesList.Add(axis + "RptWait=" + repetitiveWaitTime.ToString() + "\r");
 
             // Registers before sending so that the first reply is delivered to this instance.
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
 
             CommHandler theCpmmHandler = ConnHandlerList.Instance.GetConnection(ConnHandlerList.Instance.CurrentConnectionIndex);
             // With no current connection the chain never starts, though registration has already
@@ -207,7 +207,7 @@ namespace MotionLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MESSAGE_FROM_CONTROLLER: MessageReceived(e);
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived: MessageReceived(e);
                     break;
             }
         }

@@ -25,7 +25,7 @@ namespace MotionLib
         public MoveHandling()
         {
 
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
         }
         public void Start(string axis,int motionMode)
         {
@@ -98,7 +98,7 @@ namespace MotionLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MessageReceivedFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
                 default:

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using DalvaTroCommunicator;
 using GeneralServices;
 using GeneralServicesWithCommunication;
 using GeneralServicesForTools;
@@ -98,7 +97,7 @@ namespace PtpPerformanceLib
         /// </summary>
         private void InitSmoothCombo()
         {
-            List<double> jerkValuesList = AgitoGeneralServices.GetJerkValuesList();
+            List<double> jerkValuesList = CynevexGeneralServices.GetJerkValuesList();
             // With no list the combo stays empty, its SelectedIndex stays -1, and every motion
             // then reads Jerk as -1.
             if (jerkValuesList == null)

@@ -159,21 +159,21 @@ namespace PtpPerformanceLib
         private void RunNextMotion()
         {
             // check flag.
-            if (m_IsPaused && StopEvent != null)
+            if (m_IsPaused && PausedEvent != null)
             {
-                // With the paused flag set this raises StopEvent, not PausedEvent. It does not
-                // return, so the next motion still starts unless the stopped flag is set too.
-                StopEvent(this, new SimpleEvent_EventArgs());
+                // It does not return, so the next motion still starts unless the stopped flag is
+                // set too.
+                PausedEvent(this, new SimpleEvent_EventArgs());
             }
             
             // check flag.
             if (m_IsStoped)
             {
-                if (PausedEvent != null)
+                if (StopEvent != null)
                 {
-                    // With the stopped flag set, PausedEvent is raised and the list ends with no
+                    // With the stopped flag set, StopEvent is raised and the list ends with no
                     // list-ended event.
-                    PausedEvent(this, new SimpleEvent_EventArgs()); 
+                    StopEvent(this, new SimpleEvent_EventArgs()); 
                 }
                 return;
             }
@@ -274,9 +274,7 @@ namespace PtpPerformanceLib
         /// </summary>
         public void Pause()
         {
-            // Pause clears the paused flag. The flag is set only when the runner reports a pause
-            // through PausedEventHandler.
-            m_IsPaused = false;
+            m_IsPaused = true;
             m_MotionRunner.Pause();
         }
 

@@ -44,7 +44,7 @@ namespace PtpPerformanceLib
         
         private void InitSmoothCombo()
         {
-            List<double> listJerkValues = GeneralServicesForTools.AgitoGeneralServices.GetJerkValuesList();            
+            List<double> listJerkValues = GeneralServicesForTools.CynevexGeneralServices.GetJerkValuesList();            
             // With no jerk list, the combos keep their XAML state, which has no items.
             if (listJerkValues == null) // No smooth value
             {

@@ -20,8 +20,8 @@ namespace PtpPerformanceLib
             // An empty file with no test entries gives null, not this empty list, so callers must
             // check for null as well as for an empty list.
             List<PtpPerformanceTestData> ptpPerformanceTestDataList = new List<PtpPerformanceTestData>();
-            // Create AgitoXmlHandler.
-            AgitoXmlHandler agitoXmlHandler = new AgitoXmlHandler(filePath);
+            // Create CynevexXmlHandler.
+            CynevexXmlHandler agitoXmlHandler = new CynevexXmlHandler(filePath);
             // Get XML list.
             XmlNodeList xmlNodeList = agitoXmlHandler.GetXmlNodeByName("PtpPerformanceTestDataList/PtpPerformanceTestData");
             // The path lists only test entries directly under the PtpPerformanceTestDataList root

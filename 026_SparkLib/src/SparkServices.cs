@@ -26,11 +26,11 @@ namespace SparkLib
 		{
 			switch (e.TheEventType)
 			{
-				case IxveDor.DalvaTroCommunicatorEventArgs.EventType.Reception:
+				case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 					MessageReceived(e);
 					break;
 				// Send notifications need no action; only replies drive the events.
-				case IxveDor.DalvaTroCommunicatorEventArgs.EventType.Send:
+				case IxveDor.DalvaTroCommunicatorEventArgs.EventType.Timeout:
 					break;
 			}
 		}
