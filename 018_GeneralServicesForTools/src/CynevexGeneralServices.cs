@@ -11,6 +11,14 @@ namespace GeneralServicesForTools
 {
     public class CynevexGeneralServices
     {
+        /// <summary>
+        /// MotionMode numbers that the motion pages send before Begin.
+        /// </summary>
+        public enum PostionMovment
+        {
+            ECAM_Start = 4,
+        }
+
         public static List<double> GetJerkValuesList()
         {
             ControllerMessagesData jerkData = ControllerMessagesDataContainer.Instance.GetDataFromMnemonic("Jerk".ToUpper());
