@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Cynevex.UIData;
-using DalvaTro;
-using DalvaTro.Communication;
 using UIDataControlsInteractionWithController;
 
 namespace Charter

@@ -290,7 +290,7 @@ namespace Charter
             {
                 return;
             }
-            if (chart.GraphMarkerData.MarkersType != ZedGraph.GraphMarkersType.Vertical)
+            if (chart.GraphMarkerData.MarkersType != ZedGraph.GraphMarkersType.ShowVertical)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(89), EDialogTheme.Modal_OK, "", "", false);
                 return;

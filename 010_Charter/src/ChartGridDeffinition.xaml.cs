@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using CynevexFileHandling;
 using GeneralServicesForTools;
 
 namespace Charter

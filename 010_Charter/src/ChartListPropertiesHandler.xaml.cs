@@ -27,7 +27,7 @@ namespace Charter
 
             // The XAML items are replaced so the order of the three entries matches the
             // ChartsOrder enum values, which the index is cast to.
-            if (SelneNia.MainMenu.LanguageType == (int)EmLanguageTypes.emLanguageType_English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 CBOX_ChartsOrder.Items.Clear();
                 CBOX_ChartsOrder.Items.Add("Horizontal");
@@ -36,7 +36,7 @@ namespace Charter
 
                 groupBox_TemplateFile.Header = "Template file"; 
             }
-            if (SelneNia.MainMenu.LanguageType == (int)EmLanguageTypes.emLanguageType_Mandarin)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 CBOX_ChartsOrder.Items.Clear();
                 CBOX_ChartsOrder.Items.Add("水平");
@@ -322,7 +322,7 @@ namespace Charter
                 UploadParameters uploadParameters = new UploadParameters();
                 uploadParameters.UploadParametersEndedEvent += new SimpleEvent(UploadParametersEndedEventHandler);
                 uploadParameters.ErrorEvent += new SimpleEvent(UploadParametersErrorEventHandler);
-                uploadParameters.Start(m_FileToUploadParameters, (int)ParametersHandling.ParametersHandling.EModeTypes.ConfigMode);
+                uploadParameters.Start(m_FileToUploadParameters, ControllerIdentityContainer.Instance.NumberOfAxes);
 
                 // Cleared right after starting so only one save per arming uploads.
                 m_FileToUploadParameters = null;

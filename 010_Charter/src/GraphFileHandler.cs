@@ -8,7 +8,7 @@ using SynoFen;
 using System.IO;
 using ZedGraph;
 using System.Drawing.Drawing2D;
-using ChartListPropertiesHandler;
+using static Charter.ChartListPropertiesHandler;
 
 namespace Charter
 {
@@ -1069,7 +1069,7 @@ namespace Charter
             textWriter.WriteEndElement();  /* GridLines */
 
             textWriter.WriteWhitespace("\r\n\t\t\t");
-            textWriter.WriteStartElement("ChartMode");
+            textWriter.WriteStartElement("GraphMode");
             textWriter.WriteString(chartData.ChartVisualMode.ToString());
             textWriter.WriteEndElement();
 

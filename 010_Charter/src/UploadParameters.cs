@@ -70,20 +70,20 @@ namespace Charter
             {
                 foreach (ControllerMessagesData cmD in controllerMessagesList)
                 {
-                    if ((cmD.IsParameter == ControllerMessagesData.BoolData.TRUE) &&
-                        (cmD.IsSaveToFlash == ControllerMessagesData.BoolData.TRUE) &&
-                        (cmD.ReadOnly != ControllerMessagesData.BoolData.TRUE))
+                    if ((cmD.IsParameter == ControllerMessagesData.BoolData.True) &&
+                        (cmD.IsSaveToFlash == ControllerMessagesData.BoolData.True) &&
+                        (cmD.ReadOnly != ControllerMessagesData.BoolData.True))
                     {
                         // Axis-independent parameters are queued once, under axis A only;
                         // axis-related ones repeat for every axis, so with 2 axes a parameter PX
                         // gives "APX" and "BPX".
-                        if ((axisIndex <= 0) || (cmD.IsAxisRelated != ControllerMessagesData.BoolData.FALSE))
+                        if ((axisIndex <= 0) || (cmD.IsAxisRelated != ControllerMessagesData.BoolData.False))
                         {
                             // Axis letters count up from 'A': axis index 0 is 'A', 1 is 'B', 2 is
                             // 'C'.
                             byte axisAsIndex = (byte)(Convert.ToByte('A') + axisIndex);
                             char axisAsChar = Convert.ToChar(axisAsIndex);
-                            if (cmD.IsArray == ControllerMessagesData.BoolData.TRUE)
+                            if (cmD.IsArray == ControllerMessagesData.BoolData.True)
                             {
                                 for (int arrayIndex = 0; arrayIndex < cmD.MaxArrayIndex; arrayIndex++)
                                 {
@@ -174,11 +174,11 @@ namespace Charter
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MessageFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MsgReceivEvent(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.AllUnRegistered:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
 
                 default:

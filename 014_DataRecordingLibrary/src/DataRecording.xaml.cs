@@ -86,13 +86,13 @@ namespace DataRecordingLibrary
             m_DataRecording_GeneralData.DataDownloadEndedEvent += new SimpleEvent(DataDownloadEndedEventHandler);
             m_DataRecording_Trigger.DataDownloadEndedEvent += new SimpleEvent(DataDownloadEndedEventHandler);
 
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 TAB_Buttons.AddButton("General");
                 TAB_Buttons.AddButton("Trigger");
                 TAB_Buttons.AddButton("Template File");
             }
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.Chinese)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 TAB_Buttons.AddButton("基本设置");
                 TAB_Buttons.AddButton("触发");
@@ -100,11 +100,11 @@ namespace DataRecordingLibrary
             }
             TAB_Buttons.ButtonClickedEvent += new SimpleEvent(TAB_Buttons_Clicked);
             
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 TAB_Buttons.ClickButton("General");
             }
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.Chinese)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 TAB_Buttons.ClickButton("基本设置");
             }
@@ -149,7 +149,7 @@ namespace DataRecordingLibrary
 
         private void TAB_Buttons_Clicked(object sender, SimpleEvent_EventArgs e)
         {
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 if (e.Message == "General")
                 {
@@ -165,7 +165,7 @@ namespace DataRecordingLibrary
                 }
             }
 
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.eLanguageType.Chinese)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 if (e.Message == "基本设置")
                 {
@@ -343,7 +343,7 @@ namespace DataRecordingLibrary
             isShowTemplateLine = false;
             dataSourceList = null;
             chartDataList = null;
-            chartsOrder = ChartListPropertiesHandler.ChartsOrder.Normal;
+            chartsOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
             graphAboutData = new GraphAboutData();
 
             string templateFilePath = "";
@@ -375,10 +375,10 @@ namespace DataRecordingLibrary
 
             dataSourceList = new List<ChartDataSource>();
             chartDataList = new List<ChartData>();
-            chartsOrder = ChartListPropertiesHandler.ChartsOrder.Normal;
+            chartsOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
             UploadedDataHeader upData = new UploadedDataHeader();
             GraphFileHandler graphFileHandler = new GraphFileHandler();
-            graphFileHandler.ReadFile(templateFilePath, out upData, out chartDataList, out dataSourceList, out chartsOrder, out graphAboutData);
+            graphFileHandler.ReadFile(templateFilePath, ref upData, ref chartDataList, ref dataSourceList, ref chartsOrder, ref graphAboutData);
         }
 
         public List<ParameterData> GetRecordingParametersList()
@@ -432,7 +432,7 @@ namespace DataRecordingLibrary
 
             bool isSuccess = false;
             TemplateFileHandler tmpTemplateFileHandler = new TemplateFileHandler();
-            tmpTemplateFileHandler.GetTemplateFileData(filePath, uploadedDataHeader, dataSourceList, out chartDataList, out chartsOrder, out graphAboutData, out isSuccess);
+            tmpTemplateFileHandler.GetTemplateFileData(filePath, uploadedDataHeader, dataSourceList, ref chartDataList, ref chartsOrder, ref graphAboutData, out isSuccess);
             if (!isSuccess)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),

@@ -15,7 +15,7 @@ namespace DataRecordingLibrary
     /// <summary>
     /// Interaction logic for DataRecording_GeneralData.xaml
     /// </summary>
-    public partial class DataRecording_GeneralData : UserControl, AgitoPageCommunicationInterface
+    public partial class DataRecording_GeneralData : UserControl, CynevexPageCommunicationInterface
     {
         /// <summary>
         /// Raised for controller "ERR" replies, timeouts and errors passed up from the parameters
@@ -38,7 +38,7 @@ namespace DataRecordingLibrary
             // Registers this page with the shared communicator; replies and timeouts for commands
             // sent with m_CommunicatorId come back through DalvaTroCommunicatorEvent.
             DalvaTroCommunicator.Instance.Register(new DalvaTroCommunicatorEvent(DalvaTroCommunicatorEvent),
-                out m_CommunicatorId);
+                ref m_CommunicatorId);
             m_IsErrorOccured = false;
             m_IsConnected = false;
             m_CurrentCommandIndex = 0;
@@ -391,10 +391,10 @@ namespace DataRecordingLibrary
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.messageReceived:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     ReceivedMessagHandler(e); break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.timeOut:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     if (this.ErrorEvent != null)
                     {
                         this.ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));

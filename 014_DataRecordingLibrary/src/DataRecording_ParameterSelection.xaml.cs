@@ -27,7 +27,7 @@ namespace DataRecordingLibrary
             // The indexer throws if the selected mnemonic in upper case is not a key of
             // MnemonicToData.
             ControllerMessagesData messagesData = ControllerMessagesDataContainer.Instance.MnemonicToData[CTRL_ParametersList.SelectedMessage.ToUpper()];
-            if (messagesData.IsArray == ControllerMessagesData.BoolData.isTrue)
+            if (messagesData.IsArray == ControllerMessagesData.BoolData.True)
             {
                 TBOX_SelectIndex.IsReadOnly = false;
                 
@@ -99,7 +99,7 @@ namespace DataRecordingLibrary
             get 
             {
                 ControllerMessagesData selectedData = ControllerMessagesDataContainer.Instance.MnemonicToData[CTRL_ParametersList.SelectedMessage.ToUpper()];
-                if (selectedData.IsArray == ControllerMessagesData.BoolData.isFalse)
+                if (selectedData.IsArray == ControllerMessagesData.BoolData.False)
                 {
                     // -1 marks a parameter that is not an array; for an array, unreadable text
                     // gives 0.

@@ -459,12 +459,12 @@ namespace DataRecordingLibrary
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.receivedMassage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     ReceivedMessagHandler(e);
                     break;
                 // A timeout is reported but the download index does not advance, so the write
                 // sequence stops at that command.
-                case DalvaTroCommunicatorEventArgs.EventType.timeout:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     if (null != ErrorEvent)
                     {
                         ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));

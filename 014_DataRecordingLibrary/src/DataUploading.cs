@@ -66,7 +66,7 @@ namespace DataRecordingLibrary
            
             string sendString = ""; 
             // Only Ethernet connections need the prefix in front of the command.
-            if(CommHandler.CommTypes.ETHERNET == commHand.CommType)
+            if(CommHandler.CommTypes.CAN == commHand.CommType)
             { 
                 sendString = "@#Continuous:";
             }            

@@ -244,8 +244,8 @@ namespace DataRecordingLibrary
             if (m_IsCanExitPage == false)
             {
                 // currently recording or acquiring data
-                bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
-                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessBoxShowData.DataRecording_ProcessInProgressButQuestion),
+                bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
+                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ProcessInProgressButQuestion),
                                                          EDialogTheme.Ok, "Yes", "No", false);
 
                 if (result == false)
@@ -276,8 +276,8 @@ namespace DataRecordingLibrary
             if (dataRecordingIsCanExit == false)
             {
                 // the data downloading and the recording has not started yet
-                bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
-                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessBoxShowData.DataRecording_DownloadingInProgressQuestion),
+                bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
+                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_DownloadingInProgressQuestion),
                                                         EDialogTheme.Ok, "Yes", "No", false);
 
                 if (result == false)
@@ -618,8 +618,8 @@ namespace DataRecordingLibrary
             // one.
             if (isTemplateSucceed == false)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
-                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessBoxShowData.GraphicViewerControl_WrongTemplateFile),
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
+                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.GraphicViewerControl_WrongTemplateFile),
                                                         EDialogTheme.Ok, "", "", false);
 
                 // If template didn't succeeded the deafult template will be shown!
@@ -1284,7 +1284,7 @@ namespace DataRecordingLibrary
                 intro = errorMessage + "\r\n" + intro;
             }
 
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                          intro,
                                                          EDialogTheme.Ok, "", "", false);
 
@@ -1336,11 +1336,11 @@ namespace DataRecordingLibrary
 
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MESSAGE_RECEIVED:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     HandleReceivedMessage(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.CONNECTION_ERROR:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     ErrorEventHandler(this, new SimpleEvent_EventArgs());
                     break;
             }
@@ -1387,8 +1387,8 @@ namespace DataRecordingLibrary
                 }
                 catch (Exception error)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
-                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessBoxShowData.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
+                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
                                                         EDialogTheme.Ok, "", "", false);
                     return;
                 }
@@ -1489,8 +1489,8 @@ namespace DataRecordingLibrary
             }
             catch (Exception error)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServices.EClassCodes.ERROR),
-                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessBoxShowData.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
+                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
                                                         EDialogTheme.Ok, "", "", false);
             }
         }
