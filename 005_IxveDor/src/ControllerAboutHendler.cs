@@ -64,9 +64,9 @@ namespace IxveDor
 				throw new ControllerAboutHendler_ProductNotFound_Exception();
 			}
 			
-            m_MessagesFilePath = ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType] +
-                            "\\" + ControllerIdentityContainer.Instance.FirmwareVersion.ToString() +
-                            "\\ControllerMessagesList.xml";
+            m_MessagesFilePath = Path.Combine(ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType],
+                            ControllerIdentityContainer.Instance.FirmwareVersion.ToString(),
+                            "ControllerMessagesList.xml");
             // One catalogue is kept per product and firmware version. If it already exists,
             // completion is reported at once and nothing is sent.
             if (File.Exists(m_MessagesFilePath))

@@ -131,7 +131,7 @@ namespace IxveDor
             {
                 // The dictionary indexer throws for an unknown product type, which is reported as
                 // invalid identity data.
-                file = ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType] + @"\" + ControllerIdentityContainer.Instance.FirmwareVersion + @"\ControllerMessagesList.xml";
+                file = Path.Combine(ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType], ControllerIdentityContainer.Instance.FirmwareVersion.ToString(), "ControllerMessagesList.xml");
             }
             catch
             {
@@ -405,11 +405,11 @@ namespace IxveDor
             {
                 productName = ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType];
             }
-            string filePath = productName + @"\" + ControllerIdentityContainer.Instance.FirmwareVersion + @"\ControllerMessagesList.xml";
+            string filePath = Path.Combine(productName, ControllerIdentityContainer.Instance.FirmwareVersion.ToString(), "ControllerMessagesList.xml");
             if (!File.Exists(filePath))
             {
-                path = @"PcSuiteData\ControllerMessagesList.xml";
-                path = AppDomain.CurrentDomain.BaseDirectory.ToString() + path;
+                path = Path.Combine("PcSuiteData", "ControllerMessagesList.xml");
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.ToString(), path);
                 filePath = path;
             }
             return filePath;

@@ -16,7 +16,7 @@ namespace Communication
 
         private List<CommHandler> m_List = new List<CommHandler>();
 
-        public static string ListFilePath = AppDomain.CurrentDomain.BaseDirectory + "PcSuiteData" + Path.DirectorySeparatorChar + "ConnectionsList.xml";
+        public static string ListFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", "ConnectionsList.xml");
 
         public event SimpleEvent ConnectionsListChangesEvent;
 

@@ -96,6 +96,14 @@ namespace CanCommunicator
                 }
             }
             Identity[21] = m_Rows.Select(r => r["Mnemonic"].ToUpper()).Where(m => !m.Contains("ZZZZZZZZZZZZZ")).Distinct().Count();
+
+            // Extensions in this folder add their replies in a static RegisterHandlers(ControllerStandIn).
+            foreach (Type type in GetType().Assembly.GetTypes())
+            {
+                System.Reflection.MethodInfo register = type.GetMethod("RegisterHandlers", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+                if (register != null)
+                    register.Invoke(null, new object[] { this });
+            }
         }
 
         public int GetValue(int axis, string mnemonic, int index)
