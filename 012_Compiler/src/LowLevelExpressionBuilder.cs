@@ -169,6 +169,13 @@ namespace Compiler
                 }
                 if (current is LeftOperandForOrderdOperator)
                 {
+                    // The wrapped operand gets its define value like any other parameter.
+                    Token leftOperand = ((LeftOperandForOrderdOperator)current).InternalToken;
+                    if (leftOperand is Parameter)
+                    {
+                        ((Parameter)leftOperand).SetTrueValueToParameter(fileDependencyData, ref leftOperand);
+                        ((LeftOperandForOrderdOperator)current).InternalToken = leftOperand;
+                    }
                     ((LeftOperandForOrderdOperator)current).HandleToken_Number(controllerMessagesDataContainer, logLevelCodeLine, ref lowLevelCode, ref stack);
                 }
                 else
