@@ -10,7 +10,7 @@ namespace DrawLib
     /// <summary>
     /// Interaction logic for ControllerData.xaml
     /// </summary>
-    public partial class ControllerData : UserControl, GeneralServices.AgitoPageCommunicationInterface
+    public partial class ControllerData : UserControl, GeneralServices.CynevexPageCommunicationInterface
     {
         #region inner storages
 
@@ -217,7 +217,7 @@ namespace DrawLib
 
         }
 
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }

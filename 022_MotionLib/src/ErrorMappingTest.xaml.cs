@@ -207,7 +207,7 @@ namespace MotionLib
         {
             ;
         }
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }

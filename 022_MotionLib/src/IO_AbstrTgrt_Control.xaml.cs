@@ -156,7 +156,7 @@ namespace MotionLib
         {
         }
 
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }

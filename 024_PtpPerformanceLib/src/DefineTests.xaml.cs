@@ -89,8 +89,8 @@ namespace PtpPerformanceLib
             if (isCanExitPage == false)
             {
                 bool isYes = ModalDialogHandler.Instance.ShowModalWindow(
-                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Error),
-                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Confirmation_LeavePageWithoutSaving),
+                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
+                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_Confirmation_LeavePageWithoutSaving),
                                                 EDialogTheme.EDialogTheme_NotSpecified,
                                                 "Yes",
                                                 "No");
@@ -164,8 +164,8 @@ namespace PtpPerformanceLib
             if (TBOX_TestName.Text == string.Empty)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(
-                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Error),
-                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_EmptyTestFullName),
+                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
+                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_EmptyTestFullName),
                                                     EDialogTheme.EDialogTheme_NotSpecified);
                 return;
             }
@@ -174,8 +174,8 @@ namespace PtpPerformanceLib
             if (isNameExist)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(
-                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Error),
-                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
+                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
+                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
                                                     EDialogTheme.EDialogTheme_NotSpecified);
                 return;
             }
@@ -209,8 +209,8 @@ namespace PtpPerformanceLib
                 if (isNameExist)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(
-                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Information),
-                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
+                                                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Information),
+                                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
                                                     EDialogTheme.EDialogTheme_NotSpecified);
                     return;
                 }
@@ -303,8 +303,8 @@ namespace PtpPerformanceLib
         private void BTN_Load_Click(object sender, RoutedEventArgs e)
         {
             bool isYes = ModalDialogHandler.Instance.ShowModalWindow(
-                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Information),
-                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Confirmation_LoadPtpPerformanceTestList),
+                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Information),
+                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_Confirmation_LoadPtpPerformanceTestList),
                                                 EDialogTheme.EDialogTheme_NotSpecified,
                                                 "Yes",
                                                 "No");
@@ -400,8 +400,8 @@ namespace PtpPerformanceLib
                 if (isNameExist)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(
-                                                        MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Error),
-                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_LoadPtpPerformanceTestDuplicateName),
+                                                        MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
+                                                        MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_LoadPtpPerformanceTestDuplicateName),
                                                         EDialogTheme.EDialogTheme_NotSpecified);
                     return;
 
@@ -575,8 +575,8 @@ namespace PtpPerformanceLib
             catch
             {
                 ModalDialogHandler.Instance.ShowModalWindow(
-                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_Error),
-                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)EUiMessBoxCodes.EUiMessBoxCodes_NoPtpPerformanceTestList),
+                                                MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
+                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_NoPtpPerformanceTestList),
                                                 EDialogTheme.EDialogTheme_NotSpecified);
                 return;
             }
