@@ -1,9 +1,13 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using CanCommunicator;
 using Communication;
+using Communicator;
 using GeneralServicesForTools;
 using IxveDor;
 using Xunit;
@@ -88,6 +92,66 @@ namespace Tests
                 ControllerStandIn.Instance.Handlers.Remove("MAXVEL");
                 DalvaTroCommunicator.Instance.UnRegister(otherId);
             }
+        }
+        [Fact]
+        public void CommunicationLog_ActivateSaveAsTextAndClear()
+        {
+            CommunicatorForm form = CommunicationTestHelper.StartCommunicator();
+            CommHandler commHandler = CommunicationTestHelper.Connect();
+            CheckBox activate = (CheckBox)Member(form, "checkActivateCommLog");
+            ListBox log = (ListBox)Member(form, "listLog");
+            CheckBox show = (CheckBox)Member(form, "checkShowCommData");
+            form.Invoke((Action)(() => { activate.Checked = true; show.Checked = true; }));
+
+            CommunicationTestHelper.SendAndWait(commHandler, "ASP=77\r");
+            string[] items = (string[])form.Invoke((Func<string[]>)(() => log.Items.Cast<string>().ToArray()));
+            Assert.Contains(items, item => item.Contains("ASP=77"));
+
+            // Save As: the handler opens a SaveFileDialog; it is answered like a user would.
+            string file = Path.Combine(Path.GetTempPath(), "CommLog_" + Guid.NewGuid().ToString("N") + ".txt");
+            Exception saveError = null;
+            form.BeginInvoke((Action)(() => { try { Invoke(form, "btnSaveAs_Click"); } catch (Exception e) { saveError = e; } }));
+            for (int i = 0; i < 100 && !(bool)form.Invoke((Func<bool>)(() => AnswerSaveDialog(file))); i++)
+                Thread.Sleep(100);
+            for (int i = 0; i < 50 && !File.Exists(file); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(200);
+            Assert.Null(saveError);
+            string[] saved = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Contains(saved, line => line.Contains("ASP=77"));
+
+            form.Invoke((Action)(() => Invoke(form, "btnClearHistory_Click")));
+            Assert.Equal(0, (int)form.Invoke((Func<int>)(() => log.Items.Count)));
+        }
+
+        private static object Member(object target, string name)
+        {
+            Type type = target.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+                type = type.BaseType;
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        private static void Invoke(object target, string method)
+        {
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { target, EventArgs.Empty });
+        }
+
+        /// <summary>Types the file name into the open save dialog and presses its Save button (Mono's dialog).</summary>
+        private static bool AnswerSaveDialog(string file)
+        {
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                FieldInfo owner = open.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
+                SaveFileDialog dialog = owner == null ? null : owner.GetValue(open) as SaveFileDialog;
+                if (dialog == null)
+                    continue;
+                ((ComboBox)Member(dialog, "fileNameComboBox")).Text = file;
+                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
+                return true;
+            }
+            return false;
         }
     }
 }

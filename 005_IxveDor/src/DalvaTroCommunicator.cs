@@ -201,8 +201,9 @@ namespace IxveDor
             DalvaTroCommunicatorCurrentMessage message = m_CurrentMessage;
             if (message == null || !this.EndCurrent(message))
                 return;
-            this.Raise(message, new DalvaTroCommunicatorEventArgs(DalvaTroCommunicatorEventArgs.EventType.Timeout, "", message.Message));
+            // The link is reset (the Communicator drops the request) before the caller hears of it.
             message.TheCommHandler.TimeoutMessage();
+            this.Raise(message, new DalvaTroCommunicatorEventArgs(DalvaTroCommunicatorEventArgs.EventType.Timeout, "", message.Message));
             this.SendNext();
         }
 
