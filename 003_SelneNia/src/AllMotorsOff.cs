@@ -81,12 +81,12 @@ namespace SelneNia
         void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
             switch(e.TheEventType){
-                case DalvaTroCommunicatorEventArgs.EventType.ACTION_MESSAGE:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                 {
                     // Action messages need no handling; only responses advance the sequence.
                     break;
                 }
-                case DalvaTroCommunicatorEventArgs.EventType.RESPONSE_MESSAGE:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                 {
                     MessageReceived(e);
                     break;

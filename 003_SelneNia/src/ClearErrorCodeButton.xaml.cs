@@ -1,4 +1,3 @@
-using ModalDialogHandlerServices;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -31,7 +30,7 @@ namespace SelneNia
             InitializeComponent();
 
             //********* register to the DalvaTroCommunicator AE instance - DalvaTroCommunicatorEvent
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
         }
 
         public void LABEL_Main_Click(object sender, RoutedEventArgs e)
@@ -85,12 +84,14 @@ namespace SelneNia
             switch (e.TheEventType)
             {
 
-                // Only controller responses are acted on; connection changes are ignored.
-                case DalvaTroCommunicatorEventArgs.EventType.CTL_RESPONSE:
+                // A reply goes on to the checks; a timeout is reported through ErrorEvent.
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.CHANGE_CONN:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    if (ErrorEvent != null)
+                        ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
                     break;
 
             }

@@ -94,7 +94,7 @@ namespace SelneNia
                     // Lookups use the upper-cased mnemonic, so MnemonicToData must be keyed in
                     // upper case; a mnemonic missing from it throws KeyNotFoundException.
                     message = m_MessagesDataContainer.MnemonicToData[mn.ToUpper()];
-					if(message.IsParameter == ControllerMessagesData.BoolData.y || ((message.IsParameter == ControllerMessagesData.BoolData.na) && (m_IsParametersList == false)))
+					if(message.IsParameter == ControllerMessagesData.BoolData.True || ((message.IsParameter == ControllerMessagesData.BoolData.NA) && (m_IsParametersList == false)))
 					{
 						this.CBOX_SelectMessages.Items.Add(message.Mnemonic);
 					}
@@ -105,7 +105,7 @@ namespace SelneNia
                 foreach (string mn in msgCat.MessagesList)
                 {
                     mData = m_MessagesDataContainer.MnemonicToData[mn.ToUpper()];
-                    if (mData.IsParameter == ControllerMessagesData.BoolData.y || ((mData.IsParameter == ControllerMessagesData.BoolData.na) && (m_IsParametersList == false)))
+                    if (mData.IsParameter == ControllerMessagesData.BoolData.True || ((mData.IsParameter == ControllerMessagesData.BoolData.NA) && (m_IsParametersList == false)))
                     {
                         this.CBOX_SelectMessages.Items.Add(mn);
                     }

@@ -95,7 +95,7 @@ namespace SelneNia
                         "\r\n" + "Receive address:\t" + comm.ConnectionData.m_CAN_ReceiveAddress +
                         "\r\n" + "Delay:\t\t\t" + comm.ConnectionData.m_CAN_Delay + " " + "samples";
             }
-            else if (comm.CommType == Communication.CommHandler.CommTypes.RS232)
+            else if (comm.CommType == Communication.CommHandler.CommTypes.RS_232)
             {
                 info += "\r\n" + "Baud rate:\t\t" + comm.ConnectionData.m_Rs232_BaudRate + " " + "bits/sec" +
                         "\r\n" + "Port name:\t\t" + comm.ConnectionData.m_Rs232_PortName +

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Timers;
 using GeneralServicesForTools;
-using GeneralServicesForTools.CynevexXmlHandler;
+using static GeneralServicesForTools.CynevexXmlHandler;
 using Communication;
 using GeneralServices;
 using IxveDor;
@@ -126,7 +126,7 @@ namespace SelneNia
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived( e.MessageSend, e.MessageFromController );
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.TimeOutMessageReceived:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     // A request timeout is treated as a lost connection: all LEDs go off and
                     // polling stops until Connect is called again.
                     Disconnect();

@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 
 
 using GeneralServices;
-using VTControllerServicesExt;
 using GeneralServicesForTools;
 
 namespace SelneNia
@@ -77,8 +76,8 @@ namespace SelneNia
 		/// </summary>
 		private void MainMenuMoreInfo(object sender, RoutedEventArgs e)
 		{
-		    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)(MessBoxShowDataVT.MessageBoxHeadersEnum.Info)),
-		              MessBoxShowData.Instance.GetDataDescriptionByCode((int)(MessBoxShowDataVT.MessageBoxMessagesEnum.MoreInfoForMainMenu)) + " \"" + this.IconeName + "\" ",
+		    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.Information),
+		              MessBoxShowData.Instance.GetDataDescriptionByCode(14) + " \"" + this.IconeName + "\" ",
 		              EDialogTheme.INFO, "", "", false);
 
 		}

@@ -117,6 +117,12 @@ namespace SelneNia
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    if (ErrorEvent != null)
+                    {
+                        ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
+                    }
+                    break;
             }
         }
 

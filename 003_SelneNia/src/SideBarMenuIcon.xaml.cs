@@ -228,8 +228,8 @@ namespace SelneNia
         /// </summary>
         private void SideBarItemMoreInfo(object sender, RoutedEventArgs e)
         {
-            ModalDialogHandlerServices.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(2),
-                GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(14) + " \"" + this.IconeName + "\" ", ModalDialogHandlerServices.EDialogTheme.INFO, "","",false);
+            ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(2),
+                GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(14) + " \"" + this.IconeName + "\" ", EDialogTheme.INFO, "","",false);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace SelneNia
             // empty.
             theIcon.ContextMenu.Items.Clear();
 
-            if (MainMenu.LanguageType.Equals(LANGUAGE_TYPE.ENGLISH))
+            if (MainMenu.LanguageType == 0)
             {
                 MenuItem menuItemToAdd = new MenuItem();
                 menuItemToAdd.Header = "Pin To Favorite";
@@ -53,7 +53,7 @@ namespace SelneNia
                 menuItemMoreInfo.Click += SubMenuMoreInfo;
                 theIcon.ContextMenu.Items.Add(menuItemMoreInfo);
             }
-            else if (MainMenu.LanguageType.Equals(LANGUAGE_TYPE.CHINESE))
+            else if (MainMenu.LanguageType == 1)
             {
                 MenuItem menuItemToAdd = new MenuItem();
                 menuItemToAdd.Header = "添加到常用中";
