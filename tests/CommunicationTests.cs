@@ -94,6 +94,18 @@ namespace Tests
             }
         }
         [Fact]
+        public void Disconnect_ThenConnectAgain_ReopensTheLink()
+        {
+            CommHandler commHandler = CommunicationTestHelper.Connect();
+            commHandler.Disconnect();
+            Thread.Sleep(300);
+
+            commHandler = CommunicationTestHelper.Connect(false);
+
+            Assert.Equal("OK>\r", CommunicationTestHelper.SendAndWait(commHandler, "ASP=5\r").MessageFromController);
+        }
+
+        [Fact]
         public void CommunicationLog_ActivateSaveAsTextAndClear()
         {
             CommunicatorForm form = CommunicationTestHelper.StartCommunicator();

@@ -142,8 +142,8 @@ namespace Communication
         {            
             if (m_SocketClient != null)
             {
-                // Unlike the other requests, Close has no ">\r" terminator.
-                string message3 = m_ConnectionData.ToString() + ";Close;";
+                // Ended by ">\r" like the other requests, so the Communicator cuts it as its own frame.
+                string message3 = m_ConnectionData.ToString() + ";Close;>\r";
                 try
                 {
                     m_SocketClient.Send(message3);
