@@ -47,6 +47,24 @@ namespace Tests
         }
 
         /// <summary>
+        /// Closes the suite's links and the relay (its listener frees the port); the next
+        /// StartCommunicator/Connect starts it again.
+        /// </summary>
+        public static void StopCommunicator()
+        {
+            lock (s_Lock)
+            {
+                if (s_Form == null)
+                    return;
+                DalvaTroCommunicator.Instance.ClearQueue();
+                for (int i = 0; i < ConnHandlerList.Instance.NumOfConnections; i++)
+                    ConnHandlerList.Instance.GetConnection(i).Close();
+                s_Form.Invoke((Action)(() => s_Form.Close()));
+                s_Form = null;
+            }
+        }
+
+        /// <summary>
         /// Opens the first saved connection (CAN to the controller stand-in) through the queue;
         /// a full connect also fetches the command table. Returns the open CommHandler.
         /// </summary>
