@@ -54,7 +54,7 @@ namespace ParametersHandling
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(161),
-                    SelneNia.EDialogTheme.Normal, "", "", false);
+                    SelneNia.EDialogTheme.INFO, "", "", false);
 
                 return;
             }
@@ -112,7 +112,7 @@ namespace ParametersHandling
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                         GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(8),
                         GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(209) + "\r\n" + IxveDor.DalvaTroCommunicator.Instance.FailMessage,
-                        SelneNia.EDialogTheme.Normal, "", "", false);
+                        SelneNia.EDialogTheme.INFO, "", "", false);
                     GeneralServicesForTools.Log4NetWrapper.Instance.UploadErr = true;
                 }
                 else
@@ -124,7 +124,7 @@ namespace ParametersHandling
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     modalDialogMessage + saveDescription + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(160) + ts.TotalSeconds.ToString("F04") + " secs",
-                    SelneNia.EDialogTheme.Themed, "", "", false);
+                    SelneNia.EDialogTheme.INFO, "", "", false);
                     GeneralServicesForTools.Log4NetWrapper.Instance.UploadErr = false;
                 }
             }
@@ -268,7 +268,7 @@ namespace ParametersHandling
         }
 
         /// <summary>
-        /// Forwards only MsgReceived events to the current callback and ignores other event types.
+        /// Forwards only MessageReceived events to the current callback and ignores other event types.
         /// The null check covers replies that arrive before any SendNextParameter call.
         /// </summary>
         private void DalvaTroCommunicatorEvent(object sender, IxveDor.DalvaTroCommunicatorEventArgs e)
@@ -276,7 +276,7 @@ namespace ParametersHandling
             GeneralServicesForTools.Log4NetWrapper.Instance.LogDebug("TerminalControl", "DalvaTroCommunicatorEvent", "");
             switch (e.TheEventType)
             {
-                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MsgReceived:
+                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     if (MessageReceivedEvent != null)
                         MessageReceivedEvent(sender, e);
                     break;

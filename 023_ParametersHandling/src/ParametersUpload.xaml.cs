@@ -311,6 +311,11 @@ namespace ParametersHandling
             m_IsEndUploading = false;
             m_ProgressBarUpdatingCounter = 0;
             m_ParametersHandlingServices.StartHandling(parametersHandlingStatus, ref m_ParametersHandleSummary, ref m_CommHandler, ref m_IsCanExitPage, ref m_IsCancelPressed, ref m_ContinueOnSimilarErrors, ref m_CurrentParameterIndex, ref m_ProgressBarValue);
+            if (m_CommHandler == null)
+            {
+                m_IsExecuting = false;
+                return;
+            }
             m_ParametersHandleSummary = new ParametersHandleSummary();
             try
             {
@@ -320,7 +325,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(162),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
 
                 return;
             }
@@ -328,7 +333,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(163),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
 
                 return;
             }
@@ -353,7 +358,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(157),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
                 return false;
             }
 
@@ -362,7 +367,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(152),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
                 return false;
             }
 
@@ -370,7 +375,7 @@ namespace ParametersHandling
             {
                 bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(164),
-                     EDialogTheme.EThemeBlack, "Yes",
+                     EDialogTheme.INFO, "Yes",
                      "No", false);
 
                 return isOk;
@@ -399,17 +404,17 @@ namespace ParametersHandling
             {
                 foreach (ControllerMessagesData data in messagesList)
                 {
-                    if (data.IsParameter == ControllerMessagesData.BoolData.EData_Yes && data.IsSaveToFlash == ControllerMessagesData.BoolData.EData_Yes &&
-                        data.ReadOnly != ControllerMessagesData.BoolData.EData_Yes && data.Mnemonic != "GENDATA" && data.Mnemonic != "MapTable")
+                    if (data.IsParameter == ControllerMessagesData.BoolData.True && data.IsSaveToFlash == ControllerMessagesData.BoolData.True &&
+                        data.ReadOnly != ControllerMessagesData.BoolData.True && data.Mnemonic != "GENDATA" && data.Mnemonic != "MapTable")
                     {
                         // Entries whose axis relation is ambiguous are listed only once, under
                         // axis A.
-                        if (axisIndex > 0 && data.IsAxisRelated == ControllerMessagesData.BoolData.EData_Ambiguous)
+                        if (axisIndex > 0 && data.IsAxisRelated == ControllerMessagesData.BoolData.NA)
                             continue;
 
                         byte axisChar = (byte)(Convert.ToByte('A') + axisIndex);
                         char axis = Convert.ToChar(axisChar);
-                        if (data.IsArray == ControllerMessagesData.BoolData.EData_Yes)
+                        if (data.IsArray == ControllerMessagesData.BoolData.True)
                         {
                             // Array parameters are expanded with 1-based indices, so MaxArrayIndex
                             // 3 gives [1], [2] and [3].
@@ -459,18 +464,18 @@ namespace ParametersHandling
                 {
                     // Keeps an entry only when it is a parameter, is saved to flash and is not
                     // read-only.
-                    if (data.IsParameter == ControllerMessagesData.BoolData.EData_Yes && data.IsSaveToFlash == ControllerMessagesData.BoolData.EData_Yes &&
-                        data.ReadOnly != ControllerMessagesData.BoolData.EData_Yes)
+                    if (data.IsParameter == ControllerMessagesData.BoolData.True && data.IsSaveToFlash == ControllerMessagesData.BoolData.True &&
+                        data.ReadOnly != ControllerMessagesData.BoolData.True)
                     {
                         Num++;
-                        if (axisIndex > 0 && data.IsAxisRelated == ControllerMessagesData.BoolData.EData_Ambiguous)
+                        if (axisIndex > 0 && data.IsAxisRelated == ControllerMessagesData.BoolData.NA)
                             continue;
 
                         // Prefixes the mnemonic with the axis letter. For a mnemonic KP with
                         // MaxArrayIndex 2 on the second axis, this adds BKP[1] and BKP[2].
                         byte axisChar = (byte)(Convert.ToByte('A') + axisIndex);
                         char axis = Convert.ToChar(axisChar);
-                        if (data.IsArray == ControllerMessagesData.BoolData.EData_Yes)
+                        if (data.IsArray == ControllerMessagesData.BoolData.True)
                         {
                             for (int index = 0; index < data.MaxArrayIndex; index++)
                                 m_ParametersToHandleList.Add(axis + data.Mnemonic + "[" + (index + 1).ToString() + "]");
@@ -666,7 +671,7 @@ namespace ParametersHandling
         {
             bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(51),
                 (object)MessBoxShowData.Instance.GetDataDescriptionByCode(159),
-                 EDialogTheme.EThemeBlack, "Yes",
+                 EDialogTheme.INFO, "Yes",
                  "No", false);
             if (!isOk)
                 return;
@@ -716,6 +721,7 @@ namespace ParametersHandling
         {
             bool isOk = IsFileValid(TBOX_ParametersSaveFile.Text);
             Log4NetWrapper.Instance.ParUpload = true;
+            Log4NetWrapper.Instance.path = TBOX_ParametersSaveFile.Text;
             if (!isOk)
                 return;
 
@@ -723,6 +729,11 @@ namespace ParametersHandling
             m_IsEndUploading = false;
             m_ProgressBarUpdatingCounter = 0;
             m_ParametersHandlingServices.StartHandling(parametersHandlingStatus, ref m_ParametersHandleSummary, ref m_CommHandler, ref m_IsCanExitPage, ref m_IsCancelPressed, ref m_ContinueOnSimilarErrors, ref m_CurrentParameterIndex, ref m_ProgressBarValue);
+            if (m_CommHandler == null)
+            {
+                m_IsExecuting = false;
+                return;
+            }
             m_ParametersHandleSummary = new ParametersHandleSummary();
             try
             {
@@ -734,7 +745,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(162),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
 
                 return;
             }
@@ -742,7 +753,7 @@ namespace ParametersHandling
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
                     (object)MessBoxShowData.Instance.GetDataDescriptionByCode(163),
-                     EDialogTheme.EThemeBlack, "", "", false);
+                     EDialogTheme.INFO, "", "", false);
 
                 return;
             }
