@@ -15,12 +15,12 @@ namespace ZedGraph
 
     /// <summary>
     /// Event delegate for Markers Delta changes
-    /// <param name="sender">The <see cref="Markers"/> object of the markers that changed.</param>
+    /// <param name="sender">The <see cref="Markers"/> object of the markers that changed, or the chart that relays it.</param>
     /// <param name="args">A <see cref="MarkersDeltaChanged_EventArgs"/> object that contains the
     /// event data of the marker Markers Delta changed.
     /// </param>
     /// </summary>
-    public delegate void MarkersDeltaChangedEvent( Markers sender, MarkersDeltaChanged_EventArgs args );
+    public delegate void MarkersDeltaChangedEvent( object sender, MarkersDeltaChanged_EventArgs args );
 
 
     #endregion
