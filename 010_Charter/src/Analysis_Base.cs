@@ -50,14 +50,14 @@ namespace Charter
 
             if (string.IsNullOrEmpty(name))
             {
-                ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorNameEmpty);
+                ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorNameEmpty, EDialogTheme.INFO);
                 return;
             }
 
             ChartDataSource existing = graphData.DataSourceList.Find(s => s.Title == name);
             if (existing != null)
             {
-                if (!ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorNameExist, EDialogTheme.Ok, "Yes", "No", false))
+                if (!ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorNameExist, EDialogTheme.INFO, "Yes", "No", false))
                 {
                     return;
                 }
@@ -74,7 +74,7 @@ namespace Charter
             }
 
             SetDataSourceList(comboBoxes);
-            ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorCreated);
+            ModalDialogHandler.Instance.ShowModalWindow(header, CharterLib_Strings.Default.NewVectorCreated, EDialogTheme.INFO);
         }
     }
 }

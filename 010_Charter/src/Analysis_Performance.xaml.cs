@@ -65,7 +65,7 @@ namespace Charter
             List<double> dataToProcess = GetSelectedRangeToHandle(out from, out to);
             if (dataToProcess == null)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(88), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(88), EDialogTheme.INFO, "", "", false);
                 return;
             }
             String show = "";
@@ -80,7 +80,7 @@ namespace Charter
                     + "\r\n" + "X axis maximum:\t"
                     + to.ToString("F03")
                     + "\r\n" + "No information";
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.Modal_Standard, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -128,7 +128,7 @@ namespace Charter
                 show += "Tolerance %:\t\t"
                 + tolerancePercentage.ToString("F03");
             }
-            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, SelneNia.EDialogTheme.Modal_Standard, "", "", false);
+            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, SelneNia.EDialogTheme.INFO, "", "", false);
         }
 
 
@@ -292,12 +292,12 @@ namespace Charter
             }
             if (chart.GraphMarkerData.MarkersType != ZedGraph.GraphMarkersType.ShowVertical)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(89), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(89), EDialogTheme.INFO, "", "", false);
                 return;
             }
             if (chartDataSource.Title == chart.ChartXAxis.Title)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(90), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(90), EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -307,7 +307,7 @@ namespace Charter
             GetVerticalMarkersRangeIndexes(chart.ChartXAxis.Data, chart.GraphMarkerData.MajorX, chart.GraphMarkerData.MinorX, out ixstart, out ixend);
             if (ixstart < 0 || ixstart >= chart.ChartXAxis.Data.Count || ixend < 0 || ixend >= chart.ChartXAxis.Data.Count)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(91), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(91), EDialogTheme.INFO, "", "", false);
                 return;
             }
             List<double> selectedX = chart.ChartXAxis.Data.GetRange(ixstart, ixend - ixstart + 1);
@@ -316,7 +316,7 @@ namespace Charter
             // Some protection
             if (selectedX.Count == 0 || selctedY.Count == 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(91), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(91), EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -333,7 +333,7 @@ namespace Charter
             double stepSize = yEnd - yStart;
             if (Math.Abs(max) <= Math.Abs(yEnd))
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(92), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(92), EDialogTheme.INFO, "", "", false);
                 return;
             }
             double overshoot = 0;
@@ -345,7 +345,7 @@ namespace Charter
             }
             else
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(93), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(93), EDialogTheme.INFO, "", "", false);
                 return;
             }
             double temp1 = Math.Log(overshoot) * Math.Log(overshoot);
@@ -366,7 +366,7 @@ namespace Charter
                         " %\r\n" + "Damping:\t" + damping.ToString("F06") +
                         "\r\n" + "Bandwidth:\t" + bandwidth.ToString("F06") +
                         "Hz";
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.Modal_Standard, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.INFO, "", "", false);
             }
             else if (LangType == 1)
             {
@@ -378,7 +378,7 @@ namespace Charter
                         " %\r\n" + "阻尼:\t" + damping.ToString("F06") +
                         "\r\n" + "带宽:\t" + bandwidth.ToString("F06") +
                         "Hz";
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.Modal_Standard, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), show, EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -448,7 +448,7 @@ namespace Charter
             }
             else
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(86), EDialogTheme.Modal_OK, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(86), EDialogTheme.INFO, "", "", false);
             }
             return selectedDataSourceDataToHandle;
         }
@@ -516,7 +516,7 @@ namespace Charter
                     selectedDataSourceDataToHandle = GetDisplayedRange(selectedChartData, selectedDataSource, out startingX, out endingX);
                     break;
                 default:
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(87), EDialogTheme.Modal_OK, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(10), MessBoxShowData.Instance.GetDataDescriptionByCode(87), EDialogTheme.INFO, "", "", false);
                     break;
             }
             return selectedDataSourceDataToHandle;

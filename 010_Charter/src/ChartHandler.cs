@@ -156,7 +156,7 @@ namespace Charter
             {
                 // Any failure while setting the title or building the charts is shown to the user
                 // in a modal dialog instead of being thrown to the event source.
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5), "ChartHandler - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23), EDialogTheme.NONE, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5), "ChartHandler - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23), EDialogTheme.INFO, "", "", false);
             }
         }//ChartPropertiesLoaded
 

@@ -105,7 +105,7 @@ namespace Charter
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(100),
-                    EDialogTheme.dialogTheme_Exit);
+                    EDialogTheme.INFO);
                 return;
             }
 
@@ -150,7 +150,7 @@ namespace Charter
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5),
                     "ChartListPropertiesHandler - " + ex.Message + "\r\n" +
                         MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                    EDialogTheme.dialogTheme_Exit);
+                    EDialogTheme.INFO);
             }
 
             // Raised even after a failed read, so listeners must tolerate stale or missing data
@@ -303,7 +303,7 @@ namespace Charter
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(95),
-                    EDialogTheme.dialogTheme_Exit);
+                    EDialogTheme.INFO);
                 return;
             }
 
@@ -553,7 +553,7 @@ namespace Charter
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(96),
-                    EDialogTheme.dialogTheme_Exit);
+                    EDialogTheme.INFO);
                 return;
             }
 
@@ -604,7 +604,7 @@ namespace Charter
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(35),
                         MessBoxShowData.Instance.GetDataDescriptionByCode(97),
-                        EDialogTheme.dialogTheme_Ok);
+                        EDialogTheme.INFO);
                 }
                 else
                 { 
@@ -612,7 +612,7 @@ namespace Charter
                     string[] arguments = e.Message.Split(delimiter);
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(35),
                         MessBoxShowData.Instance.GetDataDescriptionByCode(98) + arguments[1] + MessBoxShowData.Instance.GetDataDescriptionByCode(99) + "\r\n" + arguments[0],
-                        EDialogTheme.dialogTheme_Ok);
+                        EDialogTheme.INFO);
                 }
             }
 

@@ -236,7 +236,7 @@ namespace DataRecordingLibrary
             }
 
             SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                                                            displayMessage, EDialogTheme.Ok);
+                                                                            displayMessage, EDialogTheme.INFO);
 
             if (ErrorEvent_seu != null)
             {
@@ -436,7 +436,7 @@ namespace DataRecordingLibrary
             if (!isSuccess)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(96), EDialogTheme.Ok);
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(96), EDialogTheme.INFO);
 
                 m_TemplateGraphicFileHandler.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate {
                     m_TemplateGraphicFileHandler.IsUseGraphFromFile = false;

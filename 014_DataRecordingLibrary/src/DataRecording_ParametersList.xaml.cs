@@ -78,7 +78,7 @@ namespace DataRecordingLibrary
             {
                 string message_1 = "You may add up to " + ControllerIdentityContainer.Instance.MaxNumberOfVectorsForRecording.ToString() + " vectors";
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                              message_1);
+                                              message_1, SelneNia.EDialogTheme.INFO);
                 return;
             }
 
@@ -98,7 +98,7 @@ namespace DataRecordingLibrary
                 if (ControllerMessagesData.BoolData.False == m.ParameterFullData.IsArray || DATAREC_ParameterSelection.ArrayIndex > m.ParameterFullData.MaxArrayIndex)
                 {
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103));
+                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103), SelneNia.EDialogTheme.INFO);
                     return;
                 }
                 m.ParameterIndex = DATAREC_ParameterSelection.ArrayIndex;
@@ -151,7 +151,7 @@ namespace DataRecordingLibrary
                 if (ControllerMessagesData.BoolData.False == m.ParameterFullData.IsArray || DATAREC_ParameterSelection.ArrayIndex > m.ParameterFullData.MaxArrayIndex)
                 {
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103));
+                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103), SelneNia.EDialogTheme.INFO);
                     return;
                 }
                 m.ParameterIndex = DATAREC_ParameterSelection.ArrayIndex;
@@ -503,7 +503,7 @@ namespace DataRecordingLibrary
             {
                 string message_1 = "You may add up to " + ControllerIdentityContainer.Instance.MaxNumberOfVectorsForRecording.ToString() + " vectors";
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                              message_1);
+                                              message_1, SelneNia.EDialogTheme.INFO);
                 return;
             }
 
@@ -521,7 +521,7 @@ namespace DataRecordingLibrary
                 if (ControllerMessagesData.BoolData.False == m.ParameterFullData.IsArray || DATAREC_ParameterSelection.ArrayIndex > m.ParameterFullData.MaxArrayIndex)
                 {
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
-                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103));
+                                                  MessBoxShowData.Instance.GetDataDescriptionByCode(103), SelneNia.EDialogTheme.INFO);
                     return;
                 }
                 m.ParameterIndex = DATAREC_ParameterSelection.ArrayIndex;

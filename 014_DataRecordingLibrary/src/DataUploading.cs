@@ -131,7 +131,7 @@ namespace DataRecordingLibrary
             {
                 description = message + "\r\n" + description;
             }
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34), description, EDialogTheme.CANCEL, "");
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34), description, EDialogTheme.INFO, "");
             if(ErrorEvent != null)
             {
                 ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -232,7 +232,7 @@ namespace DataRecordingLibrary
             }
             catch(Exception ex)
             {
-                ModalDialogHandler.Instance.ShowModalWindow( MessBoxShowData .Instance.GetHeaderDescriptionByCode(5),  MessBoxShowData .Instance.GetDataDescriptionByCode(104) + "\r\n" + ex.Message + "\r\n" + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.CANCEL, "");
+                ModalDialogHandler.Instance.ShowModalWindow( MessBoxShowData .Instance.GetHeaderDescriptionByCode(5),  MessBoxShowData .Instance.GetDataDescriptionByCode(104) + "\r\n" + ex.Message + "\r\n" + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.INFO, "");
                 if(ErrorEvent != null)
                 {
                     ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -306,7 +306,7 @@ namespace DataRecordingLibrary
                 string[] splitedRecordedDataValues = recordedData.Split(chArraySep);
                 if(splitedRecordedDataValues.Length < INDEX_OF_RECRODED_DATA)
                 {
-                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData .Instance.GetHeaderDescriptionByCode(34),  MessBoxShowData .Instance .GetDataDescriptionByCode (105) + "\r\n" + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.CANCEL, "");
+                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData .Instance.GetHeaderDescriptionByCode(34),  MessBoxShowData .Instance .GetDataDescriptionByCode (105) + "\r\n" + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.INFO, "");
                     if(ErrorEvent != null)
                     {
                         ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -333,7 +333,7 @@ namespace DataRecordingLibrary
             }
             catch( Exception ex) 
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),  MessBoxShowData .Instance .GetDataDescriptionByCode (106) + "\r\n" + ex.Message + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.CANCEL, "");
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),  MessBoxShowData .Instance .GetDataDescriptionByCode (106) + "\r\n" + ex.Message + MessBoxShowData .Instance .GetDataDescriptionByCode (23), EDialogTheme.INFO, "");
                 if(ErrorEvent != null)
                 {
                     ErrorEvent(this, new SimpleEvent_EventArgs());

@@ -246,7 +246,7 @@ namespace DataRecordingLibrary
                 // currently recording or acquiring data
                 bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                          MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ProcessInProgressButQuestion),
-                                                         EDialogTheme.Ok, "Yes", "No", false);
+                                                         EDialogTheme.INFO, "Yes", "No", false);
 
                 if (result == false)
                 {
@@ -278,7 +278,7 @@ namespace DataRecordingLibrary
                 // the data downloading and the recording has not started yet
                 bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_DownloadingInProgressQuestion),
-                                                        EDialogTheme.Ok, "Yes", "No", false);
+                                                        EDialogTheme.INFO, "Yes", "No", false);
 
                 if (result == false)
                 {
@@ -620,7 +620,7 @@ namespace DataRecordingLibrary
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.GraphicViewerControl_WrongTemplateFile),
-                                                        EDialogTheme.Ok, "", "", false);
+                                                        EDialogTheme.INFO, "", "", false);
 
                 // If template didn't succeeded the deafult template will be shown!
                 // The Default option in the template file chooser will be checked.
@@ -1286,7 +1286,7 @@ namespace DataRecordingLibrary
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                          intro,
-                                                         EDialogTheme.Ok, "", "", false);
+                                                         EDialogTheme.INFO, "", "", false);
 
             // Send an error event through the library back to the GUI
             ErrorEventHandler(this, new SimpleEvent_EventArgs());
@@ -1389,7 +1389,7 @@ namespace DataRecordingLibrary
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
-                                                        EDialogTheme.Ok, "", "", false);
+                                                        EDialogTheme.INFO, "", "", false);
                     return;
                 }
 
@@ -1491,7 +1491,7 @@ namespace DataRecordingLibrary
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DataRecording_ErrorOnWriteToFile) + "\r\n" + error.Message,
-                                                        EDialogTheme.Ok, "", "", false);
+                                                        EDialogTheme.INFO, "", "", false);
             }
         }
 

@@ -325,7 +325,7 @@ namespace DataRecordingLibrary
                 message = resultFromController + "\r\n" + message;
 
             //show message box            
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34), message, EDialogTheme.Error, "", "", false);
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34), message, EDialogTheme.ERROR, "", "", false);
 
             // notify the recording view model to abort recording.
             if (ErrorEvent != null)
