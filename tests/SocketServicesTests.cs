@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using SocketServices;
 using Xunit;
@@ -52,6 +53,36 @@ public class SocketServicesTests
             // Clients close first, so the listener side is not left holding the port.
             first.Close();
             second.Close();
+            Thread.Sleep(300);
+            listener.Close();
+        }
+    }
+
+    [Fact]
+    public void Listener_FrameSplitOverChunks_IsDeliveredAndReadingGoesOn()
+    {
+        WaitForFreePort(399);
+        var requests = new BlockingCollection<string>();
+        var listener = new SocketMultiClientListner((s, e) => requests.Add(e.Message));
+        var raw = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        try
+        {
+            raw.Connect(Dns.GetHostName(), 399);
+            raw.Send(Encoding.ASCII.GetBytes("0;C;Message;AMO"));
+            Thread.Sleep(300);
+            raw.Send(Encoding.ASCII.GetBytes("=1\r>\r1;C;Message;ASP\r>\r"));
+            Assert.True(requests.TryTake(out string request, 5000));
+            Assert.Equal("0;C;Message;AMO=1\r", request);
+            Assert.True(requests.TryTake(out request, 5000));
+            Assert.Equal("1;C;Message;ASP\r", request);
+            Thread.Sleep(300);
+            raw.Send(Encoding.ASCII.GetBytes("2;C;Message;AMO\r>\r"));
+            Assert.True(requests.TryTake(out request, 5000));
+            Assert.Equal("2;C;Message;AMO\r", request);
+        }
+        finally
+        {
+            raw.Close();
             Thread.Sleep(300);
             listener.Close();
         }

@@ -118,12 +118,12 @@ namespace SocketServices
                     {
                         if (m_SocketReceiveEvent != null)
                             m_SocketReceiveEvent(this, new SocketReceiveEventArgs(message, index));
-                        client.SetupRecieveCallback(new AsyncCallback(OnReceivedData));
                     }
                     catch
                     { }
                     message = "";
                 }
+                client.SetupRecieveCallback(new AsyncCallback(OnReceivedData));
             }
             catch (Exception ex)
             {
