@@ -32,7 +32,7 @@ namespace GeneralServicesWithCommunication
             m_IsHandleErrorMessages = isHandleErrorMessages;
             // Registration happens on every Send call, so m_CommunicatorId always holds the id
             // from the latest call.
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
             m_CommandsList = commandsList;
             m_CommandsIndex = 0;
             // An empty list raises SendEndedEvent at once without sending anything.
@@ -75,8 +75,7 @@ namespace GeneralServicesWithCommunication
             // sequence continues.
             if (e.MessageFromController.Contains("ERR") && m_IsHandleErrorMessages)
             {
-                Services services = new Services();
-                 string ans = services.HandlerErrorFromController(e, null); // handle the message error
+                 string ans = HandleControllerError(e); // handle the message error
 
                 if (ErrorEvent != null)
                 {
@@ -94,13 +93,24 @@ namespace GeneralServicesWithCommunication
             SendNextCommand();
         }
 
+        /// <summary>
+        /// Hands an error reply to the shared error handler. Kept out of MessageReceived because the
+        /// handler's signature names a WPF control, which Mono cannot load, so replies without an
+        /// error still get through there.
+        /// </summary>
+        private string HandleControllerError(DalvaTroCommunicatorEventArgs e)
+        {
+            Services services = new Services();
+            return services.HandlerErrorFromController(e, null);
+        }
+
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.Send:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.Receive:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
             }

@@ -27,7 +27,7 @@ namespace GeneralServicesWithCommunication
         {
             // Registers once per instance, so every reply routed to this communicator id comes
             // back through DalvaTroCommunicatorEvent.
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
         }
 
         private void MessageReceived(DalvaTroCommunicatorEventArgs e)
@@ -41,8 +41,7 @@ namespace GeneralServicesWithCommunication
                 }
                 // The before and after events bracket the shared error handler, so listeners run
                 // their setup and cleanup around it.
-                Services services = new Services();
-                services.HandlerErrorFromController(e, null); // handle the message error
+                HandleControllerError(e); // handle the message error
 
                 if (AfterErrorHandlingEvent != null)
                 {
@@ -63,14 +62,25 @@ namespace GeneralServicesWithCommunication
             }
         }
 
+        /// <summary>
+        /// Hands an error reply to the shared error handler. Kept out of MessageReceived because the
+        /// handler's signature names a WPF control, which Mono cannot load, so replies without an
+        /// error still get through there.
+        /// </summary>
+        private string HandleControllerError(DalvaTroCommunicatorEventArgs e)
+        {
+            Services services = new Services();
+            return services.HandlerErrorFromController(e, null);
+        }
+
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
             switch (e.TheEventType)
             {
-                // Send notifications are ignored; only replies carry data here.
-                case DalvaTroCommunicatorEventArgs.EventType.Send:
+                // Timeouts are ignored; only replies carry data here.
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.Receive:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
             }

@@ -133,7 +133,7 @@ namespace StatusesLibrary
             //error of bad data therr
             if (!handled)
             {
-                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), (MessBoxShowData.Instance.GetDataDescriptionByCode(176)+messageData));
+                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), (MessBoxShowData.Instance.GetDataDescriptionByCode(176)+messageData), EDialogTheme.ERROR);
             }
             LedsServices.Handle(currentLed.TheType, nValue, currentLed.TheLed);
         }

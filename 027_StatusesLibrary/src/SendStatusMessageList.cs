@@ -174,7 +174,7 @@ namespace StatusesLibrary
                     var errDescription = HandleErrorMessage(messageFromController, messageToController);
                     if (errDescription != null)
                     {
-                        SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), errDescription);
+                        SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), errDescription, EDialogTheme.ERROR);
                     }
                     if (ErrorEvent != null)
                         ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -230,7 +230,7 @@ namespace StatusesLibrary
             }
             catch (System.Exception exc)
             {
-                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), MessBoxShowData.Instance.GetDataDescriptionByCode(177) + "\r\n" + (exc.Message + "\r\n" + exc.Source));
+                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44), MessBoxShowData.Instance.GetDataDescriptionByCode(177) + "\r\n" + (exc.Message + "\r\n" + exc.Source), EDialogTheme.ERROR);
             }
         }
 
@@ -333,7 +333,7 @@ namespace StatusesLibrary
             catch (System.Exception exc)
             {
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(178) + "\r\n" + exc.Message + "\r\n" + exc.Source);
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(178) + "\r\n" + exc.Message + "\r\n" + exc.Source, EDialogTheme.ERROR);
                 return "";
             }
         }
@@ -345,12 +345,12 @@ namespace StatusesLibrary
         /// <param name="e"></param>
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
-            // Only Reply events are handled; send notifications and any other types are ignored.
+            // Only replies are handled; timeouts and any other types are ignored.
             switch(e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.Reply:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.Send:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     return;
                 default:
                     return;

@@ -167,8 +167,8 @@ namespace StatusesLibrary
         }
 
         /// <summary>
-        /// Builds a text from the reply, the looked-up description if any and the command minus its
-        /// first character, joined by CR LF. Any exception leaves errorCode at -1 and
+        /// Builds a text from the reply, the looked-up description if any and the command (its axis
+        /// already removed by the caller), joined by CR LF. Any exception leaves errorCode at -1 and
         /// errDescription null, so the caller treats the reply as a normal value.
         /// </summary>
         private void GetErrorMessageAndCode(string messageFromController, string messageToController, out int errorCode, out string errDescription)
@@ -178,8 +178,6 @@ namespace StatusesLibrary
 
             try
             {
-                messageToController = messageToController.Substring(1); //remove axis
-
                 errorCode = ControllerErrorInterpreter.Instance.GetErrorCodeFromErrorString(messageFromController);
 
                 try
@@ -331,11 +329,11 @@ namespace StatusesLibrary
             {
                 // Only responses advance polling; an Error event neither advances the index nor
                 // sends the next command.
-                case DalvaTroCommunicatorEventArgs.EventType.Response:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.Error:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
 
                 default:

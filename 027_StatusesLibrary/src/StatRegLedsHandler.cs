@@ -93,7 +93,7 @@ namespace StatusesLibrary
             if (!isConvertedToUint)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(176) + message, EDialogTheme.Red_Theme, "", "", false);
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(176) + message, EDialogTheme.ERROR, "", "", false);
             }
             HandleReplayForStatReg(valueFromController);
         }
@@ -127,7 +127,7 @@ namespace StatusesLibrary
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.SucceddedToGetDataFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     GetGeneralLedsValues(e);
                     break;
                 default:

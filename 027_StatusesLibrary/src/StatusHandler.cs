@@ -387,7 +387,7 @@ namespace StatusesLibrary
                     MessBoxShowData.Instance.GetDataDescriptionByCode(180) +
                     "\r\nState: " + m_State.ToString() + "\r\n" +
                     ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                    EDialogTheme.DialogTheme_Ok, "", "");
+                    EDialogTheme.INFO, "", "");
             }
         }
 
@@ -809,7 +809,7 @@ namespace StatusesLibrary
                     MessBoxShowData.Instance.GetDataDescriptionByCode(178) + "\r\n" +
                     ex.Message + "\r\n" +
                     ex.Source,
-                    EDialogTheme.DialogTheme_Ok, "", "");
+                    EDialogTheme.INFO, "", "");
 
                 return "";
             }
@@ -832,10 +832,10 @@ namespace StatusesLibrary
 
             switch (e.TheEventType)
             {
-                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageNotSent:
+                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
 
-                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageReceivedFromController:
+                case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e.MessageFromController, e.MessageSend);
                     break;
             }
@@ -958,7 +958,7 @@ namespace StatusesLibrary
                     if (errDescription != null)
                     {
                         ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(44),
-                            errDescription, EDialogTheme.DialogTheme_Ok, "", "");
+                            errDescription, EDialogTheme.INFO, "", "");
                     }
                     StateMachineHandler();
                     return;
@@ -1026,7 +1026,7 @@ namespace StatusesLibrary
                     MessBoxShowData.Instance.GetDataDescriptionByCode(177) + "\r\n" +
                     ex.Message + "\r\n" +
                     ex.Source,
-                    EDialogTheme.DialogTheme_Ok, "", "");
+                    EDialogTheme.INFO, "", "");
             }
         }
 
@@ -1149,7 +1149,7 @@ namespace StatusesLibrary
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5),
                             MessBoxShowData.Instance.GetDataDescriptionByCode(179) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                            EDialogTheme.DialogTheme_Ok, "", "");
+                            EDialogTheme.INFO, "", "");
                 return;
             }
         }
@@ -1169,7 +1169,7 @@ namespace StatusesLibrary
         {
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5),
                             MessBoxShowData.Instance.GetDataDescriptionByCode(179) + " - " + e.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                            EDialogTheme.DialogTheme_Ok, "", "");
+                            EDialogTheme.INFO, "", "");
             return;
         }
 

@@ -5,8 +5,6 @@
 using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Controls;
-using MyGeneralServices;
-using MyGeneralServicesWithControlls;
 
 namespace StatusesLibrary
 {

@@ -147,12 +147,12 @@ namespace UIDataControlsInteractionWithController
                                         {
                                             var tempCurrentData = ((TextBox)control).DataContext as MessageHandlingInstructions;
 
-                                            // Example: text 2.5 with Multiple and factor 100 gives
-                                            // 250; Divide is skipped when the factor is 0, leaving
+                                            // Example: text 2.5 with DuplicateByFactor and factor 100 gives
+                                            // 250; DivideByFactor is skipped when the factor is 0, leaving
                                             // the value unscaled.
-                                            if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.Multiple)
+                                            if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.DuplicateByFactor)
                                                 temp *= tempCurrentData.DownloadFactor;
-                                            else if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.Divide && tempCurrentData.DownloadFactor != 0)
+                                            else if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.DivideByFactor && tempCurrentData.DownloadFactor != 0)
                                                 temp /= tempCurrentData.DownloadFactor;
                                         }
 
@@ -174,9 +174,9 @@ namespace UIDataControlsInteractionWithController
                                     {
                                         var tempCurrentData = ((DecimalUpDown)control).DataContext as MessageHandlingInstructions;
 
-                                        if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.Multiple)
+                                        if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.DuplicateByFactor)
                                             temp *= tempCurrentData.DownloadFactor;
-                                        else if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.Divide && tempCurrentData.DownloadFactor != 0)
+                                        else if (tempCurrentData.DownloadFactorInstructions == MessageHandlingInstructionsFactorTypes.DivideByFactor && tempCurrentData.DownloadFactor != 0)
                                             temp /= tempCurrentData.DownloadFactor;
                                     }
 
@@ -219,9 +219,10 @@ namespace UIDataControlsInteractionWithController
                                 }
                                 else if (controlType.Name == "CheckBox")
                                 {
-                                    // Check boxes are sent only when RoyalBlue, as 1 when checked
-                                    // and 0 when unchecked or indeterminate.
-                                    if (control.Foreground == Brushes.RoyalBlue)
+                                    // Check boxes are sent only when marked RoyalBlue (foreground
+                                    // or background, as pages mark them either way), as 1 when
+                                    // checked and 0 when unchecked or indeterminate.
+                                    if (control.Foreground == Brushes.RoyalBlue || control.Background == Brushes.RoyalBlue)
                                     {
                                         int currentTemp = 0;
                                         bool? checkBoxValue = ((CheckBox)control).IsChecked;
@@ -348,7 +349,7 @@ namespace UIDataControlsInteractionWithController
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.AckFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         HandleReplayForDownload(e);
                         break;
@@ -356,7 +357,7 @@ namespace UIDataControlsInteractionWithController
                     
                 // A timeout raises ErrorEvent without advancing, so the remaining commands are not
                 // sent.
-                case DalvaTroCommunicatorEventArgs.EventType.ErrorTimeOut:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     {
                         if (ErrorEvent != null)
                             ErrorEvent(this, new SimpleEvent_EventArgs());

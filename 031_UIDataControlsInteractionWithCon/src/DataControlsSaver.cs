@@ -88,7 +88,7 @@ namespace UIDataControlsInteractionWithController
             // Timeouts fall to the default branch, so a save that gets no reply raises no event.
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.AckFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         HandleReplayForSave(e);
                         break;
@@ -109,8 +109,7 @@ namespace UIDataControlsInteractionWithController
             // gets null because no control is tied to a save.
             if (e.MessageFromController.Contains("ERR"))
             {
-                Services ServicesHandler = new Services();
-                ServicesHandler.HandlerErrorFromController(e, null);
+                HandleControllerError(e);
 
                 if (ErrorEvent != null)
                     ErrorEvent(this, new SimpleEvent_EventArgs());
@@ -131,6 +130,17 @@ namespace UIDataControlsInteractionWithController
 
             if (SaveEndedEvent != null)
                 SaveEndedEvent(this, new SimpleEvent_EventArgs());
+        }
+
+        /// <summary>
+        /// Hands an error reply to the shared error handler. Kept out of HandleReplayForSave because the
+        /// handler's signature names a WPF control, which Mono cannot load, so replies without an
+        /// error still get through there.
+        /// </summary>
+        private string HandleControllerError(DalvaTroCommunicatorEventArgs e)
+        {
+            Services services = new Services();
+            return services.HandlerErrorFromController(e, null);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace UIDataControlsInteractionWithController
                 {
                     errorDescription = errorMessage + "\r\n" + errorDescription;
                 }
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(21), errorDescription, EDialogTheme.Error);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(21), errorDescription, EDialogTheme.ERROR);
             }
             
             return errorDescription;
@@ -99,7 +99,7 @@ namespace UIDataControlsInteractionWithController
                 // Message about incorrect input data
                 ModalDialogHandler.Instance.ShowModalWindow(
                    MessBoxShowData.Instance.GetHeaderDescriptionByCode(8),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204));
+                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204), EDialogTheme.ERROR);
                 if (throwException)
                     throw new InvalidCastException();
             }
@@ -121,7 +121,7 @@ namespace UIDataControlsInteractionWithController
                 // Message about incorrect input data
                 ModalDialogHandler.Instance.ShowModalWindow(
                    MessBoxShowData.Instance.GetHeaderDescriptionByCode(8),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204));
+                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204), EDialogTheme.ERROR);
                 if (throwException)
                     throw new InvalidCastException();
             }
@@ -142,7 +142,7 @@ namespace UIDataControlsInteractionWithController
                 // Message about incorrect input data
                 ModalDialogHandler.Instance.ShowModalWindow(
                    MessBoxShowData.Instance.GetHeaderDescriptionByCode(8),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204));
+                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204), EDialogTheme.ERROR);
                 if (throwException)
                     throw new InvalidCastException();
             }
@@ -165,7 +165,7 @@ namespace UIDataControlsInteractionWithController
                 // Message about incorrect input data
                 ModalDialogHandler.Instance.ShowModalWindow(
                    MessBoxShowData.Instance.GetHeaderDescriptionByCode(8),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204));
+                   MessBoxShowData.Instance.GetDataDescriptionByCode(203) + "\"" + name + "\"" + MessBoxShowData.Instance.GetDataDescriptionByCode(204), EDialogTheme.ERROR);
                 throw new InvalidCastException();
             }
             return isBool;
@@ -311,6 +311,15 @@ namespace UIDataControlsInteractionWithController
             SendCommandToController();
         }
 
+        /// <summary>
+        /// Writes HomingDef[14], [16], [17] and [18] of the axis with the given texts, one after the
+        /// other; UploadingEndedEvent follows the last reply, ErrorEvent an error reply.
+        /// </summary>
+        public void HomingDef(string axis, string v14, string v16, string v17, string v18)
+        {
+            StartUploadingData(new List<string> { "HomingDef[14]=" + v14, "HomingDef[16]=" + v16, "HomingDef[17]=" + v17, "HomingDef[18]=" + v18 }, null, axis);
+        }
+
         private void HandleUploadedMessage(DalvaTroCommunicatorEventArgs e)
         {
             try
@@ -328,6 +337,14 @@ namespace UIDataControlsInteractionWithController
                         ErrorEvent(this, new SimpleEvent_EventArgs());
                     }
 
+                    return;
+                }
+
+                // Plain writes (HomingDef) have no controls to fill: just go on to the next one.
+                if (m_CommandStringToControl == null)
+                {
+                    m_CurrentCommandIndex++;
+                    SendCommandToController();
                     return;
                 }
 
@@ -368,11 +385,11 @@ namespace UIDataControlsInteractionWithController
                         {
                             MessageHandlingInstructions msgInstructions = ((TextBox)control).DataContext as MessageHandlingInstructions;
                             format = msgInstructions.Format;
-                            if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.Multiply)
+                            if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.DuplicateByFactor)
                             {
                                 value *= msgInstructions.UploadFactor;
                             }
-                            else if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.Divide)
+                            else if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.DivideByFactor)
                             {
                                 if (msgInstructions.UploadFactor != 0)
                                     value /= msgInstructions.UploadFactor;
@@ -388,11 +405,11 @@ namespace UIDataControlsInteractionWithController
                         {
                             MessageHandlingInstructions msgInstructions = ((DecimalUpDown)control).DataContext as MessageHandlingInstructions;
                             format = msgInstructions.Format;
-                            if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.Multiply)
+                            if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.DuplicateByFactor)
                             {
                                 value *= msgInstructions.UploadFactor;
                             }
-                            else if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.Divide)
+                            else if (msgInstructions.UploadFactorInstructions == MessageHandlingInstructionsFactorTypes.DivideByFactor)
                             {
                                 if (msgInstructions.UploadFactor != 0)
                                     value /= msgInstructions.UploadFactor;
@@ -531,12 +548,12 @@ namespace UIDataControlsInteractionWithController
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.OnMessageFromDeviceEvent:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         HandleUploadedMessage(e);
                         break;
                     }
-                case DalvaTroCommunicatorEventArgs.EventType.OnErrorEvent:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     {
                         if (ErrorEvent != null)
                         {

@@ -60,7 +60,7 @@ namespace StatusesLibrary.Messages
             RegisterMessage<SparkInjectPos>(x => x.Contains("InjectPos".ToUpper()));
             RegisterMessage<ComtAng>(x => x.Contains("ComtAng".ToUpper()));
 
-            RegisterMessage<AutoGOn>(x => x.Contains("modrev".ToUpper()));
+            RegisterMessage<AutoGOn>(x => x.Contains("AutoGOn".ToUpper()));
             RegisterMessage<AutoGMode>(x => x.Contains("AutoGMode".ToUpper()));
             // The closing bracket keeps "[1]" from matching inside "[15]", and "[2]" from matching
             // inside "[22]".
