@@ -33,7 +33,7 @@ namespace BraroFen
             }
 
             m_OriginalMessagesList = messagesList;
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
         }
 
         private void InitMessageList(List<List<string>> tableData)
@@ -156,7 +156,7 @@ namespace BraroFen
             (
                 MessBoxShowData.Instance.GetHeaderDescriptionByCode(50),
                 errorDescription,
-                EDialogTheme.FailedAction
+                EDialogTheme.ERROR
             );
         }
 

@@ -21,7 +21,7 @@ namespace BraroFen
 
         public TableDataUploader(List<string> messagesList, int rowCount)
         {
-            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+            DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
             m_OriginalMessagesList = messagesList;
             // Builds the query list once here; Start only rewinds, so the same instance can read
             // the same table again.
@@ -128,7 +128,7 @@ namespace BraroFen
             (
                 MessBoxShowData.Instance.GetHeaderDescriptionByCode(50),
                 errorDescription,
-                EDialogTheme.FailedAction
+                EDialogTheme.ERROR
             );
         }
 
