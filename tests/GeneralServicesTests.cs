@@ -30,12 +30,14 @@ namespace Tests
                 settings.SetSettingsData("Statuses", "StatusesLargeTerminal");
                 settings.SetSettingsData("StatusesCollectPeriodSec", "2.5");
                 settings.SetSettingsData("LastToolIndex", "7");
+                settings.SetSettingsData("GeneralServicesTests_NewKey", "new");
                 settings.Save();
 
                 SettingsHandler reloaded = new SettingsHandler(file);
                 Assert.Equal("StatusesLargeTerminal", reloaded.GetSettingsData("Statuses"));
                 Assert.Equal(2.5, reloaded.GetDoubleSettingsData("StatusesCollectPeriodSec"));
                 Assert.Equal(7, reloaded.GetInt32SettingsData("LastToolIndex"));
+                Assert.Equal("new", reloaded.GetSettingsData("GeneralServicesTests_NewKey"));
                 Assert.Equal(100000000L, reloaded.GetInt64SettingsData("RecordingData_NumberOfFiles"));
                 Assert.Throws<CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception>(() => reloaded.GetSettingsData("NoSuchKey"));
             }
