@@ -35,5 +35,31 @@ namespace Tests
             Assert.StartsWith("1: 13", lines[0]);
             Assert.StartsWith("3: 7", lines[1]);
         }
+
+        [Fact]
+        public void ErrorLogReader_ErrorReplyEndsTheReadWithErrorEvent()
+        {
+            CommHandler commHandler = CommunicationTestHelper.Connect();
+            ControllerStandIn.Instance.Handlers["ERRLOG"] = request => { ControllerStandIn.Instance.ReplyError(21); return true; };
+            try
+            {
+                string error = null;
+                bool isReady = false;
+                var failed = new ManualResetEvent(false);
+                var reader = new ErrorLogReader();
+                reader.ErrorLogReadyEvent += (s, e) => isReady = true;
+                reader.ErrorEvent += (s, e) => { error = e.Message; failed.Set(); };
+
+                reader.Start(commHandler, 3000);
+
+                Assert.True(failed.WaitOne(20000));
+                Assert.Contains("ERR", error);
+                Assert.False(isReady);
+            }
+            finally
+            {
+                ControllerStandIn.Instance.Handlers.Remove("ERRLOG");
+            }
+        }
     }
 }
