@@ -17,7 +17,7 @@ namespace ConfigurationLib
     /// <summary>
     /// Interaction logic for Config_IO_Digital.xaml
     /// </summary>
-    public partial class Config_IO_Digital : UserControl, AgitoPageCommunicationInterface
+    public partial class Config_IO_Digital : UserControl, CynevexPageCommunicationInterface, CynevexPageBaseInterface, SubToolInterface
     {
         private string m_Axis;
         private bool m_IsCanExitTool;
@@ -46,8 +46,8 @@ namespace ConfigurationLib
             m_IsCanExitTool = true;
             
             TAB_Buttons.ButtonClickedEvent += TAB_Buttons_Clicked;
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(TabButtonCodes.TabButtonCode_IO));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(TabButtonCodes.TabButtonCode_IOParam));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TabButtonCode_IO));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TabButtonCode_IOParam));
             #region 点击数字IO
             string s;
             // If the IO tab text cannot be looked up, the code falls back to the interpolation
@@ -55,11 +55,11 @@ namespace ConfigurationLib
             // TAB_Buttons_Clicked, so no view is switched by it.
             try
             {
-                s = TabLikeButtonText.Instance.GetDataDescriptionByCode(TabButtonCodes.TabButtonCode_IO);
+                s = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TabButtonCode_IO);
             }
             catch
             {
-                s = TabLikeButtonText.Instance.GetDataDescriptionByCode(TabButtonCodes.TabButtonCode_InterpolationTable);
+                s = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TabButtonCode_InterpolationTable);
             }
             // Clicking the first tab selects the input/output view at start-up. Until that
             // happens, all three sub-pages are visible in the same grid cells.
@@ -267,7 +267,7 @@ namespace ConfigurationLib
         /// 这个函数在这里一直是true的
         /// </summary>
         /// <returns></returns>
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }
@@ -470,7 +470,7 @@ namespace ConfigurationLib
             // Tab captions are matched as literal strings in each language. They must equal the
             // descriptions returned by TabLikeButtonText for that language, or the click changes
             // nothing.
-            if (MainMenu.LanguageType == LanguageTypes.EnglishUS)
+            if (MainMenu.LanguageType == 0)
             {
                 //switch控制，切换界面
                 switch (e.Message)
@@ -495,7 +495,7 @@ namespace ConfigurationLib
             }
             #endregion
             #region Chinese
-            if (MainMenu.LanguageType == LanguageTypes.Chinese)
+            if (MainMenu.LanguageType == 1)
             {
                 //switch控制，切换界面
                 switch (e.Message)

@@ -23,7 +23,7 @@ namespace ConfigurationLib
     /// <summary>
     /// Interaction logic for Config_Select_Mode.xaml
     /// </summary>
-    public partial class Config_Select_Mode : UserControl, CynevexPageCommunicationInterface
+    public partial class Config_Select_Mode : UserControl, CynevexPageCommunicationInterface, CynevexPageBaseInterface, SubToolInterface
     {
         #region Public Event
         /// <summary>
