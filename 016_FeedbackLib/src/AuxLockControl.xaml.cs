@@ -11,7 +11,6 @@ using System.Windows.Media;
 using GeneralServicesForTools;
 using SelneNia;
 using BraroFen;
-using MessageBox = BraroFen.MessageBox;
 
 namespace FeedbackLib
 {
@@ -51,12 +50,12 @@ namespace FeedbackLib
 
             // Only English and Chinese set the LED text; any other language keeps whatever text
             // the Led starts with.
-            if (MainMenu.LanguageType == MainMenu.e_LanguageType.ENGLISH)
+            if (MainMenu.LanguageType == 0)
             {
                 LED_EanbleLockStatus.Text = "Enable auxiliary position Lock status";
             }
 
-            if (MainMenu.LanguageType == MainMenu.e_LanguageType.CHINESE)
+            if (MainMenu.LanguageType == 1)
             {
                 LED_EanbleLockStatus.Text = @"使能辅助位置锁存状态";
             }

@@ -48,18 +48,18 @@ namespace FeedbackLib
         private void GetValuesFromSettings()
         {
             try { TBOX_FirstEncoderStart.Text = SettingsHandler.Instance.GetSettingsData("ErrorMapping_EasyFilling_FirstEncoderStart"); }
-            catch (AgitoXmlHandler.AgitoXmlHandler_TagNotFound_Exception){ TBOX_FirstEncoderStart.Text = "0";}
+            catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception){ TBOX_FirstEncoderStart.Text = "0";}
             try { TBOX_FirstEncoderEnd.Text = SettingsHandler.Instance.GetSettingsData("ErrorMapping_EasyFilling_FirstEncoderEnd"); }
-            catch (AgitoXmlHandler.AgitoXmlHandler_TagNotFound_Exception){ TBOX_FirstEncoderEnd.Text = "0";}
+            catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception){ TBOX_FirstEncoderEnd.Text = "0";}
             if (IsWithSecondEncoder)
             {
                 try { TBOX_SecondEncoderStart.Text = SettingsHandler.Instance.GetSettingsData("ErrorMapping_EasyFilling_SecondEncoderStart"); }
-                catch (AgitoXmlHandler.AgitoXmlHandler_TagNotFound_Exception){ TBOX_SecondEncoderStart.Text = "0";}
+                catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception){ TBOX_SecondEncoderStart.Text = "0";}
                 try { TBOX_SecondEncoderEnd.Text = SettingsHandler.Instance.GetSettingsData("ErrorMapping_EasyFilling_SecondEncoderEnd"); }
-                catch (AgitoXmlHandler.AgitoXmlHandler_TagNotFound_Exception){ TBOX_SecondEncoderEnd.Text = "0";}
+                catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception){ TBOX_SecondEncoderEnd.Text = "0";}
             }
             try { TBOX_ValueToFill.Text = SettingsHandler.Instance.GetSettingsData("ErrorMapping_EasyFilling_ValueToFill"); }
-            catch (AgitoXmlHandler.AgitoXmlHandler_TagNotFound_Exception){ TBOX_ValueToFill.Text = "0";}
+            catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception){ TBOX_ValueToFill.Text = "0";}
         }
 
         /// <summary>

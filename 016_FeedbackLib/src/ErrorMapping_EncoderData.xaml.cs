@@ -17,7 +17,7 @@ namespace FeedbackLib
     /// <summary>
     /// Interaction logic for ErrorMapping_EncoderData.xaml
     /// </summary>
-    public partial class ErrorMapping_EncoderData : UserControl, AgitoPageCommunicationInterface, SubToolInterface, AgitoPageBaseInterface
+    public partial class ErrorMapping_EncoderData : UserControl, CynevexPageCommunicationInterface, SubToolInterface, CynevexPageBaseInterface
     {
         //Event
         private SimpleEvent uploadEndedEvent;
@@ -65,7 +65,7 @@ namespace FeedbackLib
 
         #endregion
 
-        #region AgitoPageCommunicationInterface Members
+        #region CynevexPageCommunicationInterface Members
 
         /// <summary>
         /// Does nothing when there is no current connection. The encoder combo has to be filled
@@ -114,7 +114,7 @@ namespace FeedbackLib
 
         #endregion
 
-        #region AgitoPageBaseInterface Members
+        #region CynevexPageBaseInterface Members
 
         public bool IsCanExitPage()
         {
@@ -161,7 +161,7 @@ namespace FeedbackLib
         {
         }
 
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }
@@ -179,8 +179,9 @@ namespace FeedbackLib
             if (SelneNia.MainMenu.LanguageType == 0)
             {
                 CBOX_Direction.Items.Clear();
-                CBOX_Direction.Items.Add("");
-                CBOX_Direction.Items.Add("");
+                CBOX_Direction.Items.Add("Forward");
+                CBOX_Direction.Items.Add("Reverse");
+                CBOX_Direction.SelectedIndex = 0;
             }
             //如果是中文的话
             if (SelneNia.MainMenu.LanguageType == 1)

@@ -150,13 +150,12 @@ namespace FeedbackLib
                             avgResult = avgResult - 0.5;
                         }
                         // Forward direction appends each value; reverse negates it and prepends
-                        // it, which reverses the table order. Any other direction string adds
-                        // nothing.
-                        if (encoderData_1.Direction == "正向")
+                        // it, which reverses the table order.
+                        if (encoderData_1.Direction == "正向" || encoderData_1.Direction == "Forward")
                         {
                             DATA = DATA + "\r\n" + Convert.ToString((int)(avgResult));
                         }
-                        else if (encoderData_1.Direction == "反向")
+                        else if (encoderData_1.Direction == "反向" || encoderData_1.Direction == "Reverse")
                         {
                             DATA = Convert.ToString((int)(-avgResult)) + "\r\n" + DATA;
                         }

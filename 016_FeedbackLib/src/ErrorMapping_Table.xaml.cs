@@ -181,7 +181,7 @@ namespace FeedbackLib
             if (start_1 < 0 || end_1 < 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(37), 
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(120));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(120), EDialogTheme.ERROR);
                 return;
             }
             if (hasSecondEncoder)
@@ -189,7 +189,7 @@ namespace FeedbackLib
                 if (start_2 < 0 || end_2 < 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(37), 
-                                                                MessBoxShowData.Instance.GetDataDescriptionByCode(121));
+                                                                MessBoxShowData.Instance.GetDataDescriptionByCode(121), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -595,7 +595,7 @@ namespace FeedbackLib
                 rowsCountDoubleCheck != tableLength_2)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(14), 
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(122));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(122), EDialogTheme.ERROR);
                 return;
             }
             this.Clear();
@@ -619,7 +619,7 @@ namespace FeedbackLib
             if (isErrInUpload)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(14), 
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(123));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(123), EDialogTheme.ERROR);
             }
         }
 

@@ -93,7 +93,7 @@ namespace FeedbackLib
 
             try
             {
-                AgitoXmlHandler xmlReader = new AgitoXmlHandler(filePath);
+                CynevexXmlHandler xmlReader = new CynevexXmlHandler(filePath);
                 // Only the first ErrorMapping element is used, and if there is none the method
                 // returns silently.
                 XmlNodeList xmlNodeList = xmlReader.GetXmlNodeByName("ErrorMapping");
@@ -128,7 +128,7 @@ namespace FeedbackLib
                 // values, and the user gets a modal message.
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(14),
                                                             MessBoxShowData.Instance.GetDataDescriptionByCode(206),
-                                                            EDialogTheme.white,
+                                                            EDialogTheme.INFO,
                                                             "",
                                                             "",
                                                             false);

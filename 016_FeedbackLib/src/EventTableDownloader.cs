@@ -55,7 +55,7 @@ namespace FeedbackLib
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(55),
                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode(124),
-                                                                EDialogTheme.white,
+                                                                EDialogTheme.INFO,
                                                                 "",
                                                                 "",
                                                                 false);

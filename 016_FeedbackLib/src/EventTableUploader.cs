@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GeneralServicesWithCommunication;
 using GeneralServicesForTools;
-using DalvaTro.DalvaTroCommunicator.IxveDor;
+using IxveDor;
 
 
 namespace FeedbackLib

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using CynevexPcSuitCommunicator;
 using UIDataControlsInteractionWithController;
 using System.Windows.Threading;
 using GeneralServicesForTools;
