@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using CanCommunicator;
+using Communication;
 using ParametersHandling;
 using Xunit;
 
@@ -53,5 +57,32 @@ public class ParametersHandlingTests
         Assert.Contains("2 of 3 parameters uploaded", text);
         Assert.Contains("1 errors", text);
         Assert.Contains("cancelled", text);
+    }
+}
+
+/// <summary>
+/// The save-to-flash commands a parameters download ends with, through the queue and the
+/// controller stand-in; replies reach the callback of the services object.
+/// </summary>
+[Collection("Controller")]
+public class ParametersHandlingServicesTests
+{
+    [Fact]
+    public void SaveCommandsReachControllerAndRepliesComeBack()
+    {
+        CommHandler commHandler = Tests.CommunicationTestHelper.Connect();
+        ControllerStandIn.Instance.ReceivedCommands.Clear();
+        List<string> replies = new List<string>();
+        ManualResetEvent done = new ManualResetEvent(false);
+        ParametersHandlingServices services = new ParametersHandlingServices();
+        services.MessageReceivedEvent += (s, e) => { replies.Add(e.MessageSend); if (replies.Count == 3) done.Set(); };
+
+        services.Save(commHandler);
+        services.SaveErrTab(commHandler);
+        services.CalcFilter(commHandler);
+
+        Assert.True(done.WaitOne(30000));
+        Assert.Equal(new[] { "ASAVE", "ASAVEERRTAB", "ACALCFILTERS" },
+            ControllerStandIn.Instance.ReceivedCommands.Select(c => c.ToUpper()).ToArray());
     }
 }
