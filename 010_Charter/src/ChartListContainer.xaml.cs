@@ -121,7 +121,7 @@ namespace Charter
             chart.IsFreezAxes = m_IsFreezAxes;
 
             // Marker moves are kept in the chart data, so a save holds the markers where they are.
-            chart.MarkersDeltaChanged += delegate (Markers sender, MarkersDeltaChanged_EventArgs args)
+            chart.MarkersDeltaChanged += delegate (object sender, MarkersDeltaChanged_EventArgs args)
             {
                 chartData.GraphMarkerData = chart.GraphMarkerData;
                 if (CurrentMarkerDataEvent != null)

@@ -148,8 +148,7 @@ namespace Charter
             if (renode.ToUpper().Contains("ERR"))
             {
                 GeneralServicesForTools.Log4NetWrapper.Instance.LogError("UploadParameters", "MsgReceivEvent()", renode);
-                UIDataControlsInteractionWithController.Services temServices = new UIDataControlsInteractionWithController.Services();
-                temServices.HandlerErrorFromController(e, null);
+                HandlerErrorFromController(e);
                 if (this.ErrorEvent != null)
                 {
                     SimpleEvent_EventArgs es = new SimpleEvent_EventArgs();
@@ -169,6 +168,13 @@ namespace Charter
         }
 
 
+
+        // Kept apart, so the reply handling loads where the WPF control type in its signature can't.
+        private void HandlerErrorFromController(DalvaTroCommunicatorEventArgs e)
+        {
+            UIDataControlsInteractionWithController.Services temServices = new UIDataControlsInteractionWithController.Services();
+            temServices.HandlerErrorFromController(e, null);
+        }
 
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
