@@ -80,4 +80,25 @@ public class CompilerTests
         Assert.Equal("APushConstant, 10\rAPushConstant, 2\rAMath[3]\rAPopParam, " + x + "\r" +
                      "APushParam, " + x + "\rAPushConstant, 10\rACompare[7]\rAJump[8], 000134\rAMO=1\r", code);
     }
+
+    [Theory]
+    [InlineData("AXYZ=1\r\n", "@CompilerError: No data found for the messages \"AXYZ\"", 1)]
+    [InlineData("#definevar a AGenData[3]\r\n#definevar b AGenData[3]\r\nAMO=1\r\n", "@CompilerError: Invalid definevar expression. The GenData array index is already in use", 2)]
+    [InlineData("while (AMO==1)\r\nASP=1\r\n", "@CompilerError: While end not found", 1)]
+    public void FileCompile_BadSource_ThrowsCompilerError(string source, string description, int line)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "CompilerTests_" + Guid.NewGuid().ToString("N") + ".pup");
+        File.WriteAllText(path, source);
+        try
+        {
+            var map = new Dictionary<int, LocationInHighCode>();
+            var e = Assert.ThrowsAny<ProjectCompiler_Exception>(() => new FileCompiler().Compile(LoadTable(), path, ref map));
+            Assert.StartsWith(description, e.ErrorDescription);
+            Assert.Equal(line, e.FileLine);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
