@@ -205,6 +205,14 @@ namespace Charter
 
         #endregion
 
+        /// <summary>
+        /// The header of a graph that holds no recording (all fields 0).
+        /// </summary>
+        public static UploadedDataHeader GetDefailtHeader()
+        {
+            return new UploadedDataHeader();
+        }
+
         #region Properties
 
             public ChartsOrder SelectedChartsOrder
