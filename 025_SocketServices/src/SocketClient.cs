@@ -20,7 +20,7 @@ namespace SocketServices
         Socket m_Socket;
         private byte[] m_byBuff = new byte[100000];
         int m_MessageCounter;
-        private static ManualResetEvent m_ConnectDoneEvent;
+        private ManualResetEvent m_ConnectDoneEvent;
         private string m_PartialReceivedMessage;
         #region & Exceptions
 
