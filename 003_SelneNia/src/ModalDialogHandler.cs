@@ -44,7 +44,10 @@ namespace SelneNia
     public class ModalDialogHandler
     {
         private static ModalDialogHandler m_Instance;
-        private MessageDialog m_Dialog;
+        /// <summary>
+        /// The dialog, kept as object so this class loads where WPF is missing.
+        /// </summary>
+        private object m_Dialog;
 
         public static ModalDialogHandler Instance
         {
@@ -63,7 +66,7 @@ namespace SelneNia
             {
                 return ShowOnUiThread(header, body, theme, yes, no, showCheckBox);
             }
-            catch (System.IO.FileNotFoundException)
+            catch (Exception exception) when (exception is System.IO.FileNotFoundException || exception is TypeLoadException)
             {
                 // No WPF on this runtime (Mono): the message stays in the log only.
                 return false;
@@ -80,10 +83,11 @@ namespace SelneNia
 
             if (m_Dialog == null)
                 m_Dialog = new MessageDialog();
-            m_Dialog.SetModalDialog(header, body, theme, yes, no, showCheckBox);
-            m_Dialog.SetFocus();
-            m_Dialog.ShowDialog();
-            return m_Dialog.ClickedButton == EButtons.OK;
+            MessageDialog dialog = (MessageDialog)m_Dialog;
+            dialog.SetModalDialog(header, body, theme, yes, no, showCheckBox);
+            dialog.SetFocus();
+            dialog.ShowDialog();
+            return dialog.ClickedButton == EButtons.OK;
         }
     }
 }
