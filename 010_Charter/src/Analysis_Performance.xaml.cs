@@ -290,7 +290,7 @@ namespace Charter
             {
                 return;
             }
-            if (chart.GraphMarkerData.MarkersType != ZedGraph.GraphMarkersType.ShowVertical)
+            if (chart.GraphMarkerData.MarkersType != ZedGraph.GraphMarkersType.Vertical)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(89), EDialogTheme.INFO, "", "", false);
                 return;

@@ -234,7 +234,7 @@ namespace Charter
             {
                 return;
             }
-            MarkerData markerData = new MarkerData() { MarkersType = GraphMarkersType.ShowVertical };
+            MarkerData markerData = new MarkerData() { MarkersType = GraphMarkersType.Vertical };
             m_Charts[chartIndex].GraphMarkerData = markerData;
             List<ChartData> charts = LoadedCharts;
             if (charts != null && chartIndex < charts.Count)
