@@ -67,14 +67,14 @@ namespace DrawLib
 
             // These labels must match the strings compared in TAB_Buttons_Clicked. For any other
             // language no tabs are added.
-            if (SelneNia.MainMenu.LanguageType == Communication.Languages.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 TAB_Buttons.AddButton("Table");
                 TAB_Buttons.AddButton("Table Data");
                 TAB_Buttons.AddButton("Master");
                 TAB_Buttons.ClickButton("Table");
             }
-            else if(SelneNia.MainMenu.LanguageType == Communication.Languages.Chinese)
+            else if(SelneNia.MainMenu.LanguageType == 1)
             {
                 TAB_Buttons.AddButton("表格");
                 TAB_Buttons.AddButton("表格数据");
@@ -361,13 +361,13 @@ namespace DrawLib
             string tableDataButton;
             string masterButton;
 
-            if (SelneNia.MainMenu.LanguageType == Communication.Languages.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 tableButton = "Table";
                 tableDataButton = "Table Data";
                 masterButton = "Master";
             }
-            else if (SelneNia.MainMenu.LanguageType == Communication.Languages.Chinese)
+            else if (SelneNia.MainMenu.LanguageType == 1)
             {
                 tableButton = "表格";
                 tableDataButton = "表格数据";

@@ -20,7 +20,7 @@ namespace DrawLib
         {
             if (filePath == "")
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.ok, "", "");
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
             }
             else
             {
@@ -73,7 +73,7 @@ namespace DrawLib
                                 // leaves the grid partly filled and that row out of the lists.
                                 if (rowIndex == 0 && (num != 0))
                                 {
-                                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_MasterSlaveFirstVal), EDialogTheme.ok, "", "");
+                                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_MasterSlaveFirstVal), EDialogTheme.INFO, "", "");
                                     simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 
                                     throw new System.ArgumentException(); 
@@ -95,7 +95,7 @@ namespace DrawLib
         {
             if (filePath == "")
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.ok, "", "");
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
                 return;
             }
             if (simpleTable_MasterSlave == null)

@@ -90,7 +90,7 @@ namespace DrawLib
 
             if (value != 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(113), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(113), EDialogTheme.ERROR, "", "", false);
                 m_SimpleTable_MasterSlave.SetCellForeColor(row, col, (int)System.Windows.Media.Colors.Red.A, (int)System.Windows.Media.Colors.Red.R, (int)System.Windows.Media.Colors.Red.G, (int)System.Windows.Media.Colors.Red.B);
                 return false;
             }
@@ -116,7 +116,7 @@ namespace DrawLib
 
             if (value <= 0) // The key value isn't larger than zero
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(116), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(116), EDialogTheme.ERROR, "", "", false);
                 m_SimpleTable_MasterSlave.SetCellForeColor(row, col, (int)System.Windows.Media.Colors.Red.A, (int)System.Windows.Media.Colors.Red.R, (int)System.Windows.Media.Colors.Red.G, (int)System.Windows.Media.Colors.Red.B);
                 return false;
             }
@@ -154,7 +154,7 @@ namespace DrawLib
 
             if (prevMasterValue >= value)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(115), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(115), EDialogTheme.ERROR, "", "", false);
                 m_SimpleTable_MasterSlave.SetCellForeColor(row, col, (int)System.Windows.Media.Colors.Red.A, (int)System.Windows.Media.Colors.Red.R, (int)System.Windows.Media.Colors.Red.G, (int)System.Windows.Media.Colors.Red.B);
                 return false;
             }
@@ -186,12 +186,12 @@ namespace DrawLib
 
             // Header text follows the UI language; for any other language neither branch sets the
             // name or header.
-            if (SelneNia.MainMenu.LanguageType == (int)ELanguages.English)       //English
+            if (SelneNia.MainMenu.LanguageType == 0)       //English
             {
                 column.ColumnName = "Master";
                 column.ColumnHeader = "Master";
             }
-            else if (SelneNia.MainMenu.LanguageType == (int)ELanguages.Chinese)   //Chinese
+            else if (SelneNia.MainMenu.LanguageType == 1)   //Chinese
             {
                 column.ColumnName = "Master";
                 column.ColumnHeader = "主轴";
@@ -202,12 +202,12 @@ namespace DrawLib
             table_MasterSlave_Header.Add(column);
             column = new SimpleTableColumn();  // Clear
 
-            if (SelneNia.MainMenu.LanguageType == (int)ELanguages.English)       //English
+            if (SelneNia.MainMenu.LanguageType == 0)       //English
             {
                 column.ColumnName = "Slave";
                 column.ColumnHeader = "Slave";
             }
-            else if (SelneNia.MainMenu.LanguageType == (int)ELanguages.Chinese)   //Chinese
+            else if (SelneNia.MainMenu.LanguageType == 1)   //Chinese
             {
                 column.ColumnName = "Slave";
                 column.ColumnHeader = "从轴";
@@ -393,7 +393,7 @@ namespace DrawLib
 
         private void DeletingUnCommitedRowHandler(object sender, SimpleEvent_EventArgs e)
         {
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.WARNING, "", "", false);
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.ERROR, "", "", false);
         }
     }
 }

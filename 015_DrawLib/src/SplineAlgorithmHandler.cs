@@ -21,7 +21,7 @@ namespace DrawLib
 
             if (master.Count == 0 || slave.Count == 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(119), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(119), EDialogTheme.ERROR, "", "", false);
                 return null;
             }
 
@@ -81,14 +81,14 @@ namespace DrawLib
             bool result = double.TryParse(rightSlopStr, out rightSlop);
             if (!result)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(117), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(117), EDialogTheme.ERROR, "", "", false);
                 throw new System.InvalidCastException();
             }
 
             result = double.TryParse(leftSlopStr, out leftSlop);
             if (!result)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(117), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(117), EDialogTheme.ERROR, "", "", false);
                 throw new System.InvalidCastException();
             }
 
@@ -109,7 +109,7 @@ namespace DrawLib
 
             if (!isParsed || val == 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(118), EDialogTheme.WARNING, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(12), MessBoxShowData.Instance.GetDataDescriptionByCode(118), EDialogTheme.ERROR, "", "", false);
                 return null;
             }
 

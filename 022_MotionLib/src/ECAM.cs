@@ -545,7 +545,7 @@ namespace MotionLib
             if (IsDataChanged())
             {
                 bool doTask = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(38),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(32), SelneNia.EDialogTheme.Default);
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(32), SelneNia.EDialogTheme.INFO);
                 if (!doTask)
                 {
                     return;

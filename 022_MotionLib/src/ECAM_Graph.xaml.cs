@@ -129,7 +129,7 @@ namespace MotionLib
             {
                 ModalDialogHandler.Instance.ShowModalWindow(   MessBoxShowData.Instance.GetHeaderDescriptionByCode(38),
                                                           MessBoxShowData.Instance.GetDataDescriptionByCode(146),
-                                                           EDialogTheme.RedTheme);
+                                                           EDialogTheme.ERROR);
                 return;
             }
 

@@ -368,7 +368,7 @@ namespace MotionLib
                     if (parameterSelection.ArrayIndex < 1 || parameterSelection.ArrayIndex > canData.ParameterFullData.MaxArrayIndex)
                     {
                         ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(36),
-                                                                    MessBoxShowData.Instance.GetDataDescriptionByCode(101));
+                                                                    MessBoxShowData.Instance.GetDataDescriptionByCode(101), SelneNia.EDialogTheme.ERROR);
                         return;
                     }
                 }

@@ -20,7 +20,7 @@ namespace MotionLib
         private readonly TextBox TBOX_CycleStartIndex = new TextBox { Width = 120 };
         private readonly TextBox TBOX_CycleEndIndex = new TextBox { Width = 120 };
         private readonly TextBox TBOX_CycleCounter = new TextBox { Width = 120, IsReadOnly = true };
-        private readonly List<Control> m_CycleControls = new List<Control>();
+        private readonly List<System.Windows.UIElement> m_CycleControls = new List<System.Windows.UIElement>();
         private StatusHandler m_StatusHandler;
         private bool m_IsShowCycleCounter = true;
         private bool m_IsConnected;
@@ -61,7 +61,7 @@ namespace MotionLib
             set
             {
                 m_IsShowCycleCounter = value;
-                foreach (Control control in m_CycleControls)
+                foreach (System.Windows.UIElement control in m_CycleControls)
                 {
                     control.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                 }

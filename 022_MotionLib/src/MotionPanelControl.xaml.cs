@@ -445,7 +445,7 @@ namespace MotionLib
             if (relativeTarget <= 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(41),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149), SelneNia.EDialogTheme.ERROR);
                 return;
             }
 
@@ -472,7 +472,7 @@ namespace MotionLib
             if (relativeTarget <= 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(41),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149), SelneNia.EDialogTheme.ERROR);
                 return;
             }
 
@@ -501,7 +501,7 @@ namespace MotionLib
             if (relativeTarget <= 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(41),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149), SelneNia.EDialogTheme.ERROR);
                 return;
             }
 
@@ -531,7 +531,7 @@ namespace MotionLib
             if (relativeTarget <= 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(41),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149));
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(149), SelneNia.EDialogTheme.ERROR);
                 return;
             }
 

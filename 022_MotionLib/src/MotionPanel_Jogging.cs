@@ -185,7 +185,7 @@ namespace MotionLib
                     {
                         SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(17),
                                            MessBoxShowData.Instance.GetDataDescriptionByCode(147),
-                                           SelneNia.EDialogTheme.ETheme1_Yellow_Black, "", "", false);
+                                           SelneNia.EDialogTheme.INFO, "", "", false);
 
                         return;
                     }

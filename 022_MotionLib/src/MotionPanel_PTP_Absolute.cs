@@ -102,7 +102,7 @@ namespace MotionLib
                     // with nothing more sent.
                     if (motionStat != 0)
                     {
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(40), MessBoxShowData.Instance.GetDataDescriptionByCode(147), EDialogTheme.MB3Theme_01, "", "", false);
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(40), MessBoxShowData.Instance.GetDataDescriptionByCode(147), EDialogTheme.ERROR, "", "", false);
                         return;
                     }
                     // The profile list starts from entry 0 only after MotionStat reads 0.

@@ -125,7 +125,7 @@ namespace MotionLib
                     ModalDialogHandler.Instance.ShowModalWindow
                         (MessBoxShowData.Instance.GetHeaderDescriptionByCode(40),
                           MessBoxShowData.Instance.GetDataDescriptionByCode(148),
-                          EDialogTheme.INFORMATIVE, "", "", false);
+                          EDialogTheme.INFO, "", "", false);
 
                     return;
                 }

@@ -150,7 +150,7 @@ namespace MotionLib
 
                             SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(40),
                                                MessBoxShowData.Instance.GetDataDescriptionByCode(148),
-                                               SelneNia.EDialogTheme.ETheme1_Yellow_Black, "", "", false);
+                                               SelneNia.EDialogTheme.INFO, "", "", false);
                             if (ErrorEvent != null)
                                 ErrorEvent(this, new SimpleEvent_EventArgs());
 

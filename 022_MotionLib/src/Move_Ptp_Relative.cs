@@ -153,7 +153,7 @@ namespace MotionLib
                     // However, if the motion is stopped we start the motion here after the setting of all the parameters
 
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(40),
-                                        MessBoxShowData.Instance.GetDataDescriptionByCode(148));
+                                        MessBoxShowData.Instance.GetDataDescriptionByCode(148), SelneNia.EDialogTheme.ERROR);
 
                     if (ErrorEvent != null)
                     {

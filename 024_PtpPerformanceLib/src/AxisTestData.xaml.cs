@@ -144,7 +144,7 @@ namespace PtpPerformanceLib
             if (m_MotionNameToTestAxisData.ContainsKey(testAxisData.Name) == true)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(43),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(165) );
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(165) , SelneNia.EDialogTheme.ERROR);
                 return;
             }
 
@@ -249,7 +249,7 @@ namespace PtpPerformanceLib
             if (AxisTestDataListItemList[selectedIndex].Name != newMotionName && m_MotionNameToTestAxisData.ContainsKey(newMotionName) == true)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(43),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(165) );
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode(165) , SelneNia.EDialogTheme.ERROR);
                 return;
             }
 

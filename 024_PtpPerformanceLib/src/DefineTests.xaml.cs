@@ -91,7 +91,7 @@ namespace PtpPerformanceLib
                 bool isYes = ModalDialogHandler.Instance.ShowModalWindow(
                                                 MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
                                                 MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_Confirmation_LeavePageWithoutSaving),
-                                                EDialogTheme.EDialogTheme_NotSpecified,
+                                                EDialogTheme.INFO,
                                                 "Yes",
                                                 "No");
                 // Answering No keeps the user on the page with the edits still in place.
@@ -166,7 +166,7 @@ namespace PtpPerformanceLib
                 ModalDialogHandler.Instance.ShowModalWindow(
                                                     MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
                                                     MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_EmptyTestFullName),
-                                                    EDialogTheme.EDialogTheme_NotSpecified);
+                                                    EDialogTheme.INFO);
                 return;
             }
 
@@ -176,7 +176,7 @@ namespace PtpPerformanceLib
                 ModalDialogHandler.Instance.ShowModalWindow(
                                                     MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
                                                     MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
-                                                    EDialogTheme.EDialogTheme_NotSpecified);
+                                                    EDialogTheme.INFO);
                 return;
             }
 
@@ -211,7 +211,7 @@ namespace PtpPerformanceLib
                     ModalDialogHandler.Instance.ShowModalWindow(
                                                     MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Information),
                                                     MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_UpdatePtpPerformanceTestName),
-                                                    EDialogTheme.EDialogTheme_NotSpecified);
+                                                    EDialogTheme.INFO);
                     return;
                 }
             }
@@ -305,7 +305,7 @@ namespace PtpPerformanceLib
             bool isYes = ModalDialogHandler.Instance.ShowModalWindow(
                                                 MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Information),
                                                 MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_Confirmation_LoadPtpPerformanceTestList),
-                                                EDialogTheme.EDialogTheme_NotSpecified,
+                                                EDialogTheme.INFO,
                                                 "Yes",
                                                 "No");
 
@@ -402,7 +402,7 @@ namespace PtpPerformanceLib
                     ModalDialogHandler.Instance.ShowModalWindow(
                                                         MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_LoadPtpPerformanceTestDuplicateName),
-                                                        EDialogTheme.EDialogTheme_NotSpecified);
+                                                        EDialogTheme.INFO);
                     return;
 
                 }
@@ -577,7 +577,7 @@ namespace PtpPerformanceLib
                 ModalDialogHandler.Instance.ShowModalWindow(
                                                 MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.EUiMessBoxCodes_Error),
                                                 MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.EUiMessBoxCodes_NoPtpPerformanceTestList),
-                                                EDialogTheme.EDialogTheme_NotSpecified);
+                                                EDialogTheme.INFO);
                 return;
             }
 

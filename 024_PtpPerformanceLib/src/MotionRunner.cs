@@ -136,7 +136,7 @@ namespace PtpPerformanceLib
             // Aborts before showing the modal dialog, so the axis is halted while the dialog waits
             // for the user.
             Abort();
-            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(43), e.Message);
+            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(43), e.Message, SelneNia.EDialogTheme.ERROR);
             if (ErrorEvent != null)
             {
                 ErrorEvent(this, e);

@@ -198,7 +198,7 @@ namespace PtpPerformanceLib
                         {
                             SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(43), 
                                 GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(175) + " " + label, 
-                                SelneNia.EDialogTheme.WizardAlert, "", "", false);
+                                SelneNia.EDialogTheme.ERROR, "", "", false);
                             // A single bad entry gives null for the whole axis, and
                             // GetStartPositionData puts that null into its list as it is, so
                             // callers must check each element.
