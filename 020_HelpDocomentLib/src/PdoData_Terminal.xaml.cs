@@ -585,12 +585,12 @@ namespace HelpDocomentLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.ReceivedMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         HandleReceivedMessage(e);
                     }
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.ErrorMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     {
                         if (ErrorEvent != null)
                         {
