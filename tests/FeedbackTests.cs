@@ -64,5 +64,35 @@ namespace Tests
             Assert.Equal(11, c.GetValue(0, "GENDATA", 20));
             Assert.Equal(22, c.GetValue(0, "GENDATA", 21));
         }
-    }
+
+        [Fact]
+        public void EventTable_EmptyRangeReadsNoGenData_TooFewRowsWritesNothing()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn c = ControllerStandIn.Instance;
+            c.SetValue(0, "ETSTART", -1, 0);
+            c.SetValue(0, "ETEND", -1, 0);
+            c.ReceivedCommands.Clear();
+
+            EventTableUploader_EventArgs result = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            EventTableUploader uploader = new EventTableUploader();
+            uploader.UploadingEndedEvent += (s, e) => { result = e; done.Set(); };
+            uploader.Start("A");
+            Assert.True(done.WaitOne(30000));
+            Assert.Equal(0, result.GenDataStartIndex);
+            Assert.DoesNotContain(c.ReceivedCommands, command => command.ToUpper().Contains("GENDATA"));
+
+            // Range 30..32 needs three rows besides the new-row line; only two are given.
+            bool isError = false;
+            done.Reset();
+            EventTableDownloader downloader = new EventTableDownloader();
+            downloader.ErrorEvent += (s, e) => { isError = true; done.Set(); };
+            downloader.DownloadingEndedEvent += (s, e) => done.Set();
+            downloader.Start("A", "30", "32", new List<List<string>> { new List<string> { "1" }, new List<string> { "" } });
+            Assert.True(done.WaitOne(30000));
+            Assert.True(isError);
+            Assert.DoesNotContain(c.ReceivedCommands, command => command.ToUpper().StartsWith("AETSTART="));
+        }
+}
 }
