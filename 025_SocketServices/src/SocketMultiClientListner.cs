@@ -80,8 +80,8 @@ namespace SocketServices
 
                 Socket sock = (Socket)ar.AsyncState;
                 SocketServerClient sockClient = new SocketServerClient(sock.EndAccept(ar));
-                sockClient.SetupRecieveCallback(new AsyncCallback(OnReceivedData));
                 m_ClientSocketList.Add(sockClient);
+                sockClient.SetupRecieveCallback(new AsyncCallback(OnReceivedData));
                 sock.BeginAccept(new AsyncCallback(OnConnectRequest), sock);
             }
             catch (Exception ex)
