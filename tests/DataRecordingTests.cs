@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using CanCommunicator;
 using Charter;
 using Communication;
 using DataRecordingLibrary;
@@ -62,6 +63,29 @@ public class DataRecordingTests
         Assert.Equal(new List<double> { -7, -7, -7, -7 }, result.DataSourceList[2].Data);
         double rate = ControllerIdentityContainer.Instance.CurrentLoopSampleRate;
         Assert.Equal(new List<double> { 0, 2 / rate, 4 / rate, 6 / rate }, result.DataSourceList[0].Data);
+    }
+
+    [Fact]
+    public void ControllerErrorWhileWaitingForTheRecordingIsReported()
+    {
+        CommunicationTestHelper.Connect();
+        ControllerStandIn.Instance.Handlers["RECSTAT"] = request => { ControllerStandIn.Instance.ReplyError(ControllerStandIn.ERR_UNKNOWN_MNEMONIC); return true; };
+        try
+        {
+            WaitForRecordingToEnd waiter = new WaitForRecordingToEnd();
+            bool isEnded = false;
+            ManualResetEvent error = new ManualResetEvent(false);
+            waiter.ErrorEvent += (s, e) => error.Set();
+            waiter.RecordingEndedEvent += (s, e) => isEnded = true;
+            waiter.Start();
+            Assert.True(error.WaitOne(10000));
+            waiter.Stop();
+            Assert.False(isEnded);
+        }
+        finally
+        {
+            ControllerStandIn.Instance.Handlers.Remove("RECSTAT");
+        }
     }
 
     [Fact]
