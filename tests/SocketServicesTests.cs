@@ -103,6 +103,7 @@ public class SocketServicesTests
 
     private static void WaitForFreePort(int port)
     {
+        Tests.CommunicationTestHelper.StopCommunicator();
         DateTime end = DateTime.Now.AddMinutes(2);
         while (true)
         {
