@@ -7,7 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Media;
+using Colors = System.Drawing.Color;
 using SelneNia;
 using GeneralServicesForTools;
 using BraroFen;

@@ -42,8 +42,14 @@ namespace MotionLib
                 }
                 // A new Services object is built for each error, so no error state is kept between
                 // replies on this side.
+                // In a local function: its call names WPF's Control, which Mono can load only when
+                // an error reply arrives, so the other replies are handled under Mono too.
+                void HandleErrorFromController()
+                {
                 Services services = new Services();
                 services.HandlerErrorFromController(e, null);
+                }
+                HandleErrorFromController();
                 if (AfterErrorHandlingEvent != null)
                 {
                     AfterErrorHandlingEvent(this, new SimpleEvent_EventArgs());

@@ -50,8 +50,14 @@ namespace MotionLib
                 if (BeforeErrorHandlingEvent != null)
                     BeforeErrorHandlingEvent(this, new SimpleEvent_EventArgs());
 
+                // In a local function: its call names WPF's Control, which Mono can load only when
+                // an error reply arrives, so the other replies are handled under Mono too.
+                void HandleErrorFromController()
+                {
                 Services s = new Services();
                 s.HandlerErrorFromController(e, (Control)null);
+                }
+                HandleErrorFromController();
 
                 if (AfterErrorHandlingEvent != null)
                     AfterErrorHandlingEvent(this, new SimpleEvent_EventArgs());
