@@ -85,6 +85,25 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void RidersStartWhereEveryCurveIsVisibleAndKeepTheirPositions()
+        {
+            using (ZedGraphWrapper chart = TwoCurvesWithDeltaMarkers())
+            {
+                chart.GraphRidersData = new RidersData() { RiderType = GraphRidersType.ShowIndipendant };
+                // The X axis runs 0..12, so the middle (6) already shows both curves.
+                Assert.Equal(new[] { 6.0, 6.0 }, chart.GraphRidersData.RidersXPosition.ToArray(), new DoubleComparer());
+
+                chart.GraphRidersData = new RidersData() { RiderType = GraphRidersType.ShowIndipendant, RidersXPosition = new List<double> { 3, 8 } };
+                Assert.Equal(new[] { 3.0, 8.0 }, chart.GraphRidersData.RidersXPosition.ToArray(), new DoubleComparer());
+                using (Bitmap image = chart.GraphPane.GetImage(600, 400, 96, false))
+                {
+                    PointF onRising = chart.GraphPane.GeneralTransform(3, 3, CoordType.AxisXYScale);
+                    Assert.Equal(Color.Green.ToArgb(), image.GetPixel((int)onRising.X + 2, (int)onRising.Y - 2).ToArgb());
+                }
+            }
+        }
+
         private class DoubleComparer : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) { return System.Math.Abs(a - b) < 1e-6; }
