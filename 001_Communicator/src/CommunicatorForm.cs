@@ -465,12 +465,13 @@ namespace Communicator
                 }
 
                 BaseCommunicator currCommunicator = this.m_ConnDataDescToCommunicator[messageConnectionData.GetImportantDataDescription()];
-                // Closes the communicator; the next queued request is then dispatched at once.
+                // Closes the communicator and forgets it; the next queued request is then
+                // dispatched at once, so a queued Open of the same link opens it anew.
                 currCommunicator.Close();
-                this.SendNextQueueMessage();
 
                 // Close can bus
                 this.m_ConnDataDescToCommunicator.Remove(messageConnectionData.GetImportantDataDescription());
+                this.SendNextQueueMessage();
 
                 // Trying to auto resume can bus old mode (Auto/Manual).
                 if (currCommunicator is CanCommunicator.CanCommunicator_Manager)

@@ -87,11 +87,11 @@ namespace Communication
             }
 
             string message = GetOpenMessage();
-            m_SocketClient.Send(message);
 
-            // Marked open as soon as the request is sent; no reply from the communicator process
-            // is awaited.
+            // Marked open when the request is sent (before it, since the open reply can be handled,
+            // and the next command sent, before Send returns); no reply is awaited.
             m_IsOpen = true;
+            m_SocketClient.Send(message);
         }
 
         protected string GetOpenMessage()
