@@ -102,5 +102,26 @@ namespace Tests
                 ControllerStandIn.Instance.Handlers.Remove("PRESSTABLE");
             }
         }
+
+        [Fact]
+        public void ReadWithNoReplyReportsItsCell()
+        {
+            CommunicationTestHelper.Connect();
+            try
+            {
+                ControllerStandIn.Instance.Handlers["IGNITTABLEA"] = req => true;
+                TableDataUploader uploader = new TableDataUploader(Columns, 2);
+                string error = null;
+                ManualResetEvent done = new ManualResetEvent(false);
+                uploader.ErrorEvent += (s, e) => { error = e.Message; done.Set(); };
+                uploader.Start();
+                Assert.True(done.WaitOne(15000));
+                Assert.Equal("0, 1", error);
+            }
+            finally
+            {
+                ControllerStandIn.Instance.Handlers.Remove("IGNITTABLEA");
+            }
+        }
     }
 }

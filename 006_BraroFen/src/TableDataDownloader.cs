@@ -162,9 +162,11 @@ namespace BraroFen
 
         private void MessageReceived(DalvaTroCommunicatorEventArgs e)
         {
-            if (e.MessageFromController.Contains("ERR"))
+            // A timeout takes the error path too, as "Timeout" (no dialog, but ErrorEvent).
+            bool isTimeout = e.TheEventType == DalvaTroCommunicatorEventArgs.EventType.Timeout;
+            if (isTimeout || e.MessageFromController.Contains("ERR"))
             {
-                ShowErrorMessage(e.MessageSend, e.MessageFromController);
+                ShowErrorMessage(e.MessageSend, isTimeout ? "Timeout" : e.MessageFromController);
 
                 // The row is reported 0-based, or -1 when the command had no index. The column is
                 // the first name found in the command.
@@ -237,6 +239,7 @@ namespace BraroFen
             switch (e.TheEventType)
             {
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     MessageReceived(e);
                     break;
             }

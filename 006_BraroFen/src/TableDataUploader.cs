@@ -134,9 +134,11 @@ namespace BraroFen
 
         private void MessageReceived(DalvaTroCommunicatorEventArgs e)
         {
-            if (e.MessageFromController.Contains("ERR"))
+            // A timeout takes the error path too, as "Timeout" (no dialog, but ErrorEvent).
+            bool isTimeout = e.TheEventType == DalvaTroCommunicatorEventArgs.EventType.Timeout;
+            if (isTimeout || e.MessageFromController.Contains("ERR"))
             {
-                ShowErrorMessage(e.MessageSend, e.MessageFromController);
+                ShowErrorMessage(e.MessageSend, isTimeout ? "Timeout" : e.MessageFromController);
 
                 // Converts the 1-based "[n]" back to a 0-based row, or -1 for an unindexed
                 // single-row query. The column is the first name contained in the query, so a name
@@ -228,6 +230,7 @@ namespace BraroFen
             switch (e.TheEventType)
             {
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     MessageReceived(e);
                     break;
             }
