@@ -137,6 +137,43 @@ namespace Tests
             Assert.Equal(0, (int)form.Invoke((Func<int>)(() => log.Items.Count)));
         }
 
+        [Fact]
+        public void ConnectionsList_WrittenAndReadBack_KeepsOrderAndMakesCanHandlersForCan()
+        {
+            ConnectionData can = new ConnectionData(1);
+            can.m_CommType = CommHandler.CommTypes.CAN;
+            can.m_CAN_SendAddress = 70;
+            ConnectionData rs232 = new ConnectionData(2);
+            string file = Path.Combine(Path.GetTempPath(), "Connections_" + Guid.NewGuid().ToString("N") + ".xml");
+
+            System.Collections.Generic.List<CommHandler> written = new System.Collections.Generic.List<CommHandler> { new CommHandler(rs232), new CommHandler(can) };
+            ConnHandlerList.WriteList(written, file);
+            System.Collections.Generic.List<CommHandler> list = ConnHandlerList.ReadListFromFile(file);
+            File.Delete(file);
+            written.ForEach(c => c.Close());
+
+            Assert.IsType<CommHandler_RS_232>(list[0]);
+            Assert.IsType<CommHandler_CAN>(list[1]);
+            Assert.Equal(can.ToString(), list[1].ConnectionData.ToString());
+            list.ForEach(c => c.Close());
+        }
+
+        [Fact]
+        public void CanManager_Write_CutsBytesFromTheEndAndDropsTheContinuousPrefix()
+        {
+            CanCommunicator_Manager manager = new CanCommunicator_Manager();
+            manager.Open(new ConnectionData(0));
+            int before = ControllerStandIn.Instance.ReceivedCommands.Count;
+            ControllerStandIn.Instance.Handlers["SP"] = request => true;
+
+            // SP is CAN code 45: axis A, code, value 9 (the text itself holds a ',').
+            manager.Write("@#Continuous:ASP,9\r,0-45-0-0-0-9,6");
+            manager.Close();
+            ControllerStandIn.Instance.Handlers.Remove("SP");
+
+            Assert.Equal("ASP=9", ControllerStandIn.Instance.ReceivedCommands[before]);
+        }
+
         private static object Member(object target, string name)
         {
             Type type = target.GetType();
