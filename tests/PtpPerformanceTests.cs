@@ -167,5 +167,38 @@ namespace Tests
                 controller.Handlers.Remove("BEGIN");
             }
         }
+    
+        [Fact]
+        public void MotionListRunner_PauseAndStopBetweenMotions_RaiseTheirOwnEvents()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn controller = ControllerStandIn.Instance;
+            controller.SetValue(0, "InTargetStat", -1, 4);
+            controller.SetValue(0, "MotionReason", -1, 0);
+            ControllerIdentityContainer.Instance.CurrentLoopSampleRate = 1000;
+
+            foreach (bool isStop in new[] { false, true })
+            {
+                MotionListRunner runner = new MotionListRunner();
+                int paused = 0, stops = 0, motionsEnded = 0;
+                ManualResetEvent listEnded = new ManualResetEvent(false);
+                runner.PausedEvent += (s, e) => Interlocked.Increment(ref paused);
+                runner.StopEvent += (s, e) => Interlocked.Increment(ref stops);
+                runner.MotionListRunningEndedEvent += (s, e) => listEnded.Set();
+                runner.MotionRunningEndedEvent += (s, e) =>
+                {
+                    if (Interlocked.Increment(ref motionsEnded) == 1)
+                    {
+                        if (isStop) runner.Stop(); else runner.Pause();
+                    }
+                };
+
+                runner.StartRunningTestList(new List<MotionData> { Motion("M1", 10, 1, 300), Motion("M2", 20, 1, 300) });
+
+                Assert.Equal(!isStop, listEnded.WaitOne(isStop ? 5000 : 30000));
+                Assert.Equal(isStop ? 0 : 2, paused);
+                Assert.Equal(isStop, stops > 0);
+            }
+        }
     }
 }
