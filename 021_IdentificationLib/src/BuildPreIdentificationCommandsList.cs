@@ -141,7 +141,7 @@ namespace IdentificationLib
             if (ControllerMessagesDataContainer.Instance.MnemonicToData.ContainsKey(mnemonic) == false)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
-                    "Mnemonic " + mnemonic + MessBoxShowData.Instance.GetDataDescriptionByCode(125));
+                    "Mnemonic " + mnemonic + MessBoxShowData.Instance.GetDataDescriptionByCode(125), SelneNia.EDialogTheme.ERROR);
 
                 throw new Exception();
             }

@@ -91,13 +91,13 @@ namespace IdentificationLib
                     {
                         // Re-thrown so RunIdentification ends on error without showing a second
                         // dialog.
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), cafExp.Message);
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), cafExp.Message, SelneNia.EDialogTheme.ERROR);
                         throw;
                     }
               catch (Exception exp)
               {
                   ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), 
-                      MessBoxShowData.Instance.GetDataDescriptionByCode(126) + "\r\n" + exp.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                      MessBoxShowData.Instance.GetDataDescriptionByCode(126) + "\r\n" + exp.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23), SelneNia.EDialogTheme.ERROR);
           
                   throw;
               }

@@ -11,5 +11,16 @@ namespace IdentificationLib
         public double Frequency;
         public double Amplitude;
         public double SettingTime;
+
+        public ExcitationTableData()
+        {
+        }
+
+        public ExcitationTableData(ExcitationTableData source)
+        {
+            this.Frequency = source.Frequency;
+            this.Amplitude = source.Amplitude;
+            this.SettingTime = source.SettingTime;
+        }
     }
 }

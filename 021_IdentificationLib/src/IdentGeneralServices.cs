@@ -81,7 +81,7 @@ namespace IdentificationLib
 		{
 			// Registration gives the id that every Send passes, so replies to this instance's
 			// commands come back through DalvaTroCommunicatorEvent.
-			DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, out m_CommunicatorId);
+			DalvaTroCommunicator.Instance.Register(DalvaTroCommunicatorEvent, ref m_CommunicatorId);
 		}
 
 		private void MessageReceived(DalvaTroCommunicatorEventArgs e)
@@ -116,9 +116,9 @@ namespace IdentificationLib
 			{
 				// Communicator-level errors are ignored here; only finished services are passed
 				// on.
-				case DalvaTroCommunicatorEventArgs.EventType.Error:
+				case DalvaTroCommunicatorEventArgs.EventType.Timeout:
 					break;
-				case DalvaTroCommunicatorEventArgs.EventType.ServiceEnded:
+				case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 					MessageReceived(e);
 					break;
 			}

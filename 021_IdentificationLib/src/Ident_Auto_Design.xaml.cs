@@ -11,8 +11,9 @@ using System.Windows.Threading;
 using System.Windows.Media;
 using MathNet.Numerics;
 using MathNet.Numerics.LinearAlgebra;
-using MathNet.Numerics.LinearAlgebra.Generic;
+
 using MathNet.Numerics.LinearAlgebra.Double;
+using Control = System.Windows.Controls.Control;
 using UIDataControlsInteractionWithController;
 using System.IO;
 using Microsoft.Win32;
@@ -58,10 +59,10 @@ namespace IdentificationLib
             TBOX_DesiredBandwidth.Text = lastUsedDesiredBandwidth.ToString();
             // Kt is shown divided by 2^16 and multiplied back by 2^16 when sent, so a raw 65536
             // reads as 1.
-            GeneralServices.MessageHandlingInstructions doubleNumbersInstractions = new GeneralServices.MessageHandlingInstructions(Math.Pow(2, 16), GeneralServices.MessageHandlingInstructionsFactorTypes.Divide, Math.Pow(2, 16), GeneralServices.MessageHandlingInstructionsFactorTypes.Multiply, "");
+            GeneralServices.MessageHandlingInstructions doubleNumbersInstractions = new GeneralServices.MessageHandlingInstructions(Math.Pow(2, 16), GeneralServices.MessageHandlingInstructionsFactorTypes.DivideByFactor, Math.Pow(2, 16), GeneralServices.MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "");
             TBOX_Kt.DataContext = doubleNumbersInstractions;
             // Jm uses 2^24 the same way, so a raw 16777216 reads as 1.
-            doubleNumbersInstractions = new GeneralServices.MessageHandlingInstructions(Math.Pow(2, 24), GeneralServices.MessageHandlingInstructionsFactorTypes.Divide, Math.Pow(2, 24), GeneralServices.MessageHandlingInstructionsFactorTypes.Multiply, "");
+            doubleNumbersInstractions = new GeneralServices.MessageHandlingInstructions(Math.Pow(2, 24), GeneralServices.MessageHandlingInstructionsFactorTypes.DivideByFactor, Math.Pow(2, 24), GeneralServices.MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "");
             TBOX_Jm.DataContext = doubleNumbersInstractions;
 
             m_DataControlsUploader = new DataControlsUploader();
@@ -251,13 +252,13 @@ namespace IdentificationLib
         /// [log10 f, 1], row 0 is the slope in dB per decade and row 1 the intercept in dB at 1 Hz.
         /// The frequencies need at least two distinct values for FᵀF to be invertible.
         /// </summary>
-        private MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> DuplicateMatrices(MathNet.Numerics.LinearAlgebra.Double.DenseVector gainVect, MathNet.Numerics.LinearAlgebra.Double.DenseMatrix freqVect)
+        private MathNet.Numerics.LinearAlgebra.Matrix<double> DuplicateMatrices(MathNet.Numerics.LinearAlgebra.Double.DenseVector gainVect, MathNet.Numerics.LinearAlgebra.Double.DenseMatrix freqVect)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> t = freqVect.Transpose();
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> multipliedMatrix = t * freqVect;
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> invertedMatrix = multipliedMatrix.Inverse();
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> duplicatedMatrix = invertedMatrix * t;
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> Ft = gainVect.ToColumnMatrix();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> t = freqVect.Transpose();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> multipliedMatrix = t * freqVect;
+            MathNet.Numerics.LinearAlgebra.Matrix<double> invertedMatrix = multipliedMatrix.Inverse();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> duplicatedMatrix = invertedMatrix * t;
+            MathNet.Numerics.LinearAlgebra.Matrix<double> Ft = gainVect.ToColumnMatrix();
             duplicatedMatrix *= Ft;
             return duplicatedMatrix;
         }
@@ -357,13 +358,13 @@ namespace IdentificationLib
             DenseVector RangeGain = GetRangeGain(allCurvesRange);
             DenseMatrix freqVectArr = GetFreqVect(allCurvesRange);
 
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> gainArr = DuplicateMatrices(RangeGain, freqVectArr);
+            MathNet.Numerics.LinearAlgebra.Matrix<double> gainArr = DuplicateMatrices(RangeGain, freqVectArr);
             // Only a slope near -40 dB/decade is accepted, the shape of a double integrator;
             // anything outside -45..-35 is reported with the measured slope and no gains are
             // computed.
             if (gainArr[0, 0] < -45 || gainArr[0, 0] > -35)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(127) + gainArr[0, 0].ToString());
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(127) + gainArr[0, 0].ToString(), SelneNia.EDialogTheme.ERROR);
                 return;
             }
             // Gain from the intercept: dB at 1 Hz turned into linear and scaled by (2π)², e.g. an
@@ -371,7 +372,7 @@ namespace IdentificationLib
             double Kl = Math.Pow((2 * Math.PI), 2) * Math.Pow(10, (gainArr[1, 0] / 20));
             if (Kl == 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(128));
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(128), SelneNia.EDialogTheme.ERROR);
                 return;
             }
             // Adding 0.5 before the int cast rounds half up for positive values only; negative
@@ -381,7 +382,7 @@ namespace IdentificationLib
             double Jm = Services.GetDoubleNumber(TBOX_Jm.Text, "Jm", true);
             if (Jm == 0)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(129));
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(129), SelneNia.EDialogTheme.ERROR);
                 return;
             }
             

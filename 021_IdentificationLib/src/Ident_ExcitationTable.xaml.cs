@@ -154,7 +154,7 @@ namespace IdentificationLib
                 tablePositionForNewFrequencies = GetTablePositionForNewFreq(startFrequency, endFrequency);
                 if (tablePositionForNewFrequencies < 0)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(130), EDialogTheme.Warning);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(130), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -230,7 +230,7 @@ namespace IdentificationLib
 
             // Headers follow the application language; column names stay the same so code can find
             // columns in either language.
-            if (SelneNia.MainMenu.LanguageType == SelneNia.Language.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 SimpleTableColumn column = new SimpleTableColumn();
                 column.ColumnName = "Frequency";
@@ -251,7 +251,7 @@ namespace IdentificationLib
                 columnsList.Add(column);
             }
 
-            if (SelneNia.MainMenu.LanguageType == SelneNia.Language.Chinese)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 SimpleTableColumn column = new SimpleTableColumn();
                 column.ColumnName = "Frequency";

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using GeneralServices;
-using CharterLib;
+using Charter;
 using BraroFen;
 using GeneralServicesForTools;
 using StatusesLibrary;

@@ -55,7 +55,7 @@ namespace IdentificationLib
                                MessBoxShowData.Instance.GetDataDescriptionByCode(131) + "\r\n" +
                                ex.Message + "\r\n" +
                                MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                               EDialogTheme.Hight_priority_message, "", "", false);
+                               EDialogTheme.ERROR, "", "", false);
                 // Rethrows after the dialog so the caller still sees the failure.
                 throw;
             }

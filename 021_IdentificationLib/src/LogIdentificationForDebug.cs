@@ -3,7 +3,7 @@ namespace IdentificationLib
     using System.Collections.Generic;
     using System.Windows.Controls;
     using System.IO;
-    using CharterLib;
+    using Charter;
     using DataRecordingLibrary;
     using ZedGraph;
 
@@ -37,7 +37,7 @@ namespace IdentificationLib
             }
             catch (System.Exception ex)
             {
-                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(133) + "\r\n" + ex.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(133) + "\r\n" + ex.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23), SelneNia.EDialogTheme.ERROR);
 
                 // Rethrown after the dialog, so the object is never constructed with a null
                 // writer.
@@ -144,7 +144,7 @@ namespace IdentificationLib
             }
             catch (System.Exception ex)
             {
-                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(132) + "\r\n" + ex.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(132) + "\r\n" + ex.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23), SelneNia.EDialogTheme.ERROR);
 
                 // Rethrown after the dialog, so a write failure also stops the caller.
                 throw;

@@ -147,7 +147,7 @@ namespace IdentificationLib
                     {
                         SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16)
                             , GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(134) + resultDouble +
-                                GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(135), EDialogTheme.Default);
+                                GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(135), SelneNia.EDialogTheme.INFO);
 
                         Stop();
                         if (this.ErrorEvent != null)
@@ -168,12 +168,12 @@ namespace IdentificationLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.Received:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
                 // A timeout is ignored, so the sequence waits with no further command and no
                 // event.
-                case DalvaTroCommunicatorEventArgs.EventType.ReceiveTimeout:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     break;
             }
         }

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using GeneralServicesForTools;
 using System.Windows;
-using Status;
+using StatusesLibrary;
 using SelneNia;
 using System.IO;
-using DataRecordingLib;
+using DataRecordingLibrary;
 using IdentificationLib.Properties;
 
 namespace IdentificationLib
@@ -221,7 +221,7 @@ namespace IdentificationLib
             catch (Exception exp)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), 
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(136) + "\r\n" + exp.Message+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(136) + "\r\n" + exp.Message+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(23), SelneNia.EDialogTheme.ERROR);
             }
         }
           
@@ -334,7 +334,7 @@ namespace IdentificationLib
             catch (Exception exp)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), 
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(137) + "\r\n" + exp.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(137) + "\r\n" + exp.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23), SelneNia.EDialogTheme.ERROR);
                 EndOnError();
                 
             }

@@ -160,13 +160,13 @@ namespace IdentificationLib
                 + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(140) + m_ExcitationTableDataList.Count + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(141) + "\r\n"
                 + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(142);
             result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16)
-                , messageStr, EDialogTheme.Default, "Yes", "No");
+                , messageStr, EDialogTheme.INFO, "Yes", "No");
             // Declining to continue asks a second question: "Yes" ends as "ErrorEnd", "No" as
             // "End"; the owner of StopUponConFltEvent decides what each means.
             if (!result)
             {
                 result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16)
-                    , (m_FrequencyIndex + 1) + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(143), EDialogTheme.Default, "Yes", "No");
+                    , (m_FrequencyIndex + 1) + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(143), EDialogTheme.INFO, "Yes", "No");
                 string action = "";
                 if(result)
                 {

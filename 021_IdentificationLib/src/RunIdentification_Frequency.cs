@@ -138,7 +138,7 @@ namespace IdentificationLib
                 }
                 // The dialog is shown before ErrorEvent fires, so listeners see the error only
                 // after the user has closed the modal window.
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(0x10), messageText, EDialogTheme.Default, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(0x10), messageText, EDialogTheme.INFO, "", "", false);
                 if (this.m_ErrorEvent != null)
                 {
                     this.m_ErrorEvent(this, new SimpleEvent_EventArgs());

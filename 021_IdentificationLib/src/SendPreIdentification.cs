@@ -92,10 +92,10 @@ namespace IdentificationLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.Send_Received:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     //control is not in use. do nothing.
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.Message_Received:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
             }

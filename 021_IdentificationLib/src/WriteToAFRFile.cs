@@ -34,7 +34,7 @@ namespace IdentificationLib
                 // build the upload data header
                 UploadedDataHeader uploadedDataHeader = new UploadedDataHeader();
 
-                ChartListPropertiesHandler.ChartsOrder chartsOrder = ChartListPropertiesHandler.ChartsOrder.HorizontalyChartsIsMajor;
+                ChartListPropertiesHandler.ChartsOrder chartsOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
                 Charter.GraphAboutData graphAboutData = new Charter.GraphAboutData();
                 // c. initialize XmlWrite object.
                 XmlTextWriter xmlWrite = new XmlTextWriter(filePath, null);
@@ -87,7 +87,7 @@ namespace IdentificationLib
             catch (Exception exc)
             {
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(16)
-                    , (GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(145) + "\r\n" + exc.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23)));
+                    , (GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(145) + "\r\n" + exc.Message + "\r\n" + GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(23)), SelneNia.EDialogTheme.ERROR);
             }
         }
         /// <summary>

@@ -307,7 +307,7 @@ namespace IdentificationLib
         /// </summary>
         void DeletingUnCommitedRowHandler(object sender, SimpleEvent_EventArgs e)
         {
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.Hight_priority_message, "", "",false);
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.ERROR, "", "",false);
         }
 
         public event SimpleEvent LoadGraphFromFileEvent;
@@ -370,7 +370,7 @@ namespace IdentificationLib
         {
             if (TBOX_GraphFile.Text == "")
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(95), EDialogTheme.Hight_priority_message, "", "",false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(95), EDialogTheme.ERROR, "", "",false);
                 return;
             }
 
@@ -381,7 +381,7 @@ namespace IdentificationLib
 
             GraphFileHandler writeGraphData = new GraphFileHandler();
             // Writes header, chart list, data sources and about data with the default chart order.
-            writeGraphData.WriteFile(TBOX_GraphFile.Text, LoadedGraphsData.Instance[GraphParent].UploadedDataHeader, LoadedGraphsData.Instance[GraphParent].ChartDataList, LoadedGraphsData.Instance[GraphParent].DataSourceList, ChartListPropertiesHandler.ChartsOrder.Default, LoadedGraphsData.Instance[GraphParent].GraphAboutData, false);
+            writeGraphData.WriteFile(TBOX_GraphFile.Text, LoadedGraphsData.Instance[GraphParent].UploadedDataHeader, LoadedGraphsData.Instance[GraphParent].ChartDataList, LoadedGraphsData.Instance[GraphParent].DataSourceList, ChartListPropertiesHandler.ChartsOrder.Horizontal, LoadedGraphsData.Instance[GraphParent].GraphAboutData, false);
             
         }
 
