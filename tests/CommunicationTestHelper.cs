@@ -19,7 +19,8 @@ namespace Tests
 
         /// <summary>
         /// Starts the relay once per test process (waits while another process holds the port).
-        /// The working directory becomes the test output folder, where About writes the tables.
+        /// The working directory becomes the test output folder, where About writes the tables
+        /// (the product's folder of tables is deleted first, so the first full connect fetches them).
         /// </summary>
         public static CommunicatorForm StartCommunicator()
         {
@@ -28,6 +29,10 @@ namespace Tests
                 if (s_Form != null)
                     return s_Form;
                 Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                // A command table fetched in an earlier run may be stale: the first full connect fetches it anew.
+                string tables = GeneralServicesForTools.ProductsContainer.Instance.ProductIdToName[CanCommunicator.ControllerStandIn.Instance.Identity[1]];
+                if (System.IO.Directory.Exists(tables))
+                    System.IO.Directory.Delete(tables, true);
                 WaitForFreePort(399, TimeSpan.FromMinutes(5));
                 ManualResetEvent ready = new ManualResetEvent(false);
                 Thread thread = new Thread(() =>
