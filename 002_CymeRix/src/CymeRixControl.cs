@@ -51,7 +51,7 @@ namespace CymeRix
 
             CTRL_WorkWithOfflineAboutFile.WorkConnected = true;
 
-            if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.ELanguageType.EN_US)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 Menu_File.Header = "_File";
                 Menu_New.Header = "_New";
@@ -82,7 +82,7 @@ namespace CymeRix
                 MENU_Controller_Download.Header = "_Download";
                 MENU_Controller_Run.Header = "_Run";
             }
-            else if (SelneNia.MainMenu.LanguageType == SelneNia.MainMenu.ELanguageType.ZH_CN)
+            else if (SelneNia.MainMenu.LanguageType == 1)
             {
                 Menu_File.Header = "_文件";
                 Menu_New.Header = "_新建";
@@ -169,7 +169,7 @@ namespace CymeRix
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ProjectFileIsNotFound_DataDescriptionCode),
-                    SelneNia.EDialogTheme.light, "", "", false);
+                    SelneNia.EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -233,7 +233,7 @@ namespace CymeRix
 
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
-                    message, SelneNia.EDialogTheme.light, "", "", false);
+                    message, SelneNia.EDialogTheme.INFO, "", "", false);
             }
 
             // Called from the compiling thread as well, so the list update is marshalled onto the
@@ -739,7 +739,7 @@ namespace CymeRix
                 bool secondRes = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ProjectIsNotCompiled_DataDescriptionCode),
-                    SelneNia.EDialogTheme.light, "Yes", "No", false);
+                    SelneNia.EDialogTheme.INFO, "Yes", "No", false);
                 if (!secondRes)
                 {
                     return;
@@ -761,7 +761,7 @@ namespace CymeRix
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ControllerIsNotConnected_DataDescriptionCode),
-                    SelneNia.EDialogTheme.light, "", "", false);
+                    SelneNia.EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -839,7 +839,7 @@ namespace CymeRix
                 {
                     SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_FileNotFound_DataDescriptionCode) + fileToDownload + MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_DoYouWantToContinue_DataDescriptionCode),
-                                                                                SelneNia.EDialogTheme.light, "", "", false);
+                                                                                SelneNia.EDialogTheme.INFO, "", "", false);
                     return null;
                 }
             }
@@ -860,7 +860,7 @@ namespace CymeRix
 
             SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                                                                             MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_EndOfSendingFile_DataDescriptionCode),
-                                                                            SelneNia.EDialogTheme.dark, "", "", false);
+                                                                            SelneNia.EDialogTheme.INFO, "", "", false);
         }
 
         private void Menu_Controller_Run_Click(object sender, RoutedEventArgs e)
@@ -870,7 +870,7 @@ namespace CymeRix
             {
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ControllerIsNotConnected_DataDescriptionCode),
-                                                                            SelneNia.EDialogTheme.light, "", "", false);
+                                                                            SelneNia.EDialogTheme.INFO, "", "", false);
                 return;
             }
 

@@ -119,7 +119,7 @@ namespace CymeRix
             TreeViewItem clikedTreViewItem = (TreeViewItem)projectRoot.Items[m_ClickedTreeViewItem];
             ProjectExplorerItem fileExplorerItem = (ProjectExplorerItem)clikedTreViewItem.DataContext;
             bool result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(0),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode(0) + fileExplorerItem.FileName + "?", SelneNia.EDialogTheme.Red, "Yes", "No", false);
+                   MessBoxShowData.Instance.GetDataDescriptionByCode(0) + fileExplorerItem.FileName + "?", SelneNia.EDialogTheme.ERROR, "Yes", "No", false);
             if (!result)
                 return;
             if (File.Exists(fileExplorerItem.FileDirectory + "\\" + fileExplorerItem.FileName))
@@ -280,7 +280,7 @@ namespace CymeRix
             if (m_IsProjectChanged)
             {
                 bool result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(0),
-                  MessBoxShowData.Instance.GetDataDescriptionByCode(1), SelneNia.EDialogTheme.Red, "Yes", "No", false);
+                  MessBoxShowData.Instance.GetDataDescriptionByCode(1), SelneNia.EDialogTheme.ERROR, "Yes", "No", false);
 
                 if (result)
                     ProjectFileHandler.WriteProjectData(m_ProjectData);
