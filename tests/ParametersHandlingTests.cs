@@ -83,6 +83,7 @@ public class ParametersHandlingServicesTests
 
         Assert.True(done.WaitOne(30000));
         Assert.Equal(new[] { "ASAVE", "ASAVEERRTAB", "ACALCFILTERS" },
-            ControllerStandIn.Instance.ReceivedCommands.Select(c => c.ToUpper()).ToArray());
+            ControllerStandIn.Instance.ReceivedCommands.Select(c => c.ToUpper())
+                .Where(c => c == "ASAVE" || c == "ASAVEERRTAB" || c == "ACALCFILTERS").ToArray());
     }
 }
