@@ -222,7 +222,7 @@ namespace VibrationLib
         /// </summary>
         private void DeletingUnCommitedRowHandler(object sender, SimpleEvent_EventArgs e)
         {
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.Ok,"","",false);
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(114), EDialogTheme.INFO,"","",false);
         }
       
         public event SimpleEvent LoadGraphFromFileEvent;
@@ -312,7 +312,7 @@ namespace VibrationLib
             {
                 TBOX_GraphFile.Text = fileName;
                 LABEL_GraphFile.Content = Path.GetFileName(fileName);
-                graphFileHandler.WriteFile(TBOX_GraphFile.Text, LoadedGraphsData.Instance[GraphParent].UploadedDataHeader, LoadedGraphsData.Instance[GraphParent].ChartDataList, LoadedGraphsData.Instance[GraphParent].DataSourceList, ChartListPropertiesHandler.ChartsOrder.ChartList, LoadedGraphsData.Instance[GraphParent].GraphAboutData, false);
+                graphFileHandler.WriteFile(TBOX_GraphFile.Text, LoadedGraphsData.Instance[GraphParent].UploadedDataHeader, LoadedGraphsData.Instance[GraphParent].ChartDataList, LoadedGraphsData.Instance[GraphParent].DataSourceList, ChartListPropertiesHandler.ChartsOrder.Horizontal, LoadedGraphsData.Instance[GraphParent].GraphAboutData, false);
             }
             else
             {

@@ -92,7 +92,7 @@ namespace VibrationLib
             {
                 SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(125),
-                    "Mnemonic " + mnemonic + MessBoxShowData.Instance.GetDataDescriptionByCode(30));
+                    "Mnemonic " + mnemonic + MessBoxShowData.Instance.GetDataDescriptionByCode(30), SelneNia.EDialogTheme.ERROR);
 
                 throw new Exception();
             }
