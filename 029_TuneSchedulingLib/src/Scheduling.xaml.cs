@@ -7,7 +7,7 @@
  * their upload and download completions through this panel's events, and errors from any source
  * are forwarded the same way.
  */
-using Communications;
+using Communication;
 using GeneralServices;
 using GeneralServicesForTools;
 using System;
@@ -75,7 +75,7 @@ namespace TuneSchedulingLib
 
             // Item order must match the mode numbers, because SelectedIndex is used directly as
             // the mode value in the selection switch and in the range checks.
-            if (SelneNia.MainMenu.LanguageType == enLanguages.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             {
                 CBOX_ControlFilterSchedulingMode.Items.Clear();
                 CBOX_ControlFilterSchedulingMode.Items.Add("0 – None");
@@ -96,7 +96,7 @@ namespace TuneSchedulingLib
             }
 
             // If the language is neither English nor Chinese, the combo is left with no items.
-            if (SelneNia.MainMenu.LanguageType == enLanguages.Chinese)
+            if (SelneNia.MainMenu.LanguageType == 1)
             {
                 CBOX_ControlFilterSchedulingMode.Items.Clear();
                 CBOX_ControlFilterSchedulingMode.Items.Add("0 – 无");
@@ -416,7 +416,7 @@ namespace TuneSchedulingLib
             TBOX_GeneralMessage.Visibility = Visibility.Hidden;
             Control l_Sender = sender as Control;
             ////////////////////////////////////////////////// ENGLISH /////////////////////////////////////////////////////////////
-            if (SelneNia.MainMenu.LanguageType == enLanguages.English)
+            if (SelneNia.MainMenu.LanguageType == 0)
             { 
                 // Fires on user selection and also when an upload or StartDownloading sets the
                 // index. Each mode from 2 up reloads its sub-page before showing it.
@@ -474,18 +474,18 @@ namespace TuneSchedulingLib
 
                     case 9:
                         m_Scheduling_ByVelocityRangeSmooth.BTN_CancelChanges_Click();
-                        FRAME_Main.Navigate(m_Scheduling_ByVelocityRange);
+                        FRAME_Main.Navigate(m_Scheduling_ByVelocityRangeSmooth);
                         break;
 
                     case 10:
                         m_Scheduling_ByPositionRangeSmooth.BTN_CancelChanges_Click();
-                        FRAME_Main.Navigate(m_Scheduling_ByPositionRange);
+                        FRAME_Main.Navigate(m_Scheduling_ByPositionRangeSmooth);
                         break;
                 }
             }
             // End of ENGLISH
             ////////////////////////////////////////////////// CHINESE /////////////////////////////////////////////////////////////
-            else if (SelneNia.MainMenu.LanguageType == enLanguages.Chinese)
+            else if (SelneNia.MainMenu.LanguageType == 1)
             {
                 // Same mode handling as the English branch; only the message texts differ.
                 switch (CBOX_ControlFilterSchedulingMode.SelectedIndex)
@@ -539,12 +539,12 @@ namespace TuneSchedulingLib
 
                     case 9:
                         m_Scheduling_ByVelocityRangeSmooth.BTN_CancelChanges_Click();
-                        FRAME_Main.Navigate(m_Scheduling_ByVelocityRange);
+                        FRAME_Main.Navigate(m_Scheduling_ByVelocityRangeSmooth);
                         break;
 
                     case 10:
                         m_Scheduling_ByPositionRangeSmooth.BTN_CancelChanges_Click();
-                        FRAME_Main.Navigate(m_Scheduling_ByPositionRange);
+                        FRAME_Main.Navigate(m_Scheduling_ByPositionRangeSmooth);
                         break;
                 }
             }
@@ -585,14 +585,13 @@ namespace TuneSchedulingLib
         }
 
         /// <summary>
-        /// The getter always returns an empty string; the setter only passes the axis on to every
-        /// sub-page.
+        /// The getter returns the sub-pages' axis; the setter passes the axis on to every sub-page.
         /// </summary>
         public string Axis
         {
             get
             {
-                return "";
+                return m_Shceduling_ForOptimalSettlingByTime.Axis;
             }
             set
             {
