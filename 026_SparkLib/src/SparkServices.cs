@@ -42,10 +42,16 @@ namespace SparkLib
 			// the last command.
 			if (e.MessageFromController.Contains("ERR"))
 			{
+				// In a local function: its call names WPF's Control, which Mono can load only when
+				// an error reply arrives, so the other replies are handled under Mono too.
+				void HandleErrorFromController()
+				{
 				UIDataControlsInteractionWithController.Services theService = new UIDataControlsInteractionWithController.Services();
 				// The error is handed on with no control to attach it to, so the handler gets a
 				// null Control.
 				theService.HandlerErrorFromController(e, (Control)null);
+				}
+				HandleErrorFromController();
 				// Subscribers are optional; with none attached the error is still passed to the
 				// shared handler above.
 				if (ErrorEvent != null)
