@@ -771,25 +771,7 @@ namespace CymeRix
                 return;
             }
 
-            StreamReader sr = new StreamReader(fileName);
-            List<string> UPCmdList = new List<string>();
-            UPCmdList.Add("ADownloadUProg" + "\r");
-            string canId = "";
-            // On a CAN connection every program line and the closing marker get the "@#Firmware:"
-            // prefix. The opening "ADownloadUProg" command never gets it.
-            if (currCommHandler is Communication.CommHandler_CAN)
-            {
-                canId = "@#Firmware:";
-            }
-            string temp = sr.ReadLine();
-            while (temp != null)
-            {
-                UPCmdList.Add(canId + temp + "\r");
-                temp = sr.ReadLine();
-            }
-            // Closing marker sent after the last program line.
-            UPCmdList.Add(canId + "#123" + "\r");
-            sr.Close();
+            List<string> UPCmdList = UserProgramCommands.GetDownloadCommands(fileName, currCommHandler);
             m_CommandListSender = new GeneralServicesWithCommunication.CommandListSender();
             m_CommandListSender.ErrorEvent += new SimpleEvent(ErrorEventHandler);
             m_CommandListSender.SendEndedEvent += new SimpleEvent(SendEndedEventHandler);

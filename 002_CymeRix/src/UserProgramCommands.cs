@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace CymeRix
+{
+    /// <summary>
+    /// The commands that download a compiled user program (.cup) to the controller, as the IDE's
+    /// Controller/Download sends them one after the other: ADownloadUProg, each program line, and
+    /// the closing marker #123.
+    /// </summary>
+    public static class UserProgramCommands
+    {
+        public static List<string> GetDownloadCommands(string fileName, Communication.CommHandler currCommHandler)
+        {
+            StreamReader sr = new StreamReader(fileName);
+            List<string> UPCmdList = new List<string>();
+            UPCmdList.Add("ADownloadUProg" + "\r");
+            string canId = "";
+            // On a CAN connection every program line and the closing marker get the "@#Firmware:"
+            // prefix. The opening "ADownloadUProg" command never gets it.
+            if (currCommHandler is Communication.CommHandler_CAN)
+            {
+                canId = "@#Firmware:";
+            }
+            string temp = sr.ReadLine();
+            while (temp != null)
+            {
+                UPCmdList.Add(canId + temp + "\r");
+                temp = sr.ReadLine();
+            }
+            // Closing marker sent after the last program line.
+            UPCmdList.Add(canId + "#123" + "\r");
+            sr.Close();
+            return UPCmdList;
+        }
+    }
+}
