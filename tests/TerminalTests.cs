@@ -70,5 +70,33 @@ namespace Tests
                 sender.Disconnect();
             }
         }
+
+        [Fact]
+        public void Reset_RequestedBeforeTheCommand_AnsweredAfterItsReply()
+        {
+            CommunicationTestHelper.Connect();
+            var sender = new TerminalCommandSender();
+            Assert.True(sender.Connect());
+            var order = new BlockingCollection<string>();
+            sender.ResetRequested += (s, e) => order.Add("requested");
+            sender.ResetAnswered += (s, e) => order.Add("answered");
+            sender.ReplyShownEvent += (s, e) => order.Add(e.Message);
+            try
+            {
+                Assert.Equal("AReset", sender.Reset());
+                string step;
+                Assert.True(order.TryTake(out step, 10000));
+                Assert.Equal("requested", step);
+                Assert.True(order.TryTake(out step, 10000));
+                Assert.Equal("OK", step);
+                Assert.True(order.TryTake(out step, 10000));
+                Assert.Equal("answered", step);
+                Assert.Contains("ARESET", ControllerStandIn.Instance.ReceivedCommands);
+            }
+            finally
+            {
+                sender.Disconnect();
+            }
+        }
     }
 }
