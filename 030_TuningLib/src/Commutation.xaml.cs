@@ -140,9 +140,9 @@ namespace TuningLib
             }
             // The time box gets this instruction object as its DataContext; the current
             // instruction built next is not attached to any control here.
-            MessageHandlingInstructions commutationTime = new MessageHandlingInstructions(10, MessageHandlingInstructionsFactorTypes.e_01, 10, MessageHandlingInstructionsFactorTypes.e_0_1, "");
+            MessageHandlingInstructions commutationTime = new MessageHandlingInstructions(10, MessageHandlingInstructionsFactorTypes.DivideByFactor, 10, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "");
             TBOX_CommutationTime.DataContext = commutationTime;
-            MessageHandlingInstructions commutationCurrent = new MessageHandlingInstructions(100, MessageHandlingInstructionsFactorTypes.e_0_1, 100, MessageHandlingInstructionsFactorTypes.e_01, "F03");
+            MessageHandlingInstructions commutationCurrent = new MessageHandlingInstructions(100, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, 100, MessageHandlingInstructionsFactorTypes.DivideByFactor, "F03");
 
             m_IsCanExitTool = true;
 
@@ -725,10 +725,10 @@ namespace TuningLib
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.e_Arrived:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     HandleReceivedMessage(e);
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.e_Error:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     if(ErrorEvent!=null)
                         ErrorEvent(this, new SimpleEvent_EventArgs());
                     break;

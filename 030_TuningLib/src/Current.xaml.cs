@@ -10,6 +10,18 @@ namespace TuningLib
     /// </summary>
     public partial class Current : UserControl, SubToolInterface
     {
+        /// <summary>
+        /// The MoreData values of the host's current tabs (TuningTabsType numbers): enhanced = the
+        /// loop's control view, basic = its motion view, velocity = its filters view.
+        /// </summary>
+        public static class SHOW_VALUES
+        {
+            public const int ENHANCED_CURRENT_VALUES = (int)TuningTabsType.ControlParameters;
+            public const int BASIC_CURRENT_VALUES = (int)TuningTabsType.Motions;
+            public const int VELOCITY_CURRENT_VALUES = (int)TuningTabsType.Filters;
+            public const int TERMINAL = (int)TuningTabsType.Terminal;
+        }
+
         #region Private members
 
         private TuningTabsType m_TabToShow;
@@ -370,22 +382,22 @@ namespace TuningLib
                 //show sub page according to value selection
                 switch (m_TabToShow)
                 {
-                    case TuningTabsType.Current:
+                    case TuningTabsType.ControlParameters:
                         BORDER_Main.Children.Add(m_CurrentControl);
                         break;
 
-                    case TuningTabsType.Current_Motion:
+                    case TuningTabsType.Motions:
                         BORDER_Main.Children.Add(m_Current_Motion);
                         break;
 
-                    case TuningTabsType.Current_Filters:
+                    case TuningTabsType.Filters:
                         BORDER_Main.Children.Add(m_Current_Filters);
                         break;
 
-                    // TroubleShooting has no view here, so the canvas stays empty. The same
+                    // Display has no view here, so the canvas stays empty. The same
                     // happens for any value that matches no case, because the int is cast without
                     // checking it.
-                    case TuningTabsType.TroubleShooting:
+                    case TuningTabsType.Display:
                         break;
 
                     case TuningTabsType.Terminal:

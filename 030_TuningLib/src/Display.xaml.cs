@@ -92,7 +92,7 @@ namespace TuningLib
         {
             InitDataFromFile();
             // The predefined charts are laid out in columns then rows.
-            ChartsOrder = ChartListPropertiesHandler.ChartsOrder.ColumnsRows;
+            ChartsOrder = ChartListPropertiesHandler.ChartsOrder.Matrix;
 
             string usePredefinedDataDisplaySetting="";
 
@@ -333,7 +333,7 @@ namespace TuningLib
                  // Any failure while reading, for example a colour string that ColorConverter
                  // cannot parse, is reported here. Data read before the failure stays in the
                  // container.
-                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(38), MessBoxShowData.Instance.GetDataDescriptionByCode(200) + "\r\n" + e1.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23));
+                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(38), MessBoxShowData.Instance.GetDataDescriptionByCode(200) + "\r\n" + e1.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23), EDialogTheme.ERROR);
              }
 
         }

@@ -339,8 +339,8 @@ namespace TuningLib
                             {
                                 // Hz = 1% * hz (0.01)          Hz sent with x100
                                 MessageHandlingInstructions messageHandlingInstructions = new MessageHandlingInstructions(
-                                    100, MessageHandlingInstructionsFactorTypes.MessageHandlingInstructionsFactorTypes_Multiplier, 
-                                    100, MessageHandlingInstructionsFactorTypes.MessageHandlingInstructionsFactorTypes_Divisor,
+                                    100, MessageHandlingInstructionsFactorTypes.DivideByFactor, 
+                                    100, MessageHandlingInstructionsFactorTypes.DuplicateByFactor,
                                     "F02");
                                 control.DataContext = messageHandlingInstructions;
                             }

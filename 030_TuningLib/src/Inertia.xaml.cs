@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 using GeneralServices;
 using GeneralServicesForTools;
-using AGCommunicationSystem;
+
 using System.Windows.Threading;
 
 namespace TuningLib
@@ -235,19 +235,19 @@ namespace TuningLib
 				BORDER_Main.Children.Clear();
 				switch (m_TabToShow)
 				{
-					case TuningTabsType.Statuses:
+					case TuningTabsType.ControlParameters:
 						BORDER_Main.Children.Add(m_Inertia_Statuses);
 						break;
 
-					case TuningTabsType.Modes:
+					case TuningTabsType.Motions:
 						BORDER_Main.Children.Add(m_Inertia_Modes);
 						break;
 
-					case TuningTabsType.Configuration:
+					case TuningTabsType.Filters:
 						BORDER_Main.Children.Add(m_Inertia_Configuration);
 						break;
 
-					case TuningTabsType.TuningTerminal:
+					case TuningTabsType.Terminal:
 						BORDER_Main.Children.Add(m_TerminalControl);
 						break;
 

@@ -8,7 +8,7 @@ using Communication;
 using GeneralServices;
 using MotionLib;
 using UIDataControlsInteractionWithController;
-using DataRecordingLib;
+using DataRecordingLibrary;
 using SelneNia;
 using System.Windows.Threading;
 using StatusesLibrary;

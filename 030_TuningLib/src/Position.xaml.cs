@@ -14,7 +14,7 @@ namespace TuningLib
     /// <summary>
     /// Interaction logic for Position.xaml
     /// </summary>
-    public partial class Position : UserControl , SubToolInterface, AgitoPageCommunicationInterface, AgitoPageBaseInterface
+    public partial class Position : UserControl , SubToolInterface, CynevexPageCommunicationInterface, CynevexPageBaseInterface
     {
 
         public event SimpleEvent UploadEndedEvent;
@@ -182,7 +182,7 @@ namespace TuningLib
                     break;
             }
         }
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
        }
@@ -317,11 +317,11 @@ namespace TuningLib
                 BORDER_Main.Children.Clear();
                 switch (m_TabToShow)
                 {
-                    case TuningTabsType.ControlSettings:
+                    case TuningTabsType.ControlParameters:
                         BORDER_Main.Children.Add(m_PositionControl);
                         break;
 
-                    case TuningTabsType.MotionCommands:
+                    case TuningTabsType.Motions:
                         BORDER_Main.Children.Add(m_Position_Motion);
                         break;
 

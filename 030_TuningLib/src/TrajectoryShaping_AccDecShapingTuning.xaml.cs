@@ -104,7 +104,7 @@ namespace TuningLib
 
 
             List<SimpleTableColumn> columnsList = new List<SimpleTableColumn>();
-            if (MainMenu.LanguageType == (int)MainMenu.LanguageTypes.ENGLISH)
+            if (MainMenu.LanguageType == 0)
             {
                 SimpleTableColumn column1Header = new SimpleTableColumn();
                 column1Header.ColumnName = "Distance to target [user-units]";
@@ -121,7 +121,7 @@ namespace TuningLib
                 columnsList.Add(column1Header);
             }
 
-            if (MainMenu.LanguageType == (int)MainMenu.LanguageTypes.CHINESE)
+            if (MainMenu.LanguageType == 1)
             {
                 SimpleTableColumn column1Header = new SimpleTableColumn();
                 column1Header.ColumnName = "Distance to target [user-units]";
@@ -516,13 +516,13 @@ namespace TuningLib
             // are created by it.
             InitializeComponent();
 
-            if (MainMenu.LanguageType == (int)MainMenu.LanguageTypes.ENGLISH)
+            if (MainMenu.LanguageType == 0)
             {
                 CBOX_AccelrationDecelerationutShaping.Items.Clear();
                 CBOX_AccelrationDecelerationutShaping.Items.Add("0 - Off");
-                CBOX_AccelrationDecelerationutShaping.Items.Add("0 - On");
+                CBOX_AccelrationDecelerationutShaping.Items.Add("1 - On");
             }
-            else if (MainMenu.LanguageType == (int)MainMenu.LanguageTypes.CHINESE)
+            else if (MainMenu.LanguageType == 1)
             {
                 CBOX_AccelrationDecelerationutShaping.Items.Clear();
                 CBOX_AccelrationDecelerationutShaping.Items.Add("0 - 关闭");

@@ -22,7 +22,7 @@ using Communication;
 using MotionLib;
 using System.Windows.Media.Media3D;
 using Environment = System.Environment;
-using ITS_Environment = GeneralServicesForTools.Environment;
+
 using SimpleEvent = GeneralServicesForTools.SimpleEvent;
 using SimpleEvent_EventArgs = GeneralServicesForTools.SimpleEvent_EventArgs;
 using System.IO;
@@ -104,16 +104,16 @@ namespace TuningLib
             m_MotionGeneralServices.ServiceEndedEvent += new DalvaTroCommunicatorEvent(ServiceEndedEvent);
 
             // Set the textboxes text format
-            MessageHandlingInstructions dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.Divide, 65536, MessageHandlingInstructionsFactorTypes.Multiply, "F07");
+            MessageHandlingInstructions dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.DivideByFactor, 65536, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "F07");
             
             // Each of the four value boxes gets its own MessageHandlingInstructions object with
             // the same settings, so no two boxes share one DataContext.
             TBOX_FirstFrequency.DataContext = dataselector1;
-            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.Divide, 65536, MessageHandlingInstructionsFactorTypes.Multiply, "F07");
+            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.DivideByFactor, 65536, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "F07");
             TBOX_FirstDampingFactor.DataContext = dataselector1;
-            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.Divide, 65536, MessageHandlingInstructionsFactorTypes.Multiply, "F07");
+            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.DivideByFactor, 65536, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "F07");
             TBOX_SecondFrequency.DataContext = dataselector1;
-            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.Divide, 65536, MessageHandlingInstructionsFactorTypes.Multiply, "F07");
+            dataselector1 = new MessageHandlingInstructions(65536, MessageHandlingInstructionsFactorTypes.DivideByFactor, 65536, MessageHandlingInstructionsFactorTypes.DuplicateByFactor, "F07");
             TBOX_SecondDampingFactor.DataContext = dataselector1;
             // Setting these raises the Checked handlers below, so the screen starts in cycle mode:
             // both cycle boxes are enabled and both damping boxes are disabled.
@@ -381,11 +381,11 @@ namespace TuningLib
                 // Only the shaping switch, the two frequencies and the two damping factors are
                 // bound to drive commands; the cycle count boxes are not, so a cycle count reaches
                 // the drive only as the damping factor it produced.
-                Services.Instance.AddToMessagesList("ShapingOn", CBOX_InputShaping, false, ref m_CommandsList, ref m_CommandStringToControl);
-                Services.Instance.AddToMessagesList("ShapingFreq[1]", TBOX_FirstFrequency, false, ref m_CommandsList, ref m_CommandStringToControl);
-                Services.Instance.AddToMessagesList("ShapingDamp[1]", TBOX_FirstDampingFactor, false, ref m_CommandsList, ref m_CommandStringToControl);
-                Services.Instance.AddToMessagesList("ShapingFreq[2]", TBOX_SecondFrequency, false, ref m_CommandsList, ref m_CommandStringToControl);
-                Services.Instance.AddToMessagesList("ShapingDamp[2]", TBOX_SecondDampingFactor, false, ref m_CommandsList, ref m_CommandStringToControl);
+                new Services().AddToMessagesList("ShapingOn", CBOX_InputShaping, false, ref m_CommandsList, ref m_CommandStringToControl);
+                new Services().AddToMessagesList("ShapingFreq[1]", TBOX_FirstFrequency, false, ref m_CommandsList, ref m_CommandStringToControl);
+                new Services().AddToMessagesList("ShapingDamp[1]", TBOX_FirstDampingFactor, false, ref m_CommandsList, ref m_CommandStringToControl);
+                new Services().AddToMessagesList("ShapingFreq[2]", TBOX_SecondFrequency, false, ref m_CommandsList, ref m_CommandStringToControl);
+                new Services().AddToMessagesList("ShapingDamp[2]", TBOX_SecondDampingFactor, false, ref m_CommandsList, ref m_CommandStringToControl);
             }
             catch (Exception )
             {
@@ -575,7 +575,7 @@ namespace TuningLib
                         // leave the damping box as it was.
                         if (vibrationCycle < 1 || vibrationCycle > 15)
                         {
-                            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(49), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(202), SelneNia.EDialogTheme.Recognition);
+                            SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(49), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(202), SelneNia.EDialogTheme.INFO);
                         }
                         else
                         {
@@ -685,7 +685,7 @@ namespace TuningLib
                     }
                     else
                     {
-                        SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(49), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(202), SelneNia.EDialogTheme.Recognition);
+                        SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(49), GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(202), SelneNia.EDialogTheme.INFO);
                     }
                 }
             }

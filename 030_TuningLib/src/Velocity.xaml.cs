@@ -316,19 +316,19 @@ namespace TuningLib
                 switch (m_TabToShow)
                 {
                     
-                    case TuningTabsType.TabType_Cyclic:
+                    case TuningTabsType.ControlParameters:
                         BORDER_Main.Children.Add(m_VelocityControl);
                         break;
-                    case TuningTabsType.TabType_Motion:
+                    case TuningTabsType.Motions:
                         BORDER_Main.Children.Add(m_Velocity_Motion);
                         break;
-                    case TuningTabsType.TabType_TuneFilters:
+                    case TuningTabsType.Filters:
                         BORDER_Main.Children.Add(m_Velocity_Filters);
                         break;
-                    case TuningTabsType.TabType_Scheduling:
+                    case TuningTabsType.Scheduling:
                         BORDER_Main.Children.Add(m_Scheduling);
                         break;
-                    case TuningTabsType.TabType_Terminal:
+                    case TuningTabsType.Terminal:
                         BORDER_Main.Children.Add(m_TerminalControl);
                         break;
 
