@@ -60,7 +60,7 @@ namespace DalvaTro
 				bool p_OperationEndWithOk = ModalDialogHandler.Instance.ShowModalWindow(
 						MessBoxShowData.Instance.GetHeaderDescriptionByCode( 11 ),
 						MessBoxShowData.Instance.GetDataDescriptionByCode( 11 ),
-						SelneNia.EDialogTheme.Warning, "Yes", "No") ;
+						SelneNia.EDialogTheme.ERROR, "Yes", "No") ;
 
 				if( !p_OperationEndWithOk )
 				{
@@ -125,7 +125,7 @@ namespace DalvaTro
 			{
 				ModalDialogHandler.Instance.ShowModalWindow(
 					MessBoxShowData.Instance.GetHeaderDescriptionByCode( 9 ),
-					MessBoxShowData.Instance.GetDataDescriptionByCode( 27 ) ) ;
+					MessBoxShowData.Instance.GetDataDescriptionByCode( 27 ), EDialogTheme.ERROR ) ;
 				return;
 			}
 
@@ -160,7 +160,7 @@ namespace DalvaTro
 				{
 					ModalDialogHandler.Instance.ShowModalWindow(
 						MessBoxShowData.Instance.GetHeaderDescriptionByCode( 9 ),
-						MessBoxShowData.Instance.GetDataDescriptionByCode( 27 ) ) ;
+						MessBoxShowData.Instance.GetDataDescriptionByCode( 27 ), EDialogTheme.ERROR ) ;
 					return;
 				}
 			}
@@ -206,7 +206,7 @@ namespace DalvaTro
 			bool p_OperationEndWithOk = ModalDialogHandler.Instance.ShowModalWindow(
 				MessBoxShowData.Instance.GetHeaderDescriptionByCode( 9 ),
 				MessBoxShowData.Instance.GetDataDescriptionByCode( 28 ),
-				SelneNia.EDialogTheme.Warning, "Yes", "No") ;
+				SelneNia.EDialogTheme.ERROR, "Yes", "No") ;
 
 			if( !p_OperationEndWithOk )
 			{
@@ -296,7 +296,7 @@ namespace DalvaTro
 					{
 						ModalDialogHandler.Instance.ShowModalWindow(
 							MessBoxShowData.Instance.GetHeaderDescriptionByCode( 9 ),
-							MessBoxShowData.Instance.GetDataDescriptionByCode( 29 ) ) ;
+							MessBoxShowData.Instance.GetDataDescriptionByCode( 29 ), EDialogTheme.ERROR ) ;
 						return;
 					}
 				}
@@ -520,14 +520,14 @@ namespace DalvaTro
 				ModalDialogHandler.Instance.ShowModalWindow(
 					MessBoxShowData.Instance.GetHeaderDescriptionByCode( 10 ),
 					MessBoxShowData.Instance.GetDataDescriptionByCode( 30 ),
-					SelneNia.EDialogTheme.Info) ;
+					SelneNia.EDialogTheme.INFO) ;
 			}
 			else
 			{
 				ModalDialogHandler.Instance.ShowModalWindow(
 					MessBoxShowData.Instance.GetHeaderDescriptionByCode( 8 ),
 					MessBoxShowData.Instance.GetDataDescriptionByCode( 31 ) +
-					"\r\n" + IxveDor.DalvaTroCommunicator.Instance.FailMessage) ;
+					"\r\n" + IxveDor.DalvaTroCommunicator.Instance.FailMessage, EDialogTheme.ERROR) ;
 			}
 		}
 

@@ -144,7 +144,7 @@ namespace DalvaTro
             if (!isCanExitPage)
             {
                 bool isOk = SelneNia.ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                        SelneNia.EDialogTheme.DarkTheme, "Yes", "No", false);
+                        SelneNia.EDialogTheme.INFO, "Yes", "No", false);
                 if (!isOk)
                 {
                     return false;
@@ -296,7 +296,7 @@ namespace DalvaTro
             if (IsDataChanged())
             {
                 bool isOk = SelneNia.ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(32),
-                        SelneNia.EDialogTheme.DarkTheme, "OK", "Cancel", false);
+                        SelneNia.EDialogTheme.INFO, "OK", "Cancel", false);
                 if (!isOk)
                 {
                     return;

@@ -170,7 +170,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "InitCategories\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
             
             // The command list has to be built first, because StartUploadingData returns without
@@ -235,7 +235,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "Page_Loaded\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -260,7 +260,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "MessageSelectionChangedEventHandler\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -288,7 +288,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "TBOX_MessageCanCode_KeyUp\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -335,7 +335,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "RADIO_HelpForConnectedController_Checked\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -352,7 +352,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
                  MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "RADIO_HelpForOfflineFirmware_Checked\r\n" + exc.Message + "\r\n"
-                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.Theme3, "", "", false);
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
             }
         }
 

@@ -13,8 +13,6 @@ using UIDataControlsInteractionWithController;
 using SelneNia;
 using DalvaTro.Properties;
 using Communication;
-using DrawLib.Drawing;
-using CommonSyntaxChecker;
 using Brush = System.Drawing.Brush;
 using Color = System.Drawing.Color;
 using Pen = System.Drawing.Pen;

@@ -6,8 +6,6 @@ using GeneralServices;
 using DataRecordingLibrary;
 using GeneralServicesForTools;
 using StatusesLibrary;
-using CharterLib;
-using TerminalLib;
 using MathNet.Numerics.IntegralTransforms;
 using System.Windows.Threading;
 

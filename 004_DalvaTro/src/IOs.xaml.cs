@@ -188,7 +188,7 @@ namespace DalvaTro
                 // The sub-tool reports unsaved data. Leaving proceeds only if the user confirms
                 // with "Yes".
                 bool approved = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                      EDialogTheme.Message, "Yes", "No", false);
+                      EDialogTheme.INFO, "Yes", "No", false);
                 if (!approved)
                     return false;
                 else
@@ -368,7 +368,7 @@ namespace DalvaTro
             if (IsDataChanged())
             {
                 approved = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(32),
-                                                 EDialogTheme.Message, "OK", "Cancel", false);
+                                                 EDialogTheme.INFO, "OK", "Cancel", false);
 
                 if (!approved)
                     return;

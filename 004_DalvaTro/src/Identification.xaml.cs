@@ -213,7 +213,7 @@ namespace DalvaTro
                 // Confirming the quit stops the run, and the page may then be left.
                 bool confirmQuit = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(60),
-                                                                        EDialogTheme.Error, "Yes", "No", false);
+                                                                        EDialogTheme.ERROR, "Yes", "No", false);
                 if (confirmQuit)
                 {
                     m_RunIdentification.StopIdentification();
@@ -622,7 +622,7 @@ namespace DalvaTro
                 // show dialog with the massage
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                             exception.Message,
-                                                            EDialogTheme.Error, "", "", false);
+                                                            EDialogTheme.ERROR, "", "", false);
                 return;
             }
 
@@ -715,7 +715,7 @@ namespace DalvaTro
                 // show dialog with the massage
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                             exception.Message,
-                                                            EDialogTheme.Error, "", "", false);
+                                                            EDialogTheme.ERROR, "", "", false);
                 // The table failed validation before any run state was changed, so only the flag
                 // and the status display are reset.
                 m_IsInIdentification = false;
@@ -735,7 +735,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(61),
-                                                        EDialogTheme.Error, "", "", false);
+                                                        EDialogTheme.ERROR, "", "", false);
                 EndRun();
                 return;
             }
@@ -745,7 +745,7 @@ namespace DalvaTro
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(62),
-                                                        EDialogTheme.Error, "", "", false);
+                                                        EDialogTheme.ERROR, "", "", false);
                 EndRun();
                 return;
             }
@@ -771,7 +771,7 @@ namespace DalvaTro
                     {
                         ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                                     MessBoxShowData.Instance.GetDataDescriptionByCode(63),
-                                                                    EDialogTheme.Error, "", "", false);
+                                                                    EDialogTheme.ERROR, "", "", false);
                         m_IsInIdentification = false;
                         return;
                     }
@@ -795,7 +795,7 @@ namespace DalvaTro
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode(63),
-                                                                EDialogTheme.Error, "", "", false);
+                                                                EDialogTheme.ERROR, "", "", false);
                     m_IsInIdentification = false;
                     return;
                 }
@@ -1035,7 +1035,7 @@ namespace DalvaTro
                 delegate()
                 {
                     // The management load shows the charts ordered OneOutOfFour.
-                    CHART_List.ChartsOrder = Charter.ChartListPropertiesHandler.ChartsOrder.OneOutOfFour;
+                    CHART_List.ChartsOrder = Charter.ChartListPropertiesHandler.ChartsOrder.Matrix;
                     CHART_List.InitiateCharts();
                     CHART_List.SetChartConnected();
                 }
@@ -1155,8 +1155,8 @@ namespace DalvaTro
 
             List<Charter.ChartDataSource> DataSourceList = null;
             List<Charter.ChartData> ChartDataList = null;
-            UploadedDataHeader uploadedDataHeader = null;
-            Charter.ChartListPropertiesHandler.ChartsOrder chartOrder = Charter.ChartListPropertiesHandler.ChartsOrder.OneOutOfFour;
+            Charter.UploadedDataHeader uploadedDataHeader = null;
+            Charter.ChartListPropertiesHandler.ChartsOrder chartOrder = Charter.ChartListPropertiesHandler.ChartsOrder.Matrix;
             Charter.GraphAboutData aboutData = new Charter.GraphAboutData();
             Charter.GraphFileHandler fileHandler = new Charter.GraphFileHandler();
             // The file handler fills the lists by ref. The foreach below assumes ChartDataList was

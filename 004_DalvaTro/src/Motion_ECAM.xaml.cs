@@ -40,25 +40,25 @@ namespace DalvaTro
             TAB_Buttons.ButtonClickedEvent += TAB_Buttons_Clicked;
             m_ECAM = new ECAM();
             m_Terminal = new TerminalControl();
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Definition));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Edit));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Execute_ECAM));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Terminal));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Edit));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Execute_ECAM));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             // GetDataDescriptionByCode is called here only to see if it throws; the result is
             // discarded. If it throws, the catch calls the same lookup again, so that call can
             // throw too and escape the constructor.
             try
             {
-                string str1 = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Definition);
+                string str1 = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition);
             }
             catch{
-                TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Definition));
+                TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition));
             }
             // Clicking the Definition tab raises ButtonClickedEvent, and the handler hooked up
             // above navigates the frame to the ECAM page and saves the "ECAM_SubTool" setting. So
             // opening the page always resets the stored tab to Definition.
-            TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Definition));
+            TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition));
             
             // In offline mode the ECAM page stays enabled without a connection; online it stays
             // disabled until Connect succeeds.
@@ -205,9 +205,9 @@ namespace DalvaTro
                 // the ECAM page's refusal so the exit goes ahead.
                 bool res = ModalDialogHandler.Instance.ShowModalWindow
                 (
-                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)EHeaderToMessageBox.mbCheckChanges),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessageBoxUnsaved.unSaved),
-                    EDialogTheme.YesNoTheme,
+                    MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.mbCheckChanges),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.unSaved),
+                    EDialogTheme.INFO,
                     "Yes",
                     "No",
                     false
@@ -426,21 +426,21 @@ namespace DalvaTro
                     // Terminal is matched with Contains, but the other tabs need an exact match. A
                     // message that matches none of them still gets saved as the remembered tab
                     // below.
-                    if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Terminal)))
+                    if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal)))
                     {
                         this.FRAME_Main.Navigate(m_Terminal);
                     }
-                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Definition))
+                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition))
                     {
                         this.m_ECAM.SetTab(e.Message);
                         this.FRAME_Main.Navigate(m_ECAM);
                     }
-                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Edit))
+                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Edit))
                     {
                         this.m_ECAM.SetTab(e.Message);
                         this.FRAME_Main.Navigate(m_ECAM);
                     }
-                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabButtonText.Execute_ECAM))
+                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Execute_ECAM))
                     {
                         this.m_ECAM.SetTab(e.Message);
                         this.FRAME_Main.Navigate(m_ECAM);

@@ -211,7 +211,7 @@ namespace DalvaTro
                 if (SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(39),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                    SelneNia.EDialogTheme.WhitePurple,
+                    SelneNia.EDialogTheme.INFO,
                     "Yes",
                     "No",
                     false) == false)

@@ -83,16 +83,16 @@ namespace DalvaTro
             // Tab captions come from the text table, and TAB_Buttons_Clicked compares the clicked
             // message against the same lookups. Captions must therefore stay distinct for the
             // branches to tell the tabs apart.
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_1));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_2));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_4));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.TERMINAL_ID));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_1));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_2));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_4));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TERMINAL_ID));
             string firstTab;
             // If the lookup by enum code throws, the caption stored under code 6 is selected
             // instead.
             try
             {
-                firstTab = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_1);
+                firstTab = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_1);
             }
             catch
             {
@@ -264,7 +264,7 @@ namespace DalvaTro
                 bool changeView = ModalDialogHandler.Instance.ShowModalWindow
                     (MessBoxShowData.Instance.GetHeaderDescriptionByCode(24),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                    EDialogTheme.Normal, "Yes", "No", false);
+                    EDialogTheme.INFO, "Yes", "No", false);
 
                 if (!changeView)
                     return false;
@@ -555,18 +555,18 @@ namespace DalvaTro
                 // This branch matches by Contains, while the later ones use equality. A caption
                 // that merely contains the first tab's text is therefore caught here before the
                 // later checks run.
-                if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_1)))
+                if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_1)))
                 {
-                    m_Homing.MoreData = (int)Homing.Homing_Send_Receive_Text.Absolute_Target;
+                    m_Homing.MoreData = 0;
                     IO_Trgt = false;
                     FRAME_Main.Navigate(m_Homing);
                 }
 
-                else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_2))
+                else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_2))
                 {
                     // The relative IO mode is chosen through MoreData before navigating. Its
                     // cancel routine then runs every time this tab is opened.
-                    m_IO_RelTrgt_Control.MoreData = (int)IO_RelTrgt_Control.IO_Homing_Send_Recieve_Text.Relative_IO;
+                    m_IO_RelTrgt_Control.MoreData = 0;
                     FRAME_Main.Navigate(m_IO_RelTrgt_Control);
                     IO_Trgt = true;
                     m_IO_RelTrgt_Control.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate()
@@ -576,11 +576,11 @@ namespace DalvaTro
 
                 }
 
-                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_3))
+                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_3))
                 {
                     // Like the relative branch, this sets the absolute IO mode and runs the
                     // control's cancel routine on each visit, but it leaves IO_Trgt false.
-                    m_IO_AbsTrgt_Control.MoreData = (int)IO_AbsTrgt_Control.IO_Homing_Send_Recieve_Text.Absolute_IO;
+                    m_IO_AbsTrgt_Control.MoreData = 0;
                     FRAME_Main.Navigate(m_IO_AbsTrgt_Control);
                     IO_Trgt = false;
                     m_IO_AbsTrgt_Control.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate()
@@ -590,14 +590,14 @@ namespace DalvaTro
 
                 }
 
-                else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.MOTION_HOMING_4))
+                else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.MOTION_HOMING_4))
                 {
                     m_ErrorMappingTest.MoreData = 1;
                     IO_Trgt = false;
                     FRAME_Main.Navigate(m_ErrorMappingTest);
                 }
 
-               else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.IDs.TERMINAL_ID))
+               else if(e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.TERMINAL_ID))
                {
                    m_Homing.MoreData = 5;
                    IO_Trgt = false;

@@ -282,7 +282,7 @@ namespace DalvaTro
                 Boolean closeAnyway = ModalDialogHandler.Instance.ShowModalWindow(
                         MessBoxShowData.Instance.GetHeaderDescriptionByCode(17),
                         MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                        EDialogTheme.Blue,
+                        EDialogTheme.INFO,
                         "Yes",
                         "No",
                         false );

@@ -12,7 +12,6 @@ using System.Runtime.CompilerServices;
 using Communication;
 using GeneralServicesForTools;
 using System.Windows.Input;
-using CynevexPCSuit_Native_Interop;
 using SelneNia;
 using TerminalControls;
 using MotionLib;
@@ -108,9 +107,9 @@ namespace DalvaTro
          /// </summary>
          public void Connect()
          {         
-             DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.DRECORD_GraphicViewerControl.Connect())));
+             DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.DRECORD_GraphicViewerControl.Connect()));
         
-             m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PTP.Connect())));
+             m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PTP.Connect()));
 
              // Runs before the connection check, so offline data is loaded even when no connection
              // is found.
@@ -138,18 +137,18 @@ namespace DalvaTro
              // disconnected, as SetControlsAcordingToView leaves it.
              if (viewType.Contains(" with Statuses and Data Recording"))
              {
-                 STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_VerySmallControl.Connect())));                 
+                 STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_VerySmallControl.Connect()));                 
              }
              else
              {
-                 STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_SmallControl.Connect())));                 
+                 STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_SmallControl.Connect()));                 
              }             
 
-             m_LoopParams.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_LoopParams.Connect())));
-             m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Velocity_Filters.Connect())));
-             m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Current_Filters.Connect())));
+             m_LoopParams.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_LoopParams.Connect()));
+             m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Velocity_Filters.Connect()));
+             m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Current_Filters.Connect()));
              
-             m_Terminal.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Terminal.Connect())));
+             m_Terminal.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Terminal.Connect()));
 
              // Enabled last, after every sub page has connected.
              EnableConnectedControl(true);
@@ -162,16 +161,16 @@ namespace DalvaTro
          public void Disconnect(bool isCommunicationError = false)
         {
             // VarList disconnect
-            STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_SmallControl.Disconnect(false))));
-            STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_VerySmallControl.Disconnect(false))));
+            STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_SmallControl.Disconnect(false)));
+            STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_VerySmallControl.Disconnect(false)));
 
-            DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.DRECORD_GraphicViewerControl.Disconnect(false))));
+            DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.DRECORD_GraphicViewerControl.Disconnect(false)));
             
-            m_Terminal.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Terminal.Disconnect(false))));
+            m_Terminal.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Terminal.Disconnect(false)));
 
-            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PTP.Disconnect(false))));
-            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Current_Filters.Disconnect(false))));
-            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Velocity_Filters.Disconnect(false))));
+            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PTP.Disconnect(false)));
+            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Current_Filters.Disconnect(false)));
+            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Velocity_Filters.Disconnect(false)));
 
             if (Log4NetWrapper.Instance.OffLine == true)
             {
@@ -189,10 +188,10 @@ namespace DalvaTro
             bool isCanExitPage = true; 
 
             // An unsaved recording blocks leaving at once, with no prompt here.
-            this.DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage = this.DRECORD_GraphicViewerControl.IsCanExitPage())));
+            this.DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage = this.DRECORD_GraphicViewerControl.IsCanExitPage()));
             if (isCanExitPage == false) return false;
 
-            this.m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage = this.m_PTP.IsCanExitPage())));
+            this.m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage = this.m_PTP.IsCanExitPage()));
             if (isCanExitPage == false)
             {
                 // Unsaved move data asks the user; "Yes" lets the exit go on as if nothing was
@@ -205,12 +204,12 @@ namespace DalvaTro
             
             // The status controls are disconnected before the filter checks, even if those checks
             // then block the exit.
-            this.STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_SmallControl.Disconnect(false))));
-            this.STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_VerySmallControl.Disconnect(false))));
+            this.STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_SmallControl.Disconnect(false)));
+            this.STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_VerySmallControl.Disconnect(false)));
 
             // Either filter page returning false blocks the exit, and both are still asked.
-            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage &= this.m_Current_Filters.IsCanExitPage())));
-            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage &= this.m_Velocity_Filters.IsCanExitPage())));
+            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage &= this.m_Current_Filters.IsCanExitPage()));
+            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage &= this.m_Velocity_Filters.IsCanExitPage()));
           
             return isCanExitPage;
         }
@@ -223,20 +222,20 @@ namespace DalvaTro
         {
             bool isCanExitPage = false;
             
-            this.DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage |= this.DRECORD_GraphicViewerControl.IsDataChanged())));
-            this.m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage |= this.m_PTP.IsDataChanged())));
-            this.m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage |= this.m_Current_Filters.IsDataChanged())));
-            this.m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage |= this.m_Velocity_Filters.IsDataChanged())));
+            this.DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage |= this.DRECORD_GraphicViewerControl.IsDataChanged()));
+            this.m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage |= this.m_PTP.IsDataChanged()));
+            this.m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage |= this.m_Current_Filters.IsDataChanged()));
+            this.m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage |= this.m_Velocity_Filters.IsDataChanged()));
             return isCanExitPage;
         }
 
         public void Close()
         {
-            DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.DRECORD_GraphicViewerControl.Close())));
+            DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.DRECORD_GraphicViewerControl.Close()));
 
-            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PTP.Close())));
-            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Current_Filters.Close())));
-            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Velocity_Filters.Close())));
+            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PTP.Close()));
+            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Current_Filters.Close()));
+            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Velocity_Filters.Close()));
         }
 
         public bool IsAllowedConnected()
@@ -261,12 +260,12 @@ namespace DalvaTro
 
         public void AxisChanged(string axis)
         {
-            STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_SmallControl.Axis = axis)));
-            STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.STATUS_VerySmallControl.Axis = axis)));
+            STATUS_SmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_SmallControl.Axis = axis));
+            STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.STATUS_VerySmallControl.Axis = axis));
           
-            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PTP.Axis = axis)));
-            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Velocity_Filters.Axis = axis)));
-            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_Current_Filters.Axis = axis)));
+            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PTP.Axis = axis));
+            m_Velocity_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Velocity_Filters.Axis = axis));
+            m_Current_Filters.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_Current_Filters.Axis = axis));
         }
 
         #region change view methods
@@ -469,8 +468,8 @@ namespace DalvaTro
             else
                 EnableConnectedControl(false);
 
-            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PTP.BTN_OffLine_Click())));            
-            m_LoopParams.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_LoopParams.BTN_OffLine_Click())));                   
+            m_PTP.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PTP.BTN_OffLine_Click()));            
+            m_LoopParams.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_LoopParams.BTN_OffLine_Click()));                   
         }
     }
 }

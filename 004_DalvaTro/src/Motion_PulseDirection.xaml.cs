@@ -237,8 +237,8 @@ namespace DalvaTro
             {
                 // Header code 19 is passed as a raw number, unlike the enum codes used elsewhere.
                 bool? result = ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(19),
-                    GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.ECODES.BeforeExitDataChanged),
-                    EDialogTheme.Green,
+                    GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.DataEnumCodes.BeforeExitDataChanged),
+                    EDialogTheme.INFO,
                     "Yes",
                     "No",
                     false);

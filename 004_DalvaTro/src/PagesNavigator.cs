@@ -56,11 +56,11 @@ namespace DalvaTro
             // tool-changed event here, before any page is built.
             m_Configuration.InternalToolChangedEvent += InternalToolChangedEvent;
             m_IOs.InternalToolChangedEvent += InternalToolChangedEvent;
-            if (MainMenu.LanguageType == CynevexMenu.LanguageTypeEnum.E_English)
+            if (MainMenu.LanguageType == 0)
             {
                 menuDataFile = "PcSuiteData\\MenuItemsData.xml";
             }
-            else if (MainMenu.LanguageType == CynevexMenu.LanguageTypeEnum.E_China)
+            else if (MainMenu.LanguageType == 1)
             {
                 menuDataFile = "PcSuiteData\\MenuItemsDataCN.xml";
             }
@@ -170,7 +170,7 @@ namespace DalvaTro
             {
                 page = m_Configuration;
             }
-            else if (classType.Name == "I/Os")
+            else if (classType.Name == "IOs")
             {
                 page = m_IOs;
             }

@@ -121,7 +121,7 @@ namespace DalvaTro
 				{
 					bool IsYesPressed = ModalDialogHandler.Instance.ShowModalWindow(
                         MessBoxShowData.Instance.GetHeaderDescriptionByCode(51),
-                        MessBoxShowData.Instance.GetDataDescriptionByCode(159));
+                        MessBoxShowData.Instance.GetDataDescriptionByCode(159), EDialogTheme.INFO);
 					// Declining the prompt returns early, so the controls stay connected and
 					// enabled.
 					if (!IsYesPressed)
@@ -174,7 +174,7 @@ namespace DalvaTro
 			}
 			bool IsYesPressed = ModalDialogHandler.Instance.ShowModalWindow(
 				MessBoxShowData.Instance.GetHeaderDescriptionByCode(51),
-				MessBoxShowData.Instance.GetDataDescriptionByCode(159));
+				MessBoxShowData.Instance.GetDataDescriptionByCode(159), EDialogTheme.INFO);
 			if (IsYesPressed)
 			{
 				isCanExitPage = true;

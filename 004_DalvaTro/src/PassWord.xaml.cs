@@ -10,7 +10,6 @@ using GeneralServicesForTools;
 using MotionLib;
 using Communication;
 using UIDataControlsInteractionWithController;
-using CSkin;
 using System.Windows.Threading;
 
 namespace DalvaTro

@@ -55,7 +55,7 @@ namespace DalvaTro
 
             if (s_connection == null) return;
 
-            this.m_PerformTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PerformTests.Connect())));
+            this.m_PerformTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PerformTests.Connect()));
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace DalvaTro
             /// Check: Can exit all pages?
             bool isCanExitPage = true;
 
-            this.m_DefineTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (isCanExitPage &= this.m_DefineTests.IsCanExitPage())));
+            this.m_DefineTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => isCanExitPage &= this.m_DefineTests.IsCanExitPage()));
 
             // The selected tab is saved even when the exit is refused.
             SettingsHandler.Instance.SetSettingsData("PtpPerformance_SelectedTab", TAB_Buttons.SelectedText);
@@ -86,7 +86,7 @@ namespace DalvaTro
 
         public void Close()
         {
-            this.m_PerformTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => (this.m_PerformTests.Close())));
+            this.m_PerformTests.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.m_PerformTests.Close()));
             // Stored here, but not saved to disk, unlike ViewChanged in Motion_PTP.
             SettingsHandler.Instance.SetSettingsData("PtpPerformance_SelectedTab", TAB_Buttons.SelectedText);
         }

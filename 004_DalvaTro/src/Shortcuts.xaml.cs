@@ -84,7 +84,7 @@ namespace DalvaTro
             if (m_IsCanExitPage == false)
             {
                 bool k;
-                k = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.Black, "Yes", "No");
+                k = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO, "Yes", "No");
                 if (k == false)
                 {
                     return false;
@@ -155,7 +155,7 @@ namespace DalvaTro
                 // as well. An empty key skips this check.
                 if (TB_ShortcutChar.Text.Length > 0 && currchr == TB_ShortcutChar.Text[0])
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64));
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -166,7 +166,7 @@ namespace DalvaTro
                 // count as duplicates.
                 if (currShcut.Key == TB_ShortcutChar.Text)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65));
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -210,7 +210,7 @@ namespace DalvaTro
                 {
                     if (TB_ShortcutChar.Text.Length > 0 && currchr == TB_ShortcutChar.Text[0])
                     {
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64));
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
                         return;
                     }
                 }
@@ -219,7 +219,7 @@ namespace DalvaTro
                 {
                     if (currShcut.Key == TB_ShortcutChar.Text)
                     {
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65));
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
                         return;
                     }
                 }
@@ -351,7 +351,7 @@ namespace DalvaTro
         private void BTN_LoadShortcut_Click(object sender, RoutedEventArgs e)
         {            
             // Loading replaces the whole list, so the user must confirm first.
-            bool answer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(66), EDialogTheme.Black, "Yes", "No");
+            bool answer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(66), EDialogTheme.INFO, "Yes", "No");
             if (answer == false)
             {
                 return;

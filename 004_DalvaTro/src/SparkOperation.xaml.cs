@@ -177,7 +177,7 @@ namespace DalvaTro
             {
                 // Unapplied changes in either operation page are confirmed with the user, and
                 // declining keeps the user on the page.
-                bool result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow((string)this.LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(11));
+                bool result = SelneNia.ModalDialogHandler.Instance.ShowModalWindow((string)this.LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO);
                 if (result == false)
                     return false;
                 isCanExit = true;

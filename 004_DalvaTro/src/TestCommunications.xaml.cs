@@ -59,8 +59,8 @@ namespace DalvaTro
             {
                 Services services = new Services();
                 services.HandlerErrorFromController(e, null);
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.ECODES.Question),
-                   MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.ECODES.Error), EDialogTheme.Green, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.Question),
+                   MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.Error), EDialogTheme.INFO, "", "", false);
                 return;
             }
 
@@ -75,12 +75,12 @@ namespace DalvaTro
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.ReceivedMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         MessageReceived(e);
                     }
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.ChangedLanguage:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     {
                     }
                     break;

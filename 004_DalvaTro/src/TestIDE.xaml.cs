@@ -18,7 +18,6 @@ using Communication;
 
 using GeneralServices;
 
-using DalvaTroCommunicator;
 
 using System.Windows.Forms;
 
@@ -181,9 +180,9 @@ namespace DalvaTro
 			{
 				// This is called directly from the worker thread, not through the dispatcher.
 				SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
-					MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)CynevexMessages.TestIdeHeader),
-					MessBoxShowData.Instance.GetDataDescriptionByCode((int)CynevexMessages.TestIde_AllTestsPassed),
-					SelneNia.EDialogTheme.EOk);
+					MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.TestIdeHeader),
+					MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TestIde_AllTestsPassed),
+					SelneNia.EDialogTheme.INFO);
 			}
 
 			progressBar.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)(() =>
@@ -267,7 +266,7 @@ namespace DalvaTro
 							"\r\nFile:\t\t" + ex.FilePath +
 							"\r\nLine:\t\t" + ex.FileLine +
 							"\r\nDescritpion:\t" + errorDescription,
-							EDialogTheme.ECancel);
+							EDialogTheme.INFO);
 
 						// Exception will be handled here - MB of error and file name + line me
 						// PROJECT_COMPILING_ERROR # 1
@@ -279,7 +278,7 @@ namespace DalvaTro
 							"Project:\t\t" + projectName +
 							"\r\nFile:\t\t" + projectName + ".puj" + 
 							"\r\nException:\t" + ex.Message,
-							EDialogTheme.ECancel);
+							EDialogTheme.INFO);
 
 						// Exception will be handled here - MB of error and file name + line me
 						// PROJECT_COMPILING_ERROR # 1
@@ -377,7 +376,7 @@ namespace DalvaTro
 					"Project:\t\t" + projectName + 
 					"\r\nThe compiled output text don't match the cup files - " +
 					"\r\nThe number of lines is diffirent for each",
-					EDialogTheme.ECancel);
+					EDialogTheme.INFO);
 				throw;
 			}
 
@@ -389,7 +388,7 @@ namespace DalvaTro
 					"\r\nFile:\t\t" + projectFilePath +
 					"\r\nMismatch line:\t" + (mismatchingLine + numberOfCompiledHeaderLines) +
 					"\r\nDescritpion:\t" + "The compiled output text don't match the cup files",
-					EDialogTheme.ECancel);
+					EDialogTheme.INFO);
 
 				// LowLevelTestFailed_CompiledLineMisMatch
 				// #7
@@ -402,7 +401,7 @@ namespace DalvaTro
 					"Test IDE",
 					"Project:\t\t" + projectName +
 					"\r\nThe compiled output text don't match the cup files at unknown line",
-					EDialogTheme.ECancel);
+					EDialogTheme.INFO);
 
 				// LowLevelTestFailed_CompiledUnknownMisMatch
 				// #8

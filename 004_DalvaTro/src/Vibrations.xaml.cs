@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-using Cynevex_PC_Suit.Pages;
 
 using GeneralServices;
 using GeneralServicesForTools;
@@ -14,7 +13,7 @@ using Communication;
 using SelneNia;
 using Charter;
 using VibrationLib;
-using DataRecordingLibrary.DataUploading;
+using static DataRecordingLibrary.DataUploading;
 
 using ZedGraph;
 using System.Windows.Threading;
@@ -63,10 +62,10 @@ namespace DalvaTro
 
             /*Tab-Like Buttons --TAB_Buttons*/
             this.TAB_Buttons.ButtonClickedEvent += new SimpleEvent(TAB_Buttons_Clicked);
-            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonTextHandler.ETabLikeButtonTexts.VIBRATIONS_TAB_BUTTONS_FIRST));
-            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonTextHandler.ETabLikeButtonTexts.VIBRATIONS_TAB_BUTTONS_SECOND));
-            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonTextHandler.ETabLikeButtonTexts.VIBRATIONS_TAB_BUTTONS_THIRD));
-            TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonTextHandler.ETabLikeButtonTexts.VIBRATIONS_TAB_BUTTONS_FIRST));
+            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VIBRATIONS_TAB_BUTTONS_FIRST));
+            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VIBRATIONS_TAB_BUTTONS_SECOND));
+            this.TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VIBRATIONS_TAB_BUTTONS_THIRD));
+            TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VIBRATIONS_TAB_BUTTONS_FIRST));
 
             /*AutomaticVibrationSuppression --VIBR_AutomaticVibrationSuppression*/
             this.VIBR_AutomaticVibrationSuppression.UploadingEndedEvent += new DataSourceEvent(UploadingEndedEventHandler);
@@ -188,9 +187,9 @@ namespace DalvaTro
 
             if (!is_can_exit_page)
             {
-                modalDialogAnswer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.MessageBoxHeader.CONSENT_CHECK),
-                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.MessageBoxBodyTexts.UPLOAD_DATA_NOT_SAVED_CONFIRMATION),
-                                    EDialogTheme.Blue, "Yes", "No", false);
+                modalDialogAnswer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.CONSENT_CHECK),
+                                    MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.UPLOAD_DATA_NOT_SAVED_CONFIRMATION),
+                                    EDialogTheme.INFO, "Yes", "No", false);
 
                 // Answering "No" returns without disconnecting, so the page stays usable.
                 if (modalDialogAnswer == false)
@@ -296,7 +295,7 @@ namespace DalvaTro
                     new Action(
                     delegate()
                     {
-                        this.CHART_List.ChartsOrder = ChartListPropertiesHandler.ChartsOrder.NONE;
+                        this.CHART_List.ChartsOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
                         this.CHART_List.InitiateCharts();
                         this.CHART_List.SetChartConnected();
                     }));
@@ -320,7 +319,7 @@ namespace DalvaTro
             List<ChartDataSource> sourceList = null;
             List<ChartData> chartsData = null;
             UploadedDataHeader header = ChartListPropertiesHandler.GetDefailtHeader();
-            ChartListPropertiesHandler.ChartsOrder chartOrder = ChartListPropertiesHandler.ChartsOrder.NONE;
+            ChartListPropertiesHandler.ChartsOrder chartOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
             /********************/
             GraphAboutData graphAboutData = new GraphAboutData();
             GraphFileHandler graphFileHandler = new GraphFileHandler();
@@ -531,9 +530,9 @@ namespace DalvaTro
 
                 if (currChartDataSource == null)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.MessageBoxHeader.CONSENT_CHECK),
-                                                                "Vel[3]" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.MessageBoxBodyTexts.DATA_RECORDING_NO_VEL_VECTOR),
-                                                                EDialogTheme.Blue, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.CONSENT_CHECK),
+                                                                "Vel[3]" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DATA_RECORDING_NO_VEL_VECTOR),
+                                                                EDialogTheme.INFO, "", "", false);
 
                     this.ErrorEventHandler(sender, new SimpleEvent_EventArgs());
                     return;
@@ -662,7 +661,7 @@ namespace DalvaTro
                 this.CHART_List.Dispatcher.Invoke(DispatcherPriority.Normal,
                     (Action)delegate()
                     {
-                        this.CHART_List.ChartsOrder = ChartListPropertiesHandler.ChartsOrder.NONE;
+                        this.CHART_List.ChartsOrder = ChartListPropertiesHandler.ChartsOrder.Horizontal;
                         this.CHART_List.InitiateCharts();
                         this.CHART_List.SetChartConnected();
                     });
@@ -678,9 +677,9 @@ namespace DalvaTro
                 // controls' frequency values are left unchanged.
                 if (maxValueFrequency == 0)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.MessageBoxHeader.CONSENT_CHECK),
-                                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.MessageBoxBodyTexts.DATA_RECORDING_MAX_FREQ_IS_ZERO),
-                                                                EDialogTheme.Blue, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.CONSENT_CHECK),
+                                                                MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DATA_RECORDING_MAX_FREQ_IS_ZERO),
+                                                                EDialogTheme.INFO, "", "", false);
                     this.ErrorEventHandler(sender, new SimpleEvent_EventArgs());
                     return;
                 }
@@ -702,9 +701,9 @@ namespace DalvaTro
             }
             catch (Exception E1)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.MessageBoxHeader.CONSENT_CHECK),
-                                                            MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.MessageBoxBodyTexts.DATA_RECORDING_EXCEPTION) + "\r\n " + E1.Message,
-                                                            EDialogTheme.Blue, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.CONSENT_CHECK),
+                                                            MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.DATA_RECORDING_EXCEPTION) + "\r\n " + E1.Message,
+                                                            EDialogTheme.INFO, "", "", false);
 
                 this.ErrorEventHandler(sender, new SimpleEvent_EventArgs());
             }
@@ -751,7 +750,7 @@ namespace DalvaTro
             // The transform works in place, so from here on dataList holds the spectrum, not the
             // time samples. The frequency vector is built from dataList.Length, which is 8192
             // here.
-            Transform.FourierForward(dataList);
+            Fourier.Forward(dataList);
 
             // calculate the absolute values of the complex numbers
             ChartDataSource abs = new ChartDataSource();

@@ -196,8 +196,8 @@ namespace DalvaTro
             bool res = ModalDialogHandler.Instance.ShowModalWindow(
                 MessBoxShowData.Instance.GetHeaderDescriptionByCode(13),
                 MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                EDialogTheme.CandyTwins,
-                Yes: "Yes", No: "No");
+                EDialogTheme.INFO,
+                "Yes", "No");
             // if result = false, we cancel exit from page 
             if (res == false)
             {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Communication;
-using DalvaTro.ExternalInterface;
 using GeneralServicesForTools;
 using System.Collections.Generic;
 using BraroFen;
@@ -100,7 +99,7 @@ namespace DalvaTro
 			// the save question.
 			if (m_IsCanExitTool == false)
 			{
-				bool result = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content,  MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessageCode.QUESTION_SAVE_CHANGES), EDialogTheme.Theme_1);
+				bool result = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content,  MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.QUESTION_SAVE_CHANGES), EDialogTheme.INFO);
 				
 				if (result == false)
 				{
@@ -266,7 +265,7 @@ namespace DalvaTro
 			// save starts at once.
 			if (IsDataChanged() == true)
 			{
-				bool result = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode((int)EMessageCode.FOR_CONFIRM_CLICK_OK), EDialogTheme.Theme_1, "OK", "Cancel", false);
+				bool result = ModalDialogHandler.Instance.ShowModalWindow((string)LABLE_PageName.Content, MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.FOR_CONFIRM_CLICK_OK), EDialogTheme.INFO, "OK", "Cancel", false);
 				
 				if (result == false)
 				{
