@@ -89,11 +89,20 @@ namespace CymeRix
         /// <summary>Selects the given line (0-based) and brings it into view.</summary>
         public void MarkLine(int lineIndex)
         {
-            if (lineIndex < 0 || lineIndex >= TBOX_Editor.LineCount)
+            // Found in the text itself: the box's line layout is not ready right after LoadFile.
+            string text = TBOX_Editor.Text;
+            int start = 0;
+            for (int i = 0; i < lineIndex && start >= 0; i++)
+            {
+                int next = text.IndexOf('\n', start);
+                start = next < 0 ? -1 : next + 1;
+            }
+            if (lineIndex < 0 || start < 0)
                 return;
-            int start = TBOX_Editor.GetCharacterIndexFromLineIndex(lineIndex);
+            int end = text.IndexOfAny(new[] { '\r', '\n' }, start);
             TBOX_Editor.Focus();
-            TBOX_Editor.Select(start, TBOX_Editor.GetLineLength(lineIndex));
+            TBOX_Editor.Select(start, (end < 0 ? text.Length : end) - start);
+            TBOX_Editor.UpdateLayout();
             TBOX_Editor.ScrollToLine(lineIndex);
         }
 
