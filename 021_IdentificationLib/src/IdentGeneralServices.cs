@@ -90,11 +90,9 @@ namespace IdentificationLib
 			// reported as a normal end.
 			if (e.MessageFromController.Contains(@"ERR"))
 			{
-				Services _usersCommandSendCommandServices = new Services();
-
 				// The shared handler runs before listeners are told, and it is given no extra
 				// context.
-				_usersCommandSendCommandServices.HandlerErrorFromController(e, null);
+				HandleControllerError(e);
 
 				if (mErrorEvent != null)
 				{
@@ -108,6 +106,14 @@ namespace IdentificationLib
 					mServiceEndedEvent(this, e);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Kept apart so the caller still runs where WPF cannot load (the test host under Mono).
+		/// </summary>
+		private static void HandleControllerError(DalvaTroCommunicatorEventArgs e)
+		{
+			new Services().HandlerErrorFromController(e, null);
 		}
 
 		private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)

@@ -92,8 +92,7 @@ namespace IdentificationLib
             // command is sent.
             if (e.MessageFromController.Contains("ERR"))
             {
-                UIDataControlsInteractionWithController.Services services = new UIDataControlsInteractionWithController.Services();
-                services.HandlerErrorFromController(e, null);
+                HandleControllerError(e);
 
                 if (this.ErrorEvent != null)
                 {
@@ -162,6 +161,14 @@ namespace IdentificationLib
             m_CommandsIndex++;
 
             SendNextCommand();
+        }
+
+        /// <summary>
+        /// Kept apart so the caller still runs where WPF cannot load (the test host under Mono).
+        /// </summary>
+        private static void HandleControllerError(DalvaTroCommunicatorEventArgs e)
+        {
+            new Services().HandlerErrorFromController(e, null);
         }
 
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)

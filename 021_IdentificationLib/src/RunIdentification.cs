@@ -355,7 +355,7 @@ namespace IdentificationLib
             }
             catch (Exception exp)
             {
-                MessageBox.Show("Error Exception on Log " + exp.Message);
+                ShowLogException("Error Exception on Log " + exp.Message);
             }
             //debug
 
@@ -417,6 +417,14 @@ namespace IdentificationLib
             }
         }
 
+        /// <summary>
+        /// Kept apart so the callers still run where WPF cannot load (the test host under Mono).
+        /// </summary>
+        private static void ShowLogException(string text)
+        {
+            MessageBox.Show(text);
+        }
+
         public void StopIdentification()
         {
             m_IsStopped = true;
@@ -475,7 +483,7 @@ namespace IdentificationLib
             }
             catch (Exception exp)
             {
-                MessageBox.Show("ConFlt Exception on Log " + exp.Message);
+                ShowLogException("ConFlt Exception on Log " + exp.Message);
             }
             //debug
 

@@ -134,7 +134,7 @@ namespace IdentificationLib
                 }
                 catch (Exception exception3)
                 {
-                    MessageBox.Show("ConFlt Exception on Log " + exception3.Message);
+                    ShowLogException("ConFlt Exception on Log " + exception3.Message);
                 }
                 // The dialog is shown before ErrorEvent fires, so listeners see the error only
                 // after the user has closed the modal window.
@@ -154,6 +154,14 @@ namespace IdentificationLib
                 this.m_StartOneFrequencyHandlingEvent(this, new SimpleEvent_EventArgs(currentExcitationTableItem.Frequency.ToString("F02") + "|" + ((int) (currentExcitationTableItem.Amplitude + 0.5)).ToString()));
             }
             this.m_SendPreIdentification.Send(commandsList);
+        }
+
+        /// <summary>
+        /// Kept apart so the callers still run where WPF cannot load (the test host under Mono).
+        /// </summary>
+        private static void ShowLogException(string text)
+        {
+            MessageBox.Show(text);
         }
 
         private void ErrorEventHandler(object sender, SimpleEvent_EventArgs e)
@@ -189,7 +197,7 @@ namespace IdentificationLib
             }
             catch (Exception exception)
             {
-                MessageBox.Show("ConFlt Exception on Log " + exception.Message);
+                ShowLogException("ConFlt Exception on Log " + exception.Message);
             }
             if (this.m_ShowConFltMessageEvent != null)
             {

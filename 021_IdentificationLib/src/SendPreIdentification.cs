@@ -73,8 +73,7 @@ namespace IdentificationLib
             // error.
             if (e.MessageFromController.Contains("ERR"))
             {
-                Services servicesHandler = new Services();
-                servicesHandler.HandlerErrorFromController(e, null);
+                HandleControllerError(e);
 
                 if (ErrorEvent != null)
                 {
@@ -86,6 +85,14 @@ namespace IdentificationLib
             // Only a non-error reply advances to the next command.
             m_PreIdentificationCommandsIndex++;
             SendNextCommand();           
+        }
+
+        /// <summary>
+        /// Kept apart so the caller still runs where WPF cannot load (the test host under Mono).
+        /// </summary>
+        private static void HandleControllerError(DalvaTroCommunicatorEventArgs e)
+        {
+            new Services().HandlerErrorFromController(e, null);
         }
 
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)

@@ -78,7 +78,7 @@ namespace IdentificationLib
                 DateTime now = DateTime.Now;
                 // The name carries a timestamp to the second, so two writes within the same second
                 // use the same path.
-                path = identificationFilesDirectory + @"\IdentificationData_" + now.ToString("MM_dd_yyyy_HH_mm_ss") + ".afr";
+                path = Path.Combine(identificationFilesDirectory, "IdentificationData_" + now.ToString("MM_dd_yyyy_HH_mm_ss") + ".afr");
                 return path;
             }
             return filePathForReUse;
@@ -97,12 +97,12 @@ namespace IdentificationLib
             catch
             {
                 settingsData = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                settingsData = settingsData + @"\DalvaTro";
+                settingsData = Path.Combine(settingsData, "DalvaTro");
                 if (!Directory.Exists(settingsData))
                 {
                     Directory.CreateDirectory(settingsData);
                 }
-                settingsData = settingsData + @"\IdentificationOutput";
+                settingsData = Path.Combine(settingsData, "IdentificationOutput");
                 if (!Directory.Exists(settingsData))
                 {
                     Directory.CreateDirectory(settingsData);
