@@ -768,6 +768,8 @@ namespace CymeRix
             String fileName = GetFileToDownload();
             if (fileName == null)
             {
+                // Nothing is sent: the statuses paused above are restarted.
+                ErrorEventHandler(this, new SimpleEvent_EventArgs());
                 return;
             }
 

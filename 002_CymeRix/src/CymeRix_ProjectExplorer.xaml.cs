@@ -375,14 +375,19 @@ namespace CymeRix
 
             if (OpenFileEvent != null)
             {
-                // The opened path is built from the project file's folder plus the item name, not
-                // from the item's FileDirectory. The root node also carries a ProjectExplorerItem,
-                // so double-clicking it sends the project folder plus the project name.
+                // The opened path is the item's FileDirectory plus its name; as in compiling, an
+                // item whose directory no longer exists is looked up in the project file's folder.
+                // The root node also carries a ProjectExplorerItem (its FileDirectory is the project
+                // file), so double-clicking it sends the project folder plus the project name.
                 int projectPathPos = GetProjectData.ProjectPath.LastIndexOf('\\');
                 string projectPath = ".";
                 if (projectPathPos >= 0)
                 {
                     projectPath = GetProjectData.ProjectPath.Substring(0, projectPathPos);
+                }
+                if (Directory.Exists(item.FileDirectory))
+                {
+                    projectPath = item.FileDirectory;
                 }
                 OpenFileEvent(this, new SimpleEvent_EventArgs(projectPath + "\\" + item.FileName));
             }
