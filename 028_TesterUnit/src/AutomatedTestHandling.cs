@@ -19,6 +19,8 @@ namespace TesterUnit
     /// <summary>
     /// Result carried at the end of a test; the two lists correspond by index.
     /// </summary>
+    public delegate void EndOfTestEvent(object sender, EndOfTestEventArgs e);
+
     public class EndOfTestEventArgs : EventArgs
     {
         public bool IsPassed { get; set; }

@@ -63,7 +63,7 @@ namespace TesterUnit
                 CommHandler conn = ConnHandlerList.Instance.GetConnection(i);
                 if (conn != null)
                     {
-                    if (conn.CommType == CommHandler.CommTypes.RS232)
+                    if (conn.CommType == CommHandler.CommTypes.RS_232)
                         CBOX_SelectRs232Connection.Items.Add(conn.ConnectionData.ToString());
                     else if (conn.CommType == CommHandler.CommTypes.CAN)
                         CBOX_SelectCanConnection.Items.Add(conn.ConnectionData.ToString());
@@ -440,7 +440,7 @@ namespace TesterUnit
             
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(184), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             return false;
         }
         // ------------------------------------------------------------------ 
@@ -451,7 +451,7 @@ namespace TesterUnit
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(185), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             
             return false;
         }
@@ -463,7 +463,7 @@ namespace TesterUnit
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(186), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             return false;
         }
         // ------------------------------------------------------------------ 
@@ -474,7 +474,7 @@ namespace TesterUnit
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(187), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             
             return false;
         }
@@ -487,7 +487,7 @@ namespace TesterUnit
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(188), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             
             return false;
         }
@@ -499,7 +499,7 @@ namespace TesterUnit
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(46), 
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(189), 
-                                                        EDialogTheme.WarningTheme,"","",false);
+                                                        EDialogTheme.ERROR,"","",false);
             
             return false;
         }
@@ -565,7 +565,7 @@ namespace TesterUnit
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5),
                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode(190) + " - " + e.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23),
-                                                                EDialogTheme.WarningTheme,"","",false);
+                                                                EDialogTheme.ERROR,"","",false);
                 }
         }
         // ------------------------------------------------------------------ 

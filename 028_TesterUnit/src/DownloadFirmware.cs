@@ -24,7 +24,7 @@ namespace TesterUnit
     public class DownloadFirmware
     {
         /// <summary>
-        /// Prefix that Send adds to the password and file lines. It is set only for TCP links, and
+        /// Prefix that Send adds to the password and file lines. It is set only for CAN links, and
         /// only after the download command has been sent, so that first command always goes out
         /// without it.
         /// </summary>
@@ -152,7 +152,7 @@ namespace TesterUnit
             m_DownloadFwStage = DownloadFwStage.DownloadCommand;
             m_FileCurrentLineIndex = 0;
             Send("AdownloadFW\r");
-            if (m_CommHandler.CommType == CommHandler.CommTypes.TCP)
+            if (m_CommHandler.CommType == CommHandler.CommTypes.CAN)
             {
                 m_FrimwareModeIndicator = "@#Firmware:";
             }
@@ -439,10 +439,10 @@ namespace TesterUnit
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MessageFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MsgReceivEventHandlerFunc(e.MessageFromController);
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.MessageReceivedTimeout:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     HandleError("MessageReceivedTimeout", "Timeout");
                     break;
             }

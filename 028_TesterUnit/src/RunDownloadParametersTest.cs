@@ -149,12 +149,13 @@ namespace TesterUnit
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.NewMessage:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MsgReceivEvent(e.MessageFromController);
                     // The download counts as ended when the message just answered contains the
                     // last file line; a shorter line that the last line contains would not match,
                     // but an earlier line that contains the last one would match too soon.
-                    if (e.MessageSend.Contains(m_FileDataList[m_FileDataList.Count - 1]))
+                    // An ERR reply has already ended the test through ErrorEvent.
+                    if (!e.MessageFromController.ToUpper().Contains("ERR") && e.MessageSend.Contains(m_FileDataList[m_FileDataList.Count - 1]))
                     {
                         if (this.DownloadEndedEvent != null)
                         {
@@ -163,7 +164,7 @@ namespace TesterUnit
                     }
                     break;
 
-                case DalvaTroCommunicatorEventArgs.EventType.Error:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     HandleErrorEvent(e.MessageFromController);
                     break;               
             }

@@ -401,10 +401,10 @@ namespace TesterUnit
         {
             switch (e.TheEventType)
             {
-                case DalvaTroCommunicatorEventArgs.EventType.MessageFromController:
+                case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     HandleMsgReceivEventHandler(e.MessageFromController);
                     break;
-                case DalvaTroCommunicatorEventArgs.EventType.MessageReceivedTimeout:
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     if (ErrorEvent != null)
                     {
                         ErrorEvent(this, new SimpleEvent_EventArgs());

@@ -179,7 +179,7 @@ namespace TesterUnit
             {
                 // A checked user test is counted both here and in GetActualNumberOfTests.
                 if (testsList.IsItemChecked(i) && !m_TestsDataList[i].IsGroup 
-                    && m_TestsDataList[i].TestTypeDesc == TestDefinitions.eTestType.UserTest)
+                    && m_TestsDataList[i].TestTypeDesc == TestData.TestType.User)
                 {
                     NumberOfUserTests++;
                 }

@@ -200,12 +200,12 @@ namespace TesterUnit
         }
 
         /// <summary>
-        /// Swaps everything after the first dot for "ver", e.g. "fw.hex" reads "fw.ver"; a dot in a
-        /// folder name truncates there instead. Any read error yields an empty version.
+        /// Swaps the extension for "ver", e.g. "fw.hex" reads "fw.ver". Any read error yields an
+        /// empty version.
         /// </summary>
         string GetBurnFileVersion(string burnFilePath)
         {
-            int ind = burnFilePath.IndexOf(".");
+            int ind = burnFilePath.LastIndexOf(".");
             if (ind < 0)
             {
                 return "";
