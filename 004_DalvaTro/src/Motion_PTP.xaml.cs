@@ -196,7 +196,7 @@ namespace DalvaTro
             {
                 // Unsaved move data asks the user; "Yes" lets the exit go on as if nothing was
                 // unsaved.
-                bool isOK = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(18), MessBoxShowData.Instance.GetDataDescriptionByCode(11/*""You have unsaved data, are you sure you want to exit?""*/), EDialogTheme.Window_Orange, "Yes", "No");
+                bool isOK = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(18), MessBoxShowData.Instance.GetDataDescriptionByCode(11/*""You have unsaved data, are you sure you want to exit?""*/), EDialogTheme.ERROR, "Yes", "No");
                 if (isOK == false) return false;
 
                 isCanExitPage = true;

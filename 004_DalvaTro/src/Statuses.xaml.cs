@@ -7,14 +7,10 @@ namespace DalvaTro {
     /// <summary>
     /// Statuses
     /// </summary>
-    public class Statuses : System.Windows.Controls.Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface, System.Windows.Markup.IComponentConnector {
+    public partial class Statuses : System.Windows.Controls.Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface {
         private StatusesLibrary.BasicStatuses m_BasicStatuses;
 
         private StatusesLibrary.StatusesLargeTerminal m_StatusesLargeTerminal;
-
-        internal System.Windows.Controls.Frame graphicViewerFrame;
-
-        private bool _contentLoaded;
 
         /// <summary>
         /// Statuses Constructor
@@ -228,38 +224,6 @@ namespace DalvaTro {
                                                             this.IsEnabled = false;											
 											            }));
             
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DalvaTro;component/statuses.xaml", System.UriKind.Relative);
-
-            #line 1 "..\..\Statuses.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-
-            #line default
-            #line hidden
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.graphicViewerFrame = ((System.Windows.Controls.Frame)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

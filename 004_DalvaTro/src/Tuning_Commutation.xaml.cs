@@ -62,19 +62,19 @@ namespace DalvaTro
             // Tab captions come from TabLikeButtonText. TAB_Buttons_Clicked matches the clicked
             // message against these same lookups, so the caption and the comparison must come from
             // one source.
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.Commutation_button_switch));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.The_terminal));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Commutation_button_switch));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.The_terminal));
 
             // Both branches resolve the same commutation caption, so the page always opens on the
             // commutation tab.
             string selectedButton;
             try
             {
-                selectedButton = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.Commutation_button_switch);
+                selectedButton = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Commutation_button_switch);
             }
             catch
             {
-                selectedButton = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.Commutation_button_switch);
+                selectedButton = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Commutation_button_switch);
             }
             // Selecting a tab here fires TAB_Buttons_Clicked. That loads the first view and also
             // writes "Commutation_SubTool" to settings while the page is being built.
@@ -180,9 +180,9 @@ namespace DalvaTro
 
             if (isCanExitPage == false)
             {
-                bool doExit = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)Data.Change)
-                                                                            , MessBoxShowData.Instance.GetDataDescriptionByCode((int)Data.Quit_without_saving)
-                                                                            , EDialogTheme.Colored
+                bool doExit = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.Change)
+                                                                            , MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.Quit_without_saving)
+                                                                            , EDialogTheme.INFO
                                                                             , "Yes"
                                                                             , "No"
                                                                             , false
@@ -405,7 +405,7 @@ namespace DalvaTro
                                                                                     // while the terminal tab needs an exact match. A
                                                                                     // message containing the commutation caption wins
                                                                                     // even if it is also the terminal caption.
-                                                                                    if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.Commutation_button_switch)) == true)
+                                                                                    if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Commutation_button_switch)) == true)
                                                                                     {
                                                                                         // MoreData is 0 for the commutation view and 5 while
                                                                                         // the terminal is shown. Both values are passed
@@ -413,7 +413,7 @@ namespace DalvaTro
                                                                                         m_Commutation.MoreData = 0;
                                                                                         FRAME_Main.Navigate(m_Commutation);
                                                                                     }
-                                                                                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonCodes.The_terminal))
+                                                                                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.The_terminal))
                                                                                     {
                                                                                         m_Commutation.MoreData = 5;
                                                                                         FRAME_Main.Navigate(m_Terminal);

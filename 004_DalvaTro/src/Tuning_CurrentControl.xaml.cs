@@ -158,7 +158,7 @@ namespace DalvaTro
             if (!isCanExitPage)
             {
                 bool yesNo = (SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(25),
-                     GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(11), SelneNia.EDialogTheme.Question, "Yes", "No", false));
+                     GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(11), SelneNia.EDialogTheme.INFO, "Yes", "No", false));
                 if (!yesNo)
                     return false;
                 else

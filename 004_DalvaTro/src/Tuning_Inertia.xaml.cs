@@ -13,7 +13,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_Inertia.xaml
     /// </summary>
-    public partial class Tuning_Inertia : System.Windows.Controls.Page, AgitoPageCommunicationInterface, TuningPageInterface
+    public partial class Tuning_Inertia : System.Windows.Controls.Page, CynevexPageCommunicationInterface, TuningPageInterface
     {
         #region members
         // Events
@@ -189,7 +189,7 @@ namespace DalvaTro
                 bool canChange = SelneNia.ModalDialogHandler.Instance.ShowModalWindow
                     (MessBoxShowData.Instance.GetHeaderDescriptionByCode(26),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(11),
-                    SelneNia.EDialogTheme.ColorfulNatural, "Yes", "No", false);
+                    SelneNia.EDialogTheme.INFO, "Yes", "No", false);
                 if (!canChange)
                 {
                     return false;

@@ -19,7 +19,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_PositionControl.xaml
     /// </summary>
-    public partial class Tuning_PositionControl : Page, AgitoPageCommunicationInterface, TuningPageInterface
+    public partial class Tuning_PositionControl : Page, CynevexPageCommunicationInterface, TuningPageInterface
     {
         /// <summary>
         /// Tuning sub-page shown in FRAME_Main for every tab except the terminal tab; MoreData
@@ -205,7 +205,7 @@ namespace DalvaTro
             if (!isCanExitPage)
             {
                 bool result = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(27),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.Standard, "Yes", "No", false);
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO, "Yes", "No", false);
 
                 if (!result)
                     return false;

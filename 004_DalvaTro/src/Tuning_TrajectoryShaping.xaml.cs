@@ -7,7 +7,7 @@ namespace DalvaTro {
     /// <summary>
     /// Tuning_TrajectoryShaping
     /// </summary>
-    public class Tuning_TrajectoryShaping : System.Windows.Controls.Page, GeneralServices.CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface, GeneralServicesForTools.TuningPageInterface, System.Windows.Markup.IComponentConnector {
+    public partial class Tuning_TrajectoryShaping : System.Windows.Controls.Page, GeneralServices.CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface, GeneralServicesForTools.TuningPageInterface {
         
 		//
 		//-------------------------------
@@ -17,32 +17,6 @@ namespace DalvaTro {
         private TerminalControls.TerminalControl m_Terminal;
 
         private TuningLib.TrajectoryShaping m_TrajectoryShaping;
-
-        //
-        internal StatusesLibrary.VerySmallStatusControl STATUS_VerySmallControl;
-
-        //
-        internal SelneNia.CynevexTabLikeButtonsBar TAB_Buttons;
-
-        //
-        internal System.Windows.Controls.Frame FRAME_Main;
-
-        //
-        internal System.Windows.Controls.Button BTN_CancelChanges;
-
-        //
-        internal System.Windows.Controls.Button BTN_ApplyChanges;
-
-        //
-        internal System.Windows.Controls.Button BTN_Next;
-
-        //
-        internal System.Windows.Controls.Button BTN_Prev;
-
-        //
-        internal DataRecordingLibrary.GraphicViewerControl DRECORD_GraphicViewerControl;
-
-        private bool _contentLoaded;
 
         /// <summary>
         /// Tuning_TrajectoryShaping Constructor
@@ -69,17 +43,17 @@ namespace DalvaTro {
             //
             this.DRECORD_GraphicViewerControl.GraphParent = "Trajectory_Shaping_Tunning";
             //
-            this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TrajectoryShapingTab));
-            this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TerminalTab));
+            this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TrajectoryShapingTab));
+            this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TerminalTab));
 
             string buttonStr;
             try
             {
-                buttonStr = GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TrajectoryShapingTab);
+                buttonStr = GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TrajectoryShapingTab);
             }
             catch
             {
-                buttonStr = GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TrajectoryShapingTab);
+                buttonStr = GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TrajectoryShapingTab);
             }
 
             this.TAB_Buttons.ClickButton(buttonStr);
@@ -177,9 +151,9 @@ namespace DalvaTro {
             //-----
             if (!isCanExitPage)
             {
-                bool canDoAction = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServicesForTools.MessBoxShowHeader.SomeChangesWhereDone),
-																				          (object)GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData_ss.DoYouAcceptToLosData),
-																						  SelneNia.EDialogTheme.WHITE, 
+                bool canDoAction = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.HeaderEnumCodes.SomeChangesWhereDone),
+																				          (object)GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.DataEnumCodes.DoYouAcceptToLosData),
+																						  SelneNia.EDialogTheme.INFO, 
 																						  "Yes",
 																						  "No",
 																						  false);
@@ -390,8 +364,8 @@ namespace DalvaTro {
             this.m_TrajectoryShaping.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                                                         new Action(() =>
                                                         {
-                                                            if (e.Message.Contains(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TrajectoryShapingTab))) { this.m_TrajectoryShaping.MoreData = 0; this.FRAME_Main.Navigate(this.m_TrajectoryShaping); }
-                                                            else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText_Indexes.TerminalTab)) { this.m_TrajectoryShaping.MoreData = 5; this.FRAME_Main.Navigate(this.m_Terminal); }
+                                                            if (e.Message.Contains(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TrajectoryShapingTab))) { this.m_TrajectoryShaping.MoreData = 0; this.FRAME_Main.Navigate(this.m_TrajectoryShaping); }
+                                                            else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TerminalTab)) { this.m_TrajectoryShaping.MoreData = 5; this.FRAME_Main.Navigate(this.m_Terminal); }
                                                         }));
 
             // Save the last sub item user selected
@@ -455,92 +429,5 @@ namespace DalvaTro {
                                                         }));
         }
         #endregion
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DalvaTro;component/tuning_trajectoryshaping.xaml", System.UriKind.Relative);
-
-            #line 1 "..\..\Tuning_TrajectoryShaping.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-
-            #line default
-            #line hidden
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            
-            #line 113 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.STATUS_VerySmallControl = ((StatusesLibrary.VerySmallStatusControl)(target));
-            
-            #line default
-            #line hidden
-            return;
-            case 2:
-            
-            #line 120 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.TAB_Buttons = ((SelneNia.CynevexTabLikeButtonsBar)(target));
-            
-            #line default
-            #line hidden
-            return;
-            case 3:
-            this.FRAME_Main = ((System.Windows.Controls.Frame)(target));
-            return;
-            case 4:
-            this.BTN_CancelChanges = ((System.Windows.Controls.Button)(target));
-            
-            #line 123 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.BTN_CancelChanges.Click += new System.Windows.RoutedEventHandler(this.BTN_CancelChanges_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 5:
-            this.BTN_ApplyChanges = ((System.Windows.Controls.Button)(target));
-            
-            #line 126 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.BTN_ApplyChanges.Click += new System.Windows.RoutedEventHandler(this.BTN_ApplyChanges_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 6:
-            this.BTN_Next = ((System.Windows.Controls.Button)(target));
-            
-            #line 130 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.BTN_Next.Click += new System.Windows.RoutedEventHandler(this.BTN_Next_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 7:
-            this.BTN_Prev = ((System.Windows.Controls.Button)(target));
-            
-            #line 134 "..\..\Tuning_TrajectoryShaping.xaml"
-            this.BTN_Prev.Click += new System.Windows.RoutedEventHandler(this.BTN_Prev_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 8:
-            this.DRECORD_GraphicViewerControl = ((DataRecordingLibrary.GraphicViewerControl)(target));
-            return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }

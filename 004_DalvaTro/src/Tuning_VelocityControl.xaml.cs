@@ -201,7 +201,7 @@ namespace DalvaTro
                 // page stays; if the user confirms, leaving goes ahead and those changes are
                 // dropped.
                 bool ret = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(29),
-                    MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.BtnsAndTextBelowTitle, txtBoxEnabled: false);
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO, showCheckBox: false);
 
                 if (!ret)
                 {
