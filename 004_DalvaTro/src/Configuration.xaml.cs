@@ -12,7 +12,7 @@ using GeneralServices;
 
 namespace DalvaTro
 {
-    public partial class Configuration : Page, CynevexPageCommunicationInterface, MultiSubToolsInterface
+    public partial class Configuration : Page, CynevexPageCommunicationInterface, MultiSubToolsInterface, GeneralServices.CynevexPageBaseInterface
     {
         public event SimpleEvent InternalToolChangedEvent;
 

@@ -20,7 +20,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Documentation.xaml
     /// </summary>
-    public partial class Documentation : Page, CynevexPageCommunicationInterface
+    public partial class Documentation : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         
         private List<string> m_CommandsList;

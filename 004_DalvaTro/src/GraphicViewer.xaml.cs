@@ -14,7 +14,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for GraphicViewer.xaml
     /// </summary>
-    public partial class GraphicViewer : Page, CynevexPageCommunicationInterface
+    public partial class GraphicViewer : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         private bool m_IsConnected;
 

@@ -19,7 +19,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Identification.xaml
     /// </summary>
-	public partial class Identification : Page, CynevexPageCommunicationInterface
+	public partial class Identification : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         #region Variables
         IdentificationLib.Ident_Identification m_Ident_Identification;

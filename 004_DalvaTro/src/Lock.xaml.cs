@@ -19,7 +19,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Lock.xaml
     /// </summary>
-    public partial class Lock : Page, CynevexPageCommunicationInterface
+    public partial class Lock : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         TerminalControl m_Terminal;
         LockControl m_Lock;

@@ -17,7 +17,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Motion_ECAM.xaml
     /// </summary>
-    public partial class Motion_ECAM : CynevexPageCommunicationInterface
+    public partial class Motion_ECAM : CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// The terminal control

@@ -18,7 +18,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Motion_Gearing.xaml
     /// </summary>
-    public partial class Motion_Gearing : Page, CynevexPageCommunicationInterface
+    public partial class Motion_Gearing : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// The terminal and gearing pages are created once and moved between frames as the view

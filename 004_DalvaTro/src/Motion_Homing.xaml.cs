@@ -20,7 +20,7 @@ using TerminalControls;
 
 namespace DalvaTro
 {
-    public partial class Motion_Homing : Page, CynevexPageCommunicationInterface
+    public partial class Motion_Homing : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// The sub-tool pages are created once in the constructor and reused for the page's whole

@@ -18,7 +18,7 @@ namespace DalvaTro
     /// <summary>
     /// Generic class for any Motion Jogging page.
     /// </summary>
-    public partial class Motion_Jogging : Page, CynevexPageCommunicationInterface
+    public partial class Motion_Jogging : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         private TerminalControl m_Terminal;
         private Jogging m_Jogging;

@@ -24,7 +24,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Motion_PTP.xaml
     /// </summary>
-    public partial class Motion_PTP : Page, CynevexPageCommunicationInterface
+    public partial class Motion_PTP : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         #region members
         TerminalControl m_Terminal;

@@ -13,7 +13,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Motion_PulseDirection.xaml
     /// </summary>
-    public partial class Motion_PulseDirection : Page, GeneralServices.CynevexPageCommunicationInterface
+    public partial class Motion_PulseDirection : Page, GeneralServices.CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// Terminal tab page, created once in the constructor and reused: the tab bar navigates

@@ -9,7 +9,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for MotionsPanel.xaml
     /// </summary>
-    public partial class MotionsPanel : Page, CynevexPageCommunicationInterface
+    public partial class MotionsPanel : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         public MotionsPanel()
         {

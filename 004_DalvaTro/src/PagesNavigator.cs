@@ -194,6 +194,11 @@ namespace DalvaTro
 
         #region Public Methods
 
+        public MainMenuDescription MainMenuData
+        {
+            get { return m_MainMenu; }
+        }
+
         public SubMenuItemDescription CurrentPageIconData
         {
             get { return m_CurrentPageIconData; }

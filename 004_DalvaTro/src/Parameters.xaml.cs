@@ -21,7 +21,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Parameters.xaml
     /// </summary>
-	public partial class Parameters : Page, CynevexPageCommunicationInterface
+	public partial class Parameters : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
 	{
 
         #region Internal Events

@@ -290,14 +290,13 @@ namespace DalvaTro
         private void BTN_OK_Click(object sender, RoutedEventArgs e)
         {
             this.LB_Message.Visibility = Visibility.Hidden;
-            // In unlock mode, empty text is always rejected. A non-empty mismatch is rejected only
-            // once a password has been accepted, because && binds tighter than ||. With Password
-            // still "", any non-empty entry passes.
+            // In unlock mode, an empty entry or a mismatch is flagged here only once a password has
+            // been accepted; before that the controller's answer (err115) alone decides.
             if (this.TBOX_NewPassWord.Visibility == Visibility.Hidden)
             {
                 //输入密码
-                if ((TBOX_OldPassWord.Text == "") ||
-                   (Password != TBOX_OldPassWord.Text)
+                if (((TBOX_OldPassWord.Text == "") ||
+                   (Password != TBOX_OldPassWord.Text))
                   && (Password != ""))
                 {
                     this.LB_Message.Visibility = Visibility.Visible;
@@ -338,6 +337,7 @@ namespace DalvaTro
             // A short delay gives the device reply, which can set err115, time to arrive before
             // the result is chosen.
             ErrTimer.Interval = TimeSpan.FromSeconds(0.1);
+            ErrTimer.Tick -= ErrTimer_Tick;
             ErrTimer.Tick += new EventHandler(ErrTimer_Tick);
             ErrTimer.Start();
 

@@ -13,7 +13,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for ptpPerformance.xaml
     /// </summary>
-    public partial class PtpPerformance : Page, CynevexPageCommunicationInterface
+    public partial class PtpPerformance : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {               
         /// <summary>
         /// Page with two tabs for defining and performing point-to-point performance tests; only

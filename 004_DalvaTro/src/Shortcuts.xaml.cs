@@ -20,7 +20,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Shortcuts.xaml
     /// </summary>
-    public partial class Shortcuts : Page, CynevexPageCommunicationInterface
+    public partial class Shortcuts : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// True while there are no unsaved edits. Every edit clears it, and only Save and Cancel

@@ -17,7 +17,7 @@ namespace DalvaTro
 
     using TerminalControls;
 
-    public partial class Terminal : Page, CynevexPageCommunicationInterface
+    public partial class Terminal : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// The m_ view Name List.

@@ -14,7 +14,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_Commutation.xaml
     /// </summary>
-    public partial class Tuning_Commutation : Page, CynevexPageCommunicationInterface
+    public partial class Tuning_Commutation : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         #region private members
         /// <summary>

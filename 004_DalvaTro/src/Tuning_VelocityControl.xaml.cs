@@ -14,7 +14,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_VelocityControl.xaml
     /// </summary>
-    public partial class Tuning_VelocityControl : Page, CynevexPageCommunicationInterface, TuningPageInterface
+    public partial class Tuning_VelocityControl : Page, CynevexPageCommunicationInterface, TuningPageInterface, GeneralServices.CynevexPageBaseInterface
     {
         private TerminalControl m_Terminal;
         private Velocity m_Velocity;

@@ -27,7 +27,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Vibrations.xaml
     /// </summary>
-    public partial class Vibrations : Page, CynevexPageCommunicationInterface
+    public partial class Vibrations : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
         /// <summary>
         /// Index into the colour lists and suffix for line titles. Reset to 0 for each new result

@@ -17,7 +17,7 @@ namespace DalvaTro
     /// <summary>
     /// Логика взаимодействия для Event.xaml
     /// </summary>
-    public partial class Event : Page, CynevexPageCommunicationInterface
+    public partial class Event : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
     {
 
         private TerminalControl m_Terminal;

@@ -16,7 +16,7 @@ namespace DalvaTro
 	/// <summary>
 	/// Interaction logic for spark_factors.xaml
 	/// </summary>
-	public partial class Spark_Factors : Page, GeneralServicesForTools.SparkInterface, CynevexPageCommunicationInterface
+	public partial class Spark_Factors : Page, GeneralServicesForTools.SparkInterface, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
 	{
 		private SimpleTable m_SimpleTable_Table3;
 		private bool m_IsFirstUpload_Table3;
