@@ -54,7 +54,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ControllerErrorReply_ShowsTheControllerErrorText()
+        public void ControllerErrorReply_ShowsTheControllerErrorText_UnknownCodeAsItCame()
         {
             CommunicationTestHelper.Connect();
             var sender = new TerminalCommandSender();
@@ -63,6 +63,8 @@ namespace Tests
             try
             {
                 Assert.Equal("ERR 26: The motor is in fault; clear the fault first", SendAndShow(sender, "MotorOn=1"));
+                ControllerStandIn.Instance.Handlers["MOTORON"] = request => { ControllerStandIn.Instance.ReplyError(99); return true; };
+                Assert.Equal("ERR 99", SendAndShow(sender, "MotorOn=1"));
             }
             finally
             {
