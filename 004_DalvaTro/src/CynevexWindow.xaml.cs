@@ -157,7 +157,10 @@ namespace DalvaTro
                 m_PreviousPageIndex = m_PagesNavigator.GetCurrentPageIndex();
             }
             FRAME_Page.Navigate(page);
-            m_CreatedPages.Add(page);
+            if (m_CreatedPages.Add(page) && page is Tester)
+            {
+                ((Tester)page).CommunicationErrorEvent += CommunicationErrorEventHandler;
+            }
             m_CurrentPage = page;
             m_PagesNavigator.CurrentPageIconData = item;
             SIDEBAR_Recent.SetItemAtTop(CopyItem(item, 0));

@@ -153,7 +153,7 @@ namespace DalvaTro
 				{
 				
 					char axis = e.MessageSend[0];
-					bool doTurnOff = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(44)+ " " + axis + " " + MessBoxShowData.Instance.GetDataDescriptionByCode(45), EDialogTheme.Iphonei, "Yes", "No");
+					bool doTurnOff = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(44)+ " " + axis + " " + MessBoxShowData.Instance.GetDataDescriptionByCode(45), EDialogTheme.INFO, "Yes", "No");
 					if (!doTurnOff)
 					{
 						// Choosing No ends the run before any firmware is sent.
@@ -319,13 +319,13 @@ namespace DalvaTro
 			m_ProgressBarUpdating = 0;
 			if (TBOX_FileToDownload.Text == "")
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(46), EDialogTheme.Headsi, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(46), EDialogTheme.INFO, "", "");
 				return;
 			}
 
 			if (TBOX_Password.Text == "")
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(47), EDialogTheme.Headsi, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(47), EDialogTheme.INFO, "", "");
 				return;
 			}
 
@@ -333,7 +333,7 @@ namespace DalvaTro
 			// entry.
 			if (CBOX_SelectConnection.Text == "Disconnected...")
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(48), EDialogTheme.Headsi, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(48), EDialogTheme.INFO, "", "");
 				return;
 			}
 
@@ -341,7 +341,7 @@ namespace DalvaTro
 			// way.
 			if (!File.Exists(TBOX_FileToDownload.Text))
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(49), EDialogTheme.Iphonei, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(49), EDialogTheme.INFO, "", "");
 				return;
 			}
 			
@@ -364,7 +364,7 @@ namespace DalvaTro
 
 			if (!isConnected)
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(50) + "\r\n"+ DalvaTroCommunicator.Instance.FailMessage, EDialogTheme.Iphonei, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(50) + "\r\n"+ DalvaTroCommunicator.Instance.FailMessage, EDialogTheme.INFO, "", "");
 				BTN_CancelDownload.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
 				{
 					BTN_CancelDownload.IsEnabled = false;
@@ -409,7 +409,7 @@ namespace DalvaTro
 			}
 			catch (FileNotFoundException)
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(51), EDialogTheme.Iphonei, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(51), EDialogTheme.INFO, "", "");
 				TBOX_Status.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => TBOX_Status.Text = "Error: " + DalvaTro_Strings.Default.VersionFileNotFound));
 				m_StopProcessCalled = false;
 				StopProcess(this, new SimpleEvent_EventArgs("VersionError"));
@@ -432,7 +432,7 @@ namespace DalvaTro
 			{
 				return;
 			}
-			bool startDownloadPressed = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(52), EDialogTheme.Iphonei, "Yes", "No");
+			bool startDownloadPressed = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(52), EDialogTheme.INFO, "Yes", "No");
 			if (!startDownloadPressed)
 			{
 				PrepareForNextRun();
@@ -559,13 +559,13 @@ namespace DalvaTro
 				string actionType = "";
 				switch (downloadStage)
 				{
-					case DownloadFirmware.DownloadFwStage.Download:
+					case DownloadFirmware.DownloadFwStage.DownloadCommand:
 						actionType = "Download command";
 						break;
 					case DownloadFirmware.DownloadFwStage.Password:
 						actionType = "Password request";
 						break;
-					case DownloadFirmware.DownloadFwStage.WriteFirmware:
+					case DownloadFirmware.DownloadFwStage.FileLine:
 						actionType = "Sending firmware line";
 						break;
 					case DownloadFirmware.DownloadFwStage.VersionRequest:
@@ -617,19 +617,19 @@ namespace DalvaTro
 					}
 				}
 
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), errorDescription, EDialogTheme.Iphonei, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), errorDescription, EDialogTheme.INFO, "", "");
 				StopProcess(sender, e);
 			}
 			catch (Exception)
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), MessBoxShowData.Instance.GetDataDescriptionByCode(53), EDialogTheme.Iphonei, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), MessBoxShowData.Instance.GetDataDescriptionByCode(53), EDialogTheme.INFO, "", "");
 			}
 
 		}
 
 		private void HandleBootStateEnding()
 		{
-			ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), MessBoxShowData.Instance.GetDataDescriptionByCode(54)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(55)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(56), EDialogTheme.Iphonei, "", "");
+			ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(8), MessBoxShowData.Instance.GetDataDescriptionByCode(54)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(55)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(56), EDialogTheme.INFO, "", "");
 			m_IsErrorOcured = false;
 			
 			// The error flag is cleared before the version request so that its reply is judged on
@@ -699,11 +699,11 @@ namespace DalvaTro
 			if (!m_IsErrorOcured && !m_IsCancled)
 			{
 				// Seconds are shown with two decimals. For example, 83.456 s is shown as "83.46".
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(57)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(58) + m_DownloadLength.TotalSeconds.ToString("F02"), EDialogTheme.Headsi, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(57)+"\r\n"+ MessBoxShowData.Instance.GetDataDescriptionByCode(58) + m_DownloadLength.TotalSeconds.ToString("F02"), EDialogTheme.INFO, "", "");
 			}
 			else if (m_IsCancled)
 			{
-				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(59), EDialogTheme.Headsi, "", "");
+				ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(15), MessBoxShowData.Instance.GetDataDescriptionByCode(59), EDialogTheme.INFO, "", "");
 			}
 		}
 

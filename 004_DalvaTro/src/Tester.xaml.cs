@@ -128,15 +128,15 @@ namespace DalvaTro
                 // empty one, is written as a failure.
                 if(automaticTestRunning.GetPassedFailed() == "Passed")
                 {
-                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.TEST_RESULT_SUCCESS;
+                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.Passed;
                 }
                 else if(automaticTestRunning.GetPassedFailed() == "Failed")
                 {
-                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE;
+                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.Failed;
                 }
                 else
                 {
-                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE;
+                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.Failed;
                 }
                 m_TestsDocxReportHandler.AddTestsTotalResult(authorTestsResult);
                 m_TestsDocxReportHandler.AddDuration(DateTime.Now - m_TestStartTime);
@@ -232,17 +232,17 @@ namespace DalvaTro
                 }
                 catch(System.IO.DirectoryNotFoundException)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_NOT_FOUND), EDialogTheme.Ok, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_NOT_FOUND), EDialogTheme.INFO, "", "", false);
                     return;
                 }
                 catch(System.IO.FileNotFoundException)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_NOT_FOUND), EDialogTheme.Ok, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_NOT_FOUND), EDialogTheme.INFO, "", "", false);
                     return;
                 }
                 catch(AutomaticTestDataHandling.AutomaticTestDataHandling_InvalidBurnFilePackage_Exception)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_INVALID_POINT), EDialogTheme.Ok, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.BURN_FILE_INVALID_POINT), EDialogTheme.INFO, "", "", false);
                     return;
                 }
                 try
@@ -251,7 +251,7 @@ namespace DalvaTro
                 }
                 catch (Exception ex)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TEST_RUN_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.Ok, "", "", false);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TEST_RUN_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.INFO, "", "", false);
                     return;
                 }
 
@@ -296,7 +296,7 @@ namespace DalvaTro
             catch (Exception ex)
             {
                 Log4NetWrapper.Instance.LogError("Tester", "StartBtnEvent", DalvaTro.Properties.DalvaTro_Strings.Default.ErrorOnStart + " - " + ex);
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.INITIALIZE_TESTS_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.Ok, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.INITIALIZE_TESTS_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -364,14 +364,14 @@ namespace DalvaTro
                 // A start failure is recorded as a failed test through the normal end path.
                 // Setting the index to the last item makes the following step reach the end of the
                 // run.
-                TestEndedEvent(this, new SingleTestHandler_EventArgs(testData, TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE, ""));
+                TestEndedEvent(this, new SingleTestHandler_EventArgs(testData, TestsDocxReportHandler.TestResultTypes.Failed, ""));
 
                 m_CurrentIndex = m_TotalNumOfTests - 1;
                 
                 ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE),
                     MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TEST_RUN_FAILED_ON) + " - " + testData.TestName + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE),
-                    EDialogTheme.Ok,
+                    EDialogTheme.INFO,
                     "", "", false);
             }
         }
@@ -396,7 +396,7 @@ namespace DalvaTro
 
             bool currentTestResult = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                                                                 MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.CONFIRM_STOP_TEST),
-                                                                EDialogTheme.Ok, "Yes", "No", false);
+                                                                EDialogTheme.INFO, "Yes", "No", false);
             if(false == currentTestResult)
             {
                 return;
@@ -438,7 +438,7 @@ namespace DalvaTro
             }
             catch (System.IO.DirectoryNotFoundException)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PATH_NOT_FOUND), EDialogTheme.Ok, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PATH_NOT_FOUND), EDialogTheme.INFO, "", "", false);
                 return;
             }
             
@@ -516,12 +516,12 @@ namespace DalvaTro
                 int countFailed = automaticTestStatus.GetNumberOfFailed();
                 if(countFailed > 0)
                 {
-                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE;
+                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.Failed;
                     automaticTestRunning.SetFailed();
                 }
                 else
                 {
-                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.TEST_RESULT_SUCCESS;
+                    authorTestsResult = TestsDocxReportHandler.TestResultTypes.Passed;
                     automaticTestRunning.SetPassed();
                 }
 
@@ -541,7 +541,7 @@ namespace DalvaTro
             }
             catch (Exception ex)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.END_AUTOMATIC_TEST_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.Ok, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.END_AUTOMATIC_TEST_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.INFO, "", "", false);
             }
         }
 
@@ -551,19 +551,19 @@ namespace DalvaTro
         /// </summary>
         private void SetTestsTotalStatus(TestsDocxReportHandler.TestResultTypes testResult)
         {
-            if(testResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_SUCCESS || testResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_NA)
+            if(testResult == TestsDocxReportHandler.TestResultTypes.Passed || testResult == TestsDocxReportHandler.TestResultTypes.Confirmed)
             {
                 testListView.SetTestPassed(m_CurrentIndex);
                 m_PassedTestsCounter++;
                 return;
             }
-            if(testResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE)
+            if(testResult == TestsDocxReportHandler.TestResultTypes.Failed)
             {
                 testListView.SetTestFailed(m_CurrentIndex);
                 m_FaileTestsCounter++;
                 return;
             }
-            if (testResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_SKIP)
+            if (testResult == TestsDocxReportHandler.TestResultTypes.Skipped)
             {
                 m_SkippedTestsCounter++;             
             }   
@@ -585,7 +585,7 @@ namespace DalvaTro
 
                 // Only confirmation steps report NA, and only they need HandleConfirm before they
                 // are counted.
-                if(e.TestResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_NA)
+                if(e.TestResult == TestsDocxReportHandler.TestResultTypes.Confirmed)
                 {
                     try
                     {
@@ -606,13 +606,13 @@ namespace DalvaTro
 
                 // A critical failure moves the index to the last item, so the next RunCurrentTest
                 // call finishes the run without running the tests in between.
-                if (e.TestData.IsCritical && (e.TestResult == TestsDocxReportHandler.TestResultTypes.TEST_RESULT_FAILURE))
+                if (e.TestData.IsCritical && (e.TestResult == TestsDocxReportHandler.TestResultTypes.Failed))
                 {
                     m_CurrentIndex = m_TotalNumOfTests - 1;
 
                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR),
                         MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.CRITICAL_TEST) + e.TestData.TestName + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TEST_FAILED_AND_STOP_TESTS) + "\r\n" + e.Description,
-                        EDialogTheme.Ok,
+                        EDialogTheme.INFO,
                         "", "", false);
                    
                    RunCurrentTest();

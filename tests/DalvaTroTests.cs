@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using GeneralServices;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The program's start: PagesNavigator builds its pages from the menu data files, and each
+    /// item's PageClass is resolved with Type.GetType in the DalvaTro assembly.
+    /// </summary>
+    public class DalvaTroTests
+    {
+        [Theory]
+        [InlineData("MenuItemsData.xml")]
+        [InlineData("MenuItemsDataCN.xml")]
+        public void EveryMenuItemResolvesToAPageOfTheProgram(string menuFile)
+        {
+            MainMenuDescription menu = new MainMenuDescription();
+            menu.InitFromXlmNode(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", menuFile));
+            Assert.NotEmpty(menu.ListOfItems);
+
+            var baseTypes = ReadBaseTypes(typeof(DalvaTro.ShortcutsListHandler).Assembly.Location);
+            var subItems = menu.ListOfItems.SelectMany(item => item.SubMenu.ListOfItems).ToList();
+            // Names are the navigator's dictionary keys, and item 0 is its fallback page.
+            Assert.Equal(subItems.Count, subItems.Select(item => item.Name).Distinct().Count());
+            Assert.NotEqual("NA", subItems[0].PageClass);
+            foreach (SubMenuItemDescription item in subItems.Where(item => item.PageClass != "NA"))
+            {
+                Assert.True(baseTypes.ContainsKey(item.PageClass), item.Name + ": " + item.PageClass + " is not in DalvaTro");
+                Assert.Equal("System.Windows.Controls.Page", baseTypes[item.PageClass]);
+            }
+        }
+
+        /// <summary>
+        /// WPF does not load under Mono, so the program's types are read from its metadata:
+        /// full type name -> full name of its base type.
+        /// </summary>
+        private static System.Collections.Generic.Dictionary<string, string> ReadBaseTypes(string assemblyPath)
+        {
+            var baseTypes = new System.Collections.Generic.Dictionary<string, string>();
+            using (var pe = new PEReader(File.OpenRead(assemblyPath)))
+            {
+                MetadataReader reader = pe.GetMetadataReader();
+                foreach (TypeDefinitionHandle handle in reader.TypeDefinitions)
+                {
+                    TypeDefinition type = reader.GetTypeDefinition(handle);
+                    if (type.BaseType.Kind != HandleKind.TypeReference)
+                    {
+                        continue;
+                    }
+                    TypeReference baseType = reader.GetTypeReference((TypeReferenceHandle)type.BaseType);
+                    baseTypes[reader.GetString(type.Namespace) + "." + reader.GetString(type.Name)] =
+                        reader.GetString(baseType.Namespace) + "." + reader.GetString(baseType.Name);
+                }
+            }
+            return baseTypes;
+        }
+    }
+}
