@@ -22,12 +22,12 @@ namespace CanCommunicator
             {
                 samples.Clear();
                 int length = controller.GetValue(request.Axis, "RECLENGTH", -1);
-                for (int row = 0; row < length; row++)
+                // The values are taken once: a long recording (8000 rows) must be answered
+                // before the suite's reply timeout.
+                List<int> row = RecordedParameters(controller, request.Axis).ConvertAll(description => StoredValue(controller, description));
+                for (int i = 0; i < length; i++)
                 {
-                    foreach (int description in RecordedParameters(controller, request.Axis))
-                    {
-                        samples.Add(StoredValue(controller, description));
-                    }
+                    samples.AddRange(row);
                 }
                 recordedLength = length;
                 controller.SetValue(request.Axis, "RECSTAT", -1, RECORDING_COMPLETED);
