@@ -171,6 +171,7 @@ namespace TesterUnit
             StreamReader sr = new StreamReader(filePath);
             double value = 0;
             double.TryParse(sr.ReadLine(), out value);
+            sr.Close();
             value = value / 1000;
             m_FirmwareVersion = value.ToString("F03");
         }

@@ -75,9 +75,12 @@ namespace TesterUnit
                 str = "Failed";
             }
 
-            // The search format must match the format the placeholder was written with (regular,
+            // The search format must match the format the placeholder was written with (bold,
             // 12 pt) for the replacement to find it.
-            m_RtfReportDocument.ReplaceText("Passed or Failed", RegularTextFormat, str, textFormat);
+            RtfTextFormat placeholderFormat = RegularTextFormat;
+            placeholderFormat.bold = true;
+            textFormat.bold = true;
+            m_RtfReportDocument.ReplaceText("Passed or Failed", placeholderFormat, str, textFormat);
         }
 
         public void AddDuration(TimeSpan testsDuration)

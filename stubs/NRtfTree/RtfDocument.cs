@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 
 namespace NRtfTree.Util
 {
@@ -46,15 +45,12 @@ namespace NRtfTree.Util
         }
 
         /// <summary>
-        /// Adds text in the given format. A text that is a lone RTF control word (e.g. @"\tab") is
-        /// written as that control word.
+        /// Adds text in the given format. Backslashes pass as they are (RTF control words such as
+        /// @"\tab"; callers double a literal backslash themselves).
         /// </summary>
         public void AddText(string text, RtfTextFormat format)
         {
-            if (text != null && Regex.IsMatch(text, @"^\\[a-z]+$"))
-                m_Runs.Add(new Run { ControlWord = text, Format = format });
-            else
-                m_Runs.Add(new Run { Text = text ?? "", Format = Copy(format) });
+            m_Runs.Add(new Run { Text = text ?? "", Format = Copy(format) });
         }
 
         public void AddNewLine()
@@ -124,7 +120,7 @@ namespace NRtfTree.Util
             StringBuilder escaped = new StringBuilder();
             foreach (char c in text)
             {
-                if (c == '\\' || c == '{' || c == '}') escaped.Append('\\').Append(c);
+                if (c == '{' || c == '}') escaped.Append('\\').Append(c);
                 else if (c == '\t') escaped.Append("\\tab ");
                 else if (c == '\n') escaped.Append("\\par ");
                 else if (c == '\r') { }
