@@ -35,6 +35,22 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ShortcutsPageSavesAndLoadsTheShortcutList()
+        {
+            // The Shortcuts page's Save / Load: the list written to a file comes back in order.
+            string file = Path.Combine(Path.GetTempPath(), "DalvaTroShortcuts.xml");
+            var list = new System.Collections.ObjectModel.ObservableCollection<ShortcutItem>
+            {
+                new ShortcutItem { Name = "Speed", Commands = "ASP=100", Key = "1" },
+                new ShortcutItem { Name = "Begin", Commands = "ABG", Key = "B" },
+            };
+            DalvaTro.ShortcutsListHandler.Instance.WriteShortcutsToFile(file, list);
+            var read = DalvaTro.ShortcutsListHandler.Instance.ReadShortcutsFromFile(file);
+            Assert.Equal(new[] { "Speed|ASP=100|1", "Begin|ABG|B" }, read.Select(i => i.Name + "|" + i.Commands + "|" + i.Key));
+            Assert.Empty(DalvaTro.ShortcutsListHandler.Instance.ReadShortcutsFromFile(file + ".missing"));
+        }
+
         /// <summary>
         /// WPF does not load under Mono, so the program's types are read from its metadata:
         /// full type name -> full name of its base type.
