@@ -29,7 +29,7 @@ public class IdentificationFileTests
         List<ExcitationTableData> table = new List<ExcitationTableData>
         {
             new ExcitationTableData { Frequency = 10.5, Amplitude = 100, SettingTime = 200 },
-            new ExcitationTableData { Frequency = 20, Amplitude = 150, SettingTime = 100 },
+            new ExcitationTableData { Frequency = 20, Amplitude = 150.5, SettingTime = 100 },
         };
 
         new ReadWriteAisFile().Write(path, setup, protections, table, automation);
@@ -41,7 +41,7 @@ public class IdentificationFileTests
         Assert.Equal(5, readSetup.MinimalExcitationAmplitude);
         Assert.Equal(1234, readProtections.MaximalPositionError);
         Assert.Equal(new[] { 10.5, 20 }, readTable.Select(r => r.Frequency));
-        Assert.Equal(new[] { 100.0, 150 }, readTable.Select(r => r.Amplitude));
+        Assert.Equal(new[] { 100.0, 150.5 }, readTable.Select(r => r.Amplitude));   // a calculated amplitude keeps its fraction
         Assert.True(readAutomation.AutomaticFrequencyGrid);
         Assert.Equal(3, readAutomation.AdditionalCycle);
         Assert.Equal(12.5, readAutomation.MaximalPhaseChange);

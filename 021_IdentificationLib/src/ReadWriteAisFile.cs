@@ -34,20 +34,20 @@ namespace IdentificationLib
                             if (innerData.Name == "Frequency")
                             {
                                 excitationTableData = new ExcitationTableData();
-                                // Frequency is parsed with Services.GetDoubleNumber, and Amplitude
-                                // and SettingTime with GetIntNumber. The label passed with each
-                                // value is the text those helpers associate with that field.
+                                // All three are parsed with Services.GetDoubleNumber, as they are
+                                // written (a calculated amplitude has a fraction). The label passed
+                                // with each value is the text those helpers associate with that field.
                                 excitationTableData.Frequency = Services.GetDoubleNumber(innerData.InnerText, "Frequency", true);
                             }
                             else if (innerData.Name == "Amplitude")
                             {
-                                excitationTableData.Amplitude = Services.GetIntNumber(innerData.InnerText, "Excitation amplitude", true);
+                                excitationTableData.Amplitude = Services.GetDoubleNumber(innerData.InnerText, "Excitation amplitude", true);
                             }
                             // This check is a separate if, not an else-if. It runs on every child,
                             // and only an element named SettingTime completes the row.
                             if (innerData.Name == "SettingTime")
                             {
-                                excitationTableData.SettingTime = Services.GetIntNumber(innerData.InnerText, "Setting time", true);
+                                excitationTableData.SettingTime = Services.GetDoubleNumber(innerData.InnerText, "Setting time", true);
                                 excitationTableDataList.Add(excitationTableData);
   
                             }
