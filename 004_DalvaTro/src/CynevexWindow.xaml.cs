@@ -48,8 +48,9 @@ namespace DalvaTro
             Log4NetWrapper.Instance.OffLine = true;
             Log4NetWrapper.Instance.OnLine = false;
 
-            // The language picks the menu file (0 = English, 1 = Chinese).
-            MainMenu.LanguageType = 0;
+            // The language picks the menu file (0 = English, 1 = Chinese); it follows the
+            // language of the installed caption table.
+            MainMenu.LanguageType = TabLikeButtonText.Instance.TabLikeButtonTextIsEnglish ? 0 : 1;
             m_PagesNavigator = new PagesNavigator();
             try
             {
