@@ -438,9 +438,9 @@ namespace IdentificationLib
 
                 foreach (ChartDataSource cds in LoadedGraphsData.Instance[GraphParent].DataSourceList)
                 {
-                    // Matching is by substring, so a title qualifies whenever the number's text
-                    // appears anywhere in it.
-                    if (cds.Title.Contains(i.ToString()) == true)
+                    // Titles end with "_" and the run number (Gain_1 .. Gain_13), so run 1 does not
+                    // take the lines of runs 10 to 13.
+                    if (cds.Title.EndsWith("_" + i.ToString()) == true)
                     {//Load sources by identification no.
                         if (cds.Title.Contains("Frequency") == true)
                         {
@@ -522,7 +522,7 @@ namespace IdentificationLib
                 sourceToDelete = new List<ChartDataSource>();
                 foreach (ChartDataSource cds in cd.ChartLines)
                 {
-                    if (cds.Title.Contains(identificationNumber.ToString()) == true)
+                    if (cds.Title.EndsWith("_" + identificationNumber.ToString()) == true)
                     {
                         sourceToDelete.Add(cds);
                         break;
@@ -552,7 +552,7 @@ namespace IdentificationLib
 
             foreach (ChartDataSource cds in LoadedGraphsData.Instance[GraphParent].DataSourceList)
             {
-                if (cds.Title.Contains(identificationNumber.ToString()) == true)
+                if (cds.Title.EndsWith("_" + identificationNumber.ToString()) == true)
                 {
                     if (cds.Title.Contains("Frequency") == true)
                     {

@@ -345,7 +345,7 @@ namespace VibrationLib
                 return;
 
             string startDirectory = System.IO.Path.GetDirectoryName(fileDialog.FileName);
-            SettingsHandler.Instance.SetSettingsData("IdentificationGraphFile_SaveAs_StartDirectory", startDirectory);
+            SettingsHandler.Instance.SetSettingsData("VibrationsGraphFile_SaveAs_StartDirectory", startDirectory);
 
             string fileName = fileDialog.FileName;
 
