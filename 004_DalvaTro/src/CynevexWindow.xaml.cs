@@ -38,7 +38,6 @@ namespace DalvaTro
             SIDEBAR_Favorites.m_PinItemToFavorit += PinItemToFavorit;
             SIDEBAR_Recent.m_PinItemToFavorit += PinItemToFavorit;
 
-            ConnHandlerList.Instance.InitList();
             ConnHandlerList.Instance.ConnectionsListChangesEvent += (s, e) => Dispatcher.Invoke(new Action(FillConnectionsCombo));
             FillConnectionsCombo();
             DalvaTroCommunicator.Instance.DisconnectedEvent += CommunicationErrorEventHandler;
