@@ -186,4 +186,26 @@ public class TesterTests
         Assert.StartsWith("VersionRequest reply", message);
         Directory.Delete(Path.GetDirectoryName(hex), true);
     }
+
+    [Fact]
+    public void FirmwareFunctionTestOfTheListDownloadsWithTheSavedPassword()
+    {
+        CommHandler can = Tests.CommunicationTestHelper.Connect();
+        int standardTime;
+        TestData firmwareTest = LoadTestsList(out standardTime).Single(t => t.TestName == "Download Controller Firmware");
+        string hex = WriteFirmwareFiles(ControllerStandIn.Instance.Identity[4].ToString());
+        FirmwareStandIn.Firmware = null;
+        SettingsHandler.Instance.SetSettingsData(RunDownloadFirmwareTest.PASSWORD_SETTINGS_KEY, FirmwareStandIn.Password);
+
+        SingleTestHandler handler = new SingleTestHandler(null, can, standardTime);
+        SingleTestHandler_EventArgs end = null;
+        ManualResetEvent done = new ManualResetEvent(false);
+        handler.TestEndedEvent += (s, e) => { end = e; done.Set(); };
+        handler.StartAutomatic(firmwareTest, null, "", hex, "", 0);
+
+        Assert.True(done.WaitOne(60000));
+        Assert.Equal(TestsDocxReportHandler.TestResultTypes.Passed, end.TestResult);
+        Assert.Equal(3, FirmwareStandIn.Firmware.Count);
+        Directory.Delete(Path.GetDirectoryName(hex), true);
+    }
 }
