@@ -94,7 +94,10 @@ public class VibrationTests
             obtaining.WorkEndedEvent += (s, e) => ended.Set();
             obtaining.UploadingEndedEvent += (s, e) => uploaded = true;
             obtaining.Start(0.125, "A");
-            Thread.Sleep(3000);
+            // Stop while the recording is being waited for (the stand-in has been asked its state).
+            DateTime waitUntil = DateTime.Now.AddMilliseconds(WAIT_MS);
+            while (!Commands(controller).Contains("ARECSTAT") && DateTime.Now < waitUntil)
+                Thread.Sleep(50);
             obtaining.Stop();
 
             Assert.True(ended.WaitOne(WAIT_MS));
