@@ -268,6 +268,37 @@ public class IdentificationRunTests
     }
 
     [Fact]
+    public void ControllerFaultAfterAFrequencyEndsTheRunWithoutCalculating()
+    {
+        ControllerStandIn controller = PrepareController();
+        controller.SetValue(0, "CONFLT", -1, 5);
+        try
+        {
+            RunIdentification run = new RunIdentification();
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            bool concluded = false;
+            List<string> started = new List<string>();
+            run.StartOneFrequencyHandlingEvent += (s, e) => started.Add(e.Message);
+            run.IdentificationEndedEvent += (s, e) => concluded = true;
+            run.StoppedEvent += (s, e) => stopped.Set();
+
+            run.Start("A", new GeneralSetupData(), new ProtectionsData(), Table(100, 200), new AutomationData(), true, IdentificationFileTests.AfrFile("fault.afr"), 0);
+
+            // Under Mono the fault dialog answers "no" to going on and to ending on error: the run
+            // ends, and with no result to write it reports a stop.
+            Assert.True(stopped.WaitOne(WAIT_MS));
+            Assert.False(concluded);
+            Assert.Equal(new[] { "100.00|100" }, started);
+            Assert.Contains("ACONFLT", Commands(controller));
+            Assert.DoesNotContain("ACALCIDEN", Commands(controller));
+        }
+        finally
+        {
+            controller.SetValue(0, "CONFLT", -1, 0);
+        }
+    }
+
+    [Fact]
     public void BadQualityIsRetriedWithALargerAmplitudeThenKeptOrAlarmed()
     {
         ControllerStandIn controller = PrepareController();
