@@ -10,6 +10,10 @@ using Communication;
 using Communicator;
 using IxveDor;
 
+// Test classes run one at a time: Mono crashed natively (SIGSEGV) now and then while WinForms or
+// libgdiplus started in two test classes at once.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public static class CommunicationTestHelper
