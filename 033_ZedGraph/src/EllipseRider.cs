@@ -4,11 +4,10 @@
  */
 using System;
 using System.Drawing;
-using System.Windows.Forms;
 
 namespace ZedGraph
 {
-    public class EllipseRider
+    public class EllipseRider : DraggableMarker
     {
         /// <summary>
         /// The ellipse size as a fraction of the visible X and Y ranges.
@@ -16,15 +15,13 @@ namespace ZedGraph
         private const double SizeFraction = 0.02;
         private const float GrabDistance = 6;
 
-        private GraphPane m_Pane;
         private EllipseObj m_Ellipse;
         private GraphRidersType m_RidersType;
-        private bool m_IsMoving;
 
         public EllipseRider(CurveItem curveToRide, GraphPane pane, GraphRidersType ridersType)
+            : base(pane)
         {
             CurveToRide = curveToRide;
-            m_Pane = pane;
             m_RidersType = ridersType;
         }
 
@@ -57,7 +54,7 @@ namespace ZedGraph
             m_Ellipse = null;
         }
 
-        public bool IsPointOnMarker(int x, int y)
+        public override bool IsPointOnMarker(int x, int y)
         {
             if (m_Ellipse == null)
                 return false;
@@ -65,35 +62,9 @@ namespace ZedGraph
             return Math.Abs(pixel.X - x) <= GrabDistance && Math.Abs(pixel.Y - y) <= GrabDistance;
         }
 
-        public bool Marker_MouseDownEvent(ZedGraphControl sender, MouseEventArgs e)
+        protected override void MoveTo(double x, double y)
         {
-            if (e.Button != MouseButtons.Left || !IsPointOnMarker(e.X, e.Y))
-                return false;
-            m_IsMoving = true;
-            return true;
-        }
-
-        public bool Marker_MouseUpEvent(ZedGraphControl sender, MouseEventArgs e)
-        {
-            if (!m_IsMoving)
-                return false;
-            m_IsMoving = false;
-            return true;
-        }
-
-        public bool Marker_MouseMoveEvent(ZedGraphControl sender, MouseEventArgs e, ref bool isMouseOver)
-        {
-            if (!m_IsMoving)
-            {
-                isMouseOver = IsPointOnMarker(e.X, e.Y);
-                return false;
-            }
-            isMouseOver = true;
-            double x, y;
-            m_Pane.ReverseTransform(new PointF(e.X, e.Y), out x, out y);
-            SetRiderPositionByX(Math.Max(m_Pane.XAxis.Scale.Min, Math.Min(m_Pane.XAxis.Scale.Max, x)));
-            sender.Invalidate();
-            return true;
+            SetRiderPositionByX(ClampToScale(x, m_Pane.XAxis.Scale));
         }
 
         /// <summary>

@@ -5,37 +5,34 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Windows.Forms;
 
 namespace ZedGraph
 {
-    public class LineMarker
+    public class LineMarker : DraggableMarker
     {
         /// <summary>
         /// How near (pixels) the mouse must be to the line to grab it.
         /// </summary>
         private const float GrabDistance = 4;
 
-        private GraphPane m_Pane;
         private LineObj m_Line;
         private bool m_IsMajor;
-        private bool m_IsMoving;
         private double m_X;
         private double m_Y;
 
         public LineMarker(bool isMajor, bool isVertical, GraphPane pane)
+            : base(pane)
         {
             m_IsMajor = isMajor;
             IsVertical = isVertical;
-            m_Pane = pane;
             ResetPosition();
         }
 
         public LineMarker(bool isMajor, bool isVertical, GraphPane pane, double x, double y)
+            : base(pane)
         {
             m_IsMajor = isMajor;
             IsVertical = isVertical;
-            m_Pane = pane;
             m_X = x;
             m_Y = y;
             Redraw();
@@ -128,7 +125,7 @@ namespace ZedGraph
             return crossPoints;
         }
 
-        public bool IsPointOnMarker(int x, int y)
+        public override bool IsPointOnMarker(int x, int y)
         {
             RectangleF chart = m_Pane.Chart.Rect;
             if (!chart.Contains(x, y))
@@ -139,39 +136,13 @@ namespace ZedGraph
             return Math.Abs(pixel.Y - y) <= GrabDistance;
         }
 
-        public bool Marker_MouseDownEvent(ZedGraphControl sender, MouseEventArgs e)
+        protected override void MoveTo(double x, double y)
         {
-            if (e.Button != MouseButtons.Left || !IsPointOnMarker(e.X, e.Y))
-                return false;
-            m_IsMoving = true;
-            return true;
-        }
-
-        public bool Marker_MouseUpEvent(ZedGraphControl sender, MouseEventArgs e)
-        {
-            if (!m_IsMoving)
-                return false;
-            m_IsMoving = false;
-            return true;
-        }
-
-        public bool Marker_MouseMoveEvent(ZedGraphControl sender, MouseEventArgs e, ref bool isMouseOver)
-        {
-            if (!m_IsMoving)
-            {
-                isMouseOver = IsPointOnMarker(e.X, e.Y);
-                return false;
-            }
-            isMouseOver = true;
-            double x, y;
-            m_Pane.ReverseTransform(new PointF(e.X, e.Y), out x, out y);
             if (IsVertical)
-                m_X = Math.Max(m_Pane.XAxis.Scale.Min, Math.Min(m_Pane.XAxis.Scale.Max, x));
+                m_X = ClampToScale(x, m_Pane.XAxis.Scale);
             else
-                m_Y = Math.Max(m_Pane.YAxis.Scale.Min, Math.Min(m_Pane.YAxis.Scale.Max, y));
+                m_Y = ClampToScale(y, m_Pane.YAxis.Scale);
             Redraw();
-            sender.Invalidate();
-            return true;
         }
 
         /// <summary>
