@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 using GeneralServicesForTools;
 using GeneralServicesWithCommunication;
@@ -8,43 +9,38 @@ using UIDataControlsInteractionWithController;
 namespace VibrationLib
 {
     /// <summary>
-    /// What AutomaticVibrationSuppression and AutomaticTuningOfNotchFilter share: records the controller's
-    /// response to an injected excitation (ObtainingDataForFFT) and raises its events with the owning control
-    /// as sender, so the host computes the spectrum and sets the filter frequency it finds; ApplyFilter writes
-    /// the owner's filter (its commands from the owner's builder) and Calcfilters to the controller.
+    /// The base of AutomaticVibrationSuppression and AutomaticTuningOfNotchFilter: records the controller's
+    /// response to an injected excitation (ObtainingDataForFFT) and raises its events with the control as
+    /// sender, so the host computes the spectrum and sets the filter frequency it finds; "Apply filter" writes
+    /// the control's filter (AddFilterCommands) and Calcfilters to the controller.
     /// </summary>
-    internal class AutomaticFilterTuning
+    public abstract class AutomaticFilterTuning : UserControl
     {
-        /// <summary>
-        /// Adds the commands that switch on and define the owner's filter on axis.
-        /// </summary>
-        public delegate void FilterCommandsBuilder(List<string> commandList, string axis, double frequency, double depth, double width);
-
         public event DataUploading.DataSourceEvent UploadingEndedEvent;
         public event SimpleEvent UploadingStartedEvent;
         public event SimpleEvent ButtonPressedEvent;
         public event SimpleEvent WorkEndedEvent;
         public event SimpleEvent ErrorEvent;
 
-        private readonly UserControl m_Owner;
-        private readonly TextBox m_SamplingTime;
-        private readonly TextBox m_FilterFrequency;
-        private readonly TextBox m_FilterDepth;
-        private readonly TextBox m_FilterWidth;
-        private readonly Button m_Start;
-        private readonly Button m_Stop;
-        private readonly Button m_ApplyFilter;
-        private readonly string m_FrequencyCaption;
-        private readonly FilterCommandsBuilder m_AddFilterCommands;
+        private TextBox m_SamplingTime;
+        private TextBox m_FilterFrequency;
+        private TextBox m_FilterDepth;
+        private TextBox m_FilterWidth;
+        private Button m_Start;
+        private Button m_Stop;
+        private Button m_ApplyFilter;
+        private string m_FrequencyCaption;
 
         private ObtainingDataForFFT m_ObtainingDataForFFT;
         private bool m_IsWorking;
         private string m_Axis = "A";
 
-        public AutomaticFilterTuning(UserControl owner, TextBox samplingTime, TextBox filterFrequency, TextBox filterDepth, TextBox filterWidth,
-            Button start, Button stop, Button applyFilter, string frequencyCaption, FilterCommandsBuilder addFilterCommands)
+        /// <summary>
+        /// Called by the control once its markup is loaded, with its boxes and buttons.
+        /// </summary>
+        protected void SetControls(TextBox samplingTime, TextBox filterFrequency, TextBox filterDepth, TextBox filterWidth,
+            Button start, Button stop, Button applyFilter, string frequencyCaption)
         {
-            m_Owner = owner;
             m_SamplingTime = samplingTime;
             m_FilterFrequency = filterFrequency;
             m_FilterDepth = filterDepth;
@@ -53,8 +49,12 @@ namespace VibrationLib
             m_Stop = stop;
             m_ApplyFilter = applyFilter;
             m_FrequencyCaption = frequencyCaption;
-            m_AddFilterCommands = addFilterCommands;
         }
+
+        /// <summary>
+        /// Adds the commands that switch on and define the control's filter on axis.
+        /// </summary>
+        protected abstract void AddFilterCommands(List<string> commandList, string axis, double frequency, double depth, double width);
 
         public string Axis
         {
@@ -70,7 +70,7 @@ namespace VibrationLib
 
         public void Connect()
         {
-            m_Owner.IsEnabled = true;
+            IsEnabled = true;
             SetWorkingButtonsEnabled(m_IsWorking);
         }
 
@@ -81,7 +81,7 @@ namespace VibrationLib
                 m_ObtainingDataForFFT.Stop();
             }
             m_IsWorking = false;
-            m_Owner.IsEnabled = false;
+            IsEnabled = false;
         }
 
         public bool IsCanExitPage()
@@ -99,7 +99,7 @@ namespace VibrationLib
             m_Stop.IsEnabled = isWorking;
         }
 
-        public void Start()
+        private void Start()
         {
             double samplingTime;
             try
@@ -114,7 +114,7 @@ namespace VibrationLib
             m_IsWorking = true;
             if (ButtonPressedEvent != null)
             {
-                ButtonPressedEvent(m_Owner, new SimpleEvent_EventArgs());
+                ButtonPressedEvent(this, new SimpleEvent_EventArgs());
             }
 
             m_ObtainingDataForFFT = new ObtainingDataForFFT();
@@ -132,7 +132,7 @@ namespace VibrationLib
             }
         }
 
-        public void Stop()
+        private void Stop()
         {
             if (m_ObtainingDataForFFT != null)
             {
@@ -140,7 +140,7 @@ namespace VibrationLib
             }
         }
 
-        public void ApplyFilter()
+        private void ApplyFilter()
         {
             double frequency, depth, width;
             try
@@ -155,18 +155,33 @@ namespace VibrationLib
             }
 
             List<string> commandList = new List<string>();
-            m_AddFilterCommands(commandList, m_Axis, frequency, depth, width);
+            AddFilterCommands(commandList, m_Axis, frequency, depth, width);
             commandList.Add(m_Axis + "Calcfilters" + "\r");
 
             CommandListSender commandListSender = new CommandListSender();
             commandListSender.Send(commandList, true);
         }
 
+        protected void BTN_Start_Click(object sender, RoutedEventArgs e)
+        {
+            Start();
+        }
+
+        protected void BTN_Stop_Click(object sender, RoutedEventArgs e)
+        {
+            Stop();
+        }
+
+        protected void BTN_ApplyFilter_Click(object sender, RoutedEventArgs e)
+        {
+            ApplyFilter();
+        }
+
         private void UploadingStartedEventHandler(object sender, SimpleEvent_EventArgs e)
         {
             if (UploadingStartedEvent != null)
             {
-                UploadingStartedEvent(m_Owner, e);
+                UploadingStartedEvent(this, e);
             }
         }
 
@@ -175,7 +190,7 @@ namespace VibrationLib
             m_IsWorking = false;
             if (UploadingEndedEvent != null)
             {
-                UploadingEndedEvent(m_Owner, e);
+                UploadingEndedEvent(this, e);
             }
         }
 
@@ -184,7 +199,7 @@ namespace VibrationLib
             m_IsWorking = false;
             if (WorkEndedEvent != null)
             {
-                WorkEndedEvent(m_Owner, e);
+                WorkEndedEvent(this, e);
             }
         }
 
@@ -193,7 +208,7 @@ namespace VibrationLib
             m_IsWorking = false;
             if (ErrorEvent != null)
             {
-                ErrorEvent(m_Owner, e);
+                ErrorEvent(this, e);
             }
         }
     }
