@@ -19,7 +19,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Lock.xaml
     /// </summary>
-    public partial class Lock : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface
+    public partial class Lock : Page, CynevexPageCommunicationInterface, GeneralServices.CynevexPageBaseInterface, CynevexGeneralButtonsInterface
     {
         TerminalControl m_Terminal;
         LockControl m_Lock;

@@ -15,7 +15,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Spark_SparkOperation.xaml
     /// </summary>
-    public partial class Spark_SparkOperation : Page, SparkInterface
+    public partial class Spark_SparkOperation : Page, SparkInterface, CynevexPageCommunicationInterface, CynevexPageBaseInterface
     {
         private System.Collections.Generic.List<string> m_ViewNameList;
         private bool m_IsStartUp;

@@ -13,7 +13,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_Inertia.xaml
     /// </summary>
-    public partial class Tuning_Inertia : System.Windows.Controls.Page, CynevexPageCommunicationInterface, TuningPageInterface
+    public partial class Tuning_Inertia : System.Windows.Controls.Page, CynevexPageCommunicationInterface, CynevexPageBaseInterface, TuningPageInterface
     {
         #region members
         // Events
@@ -290,7 +290,7 @@ namespace DalvaTro
         {
         }
 
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }

@@ -19,7 +19,7 @@ namespace DalvaTro
     /// <summary>
     /// Interaction logic for Tuning_PositionControl.xaml
     /// </summary>
-    public partial class Tuning_PositionControl : Page, CynevexPageCommunicationInterface, TuningPageInterface
+    public partial class Tuning_PositionControl : Page, CynevexPageCommunicationInterface, CynevexPageBaseInterface, TuningPageInterface
     {
         /// <summary>
         /// Tuning sub-page shown in FRAME_Main for every tab except the terminal tab; MoreData
@@ -315,7 +315,7 @@ namespace DalvaTro
         {
         }
 
-        public bool AgitoWindoDoHandleCommunicationError()
+        public bool CynevexWindoDoHandleCommunicationError()
         {
             return true;
         }
