@@ -35,6 +35,27 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("MenuItemsData.xml")]
+        [InlineData("MenuItemsDataCN.xml")]
+        public void ViewComboOffersEachPageTheViewsItsCodeCompares(string menuFile)
+        {
+            // The window fills the view combo from the item's <ContextMenu> list; each page's
+            // shipped (default) view is one of its names.
+            MainMenuDescription menu = new MainMenuDescription();
+            menu.InitFromXlmNode(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", menuFile));
+            var views = menu.ListOfItems.SelectMany(item => item.SubMenu.ListOfItems).Where(item => item.ContextMenuItemsList.Count > 0)
+                            .ToDictionary(item => item.PageClass, item => item.ContextMenuItemsList);
+            var settings = new GeneralServicesForTools.SettingsHandler(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", "Settings.xml"));
+            var pageToSetting = new System.Collections.Generic.Dictionary<string, string> {
+                { "Terminal", "Terminal" }, { "Motion_Jogging", "Motion_Jogging" }, { "Motion_Gearing", "Motion_Gearing" }, { "Motion_PTP", "Motion_Point_To_Point" },
+                { "Motion_PulseDirection", "Motion_Pulse_Direction" }, { "Spark_SparkOperation", "SparkOperation" } };
+            Assert.Equal(pageToSetting.Keys.Select(page => "DalvaTro." + page).Concat(new[] { "DalvaTro.Statuses" }).OrderBy(page => page), views.Keys.OrderBy(page => page));
+            foreach (var page in pageToSetting)
+                Assert.Contains(settings.GetSettingsData(page.Value), views["DalvaTro." + page.Key]);
+            Assert.Equal(new[] { "View: Basic", "View: Large Terminal" }, views["DalvaTro.Statuses"]);
+        }
+
         [Fact]
         public void ShortcutsPageSavesAndLoadsTheShortcutList()
         {

@@ -171,11 +171,16 @@ namespace DalvaTro
             PANEL_Communication.Visibility = (pageBase == null || pageBase.DoShowCommunicationCombo()) ? Visibility.Visible : Visibility.Collapsed;
             PANEL_GeneralButtons.Visibility = (pageBase == null || pageBase.DoShowGeneralButtons()) ? Visibility.Visible : Visibility.Collapsed;
             CBOX_Axis.Visibility = (pageBase == null || pageBase.DoShowAxisCombo()) ? Visibility.Visible : Visibility.Collapsed;
-            CBOX_View.Visibility = (page is Statuses) ? Visibility.Visible : Visibility.Collapsed;
+            // The views a page takes are its menu item's <ContextMenu> list.
+            CBOX_View.ItemsSource = item.ContextMenuItemsList;
+            CBOX_View.Visibility = (item.ContextMenuItemsList.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
+            if (pageBase != null && CBOX_Axis.SelectedItem != null)
+            {
+                pageBase.AxisChanged((string)CBOX_Axis.SelectedItem);
+            }
             if (m_IsConnected && page is CynevexPageCommunicationInterface)
             {
-                CynevexPageCommunicationInterface pageComm = (CynevexPageCommunicationInterface)page;
-                new Thread(() => pageComm.Connect()).Start();
+                ((CynevexPageCommunicationInterface)page).Connect();
             }
         }
 
@@ -225,7 +230,8 @@ namespace DalvaTro
 
         /// <summary>
         /// Full connect (identity and command table) on a worker thread, with the progress window
-        /// shown meanwhile; then the current page connects.
+        /// shown meanwhile; then the current page connects on the UI thread, as pages touch their
+        /// controls in Connect.
         /// </summary>
         private void ConnectController()
         {
@@ -261,13 +267,12 @@ namespace DalvaTro
                         CBOX_Axis.Items.Add(((char)('A' + axis)).ToString());
                     }
                     CBOX_Axis.SelectedIndex = 0;
+                    CynevexPageCommunicationInterface page = m_CurrentPage as CynevexPageCommunicationInterface;
+                    if (page != null)
+                    {
+                        page.Connect();
+                    }
                 }));
-                CynevexPageCommunicationInterface page = null;
-                Dispatcher.Invoke(new Action(() => page = m_CurrentPage as CynevexPageCommunicationInterface));
-                if (isConnected && page != null)
-                {
-                    page.Connect();
-                }
             }).Start();
         }
 
@@ -293,6 +298,8 @@ namespace DalvaTro
             BTN_Connect.IsEnabled = true;
             BTN_Disconnect.IsEnabled = false;
             CBOX_Connections.IsEnabled = true;
+            // A save cut off by the disconnect gets no reply.
+            BTN_SaveToFlash.IsEnabled = true;
         }
 
         private void CommunicationErrorEventHandler(object sender, SimpleEvent_EventArgs e)
@@ -325,12 +332,17 @@ namespace DalvaTro
             CynevexPageBaseInterface page = m_CurrentPage as CynevexPageBaseInterface;
             if (page != null && CBOX_View.SelectedItem != null)
             {
-                page.ViewChanged((string)((ComboBoxItem)CBOX_View.SelectedItem).Content);
+                page.ViewChanged((string)CBOX_View.SelectedItem);
             }
         }
 
         private void BTN_SaveToFlash_Click(object sender, RoutedEventArgs e)
         {
+            // Offline nothing is sent, so no end would come.
+            if (!m_IsConnected)
+            {
+                return;
+            }
             CynevexGeneralButtonsInterface page = m_CurrentPage as CynevexGeneralButtonsInterface;
             if (page != null)
             {
