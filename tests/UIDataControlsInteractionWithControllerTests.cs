@@ -29,5 +29,27 @@ namespace Tests
             Assert.True(Log4NetWrapper.Instance.SaveFinish);
             Assert.Contains("ASAVE", ControllerStandIn.Instance.ReceivedCommands.GetRange(before, ControllerStandIn.Instance.ReceivedCommands.Count - before));
         }
+
+        [Fact]
+        public void DataControlsSaver_NoReply_TheTimeoutEndsTheSaveWithAnError()
+        {
+            CommunicationTestHelper.Connect();
+            var saver = new DataControlsSaver();
+            var error = new ManualResetEvent(false);
+            var received = new ManualResetEvent(false);
+            saver.ErrorEvent += (s, e) => error.Set();
+            ControllerStandIn.Instance.Handlers["SAVE"] = request => received.Set();
+            try
+            {
+                saver.Save();
+                Assert.True(received.WaitOne(5000));
+                IxveDor.DalvaTroCommunicator.Instance.ForceTimeOut();
+                Assert.True(error.WaitOne(5000));
+            }
+            finally
+            {
+                ControllerStandIn.Instance.Handlers.Remove("SAVE");
+            }
+        }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Sends one of two fixed commands, ASave or ASaveErrTab, through the communicator and turns the
  * controller's reply into events. Save and SaveErrTab share one registration and one reply
- * handler, so a reply does not show which of the two it answers. An ERR reply raises ErrorEvent,
+ * handler, so a reply does not show which of the two it answers. An ERR reply or no reply raises ErrorEvent,
  * any other reply raises SaveEndedEvent, and Log4NetWrapper.Instance.SaveFinish is set for ERR and
  * OK replies.
  */
@@ -21,7 +21,7 @@ namespace UIDataControlsInteractionWithController
         #region Events
 
         /// <summary>
-        /// Raised when the reply contains ERR; SaveEndedEvent is then not raised.
+        /// Raised when the reply contains ERR or none comes; SaveEndedEvent is then not raised.
         /// </summary>
         public event SimpleEvent ErrorEvent;
         /// <summary>
@@ -85,12 +85,18 @@ namespace UIDataControlsInteractionWithController
         /// <param name="e"></param>
         private void DalvaTroCommunicatorEvent(object sender, DalvaTroCommunicatorEventArgs e)
         {
-            // Timeouts fall to the default branch, so a save that gets no reply raises no event.
+            // A save that gets no reply ends with ErrorEvent, so callers waiting for the end go on.
             switch (e.TheEventType)
             {
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     {
                         HandleReplayForSave(e);
+                        break;
+                    }
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    {
+                        if (ErrorEvent != null)
+                            ErrorEvent(this, new SimpleEvent_EventArgs());
                         break;
                     }
                    
