@@ -23,12 +23,15 @@ namespace Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Settings.xml");
             File.Copy(DataFile("Settings.xml"), file, true);
+            // Rates are written as Preferences writes them, on a comma-decimal machine.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
                 SettingsHandler settings = new SettingsHandler(file);
                 Assert.Equal("BasicStatuses", settings.GetSettingsData("Statuses"));
                 settings.SetSettingsData("Statuses", "StatusesLargeTerminal");
-                settings.SetSettingsData("StatusesCollectPeriodSec", "2.5");
+                settings.SetSettingsData("StatusesCollectPeriodSec", 2.5.ToString());
                 settings.SetSettingsData("LastToolIndex", "7");
                 settings.SetSettingsData("GeneralServicesTests_NewKey", "new");
                 settings.Save();
@@ -43,8 +46,22 @@ namespace Tests
             }
             finally
             {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void Settings_KeysTheCodeReadsWithoutFallbackAreShipped()
+        {
+            // Read outside any try: the report-folder browse (Preferences, tester), the views, the
+            // tester's data and the statuses' read rates.
+            SettingsHandler settings = new SettingsHandler(DataFile("Settings.xml"));
+            foreach (string key in new[] { "BROWSE_ReportFileDerectory", "ApplicationData_Path", "Statuses", "Terminal", "SparkOperation",
+                                           "TestData_BurnFilePackage", "TestData_DriverBurnInTime", "TestData_ReportFilesDirectory", "TestData_SerialNumber" })
+                settings.GetSettingsData(key);
+            foreach (string key in new[] { "StatusesCollectPeriodSec", "StatusesEmbeddedInTools", "Tune_Commutation_StatusItemsUpdate", "WaitTimeBetweenAutoRecordings" })
+                settings.GetDoubleSettingsData(key);
         }
 
         [Fact]

@@ -45,9 +45,12 @@ namespace GeneralServicesForTools
             m_XmlHandler.WriteNodeText(RootNode + key, value, true);
         }
 
+        /// <summary>
+        /// In the current culture, as the pages write rates (double.ToString()).
+        /// </summary>
         public double GetDoubleSettingsData(string key)
         {
-            return Convert.ToDouble(GetSettingsData(key), CultureInfo.InvariantCulture);
+            return Convert.ToDouble(GetSettingsData(key), CultureInfo.CurrentCulture);
         }
 
         public int GetInt32SettingsData(string key)

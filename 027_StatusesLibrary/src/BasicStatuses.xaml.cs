@@ -15,7 +15,7 @@ namespace StatusesLibrary
         public BasicStatuses()
         {
             InitializeComponent();
-            m_Connector = new StatusDisplayConnector("StatusesEmbeddedInTools");
+            m_Connector = new StatusDisplayConnector("StatusesCollectPeriodSec");
             m_Connector.AddItem("MotorOn", STATUS_Report.DriverStatus);
             m_Connector.AddItem("ConFlt", STATUS_Report.LastMotorFault);
             m_Connector.AddItem("MotionStat", STATUS_Report.MotionStatus);

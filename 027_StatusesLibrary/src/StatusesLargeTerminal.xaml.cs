@@ -14,7 +14,7 @@ namespace StatusesLibrary
         public StatusesLargeTerminal()
         {
             InitializeComponent();
-            m_Connector = new StatusDisplayConnector("StatusesEmbeddedInTools", TBOX_ErrorLog);
+            m_Connector = new StatusDisplayConnector("StatusesCollectPeriodSec", TBOX_ErrorLog);
             m_Connector.AddItem("MotorOn", STATUS_Report.DriverStatus);
             m_Connector.AddItem("ConFlt", STATUS_Report.LastMotorFault);
             m_Connector.AddItem("MotionStat", STATUS_Report.MotionStatus);
