@@ -58,6 +58,62 @@ public class CompilerTests
         Assert.Equal(expectedCode, cup.Substring(codeStart));
     }
 
+    // Each jump as "line>target line" (0-based lines of the code).
+    static string Jumps(string code)
+    {
+        string[] lines = code.Split('\r');
+        string jumps = "";
+        for (int i = 0; i < lines.Length; i++)
+            if (lines[i].StartsWith("AJump["))
+                jumps += " " + i + ">" + (code.Substring(0, int.Parse(lines[i].Substring(10))).Split('\r').Length - 1);
+        return jumps.Trim();
+    }
+
+    [Fact]
+    public void ProjectCompile_NestedBlocks_JumpsLandAtOwnEndAndOffsetsAtSections()
+    {
+        var map = new Dictionary<int, LocationInHighCode>();
+        string cup = new ProjectCompiler().Compile("Cutter", DataDir, ProjectFiles("Cutter.pup", "Motion.puh"), LoadTable(), ref map);
+
+        string[] header = cup.Split('\r');
+        Assert.Equal(cup.IndexOf("Cutter v2 by test bench"), int.Parse(header[3].Substring(2)));
+        Assert.Equal(cup.IndexOf("OnInput1 Retract"), int.Parse(header[4].Substring(2)));  // no labels: labels start where events start
+        Assert.Equal(cup.IndexOf("OnInput1 Retract"), int.Parse(header[5].Substring(2)));
+        // while exit (11) past the loop's back jump (31) to 32; if (19) to the elseif test 22, elseif (25) to else 28,
+        // both branch ends (21, 27) to the if's end 29; for: 33 to its test 38, exit 41 past its back jump 48; Retract() 49.
+        Assert.Equal("11>32 19>22 21>29 25>28 27>29 31>8 33>38 41>49 48>34 49>0", Jumps(cup.Substring(int.Parse(header[6].Substring(2)))));
+    }
+
+    static string CompileText(string source)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "CompilerTests_" + Guid.NewGuid().ToString("N") + ".pup");
+        File.WriteAllText(path, source);
+        try
+        {
+            var map = new Dictionary<int, LocationInHighCode>();
+            return new FileCompiler().Compile(LoadTable(), path, ref map);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void FileCompile_IfClosedInsideOuterElse_LeavesOuterThenJumpToOuterEnd()
+    {
+        // then-branch end (5) to the outer end 12, not to the inner end 11
+        Assert.Equal("3>6 5>12 9>11", Jumps(CompileText("if (AMO==1)\r\nASP=1\r\nelse\r\nif (ASP==1)\r\nASP=2\r\nend\r\nASP=3\r\nend\r\n")));
+    }
+
+    [Fact]
+    public void FileCompile_OneDigitDefineAndUnaryMinus_Compile()
+    {
+        var table = LoadTable();
+        Assert.Equal("ASP=3\rAPushParam, " + CanDescription(table, "PX", -1) + "\rAMath[30]\rAPopParam, " + CanDescription(table, "RelTrgt", -1) + "\r",
+                     CompileText("#define TURNS 3\r\nASP=TURNS\r\nARelTrgt=-APX\r\n"));
+    }
+
     [Fact]
     public void ProjectCompile_IncludeNotInProject_ReportsFileAndLine()
     {
@@ -87,18 +143,8 @@ public class CompilerTests
     [InlineData("while (AMO==1)\r\nASP=1\r\n", "@CompilerError: While end not found", 1)]
     public void FileCompile_BadSource_ThrowsCompilerError(string source, string description, int line)
     {
-        string path = Path.Combine(Path.GetTempPath(), "CompilerTests_" + Guid.NewGuid().ToString("N") + ".pup");
-        File.WriteAllText(path, source);
-        try
-        {
-            var map = new Dictionary<int, LocationInHighCode>();
-            var e = Assert.ThrowsAny<ProjectCompiler_Exception>(() => new FileCompiler().Compile(LoadTable(), path, ref map));
-            Assert.StartsWith(description, e.ErrorDescription);
-            Assert.Equal(line, e.FileLine);
-        }
-        finally
-        {
-            File.Delete(path);
-        }
+        var e = Assert.ThrowsAny<ProjectCompiler_Exception>(() => CompileText(source));
+        Assert.StartsWith(description, e.ErrorDescription);
+        Assert.Equal(line, e.FileLine);
     }
 }

@@ -71,13 +71,10 @@ namespace Compiler
                 //
                 Token rightNumber = stack.Pop();
                 // A parameter on the right is copied through the machine stack: its value is
-                // pushed, then popped into the target.
+                // pushed (for "-X" then multiplied by -1), then popped into the target.
                 if (rightNumber is Parameter)
                 {
-                    Parameter rightParameter = (Parameter)rightNumber;
-                    lowLevelHandleDefines.ReplaceParameterWithCanDescritpion(controllerMessagesDataContainer, ref rightParameter);
-
-                    lowLevelCode = lowLevelCode + "APushParam, " + rightParameter.Entry + "\r";
+                    lowLevelCode = ((Parameter)rightNumber).AddNumberToLowLevel(controllerMessagesDataContainer, lowLevelCode);
                     
                     lowLevelCode = lowLevelCode + "APopParam, " + parameter.Entry + "\r";
                 }

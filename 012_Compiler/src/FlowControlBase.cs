@@ -5,8 +5,15 @@ namespace Compiler
         public FlowControlBase(string value) : base(value)
         {
             FlowControlHeaderFound = false;
+            BlockStart = -1;
         }
 
         public bool FlowControlHeaderFound { get; set; }
+
+        /// <summary>
+        /// Offset in the text where the block opened (-1 until then); its end patches only the
+        /// placeholders from here on.
+        /// </summary>
+        public int BlockStart { get; set; }
     }
 }

@@ -73,8 +73,8 @@ namespace Compiler
                 }
                 // Placeholders are patched to the current end offset, which lies just after any
                 // back jump or return written above.
-                InsertJumpZEnd(initialIndex, ref lowLevelCode);
-                InsertJumpEnd(initialIndex, ref lowLevelCode);
+                InsertJumpZEnd(initialIndex, ((FlowControlBase)token).BlockStart, ref lowLevelCode);
+                InsertJumpEnd(initialIndex, ((FlowControlBase)token).BlockStart, ref lowLevelCode);
             }
         }
         /// <summary>
@@ -93,6 +93,8 @@ namespace Compiler
                                           ref Queue<Token>       postfix)     
         {
             flowControlStack.Push((FlowControlBase)token);
+            // The If of an "else if" already holds the start of the block it continues.
+            if (((FlowControlBase)token).BlockStart < 0) { ((FlowControlBase)token).BlockStart = lowLevelCode.Length; }
             if (token is While)
             {
                 loopCounter = loopCounter + 1;
@@ -274,13 +276,13 @@ namespace Compiler
                                                                     // targets the offset after it, i.e. the else body;
                                                                     // it is then swapped for an unpatched end jump.
                                                                     lowLevelCode = lowLevelCode + "AJump[1], 000000\r";
-                                                                    InsertJumpZEnd(initialIndex, ref lowLevelCode); 
+                                                                    InsertJumpZEnd(initialIndex, 0, ref lowLevelCode);
                                                                     lowLevelCode = lowLevelCode.Substring(0, lowLevelCode.Length - "AJump[1], 000000\r".Length);
                                                                     lowLevelCode = lowLevelCode + "AJump[1], 000end\r";
                                                                     // An "else if" shares the end of the current block,
-                                                                    // so the outer If is dropped and only the inner one
-                                                                    // waits for an end.
-                                                                    if (postfix.Peek() is If) { flowControlStack.Pop(); }
+                                                                    // so the outer If is dropped and the inner one takes
+                                                                    // its start and waits for the end.
+                                                                    if (postfix.Peek() is If) { ((If)postfix.Peek()).BlockStart = flowControlStack.Pop().BlockStart; }
                                                                 }
                                                                 else
                                                                 {
@@ -369,16 +371,17 @@ namespace Compiler
             return lowLevelCode;
         }
         /// <summary>
-        /// Patches only the most recent conditional placeholder, since nesting closes the innermost
-        /// first.
+        /// Patches the most recent conditional placeholder at or after blockStart, the start of the
+        /// block being closed (inner blocks have patched theirs); one before it belongs to an
+        /// enclosing block.
         /// </summary>
-        private void InsertJumpZEnd(int initialIndex, ref string lowLevelCode)
+        private void InsertJumpZEnd(int initialIndex, int blockStart, ref string lowLevelCode)
         {
             // Offsets count characters of text, not lines; initialIndex makes them absolute.
             int finalIndex = lowLevelCode.Length + initialIndex;
             int indexZEnd  = lowLevelCode.LastIndexOf("AJump[8], 000end\r");
             
-            if (indexZEnd < 0) { return; }
+            if (indexZEnd < blockStart) { return; }
 
             indexZEnd = indexZEnd + "AJump[8], ".Length;
             lowLevelCode = lowLevelCode.Remove(indexZEnd, "000end".Length);
@@ -386,14 +389,14 @@ namespace Compiler
 
         }
         /// <summary>
-        /// Patches every unconditional end placeholder from the start of the text to this one
-        /// target.
+        /// Patches every unconditional end placeholder from blockStart, the start of the block
+        /// being closed, to this one target.
         /// </summary>
-        private void InsertJumpEnd(int initialIndex, ref string lowLevelCode)
+        private void InsertJumpEnd(int initialIndex, int blockStart, ref string lowLevelCode)
         {
             int finalIndex = lowLevelCode.Length + initialIndex;
 
-            int indexLastEnd = 0;
+            int indexLastEnd = blockStart;
             while (true)
             {
                 int indexEnd  = lowLevelCode.IndexOf("AJump[1], 000end\r", indexLastEnd);

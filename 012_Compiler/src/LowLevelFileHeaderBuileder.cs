@@ -45,9 +45,10 @@ namespace Compiler
 
             fileInformation += "% endcod" + "\r";
 
-            // Each placeholder is replaced with a fixed six-digit value of the same length as
-            // "inform"+"% ", so later offsets stay valid; for example 120 becomes "% 000120".
-            int informationPosition=fileInformation.Length+1;
+            // Each six-character placeholder "inform", "lables", "events" becomes an eight-character
+            // "% nnnnnn" (120 becomes "% 000120"), so an offset adds the growth of the placeholders
+            // still in front of its section: 6, then 4, then 2.
+            int informationPosition=fileInformation.Length+6;
             fileInformation = fileInformation.Replace("\rinform\r", "\r% " + informationPosition.ToString("000000") + "\r");
 
             foreach (FileDependencyData data in orgenizedFiles)
@@ -59,10 +60,10 @@ namespace Compiler
             }
 
             // Labels and events share a start here, since no label lines are written between them.
-            int labelsPosition = fileInformation.Length + 1;
+            int labelsPosition = fileInformation.Length + 4;
             fileInformation = fileInformation.Replace("\rlables\r", "\r% " + labelsPosition.ToString("000000") + "\r");
 
-            int eventsPosition = fileInformation.Length + 1;
+            int eventsPosition = fileInformation.Length + 2;
             fileInformation = fileInformation.Replace("\revents\r", "\r% " + eventsPosition.ToString("000000") + "\r");
 
             foreach (FileDependencyData data in orgenizedFiles)

@@ -62,6 +62,23 @@ namespace Compiler
             string number = "";
             if ((token != null) && !(token is EmptyNumber))
             {
+                // A NegativeParameter is a Parameter too, so it is tested first
+                if (token is NegativeParameter)
+                { 
+                    // If its a negative number just reverse it and add the -1 math operator
+                    // to mulitply the reseult with -1
+                    //
+                    char[] trim = { '-' };
+                    // For "-X" the leading minus is trimmed, X is pushed, and then multiplied by
+                    // -1.
+                    Parameter parameter = new Parameter(token.Entry.Trim(trim)) { TokenIndex = token.TokenIndex };
+                    new LowLevelHandleDefines().ReplaceParameterWithCanDescritpion(controllerMessagesDataContainer, ref parameter);
+                    lowLevelCode = lowLevelCode + "APushParam, " + parameter.Entry + "\r";
+                    lowLevelCode += "AMath[30]\r"; // Thats multiply it with -1
+
+                    return lowLevelCode;
+                }
+
                 // If this is parameter, replace its literal name
                 //
                 if ((token is Parameter) || (token is NegativeParameter))
@@ -78,20 +95,6 @@ namespace Compiler
                 if ( token is Parameter )
                 {
                     number = "APushParam";
-                }
-                else if (token is NegativeParameter)
-                { 
-                    // If its a negative number just reverse it and add the -1 math operator
-                    // to mulitply the reseult with -1
-                    //
-                    char[] trim = { '-' };
-                    // For "-X" the leading minus is trimmed, X is pushed, and then multiplied by
-                    // -1.
-                    string parameter = token.Entry.Trim(trim);
-                    lowLevelCode = lowLevelCode + "APushParam, " + parameter + "\r";
-                    lowLevelCode += "AMath[30]\r"; // Thats multiply it with -1
-
-                    return lowLevelCode;
                 }
                 
 

@@ -63,8 +63,8 @@ namespace Compiler
             lowLevelHandleDefines.ChangeParameterAcordingToDefine(fileDependencyData, ref parameter);
 
             // Names shorter than two characters cannot hold an axis letter plus a mnemonic; a
-            // one-digit define value such as "5" also lands here.
-            if (parameter.ParameterName.Length < 2)
+            // one-digit define value such as "5" is a number and passes on.
+            if (parameter.ParameterName.Length < 2 && !double.TryParse(parameter.ParameterName, out _))
             {
                 throw new LowLevelExpressionBuilder_ParameterDontHaveAxisLetter_Exception(token.TokenIndex, token.Entry);
             }
