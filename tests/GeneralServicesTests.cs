@@ -59,6 +59,15 @@ namespace Tests
         }
 
         [Fact]
+        public void MessageBoxTexts_DownloadTexts_AreDataAndLeaveTheHeaders()
+        {
+            MessBoxShowData texts = MessBoxShowData.Instance;
+            Assert.Equal("The file was not found.", texts.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_FileNotFound_DataDescriptionCode));
+            Assert.Equal("The file was sent.", texts.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_EndOfSendingFile_DataDescriptionCode));
+            Assert.Equal("Error Mapping Table", texts.GetHeaderDescriptionByCode(37));
+        }
+
+        [Fact]
         public void MessageBoxTexts_CodeNotANumber_Throws()
         {
             string file = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Texts.xml");
