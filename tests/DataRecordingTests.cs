@@ -30,6 +30,17 @@ public class DataRecordingTests
         }
     }
 
+    private static DataUploading.DataSourceEvent_EventArgs Upload()
+    {
+        DataUploading uploading = new DataUploading();
+        DataUploading.DataSourceEvent_EventArgs result = null;
+        ManualResetEvent uploaded = new ManualResetEvent(false);
+        uploading.UploadingEndedEvent += (s, e) => { result = e; uploaded.Set(); };
+        uploading.Start(0);
+        Assert.True(uploaded.WaitOne(10000));
+        return result;
+    }
+
     [Fact]
     public void RecordingIsWaitedForUploadedAndParsedIntoDataSources()
     {
@@ -48,12 +59,7 @@ public class DataRecordingTests
         waiter.Stop();
         Assert.Contains("100", progress);
 
-        DataUploading uploading = new DataUploading();
-        DataUploading.DataSourceEvent_EventArgs result = null;
-        ManualResetEvent uploaded = new ManualResetEvent(false);
-        uploading.UploadingEndedEvent += (s, e) => { result = e; uploaded.Set(); };
-        uploading.Start(0);
-        Assert.True(uploaded.WaitOne(10000));
+        DataUploading.DataSourceEvent_EventArgs result = Upload();
 
         Assert.Equal(4, result.UploadedDataHeader.ActualLengthOfRecordedData);
         Assert.Equal(speed, result.UploadedDataHeader.RecordedParameters1);
@@ -63,6 +69,39 @@ public class DataRecordingTests
         Assert.Equal(new List<double> { -7, -7, -7, -7 }, result.DataSourceList[2].Data);
         double rate = ControllerIdentityContainer.Instance.CurrentLoopSampleRate;
         Assert.Equal(new List<double> { 0, 2 / rate, 4 / rate, 6 / rate }, result.DataSourceList[0].Data);
+    }
+
+    [Fact]
+    public void EightRecordedSignalsUploadAsEightSeries()
+    {
+        CommHandler link = CommunicationTestHelper.Connect();
+        ControllerStandIn controller = ControllerStandIn.Instance;
+        try
+        {
+            // As many vectors as the identity allows, each a value of its own.
+            for (int i = 1; i <= ControllerIdentityContainer.Instance.MaxNumberOfVectorsForRecording; i++)
+            {
+                controller.SetValue(0, "GenData", i, i * 10);
+                controller.SetValue(0, "RecParam", i, CanDescription("GenData", i));
+            }
+            Send(link, "ARecLength=2", "ARecStart");
+
+            List<ChartDataSource> series = Upload().DataSourceList;
+
+            Assert.Equal(9, series.Count);
+            Assert.Equal("AGenData[8]", series[8].Title);
+            for (int i = 1; i <= 8; i++)
+            {
+                Assert.Equal(new List<double> { i * 10, i * 10 }, series[i].Data);
+            }
+        }
+        finally
+        {
+            for (int i = 1; i <= 8; i++)
+            {
+                controller.SetValue(0, "RecParam", i, 0);
+            }
+        }
     }
 
     [Fact]

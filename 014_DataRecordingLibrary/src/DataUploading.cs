@@ -160,7 +160,7 @@ namespace DataRecordingLibrary
         #endregion Events Hendlers
         #region Tools
         /// <summary>
-        /// Fields 1 to 7 hold parameter descriptions; a zero or unparsable field means the slot is
+        /// Fields 1 to 8 hold parameter descriptions; a zero or unparsable field means the slot is
         /// unused and gets no series. The time series is always at index 0.
         /// </summary>
         private List<ChartDataSource> InitiateDataSources(String[] recordedDataValues)
@@ -168,7 +168,7 @@ namespace DataRecordingLibrary
             var returnValue = new List<ChartDataSource>();
             var time = new ChartDataSource { Title = "Recording Time", Data = new List<double>() };
             returnValue.Add(time);
-            for(int i = 1; i < 8 && i < recordedDataValues.Length; i++)
+            for(int i = 1; i <= 8 && i < recordedDataValues.Length; i++)
             {
                 int parameterDescription;
                 Int32.TryParse(recordedDataValues[i], out parameterDescription);
