@@ -46,8 +46,10 @@ public class CharterTests
         List<ChartDataSource> recorded = new List<ChartDataSource>() { Source("Recording Time", 0, 1), Source("ASpeed", 10, 20) };
         List<ChartData> charts = new List<ChartData>() { TemplateChart(Source("ASpeed", 1, 2)) };
         bool result = false;
+        // 014 GraphicViewerControl.SetTemplateToChartList hands on its own copy of the reference.
+        List<ChartDataSource> handed = recorded;
 
-        new TemplateFileHandler().CreateChartListAcordingToTemplate(true, ref recorded, ref charts, ref result);
+        new TemplateFileHandler().CreateChartListAcordingToTemplate(true, ref handed, ref charts, ref result);
 
         Assert.True(result);
         Assert.Equal(new[] { "ASpeed", "ASpeed (template)" }, charts[0].ChartLines.ConvertAll(l => l.Title));

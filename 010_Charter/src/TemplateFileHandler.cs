@@ -99,11 +99,9 @@ namespace Charter
                 return;
             }
 
-            if (templateLines.Count > 0)
-            {
-                dataSourceList = new List<ChartDataSource>(dataSourceList);
-                dataSourceList.AddRange(templateLines);
-            }
+            // Added to the caller's own list, so a caller that passed a copy of the reference
+            // (014 GraphicViewerControl) writes them with the data.
+            dataSourceList.AddRange(templateLines);
             result = true;
         }
 
