@@ -101,9 +101,13 @@ namespace Charter
             List<double> newData = new List<double>();
 
             ComboBoxItem item = (ComboBoxItem)this.CBOX_VectorToManipulate.SelectedItem;
-            // This needs a selected vector whose ComboBoxItem wraps a ChartDataSource. With no
-            // selection, item is null and this throws.
-            ChartDataSource vectorToManipulate = (ChartDataSource)item.Content;
+            // With no vector chosen (no selection or the "Select a vector" placeholder) there is
+            // no data, and AddNewVector adds nothing.
+            ChartDataSource vectorToManipulate = item == null ? null : item.Content as ChartDataSource;
+            if (vectorToManipulate == null)
+            {
+                return null;
+            }
 
             for (int i = 0; i < vectorToManipulate.Data.Count; i++)
             {
