@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using GeneralServicesForTools;
 using ZedGraph;
@@ -18,6 +19,8 @@ namespace SynoFen
         private Riders m_Riders;
         private GraphRidersType m_RidersType = GraphRidersType.None;
         private bool m_IsFreezAxes;
+        private int m_HorizontalGridLines;
+        private int m_VerticalGridLines;
 
         /// <summary>
         /// Relayed from the chart's markers; the sender is this chart.
@@ -85,12 +88,52 @@ namespace SynoFen
             }
         }
 
-        internal ZoomMode ZoomMode
+        public ZoomMode ZoomMode
         {
             set
             {
                 IsEnableHZoom = value != ZoomMode.Y;
                 IsEnableVZoom = value != ZoomMode.X;
+            }
+        }
+
+        public Color ChartBackColor
+        {
+            get { return GraphPane.Chart.Fill.Color; }
+            set { GraphPane.Chart.Fill = new Fill(value); }
+        }
+
+        /// <summary>
+        /// Grid lines of both axes, shown or not, in that colour; about horizontalLines across the
+        /// Y range and verticalLines across the X range (0, or a logarithmic axis, leaves the step
+        /// to the scale).
+        /// </summary>
+        public void SetGrid(bool isVisible, int horizontalLines, int verticalLines, Color color)
+        {
+            m_HorizontalGridLines = horizontalLines;
+            m_VerticalGridLines = verticalLines;
+            foreach (Axis axis in new Axis[] { GraphPane.XAxis, GraphPane.YAxis })
+            {
+                axis.MajorGrid.IsVisible = isVisible;
+                axis.MajorGrid.Color = color;
+            }
+        }
+
+        /// <summary>
+        /// Shows only this range (scale units); an axis whose max is not above its min keeps
+        /// following the curves.
+        /// </summary>
+        public void SetVisibleRange(double xMin, double xMax, double yMin, double yMax)
+        {
+            if (xMax > xMin)
+            {
+                GraphPane.XAxis.Scale.Min = xMin;
+                GraphPane.XAxis.Scale.Max = xMax;
+            }
+            if (yMax > yMin)
+            {
+                GraphPane.YAxis.Scale.Min = yMin;
+                GraphPane.YAxis.Scale.Max = yMax;
             }
         }
 
@@ -180,10 +223,10 @@ namespace SynoFen
 
         #region Curves
 
-        public void AddCurve(string title, List<double> x, List<double> y, Color color)
+        public void AddCurve(string title, List<double> x, List<double> y, Color color, DashStyle lineStyle = DashStyle.Solid)
         {
             PointPairList points = new PointPairList(x.ToArray(), y.ToArray());
-            GraphPane.AddCurve(title, points, color, SymbolType.None);
+            GraphPane.AddCurve(title, points, color, SymbolType.None).Line.Style = lineStyle;
         }
 
         public void ClearCurves()
@@ -213,8 +256,22 @@ namespace SynoFen
 
         private void RescaleAxes()
         {
-            if (!m_IsFreezAxes)
+            if (m_IsFreezAxes)
+                return;
+            GraphPane.XAxis.Scale.MajorStepAuto = true;
+            GraphPane.YAxis.Scale.MajorStepAuto = true;
+            AxisChange();
+            // The grid line counts set the steps; a second pass fits the range and labels to them.
+            if (SetGridStep(GraphPane.XAxis, m_VerticalGridLines) | SetGridStep(GraphPane.YAxis, m_HorizontalGridLines))
                 AxisChange();
+        }
+
+        private static bool SetGridStep(Axis axis, int lines)
+        {
+            if (lines <= 0 || axis.Type == AxisType.Log || axis.Scale.Max <= axis.Scale.Min)
+                return false;
+            axis.Scale.MajorStep = (axis.Scale.Max - axis.Scale.Min) / lines;
+            return true;
         }
 
         #endregion
@@ -251,6 +308,7 @@ namespace SynoFen
 
         private void OnChartZoom(ZedGraphControl sender, ZoomState oldState, ZoomState newState)
         {
+            RescaleAxes();
             if (m_Markers != null)
                 m_Markers.ZoomEventHandler(sender, oldState, newState);
             if (m_Riders != null)

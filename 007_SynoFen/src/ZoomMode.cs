@@ -3,5 +3,5 @@ namespace SynoFen
     /*
     The zoom mode, which can control whether only the x, only the y, or both are zoomed when a zoom operation is performed.
     */
-    internal enum ZoomMode { XY, X, Y };
+    public enum ZoomMode { XY, X, Y };
 }

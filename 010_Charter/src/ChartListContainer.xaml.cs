@@ -104,10 +104,20 @@ namespace Charter
                     {
                         continue;
                     }
-                    List<double> x = chartData.ChartXAxis != null && chartData.ChartXAxis.Data != null ? chartData.ChartXAxis.Data : IndexVector(line.Data.Count);
-                    System.Windows.Media.Color color = line.Color;
-                    chart.AddCurve(line.Title, x, line.Data, System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B));
+                    // A line with an X source of its own (e.g. each identification run's
+                    // frequencies) is drawn against it, else against the chart's X axis.
+                    ChartDataSource xSource = line.XAxisDataSource != null && line.XAxisDataSource.Data != null ? line.XAxisDataSource : chartData.ChartXAxis;
+                    List<double> x = xSource != null && xSource.Data != null ? xSource.Data : IndexVector(line.Data.Count);
+                    chart.AddCurve(line.Title, x, line.Data, ToDrawingColor(line.Color), line.LineStyle);
                 }
+            }
+
+            chart.SetGrid(chartData.GridLines_IsVisible, chartData.GridLines_NumOfHorizontalLines, chartData.GridLines_NumOfVerticalLines, ToDrawingColor(chartData.GridLinesColor));
+            chart.ChartBackColor = ToDrawingColor(chartData.FrameBackgroundColor);
+            chart.ZoomMode = (ZoomMode)chartData.ChartZoom;
+            if (chartData.ChartZoomRect != null)
+            {
+                chart.SetVisibleRange(chartData.ChartZoomRect.Left, chartData.ChartZoomRect.Right, chartData.ChartZoomRect.Bottom, chartData.ChartZoomRect.Top);
             }
 
             if (chartData.GraphMarkerData != null)
@@ -144,6 +154,11 @@ namespace Charter
 
             chart.Redraw();
             return chart;
+        }
+
+        private static System.Drawing.Color ToDrawingColor(System.Windows.Media.Color color)
+        {
+            return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
         private static List<double> IndexVector(int count)
