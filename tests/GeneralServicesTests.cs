@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using GeneralServices;
 using GeneralServicesForTools;
 using Xunit;
@@ -83,6 +84,26 @@ namespace Tests
             Assert.Equal("Unknown command", errors.GetErrorDescriptionByCode(errors.GetErrorCodeFromErrorString("ERR 13>")));
             Assert.Equal(8, errors.GetErrorCodeByName("ASSIGNED_VALUE_INVALID"));
             Assert.Throws<FormatException>(() => errors.GetErrorDescriptionByCode(999));
+        }
+
+        [Fact]
+        public void CommandTable_HoldsEveryMnemonicTheCodeRegisters_SpelledAsTheCodeSpellsIt()
+        {
+            ControllerMessagesDataContainer container = new ControllerMessagesDataContainer();
+            new ControllerMessagesDataHandler().InitCommandsList(DataFile("ControllerMessagesList.xml"), container);
+            // The pages' AddToMessagesList, the status items' AddItem and the vector the vibration tools record.
+            List<string> names = new List<string> { VibrationLib.ObtainingDataForFFT.PARAMETER_FRO_RECORDING.Split('[')[0] };
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..");
+            foreach (string file in Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories))
+            {
+                foreach (Match match in Regex.Matches(File.ReadAllText(file), "(?:AddToMessagesList\\(|AddItem\\((?:\\w+, \"[^\"]*\", )?)\"(\\w+)"))
+                {
+                    names.Add(match.Groups[1].Value);
+                }
+            }
+
+            Assert.Contains("ReturnCount", names);
+            Assert.All(names, name => Assert.Equal(name, (container.GetDataFromMnemonic(name) ?? new ControllerMessagesData()).Mnemonic));
         }
 
         [Fact]
