@@ -262,7 +262,7 @@ namespace TuningLib
         private void DownloadMotionEndedEventHandler(object sender, SimpleEvent_EventArgs e)
         {
             // Continue lets the current view resume its sequence once the motion or filters
-            // download has finished.
+            // download has finished, if its run asked for the download.
             m_CurrentControl.Continue();
         }
         /// <summary>
@@ -298,14 +298,15 @@ namespace TuningLib
         /// </summary>
         public void BTN_ApplyChanges_Click()
         {
-            // The page flag is reset and DownloadEndedEvent is raised before the motion and
-            // current views apply their changes.
+            // The page flag is reset and DownloadEndedEvent is raised before the motion, current
+            // and filters views apply their changes.
             m_IsCanExitTool = true;
             if (DownloadEndedEvent != null)
                 DownloadEndedEvent(this, new SimpleEvent_EventArgs());
 
             m_Current_Motion.BTN_ApplyChanges_Click();
             m_CurrentControl.BTN_ApplyChanges_Click();
+            m_Current_Filters.BTN_ApplyChanges_Click();
         }
         /// <summary>
         /// Off-line Change button click event handler (SubToolInterface)

@@ -3,7 +3,8 @@
  * PositionControl): the loop's gains, plus the run sequence the containers drive. A recording
  * start in the host's graphic viewer (RecStartGivenEventHandler) asks the container to write the
  * motion sub-page (DownloadMotionEvent); when that ends the container calls Continue(), which
- * starts the motion (Begin) and asks for the display data (DownloadDisplayEvent).
+ * starts the motion (Begin) and asks for the display data (DownloadDisplayEvent). A download that
+ * no run asked for (Apply on a sub-page) starts nothing.
  */
 using System.Windows.Controls;
 using GeneralServicesForTools;
@@ -18,6 +19,7 @@ namespace TuningLib
         public event SimpleEvent StopRecordingEvent;
 
         private SendOneMessage m_SendOneMessage;
+        private bool m_IsMotionDownloadAsked;
 
         public LoopControlView()
         {
@@ -32,12 +34,16 @@ namespace TuningLib
 
         public void RecStartGivenEventHandler()
         {
+            m_IsMotionDownloadAsked = true;
             if (DownloadMotionEvent != null)
                 DownloadMotionEvent(this, new SimpleEvent_EventArgs());
         }
 
         public void Continue()
         {
+            if (!m_IsMotionDownloadAsked)
+                return;
+            m_IsMotionDownloadAsked = false;
             m_SendOneMessage.SendMessage(CommandAxis, "Begin");
             if (DownloadDisplayEvent != null)
                 DownloadDisplayEvent(this, new SimpleEvent_EventArgs());
@@ -134,7 +140,8 @@ namespace TuningLib
 
     /// <summary>
     /// The loop's filter rows, built by FilterGroupeHandler (filterType 1 current, 2 velocity,
-    /// 3 position); the filter definition array holds three filters of five slots.
+    /// 3 position); the filter definition array holds three filters of five slots. Edits mark the
+    /// page changed, and Apply writes the edited ones as on the other sub-pages.
     /// </summary>
     public class FiltersView : LoopParametersView
     {
@@ -159,9 +166,9 @@ namespace TuningLib
             for (int i = 0; i < NUMBER_OF_FILTERS; i++)
             {
                 m_FilterGroupeHandler.BuidFilterControlsGroupe(ref m_CommandsList, ref m_CommandStringToControl,
-                    (sender, e) => ((Control)sender).Foreground = System.Windows.Media.Brushes.RoyalBlue,
-                    (sender, e) => m_FilterGroupeHandler.SelectionChangedHandler((ComboBox)sender),
-                    (sender, e) => ((Control)sender).Foreground = System.Windows.Media.Brushes.RoyalBlue,
+                    TextBox_KeyUp,
+                    (sender, e) => { m_FilterGroupeHandler.SelectionChangedHandler((ComboBox)sender); MarkChanged(); },
+                    (sender, e) => { ((Control)sender).Foreground = System.Windows.Media.Brushes.RoyalBlue; MarkChanged(); },
                     m_FilterCanvases[i], i + 1, m_FilterType);
             }
         }

@@ -150,11 +150,16 @@ namespace TuningLib
 
         public virtual void BTN_OffLine_Click() { }
 
-        private void TextBox_KeyUp(object sender, KeyEventArgs e)
+        protected void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Tab || e.Key == Key.LeftShift)
                 return;
             ((Control)sender).Foreground = System.Windows.Media.Brushes.RoyalBlue;
+            MarkChanged();
+        }
+
+        protected void MarkChanged()
+        {
             m_IsCanExitPage = false;
             m_IsDataChanged = true;
         }

@@ -45,8 +45,8 @@ namespace TuningLib
             m_Velocity_Motion.DownloadEndedEvent += DownloadMotionEndedEventHandler;
 
             m_Velocity_Filters = new Velocity_Filters();
-            // The filters page shares the motion handler, so ending a filter download also lets
-            // the cyclic page continue.
+            // The filters page shares the motion handler; the cyclic page continues only a run
+            // that asked for a download (LoopControlView.Continue).
             m_Velocity_Filters.DownloadEndedEvent += DownloadMotionEndedEventHandler;
 
             m_Scheduling = new TuneSchedulingLib.Scheduling();
@@ -245,7 +245,7 @@ namespace TuningLib
         {
             {
                 // Listeners hear the download ended before the pages apply; the filters page takes
-                // no part in apply, cancel or offline.
+                // no part in cancel or offline.
                 m_IsCanExitTool = true;
                 if (DownloadEndedEvent != null)
                 {
@@ -254,6 +254,7 @@ namespace TuningLib
 
                 m_Velocity_Motion.BTN_ApplyChanges_Click();
                 m_VelocityControl.BTN_ApplyChanges_Click();
+                m_Velocity_Filters.BTN_ApplyChanges_Click();
                 m_Scheduling.BTN_ApplyChanges_Click();
             }
         }
