@@ -48,5 +48,28 @@ namespace Tests
             Assert.True(begun.WaitOne(10000));
             Assert.Equal(new[] { "AMOTIONMODE=4", "AMOTORON=1", "ABEGIN" }, controller.ReceivedCommands.GetRange(first, 3));
         }
+
+        [Fact]
+        public void OffLineLoad_FillsEachPageFromItsParSection()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(file, new[] { "AGearNum=3", "AGearDen=7", "AEmrgDec=9", "APDMode=2", "AComtMode[1]=4", "AShapingOn=1", "AVelGain=55", "ARelTrgt=8" });
+            GeneralServicesForTools.Log4NetWrapper.Instance.OffLine_File = file;
+            try
+            {
+                Assert.Equal(new[] { "3", "7", null, null, null, "9" }, OffLineParameters.Read("Gearing"));
+                Assert.Equal(new[] { null, null, "2", "9" }, OffLineParameters.Read("PulseDirection"));
+                // Commutation's and the input shaping's readers take the mode / on-off last.
+                Assert.Equal("4", OffLineParameters.Read("Commutation")[10]);
+                Assert.Equal("1", OffLineParameters.Read("TrajectoryShaping")[4]);
+                Assert.Equal("55", OffLineParameters.Read("VelocityControl")[0]);
+                Assert.Equal("8", OffLineParameters.Read("Position_Motion")[1]);
+            }
+            finally
+            {
+                GeneralServicesForTools.Log4NetWrapper.Instance.OffLine_File = "";
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace GeneralServicesForTools
         public bool UploadErr;
         public bool err115;
         public bool CloseAll;
-        public string OffLine_File;
+        public string OffLine_File = "";
         public string path;
         public string str2;
         public string str3;

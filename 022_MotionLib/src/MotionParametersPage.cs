@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -164,36 +163,21 @@ namespace MotionLib
         }
 
         /// <summary>
-        /// Offline load: par.txt's section maps each text box, in order, to the key of the offline
-        /// parameter file (key=value lines); a box whose key the file lacks is left as it is.
+        /// Offline load: each text box takes its value from the offline parameter file through the
+        /// page's par.txt section (OffLineParameters); a box whose key the file lacks is left as it is.
         /// </summary>
         public void BTN_OffLine_Click()
         {
-            if (Log4NetWrapper.Instance.OffLine_File == "" || Log4NetWrapper.Instance.OnLine)
+            string[] values = OffLineParameters.Read(m_ParSection);
+            if (values == null)
             {
                 return;
             }
-            List<string> keys = new List<string>();
-            bool isInSection = false;
-            foreach (string line in File.ReadAllLines(System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt"))
+            for (int i = 0; i < values.Length && i < m_TextBoxes.Count; i++)
             {
-                if (isInSection && line.Contains("#"))
+                if (values[i] != null)
                 {
-                    break;
-                }
-                if (isInSection && line.Contains("="))
-                {
-                    keys.Add(line.Split('=')[1]);
-                }
-                isInSection |= line == "#[" + m_ParSection + "]";
-            }
-            foreach (string line in File.ReadAllLines(Log4NetWrapper.Instance.OffLine_File))
-            {
-                string[] pair = line.Split('=');
-                int index = keys.IndexOf(pair[0]);
-                if (pair.Length == 2 && index >= 0 && index < m_TextBoxes.Count)
-                {
-                    m_TextBoxes[index].Text = pair[1];
+                    m_TextBoxes[i].Text = values[i];
                 }
             }
             m_IsCanExitTool = true;

@@ -2,7 +2,8 @@
  * The common body of the tuning sub-pages (current, velocity, position, inertia, loop parameters):
  * one labelled box per controller parameter of the loop, bound on Connect through
  * Services.AddToMessagesList. Cancel reads the values (DataControlsUploader), Apply writes the
- * edited ones (DataControlsDownloader), as the Display, Commutation and shaping pages do.
+ * edited ones (DataControlsDownloader), as the Display, Commutation and shaping pages do; OffLine
+ * loads them from the offline parameter file.
  */
 using System.Collections.Generic;
 using System.Windows;
@@ -148,7 +149,26 @@ namespace TuningLib
             downloader.StartDownloading(m_CommandsList, m_CommandStringToControl, CommandAxis);
         }
 
-        public virtual void BTN_OffLine_Click() { }
+        /// <summary>
+        /// Offline load: each box takes its value from the offline parameter file through the
+        /// par.txt section named as the page's class (e.g. #[VelocityControl]), as the motion
+        /// pages do; a combo box's value is its selected index.
+        /// </summary>
+        public virtual void BTN_OffLine_Click()
+        {
+            string[] values = MotionLib.OffLineParameters.Read(GetType().Name);
+            if (values == null)
+                return;
+            for (int i = 0; i < values.Length && i < m_Parameters.Count; i++)
+            {
+                if (values[i] != null && m_Parameters[i].Control is ComboBox)
+                    ((ComboBox)m_Parameters[i].Control).SelectedIndex = int.Parse(values[i]);
+                else if (values[i] != null)
+                    ((TextBox)m_Parameters[i].Control).Text = values[i];
+            }
+            m_IsCanExitPage = true;
+            m_IsDataChanged = false;
+        }
 
         protected void TextBox_KeyUp(object sender, KeyEventArgs e)
         {

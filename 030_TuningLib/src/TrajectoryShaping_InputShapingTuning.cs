@@ -482,7 +482,7 @@ namespace TuningLib
 
         public void BTN_OffLine_Click()         
         {
-
+            readPar();
         }
         /// <summary>
         /// The motor buttons pass Axis as it is set, while upload and download substitute "A" when
