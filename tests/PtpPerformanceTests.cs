@@ -169,6 +169,26 @@ namespace Tests
         }
     
         [Fact]
+        public void MotionThatNeverEnds_TimesOutAfterItsMaximalTime()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn controller = ControllerStandIn.Instance;
+            controller.SetValue(0, "InTargetStat", -1, 0);
+            // MotionExcute is the single motion MotionRunner runs (internal; reached by reflection).
+            Type type = typeof(MotionRunner).Assembly.GetType("PtpPerformanceLib.MotionExcute");
+            object motion = Activator.CreateInstance(type, true);
+            ManualResetEvent timedOut = new ManualResetEvent(false);
+            type.GetEvent("TimeoutEvent").AddEventHandler(motion, (SimpleEvent)((s, e) => timedOut.Set()));
+            type.GetMethod("Start").Invoke(motion, new object[] { "A", 100, 500d });
+
+            Assert.True(timedOut.WaitOne(10000), "no timeout");
+            Thread.Sleep(300);
+            int count = controller.ReceivedCommands.Count;
+            Thread.Sleep(500);
+            Assert.Equal(count, controller.ReceivedCommands.Count);
+        }
+
+        [Fact]
         public void MotionListRunner_PauseAndStopBetweenMotions_RaiseTheirOwnEvents()
         {
             CommunicationTestHelper.Connect();

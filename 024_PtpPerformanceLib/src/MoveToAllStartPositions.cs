@@ -133,12 +133,13 @@ namespace PtpPerformanceLib
         }
 
         /// <summary>
-        /// The wait is started with 60000 for the current axis.
+        /// The wait is started with 60000 for the current axis; running out of it is an error.
         /// </summary>
         private void AbsMotionStartEndedHandler(object sender, SimpleEvent_EventArgs e)
         {
             m_WaitForMotionToEnd = new WaitForMotionToEnd();
             m_WaitForMotionToEnd.ErrorEvent += new SimpleEvent(ErrorEventHandler);
+            m_WaitForMotionToEnd.TimeoutEvent += new SimpleEvent(ErrorEventHandler);
             m_WaitForMotionToEnd.MotionEndedEvent += new SimpleEvent(MotionEndedEventHandler);
             m_WaitForMotionToEnd.Start(m_StartPositionDataList[m_StartPositionIndex].Axis, 60000d);
         }

@@ -32,6 +32,11 @@ namespace PtpPerformanceLib
         Timer m_WaitForNextRequest;
 
         /// <summary>
+        /// Raises the timeout when the motion has not ended within the maximal motion time.
+        /// </summary>
+        Timer m_MotionTimeout;
+
+        /// <summary>
         /// General services Class.
         /// </summary>
         MotionGeneralServices m_MotionGeneralServices;
@@ -63,6 +68,8 @@ namespace PtpPerformanceLib
             // restarted after each reply, so the queries never overlap.
             m_WaitForNextRequest.Interval = 50;
             m_WaitForNextRequest.Elapsed += TimerHandle;
+            m_MotionTimeout = new Timer(maximalMotionTime) { AutoReset = false };
+            m_MotionTimeout.Elapsed += TimeoutHandle;
 
             // Build general services class.
             m_MotionGeneralServices = new MotionGeneralServices();
@@ -73,6 +80,7 @@ namespace PtpPerformanceLib
             m_MotionGeneralServices.ServiceEndedEvent += ServiceEndedEvent;
 
             // start Checking if the motion has ended.
+            m_MotionTimeout.Start();
             m_MotionGeneralServices.GetInTargetStat(m_Axis);
         }
 
@@ -84,10 +92,8 @@ namespace PtpPerformanceLib
         /// <param name="e">reason for raising the event.</param>
         private void TimeoutHandle(object sender, System.EventArgs e)
         {
-            // stop the timer.
-            m_WaitForNextRequest.Stop();
-            // TimeoutHandle is not attached to any timer here, so the maximal motion time passed
-            // to Start never raises a timeout.
+            // Stop checking; a reply still on its way is dropped.
+            Stop();
             if (TimeoutEvent != null)
             {
                 // Send Timeout event.
@@ -119,6 +125,7 @@ namespace PtpPerformanceLib
         {
             // stop the timer.
             m_WaitForNextRequest.Stop();
+            m_MotionTimeout.Stop();
             // Send error event.
             if (ErrorEvent != null)
             {
@@ -163,6 +170,7 @@ namespace PtpPerformanceLib
             {
                 // stop the timer.
                 m_WaitForNextRequest.Stop();
+                m_MotionTimeout.Stop();
                 // Send Motion ended event.
                 if (MotionEndedEvent != null)
                 {
@@ -182,6 +190,7 @@ namespace PtpPerformanceLib
             m_IsStoped = true;
             // stop the timer.
             m_WaitForNextRequest.Stop();
+            m_MotionTimeout.Stop();
         }
     }
 }
