@@ -277,6 +277,11 @@ namespace ParametersHandling
                     m_ParametersHandlingServices.CalcFilter(m_CommHandler);
                     return;
                 case DownloadStep.CalcFilter:
+                    if (isError)
+                    {
+                        SaveFailed(msg);
+                        return;
+                    }
                     EndDownload(ParametersHandling_Strings.Default.ParametersSavedToControllerFlash);
                     return;
             }
