@@ -21,7 +21,7 @@ namespace TesterUnit
         public event EventHandler FailedEvent;
 
         private Button BTN_Start, BTN_Cancel, BTN_Confirm, BTN_Failed;
-        private StackPanel PANEL_TestManageButtons, PANEL_Controls;
+        private StackPanel PANEL_TestManageButtons;
         private TextBox TBOX_DataForUser;
         private TextBlock TBLOCK_Warning;
         private Image IMAGE_Test;
@@ -39,7 +39,6 @@ namespace TesterUnit
             startCancel.Children.Add(BTN_Cancel);
             main.Children.Add(startCancel);
 
-            PANEL_Controls = new StackPanel();
             TBOX_DataForUser = new TextBox { TextWrapping = TextWrapping.Wrap, MinHeight = 60, AcceptsReturn = true };
             TBLOCK_Warning = new TextBlock { Foreground = Brushes.Red, TextWrapping = TextWrapping.Wrap, Visibility = Visibility.Hidden };
             IMAGE_Test = new Image { MaxHeight = 200, Visibility = Visibility.Hidden };
@@ -50,11 +49,10 @@ namespace TesterUnit
             BTN_Failed.Click += (s, e) => { if (FailedEvent != null) FailedEvent(this, EventArgs.Empty); };
             PANEL_TestManageButtons.Children.Add(BTN_Confirm);
             PANEL_TestManageButtons.Children.Add(BTN_Failed);
-            PANEL_Controls.Children.Add(TBLOCK_Warning);
-            PANEL_Controls.Children.Add(IMAGE_Test);
-            PANEL_Controls.Children.Add(PANEL_TestManageButtons);
             main.Children.Add(TBOX_DataForUser);
-            main.Children.Add(PANEL_Controls);
+            main.Children.Add(TBLOCK_Warning);
+            main.Children.Add(IMAGE_Test);
+            main.Children.Add(PANEL_TestManageButtons);
 
             LABEL_PassedFailed = new Label { FontSize = 20, Content = "", Visibility = Visibility.Hidden };
             main.Children.Add(LABEL_PassedFailed);
@@ -80,11 +78,22 @@ namespace TesterUnit
             return result;
         }
 
-        public void SetPassedFailedVisibility(Visibility visibility) { OnUi(() => LABEL_PassedFailed.Visibility = visibility); }
+        /// <summary>Hiding the mark (a run starts) also clears it, so an unfinished run reads "".</summary>
+        public void SetPassedFailedVisibility(Visibility visibility)
+        {
+            OnUi(() => { LABEL_PassedFailed.Visibility = visibility; if (visibility != Visibility.Visible) LABEL_PassedFailed.Content = ""; });
+        }
         public void SetTestImageVisibility(Visibility visibility) { OnUi(() => IMAGE_Test.Visibility = visibility); }
         public void SetWarningVisibility(Visibility visibility) { OnUi(() => TBLOCK_Warning.Visibility = visibility); }
         public void SetDataForUserVisibility(Visibility visibility) { OnUi(() => TBOX_DataForUser.Visibility = visibility); }
-        public void SetControlsVisibility(Visibility visibility) { OnUi(() => PANEL_Controls.Visibility = visibility); }
+        /// <summary>
+        /// The running test's warning, image and Confirm / Failed buttons (hidden when a run ends);
+        /// each is shown again on its own by the next run's tests.
+        /// </summary>
+        public void SetControlsVisibility(Visibility visibility)
+        {
+            OnUi(() => { TBLOCK_Warning.Visibility = visibility; IMAGE_Test.Visibility = visibility; PANEL_TestManageButtons.Visibility = visibility; });
+        }
         public void TestManageBtnsVisibility(Visibility visibility) { OnUi(() => PANEL_TestManageButtons.Visibility = visibility); }
         public void SetDataForUserIsReadOnly(bool isReadOnly) { OnUi(() => TBOX_DataForUser.IsReadOnly = isReadOnly); }
 
