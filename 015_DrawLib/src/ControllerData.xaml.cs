@@ -253,6 +253,11 @@ namespace DrawLib
             m_Table.GetMasterSlaveFromTable(ref master, ref slave);
         }
 
+        public BraroFen.SimpleTable GetTable()
+        {
+            return m_Table.GetTable();
+        }
+
         private void StartUploadingData()
         {
             bool isReturn = false;

@@ -56,6 +56,11 @@ namespace DrawLib
         {
             return m_ControllerMasterSlaveTable.GetNumberOfRows();
         }
+
+        public SimpleTable GetTable()
+        {
+            return m_ControllerMasterSlaveTable.GetTable();
+        }
         
 
         #endregion func
