@@ -40,8 +40,8 @@ namespace DalvaTro
                 UserControl tcSel = m_ConfigurationNameToTool[subToolName];
                 BRDR_Main.Children.Add(tcSel);
 
-                // The list position, not the dictionary, drives Prev/Next. With four panels, index
-                // 0 disables Prev and index 3 disables Next.
+                // The list position, not the dictionary, drives Prev/Next. With six panels, index
+                // 0 disables Prev and index 5 disables Next.
                 m_CurrentToolIndex = m_ConfigurationToolsName.IndexOf(subToolName);
                 if (m_CurrentToolIndex == 0)
                 {
@@ -436,6 +436,18 @@ namespace DalvaTro
                 ((SubToolInterface)m_ConfigurationNameToTool["控制模式"]).ErrorEvent += ErrorEventHandler;
                 m_ConfigurationToolsName.Add("控制模式");
 
+                m_ConfigurationNameToTool.Add("误差补偿", new FeedbackLib.ErrorMapping());
+                ((SubToolInterface)m_ConfigurationNameToTool["误差补偿"]).DownloadEndedEvent += DownloadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["误差补偿"]).UploadEndedEvent += UploadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["误差补偿"]).ErrorEvent += ErrorEventHandler;
+                m_ConfigurationToolsName.Add("误差补偿");
+
+                m_ConfigurationNameToTool.Add("PDO数据", new HelpDocomentLib.PdoData_Terminal());
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO数据"]).DownloadEndedEvent += DownloadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO数据"]).UploadEndedEvent += UploadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO数据"]).ErrorEvent += ErrorEventHandler;
+                m_ConfigurationToolsName.Add("PDO数据");
+
             }
             if (SelneNia.MainMenu.LanguageType == 0)
             {
@@ -462,6 +474,18 @@ namespace DalvaTro
                 ((SubToolInterface)m_ConfigurationNameToTool["Select_Mode"]).UploadEndedEvent += UploadEndedEventHandler;
                 ((SubToolInterface)m_ConfigurationNameToTool["Select_Mode"]).ErrorEvent += ErrorEventHandler;
                 m_ConfigurationToolsName.Add("Select_Mode");
+
+                m_ConfigurationNameToTool.Add("Error Mapping", new FeedbackLib.ErrorMapping());
+                ((SubToolInterface)m_ConfigurationNameToTool["Error Mapping"]).DownloadEndedEvent += DownloadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["Error Mapping"]).UploadEndedEvent += UploadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["Error Mapping"]).ErrorEvent += ErrorEventHandler;
+                m_ConfigurationToolsName.Add("Error Mapping");
+
+                m_ConfigurationNameToTool.Add("PDO Data", new HelpDocomentLib.PdoData_Terminal());
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO Data"]).DownloadEndedEvent += DownloadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO Data"]).UploadEndedEvent += UploadEndedEventHandler;
+                ((SubToolInterface)m_ConfigurationNameToTool["PDO Data"]).ErrorEvent += ErrorEventHandler;
+                m_ConfigurationToolsName.Add("PDO Data");
             }
         }
 

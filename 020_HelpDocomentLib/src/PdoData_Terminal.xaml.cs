@@ -1,6 +1,6 @@
 /*
- * Shows the process data values and homing parameters that the controller reports on a tuning
- * sub-page, and lets the user edit and send four homing values. The constructor pairs each
+ * Shows the process data values and homing parameters that the controller reports on a
+ * Configuration sub-tool, and lets the user edit and send four homing values. The constructor pairs each
  * upper-cased command name with a read-only text box and gives both to a status handler that
  * refreshes them. Connect, usually reached through the Axis setter, starts that handler and an
  * upload; Disconnect and Close stop the handler. Whenever the mapping selector box or one of the
@@ -32,7 +32,7 @@ namespace HelpDocomentLib
     /// <summary>
     /// Interaction logic for PdoData_Terminal.xaml
     /// </summary>
-    public partial class PdoData_Terminal : UserControl, SubToolInterface
+    public partial class PdoData_Terminal : UserControl, SubToolInterface, CynevexPageCommunicationInterface, CynevexPageBaseInterface
     {
         #region Members
 
