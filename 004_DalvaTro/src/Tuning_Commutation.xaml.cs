@@ -49,6 +49,12 @@ namespace DalvaTro
             TAB_Buttons.ButtonClickedEvent += new SimpleEvent(TAB_Buttons_Clicked);
 
             DRECORD_GraphicViewerControl.GraphParent = "Commutation_Tunning";
+            // The Display's check box starts and stops the predefined recording (RecordingDataSetEvent /
+            // StopRecordingEvent, wired in the XAML); no command value here to scale a template's
+            // trigger value by, so it is taken as is (100 %).
+            TUNING_Display.BaseToolName = "Commutation";
+            TUNING_Display.TriggerValueSource = new TextBox { Text = "100" };
+            TUNING_Display.Initiate();
 
             // Subscribe to the end and error events before anything can start a transfer. Each of
             // these handlers turns the Apply and Cancel buttons back on.
@@ -274,6 +280,7 @@ namespace DalvaTro
                                                                                                             {
                                                                                                                 m_Terminal.Axis = axis;
                                                                                                               }));
+            TUNING_Display.Axis = axis;
         }
 
         public void ViewChanged(string newView)
@@ -427,7 +434,8 @@ namespace DalvaTro
         }
 
         /// <summary>
-        /// The recording, stop and all-motors-off handlers are not subscribed in the constructor.
+        /// The recording and stop handlers follow the Display's check box, the all-motors-off ones
+        /// the page's All Motors Off button (both wired in the XAML).
         /// </summary>
         private void RecordingDataSetEventHandler(object sender, RecordingDataEvent_Args e)
         {

@@ -61,6 +61,12 @@ namespace DalvaTro
 
             // Set read Grahic view data from type:
             DRECORD_GraphicViewerControl.GraphParent = "Inertia_Tunning";
+            // The Display's check box starts and stops the predefined recording (RecordingDataSetEvent /
+            // StopRecordingEvent, wired in the XAML); no command value here to scale a template's
+            // trigger value by, so it is taken as is (100 %).
+            TUNING_Display.BaseToolName = "Inertia";
+            TUNING_Display.TriggerValueSource = new TextBox { Text = "100" };
+            TUNING_Display.Initiate();
 
             // Complete the tab control button that were already selected
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(13));
@@ -112,6 +118,10 @@ namespace DalvaTro
             {
                 this.STATUS_VerySmallControl.Connect();
             }));
+            this.TUNING_InertiaSmallStatus.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+            {
+                this.TUNING_InertiaSmallStatus.Connect();
+            }));
 
             this.m_Inertia.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
             {
@@ -132,6 +142,10 @@ namespace DalvaTro
             this.STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
             {
                 this.STATUS_VerySmallControl.Disconnect(false);
+            }));
+            this.TUNING_InertiaSmallStatus.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+            {
+                this.TUNING_InertiaSmallStatus.Disconnect(false);
             }));
             
             this.DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
@@ -206,6 +220,10 @@ namespace DalvaTro
             {
                 this.STATUS_VerySmallControl.Disconnect(false);
             }));
+            this.TUNING_InertiaSmallStatus.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+            {
+                this.TUNING_InertiaSmallStatus.Disconnect(false);
+            }));
 
             return canExit;
         }
@@ -279,6 +297,11 @@ namespace DalvaTro
             {
                 this.STATUS_VerySmallControl.Axis = axis;
             }));
+            this.TUNING_InertiaSmallStatus.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
+            {
+                this.TUNING_InertiaSmallStatus.Axis = axis;
+            }));
+            TUNING_Display.Axis = axis;
             
             this.m_Terminal.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
             {
@@ -466,7 +489,8 @@ namespace DalvaTro
         }
 
         /// <summary>
-        /// These recording and all-motors-off handlers are not subscribed in this file.
+        /// The recording and stop handlers follow the Display's check box, the all-motors-off ones
+        /// the page's All Motors Off button (both wired in the XAML).
         /// </summary>
         private void RecordingDataSetEventHandler(object sender, TuningLib.RecordingDataEvent_Args e)
         {

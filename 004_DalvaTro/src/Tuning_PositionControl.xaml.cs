@@ -44,6 +44,7 @@ namespace DalvaTro
             TAB_Buttons.ButtonClickedEvent += new SimpleEvent(TAB_Buttons_Clicked);
 
             DRECORD_GraphicViewerControl.GraphParent = "Position_Tunning";
+            DRECORD_GraphicViewerControl.RecStartGivenEvent += new SimpleEvent(RecStartGivenEventHandler);
 
             // The position page is built before the tab buttons are clicked, because
             // TAB_Buttons_Clicked dereferences m_Position.
@@ -500,8 +501,21 @@ namespace DalvaTro
         }
 
         /// <summary>
-        /// The AllMotorsOff handlers disable the whole page when pressed and enable it again on end
-        /// or error. None of them are subscribed in the code shown.
+        /// A recording start in the graph viewer is passed on to m_Position.
+        /// </summary>
+        private void RecStartGivenEventHandler(object sender, SimpleEvent_EventArgs e)
+        {
+            m_Position.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                delegate()
+                {
+                    m_Position.RecStartGivenEventHandler();
+                }
+            ));
+        }
+
+        /// <summary>
+        /// The AllMotorsOff handlers (the page's All Motors Off button) disable the whole page when
+        /// pressed and enable it again on end or error.
         /// </summary>
         private void AllMotorsOffEndedEventHandler(object sender, SimpleEvent_EventArgs e)
         {

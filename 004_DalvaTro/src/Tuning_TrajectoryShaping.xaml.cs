@@ -42,6 +42,12 @@ namespace DalvaTro {
             readTXT();
             //
             this.DRECORD_GraphicViewerControl.GraphParent = "Trajectory_Shaping_Tunning";
+            // The Display's check box starts and stops the predefined recording (RecordingDataSetEvent /
+            // StopRecordingEvent, wired in the XAML); no command value here to scale a template's
+            // trigger value by, so it is taken as is (100 %).
+            TUNING_Display.BaseToolName = "TrajectoryShaping";
+            TUNING_Display.TriggerValueSource = new System.Windows.Controls.TextBox { Text = "100" };
+            TUNING_Display.Initiate();
             //
             this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TrajectoryShapingTab));
             this.TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.TerminalTab));
@@ -238,7 +244,7 @@ namespace DalvaTro {
                                                     {
                                                         this.m_Terminal.Axis = axis;
                                                     }));
-
+            this.TUNING_Display.Axis = axis;
         }
 
         public void ViewChanged(string newView) { }

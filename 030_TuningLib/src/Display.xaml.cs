@@ -22,6 +22,8 @@ namespace TuningLib
         //       Members
         //------------------------------
         private string  m_BaseToolName;
+        public event RecordingDataEvent RecordingDataSetEvent;
+        public event SimpleEvent StopRecordingEvent;
         private RcordingDataContainer m_DisplayData;  
 
         /// <summary>
@@ -80,6 +82,15 @@ namespace TuningLib
 
             // Store current UseUsePredefinedDataDisplaySetting
             SettingsHandler.Instance.SetSettingsData("Tuning_" + this.BaseToolName + "_Display_UsePredefinedDataDisplaySetting", this.CHECK_UsePredefinedDataDisplaySetting.IsChecked.ToString());
+
+            // Checking hands the predefined recording to the host's graph viewer; unchecking stops it.
+            if (this.CHECK_UsePredefinedDataDisplaySetting.IsChecked == true)
+            {
+                if (RecordingDataSetEvent != null)
+                    RecordingDataSetEvent(this, new RecordingDataEvent_Args(GetDisplayData(), ChartDataList, ChartsOrder));
+            }
+            else if (StopRecordingEvent != null)
+                StopRecordingEvent(this, new SimpleEvent_EventArgs());
         }
 
 

@@ -304,6 +304,14 @@ namespace TuningLib
                 return m_Axis;
             }
         }
+        /// <summary>
+        /// A recording start in the host's graph viewer starts the control view's run.
+        /// </summary>
+        public void RecStartGivenEventHandler()
+        {
+            m_PositionControl.RecStartGivenEventHandler();
+        }
+
         public int MoreData
         {
             set 
