@@ -15,9 +15,9 @@ namespace Tests
     public class DalvaTroTests
     {
         [Theory]
-        [InlineData("MenuItemsData.xml")]
-        [InlineData("MenuItemsDataCN.xml")]
-        public void EveryMenuItemResolvesToAPageOfTheProgram(string menuFile)
+        [InlineData("MenuItemsData.xml", "Cam Table", "Error Mapping", "PDO Data")]
+        [InlineData("MenuItemsDataCN.xml", "凸轮表", "误差补偿", "PDO数据")]
+        public void EveryMenuItemResolvesToAPageOfTheProgram(string menuFile, string camTable, string errorMapping, string pdoData)
         {
             MainMenuDescription menu = new MainMenuDescription();
             menu.InitFromXlmNode(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", menuFile));
@@ -33,6 +33,11 @@ namespace Tests
                 Assert.True(baseTypes.ContainsKey(item.PageClass), item.Name + ": " + item.PageClass + " is not in DalvaTro");
                 Assert.Equal("System.Windows.Controls.Page", baseTypes[item.PageClass]);
             }
+            // Configuration shows the sub-tool whose name (a string in the program) is the item's.
+            var strings = ReadUserStrings(typeof(DalvaTro.ShortcutsListHandler).Assembly.Location);
+            Assert.All(subItems.Where(item => item.PageClass == "DalvaTro.Configuration"), item => Assert.Contains(item.Name, strings));
+            Assert.Equal("DalvaTro.Motion_CamTable", subItems.Single(item => item.Name == camTable).PageClass);
+            Assert.All(new[] { errorMapping, pdoData }, name => Assert.Equal("DalvaTro.Configuration", subItems.Single(item => item.Name == name).PageClass));
         }
 
         [Fact]
@@ -49,6 +54,20 @@ namespace Tests
             var read = DalvaTro.ShortcutsListHandler.Instance.ReadShortcutsFromFile(file);
             Assert.Equal(new[] { "Speed|ASP=100|1", "Begin|ABG|B" }, read.Select(i => i.Name + "|" + i.Commands + "|" + i.Key));
             Assert.Empty(DalvaTro.ShortcutsListHandler.Instance.ReadShortcutsFromFile(file + ".missing"));
+        }
+
+        private static System.Collections.Generic.HashSet<string> ReadUserStrings(string assemblyPath)
+        {
+            var strings = new System.Collections.Generic.HashSet<string>();
+            using (var pe = new PEReader(File.OpenRead(assemblyPath)))
+            {
+                MetadataReader reader = pe.GetMetadataReader();
+                for (UserStringHandle handle = System.Reflection.Metadata.Ecma335.MetadataTokens.UserStringHandle(1); !handle.IsNil; handle = System.Reflection.Metadata.Ecma335.MetadataReaderExtensions.GetNextHandle(reader, handle))
+                {
+                    strings.Add(reader.GetUserString(handle));
+                }
+            }
+            return strings;
         }
 
         /// <summary>

@@ -37,6 +37,25 @@ namespace Tests
         }
 
         [Fact]
+        public void CamTable_GivesBackTheSplinedRows_BadCellNamesItsRowAndText()
+        {
+            // The cam table page's Table tab: the spline's rows go in with SetValues and come back
+            // for the next spline with GetMasterSlaveFromTable.
+            MasterSlaveTable table = new MasterSlaveTable();
+            SimpleTable grid = table.Init_MasterSlave(false, false, false);
+            table.SetValues(new List<double> { 0, 5, 10 }, new List<double> { 0, 69, -100 });
+            List<double> master = new List<double>();
+            List<double> slave = new List<double>();
+            table.GetMasterSlaveFromTable(ref master, ref slave);
+            Assert.Equal(new List<double> { 0, 5, 10 }, master);
+            Assert.Equal(new List<double> { 0, 69, -100 }, slave);
+
+            grid.SetTextToCell(1, 1, "abc");
+            ArgumentException error = Assert.Throws<ArgumentException>(() => table.GetMasterSlaveFromTable(ref master, ref slave));
+            Assert.Equal("2;abc", error.Message);
+        }
+
+        [Fact]
         public void MasterSlaveCsv_ReadIntoTableAndWriteBack()
         {
             string file = Path.Combine(Path.GetTempPath(), "DrawLibTests_MasterSlave.csv");
