@@ -55,6 +55,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Connect_FirstPressAfterEachOfTenFreshRelayStarts()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                CommunicationTestHelper.StopCommunicator();
+                CommunicationTestHelper.StartCommunicator();
+                // A fresh controller stand-in: the relay's reading and sending threads ask for it first.
+                ControllerStandIn.Instance = null;
+
+                bool connected = DalvaTroCommunicator.Instance.Connect(ConnHandlerList.Instance.GetConnection(0), true);
+
+                Assert.True(connected, "start " + (i + 1) + ": " + DalvaTroCommunicator.Instance.FailMessage);
+            }
+        }
+
+        [Fact]
         public void Queue_WriteThenReadReturnsWrittenValue_UnknownMnemonicReturnsError()
         {
             CommHandler commHandler = CommunicationTestHelper.Connect();

@@ -30,6 +30,7 @@ namespace CanCommunicator
         public const short ERR_UNKNOWN_MNEMONIC = 13;
 
         private static ControllerStandIn m_Instance;
+        private static readonly object s_InstanceLock = new object();
         private readonly object m_Lock = new object();
         private Queue<byte[]> m_Replies = new Queue<byte[]>();
 
@@ -61,11 +62,15 @@ namespace CanCommunicator
         {
             get
             {
-                if (m_Instance == null)
+                // The relay's reading and sending threads may both ask first: one builds it.
+                lock (s_InstanceLock)
                 {
-                    m_Instance = new ControllerStandIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", "ControllerMessagesList.xml"));
+                    if (m_Instance == null)
+                    {
+                        m_Instance = new ControllerStandIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PcSuiteData", "ControllerMessagesList.xml"));
+                    }
+                    return m_Instance;
                 }
-                return m_Instance;
             }
             set { m_Instance = value; }
         }
