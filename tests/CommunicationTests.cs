@@ -71,6 +71,23 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedRs232Open_ComesBackAsItsError_AndTheRelayServesTheNextCommand()
+        {
+            CommHandler can = CommunicationTestHelper.Connect();
+            ConnectionData data = new ConnectionData(3);
+            data.m_Rs232_PortName = "/dev/NoSuchPort";
+            CommHandler rs232 = new CommHandler_RS_232(data);
+
+            bool opened = DalvaTroCommunicator.Instance.Connect(rs232, false);
+            rs232.Close();
+            Thread.Sleep(300); // the failed connect's Timeout request reaches the relay first
+
+            Assert.False(opened);
+            Assert.StartsWith("PC Suite: Failed to open RS-232 port exception:", DalvaTroCommunicator.Instance.FailMessage);
+            Assert.Equal("OK>\r", CommunicationTestHelper.SendAndWait(can, "ASP=3\r").MessageFromController);
+        }
+
+        [Fact]
         public void Queue_WriteThenReadReturnsWrittenValue_UnknownMnemonicReturnsError()
         {
             CommHandler commHandler = CommunicationTestHelper.Connect();

@@ -351,13 +351,13 @@ namespace Communicator
             catch (Rs232Communicator.Rs232Communicator_Open_Exception e)
             {
                 // Splits the exception text on the closing curly double quote and compares the
-                // part after the first quote with two fixed texts. The first text raises
-                // Com_ConNum and closes the form on its second occurrence; the second text resets
-                // the count.
+                // part after the first quote, when there is one, with two fixed texts. The first
+                // text raises Com_ConNum and closes the form on its second occurrence; the second
+                // text resets the count.
                 string s =e.Message;
                 char[] c ={'”'};
                 string[] item = s.Split(c);
-                if (item[1]=="的访问被拒绝。")
+                if (item.Length > 1 && item[1]=="的访问被拒绝。")
                 {
                     Com_ConNum++;
                     if (Com_ConNum>1)
@@ -366,13 +366,10 @@ namespace Communicator
                         this.Close();
                     }
                 }
-                else if (item[1] == "不存在。")
+                else if (item.Length > 1 && item[1] == "不存在。")
                 {
                     Com_ConNum = 0;
                 }
-                // Passing true sends the error to the client as a reply through
-                // MsgReceivEventHandler, instead of only writing it to the log.
-                WritToTextBox(Communicator_Strings.Default.FailedOpenRS232Exception + e.Message, true);
                 if (newCommunicator != null)
                 {
                     newCommunicator.Close();
@@ -381,12 +378,15 @@ namespace Communicator
                 {
                     this.m_ConnDataDescToCommunicator.Remove(messageConnectionData.GetImportantDataDescription());
                 }
+                // Passing true sends the error to the client as a reply through
+                // MsgReceivEventHandler, instead of only writing it to the log; the failed link is
+                // gone by then, as the reply lets the next request in.
+                WritToTextBox(Communicator_Strings.Default.FailedOpenRS232Exception + e.Message, true);
             }
             catch (Exception e)
             {
                 // Any other failure during the open is reported to the client the same way, and
                 // the partly built communicator is closed.
-                WritToTextBox(Communicator_Strings.Default.FailedOpenPort + " - " + e.Message, true);
                 if (newCommunicator != null)
                 {
                     newCommunicator.Close();
@@ -395,6 +395,7 @@ namespace Communicator
                 {
                     this.m_ConnDataDescToCommunicator.Remove(messageConnectionData.GetImportantDataDescription());
                 }
+                WritToTextBox(Communicator_Strings.Default.FailedOpenPort + " - " + e.Message, true);
             }
             
         }
@@ -661,11 +662,12 @@ namespace Communicator
         {
             // With true, the text is treated as a controller reply: it is not added to the list
             // here, but is forwarded to the client with the counter prefix. It is only forwarded
-            // if a request is current or the text contains "error".
+            // if a request is current or the text contains "error". It ends in ">\r" like a
+            // controller reply, so the client passes it on and the next request is served.
             if (sendTextOnSocket)
             {
                 MsgReceivEventArgs msgReceivEventArgs = new MsgReceivEventArgs();
-                msgReceivEventArgs.message = text + "\r\n";
+                msgReceivEventArgs.message = text + ">\r";
 
                 this.MsgReceivEventHandler(this, msgReceivEventArgs);
                 return;
