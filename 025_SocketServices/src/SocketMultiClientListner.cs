@@ -53,8 +53,10 @@ namespace SocketServices
             {
                 if (m_Listener != null)
                 {
-                    m_Listener.Close();
+                    // Cleared first: closing calls the pending accept back, which must see it closed.
+                    Socket listener = m_Listener;
                     m_Listener = null;
+                    listener.Close();
                 }
                 if (m_ClientSocketList != null)
 
