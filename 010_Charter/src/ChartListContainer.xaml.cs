@@ -140,6 +140,13 @@ namespace Charter
                 }
             };
 
+            // Zooms are kept the same way, so the analysis of what is displayed and a save use the
+            // range shown.
+            chart.ChartZoomEvent += delegate (string chartName, string xAxisTitle, System.Drawing.RectangleF zoomRect)
+            {
+                chartData.ChartZoomRect = new ZoomRect { Left = zoomRect.X, Right = zoomRect.X + zoomRect.Width, Bottom = zoomRect.Y, Top = zoomRect.Y + zoomRect.Height };
+            };
+
             if (chartData.IsPropertiesEnabled)
             {
                 chart.PropertiesRequestedEvent += delegate (string chartName, string xAxisTitle, GeneralServicesForTools.SimpleEvent_EventArgs e)
@@ -153,6 +160,12 @@ namespace Charter
             }
 
             chart.Redraw();
+            // A chart not zoomed yet shows what it shows when drawn.
+            if (chartData.ChartZoomRect == null)
+            {
+                Scale x = chart.GraphPane.XAxis.Scale, y = chart.GraphPane.YAxis.Scale;
+                chartData.ChartZoomRect = new ZoomRect { Left = x.Min, Right = x.Max, Bottom = y.Min, Top = y.Max };
+            }
             return chart;
         }
 

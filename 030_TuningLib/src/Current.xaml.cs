@@ -55,6 +55,7 @@ namespace TuningLib
             // The motion view and the filters view report a finished download through the same
             // handler, which lets the current view continue.
             m_Current_Motion.DownloadEndedEvent += DownloadMotionEndedEventHandler;
+            m_Current_Motion.ErrorEvent += (sender, e) => { m_CurrentControl.MotionDownloadFailed(); ErrorEventHandler(sender, e); };
 
             //create current filters control handle
             m_Current_Filters = new Current_Filters();

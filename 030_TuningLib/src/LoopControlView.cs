@@ -4,7 +4,8 @@
  * start in the host's graphic viewer (RecStartGivenEventHandler) asks the container to write the
  * motion sub-page (DownloadMotionEvent); when that ends the container calls Continue(), which
  * starts the motion (Begin) and asks for the display data (DownloadDisplayEvent). A download that
- * no run asked for (Apply on a sub-page) starts nothing.
+ * no run asked for (Apply on a sub-page), or that follows a run whose motion download failed
+ * (MotionDownloadFailed), starts nothing.
  */
 using System.Windows.Controls;
 using GeneralServicesForTools;
@@ -47,6 +48,11 @@ namespace TuningLib
             m_SendOneMessage.SendMessage(CommandAxis, "Begin");
             if (DownloadDisplayEvent != null)
                 DownloadDisplayEvent(this, new SimpleEvent_EventArgs());
+        }
+
+        public void MotionDownloadFailed()
+        {
+            m_IsMotionDownloadAsked = false;
         }
     }
 

@@ -46,6 +46,7 @@ namespace TuningLib
                      m_PositionControl.DownloadDisplayEvent += new SimpleEvent(DownloadDisplayEventHandler);
             m_Position_Motion = new Position_Motion( );
             m_Position_Motion.DownloadEndedEvent += new SimpleEvent(DownloadMotionEndedEventHandler);
+            m_Position_Motion.ErrorEvent += (sender, e) => { m_PositionControl.MotionDownloadFailed(); ErrorEventHandler(sender, e); };
             m_Scheduling = new Scheduling(    );
             // The motion panel's command-type combo box is handed to the control-settings panel,
             // so both panels read and write the same selection rather than two copies.

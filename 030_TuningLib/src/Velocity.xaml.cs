@@ -43,6 +43,7 @@ namespace TuningLib
 
             m_Velocity_Motion = new Velocity_Motion();
             m_Velocity_Motion.DownloadEndedEvent += DownloadMotionEndedEventHandler;
+            m_Velocity_Motion.ErrorEvent += (sender, e) => { m_VelocityControl.MotionDownloadFailed(); ErrorEventHandler(sender, e); };
 
             m_Velocity_Filters = new Velocity_Filters();
             // The filters page shares the motion handler; the cyclic page continues only a run
