@@ -115,6 +115,20 @@ public class CompilerTests
     }
 
     [Fact]
+    public void ProjectCompile_UnaryMinusOnDefineAndUnknownName_NegatesValueAndReportsOwnLine()
+    {
+        var map = new Dictionary<int, LocationInHighCode>();
+        string cup = new ProjectCompiler().Compile("MinusDef", DataDir, ProjectFiles("MinusDef.pup"), LoadTable(), ref map);
+        Assert.Equal("AMO=1\rARelTrgt=-2500\r", cup.Substring(int.Parse(cup.Split('\r')[6].Substring(2))));
+
+        map = new Dictionary<int, LocationInHighCode>();
+        var e = Assert.ThrowsAny<ProjectCompiler_Exception>(() =>
+            new ProjectCompiler().Compile("BadMinus", DataDir, ProjectFiles("BadMinus.pup"), LoadTable(), ref map));
+        Assert.StartsWith("@CompilerError: No data found for the messages \"APY\"", e.ErrorDescription);
+        Assert.Equal(3, e.FileLine);
+    }
+
+    [Fact]
     public void ProjectCompile_IncludeNotInProject_ReportsFileAndLine()
     {
         var map = new Dictionary<int, LocationInHighCode>();

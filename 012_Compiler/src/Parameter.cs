@@ -56,11 +56,15 @@ namespace Compiler
         {
             // Throws InvalidCastException if the token passed in is not a Parameter.
             Parameter parameter = (Parameter)token;
+            // For "-X" the define of X is looked up, and its value is negated below.
+            bool isNegative = token is NegativeParameter;
+            if (isNegative) { parameter = new Parameter(parameter.ParameterName.Substring(1)); }
 
             // A define may replace the parameter with a new Parameter whose name is the define's
             // value.
             LowLevelHandleDefines lowLevelHandleDefines = new LowLevelHandleDefines();
-            lowLevelHandleDefines.ChangeParameterAcordingToDefine(fileDependencyData, ref parameter);
+            bool isDefine = lowLevelHandleDefines.ChangeParameterAcordingToDefine(fileDependencyData, ref parameter);
+            if (isNegative && !isDefine) { parameter = (Parameter)token; isNegative = false; }
 
             // Names shorter than two characters cannot hold an axis letter plus a mnemonic; a
             // one-digit define value such as "5" is a number and passes on.
@@ -73,15 +77,15 @@ namespace Compiler
             
             //If it is a number - convert the token to number
             bool isDouble = double.TryParse(parameter.ParameterName, out derivedVariableValue);
-            // A define that resolves to a numeric text, e.g. "12.5", becomes a Number token;
-            // anything else stays a Parameter.
+            // A define that resolves to a numeric text, e.g. "12.5", becomes a Number token (for
+            // "-X" its value negated); anything else stays a Parameter (a NegativeParameter).
             if (isDouble)
             {
-                token = new Number(derivedVariableValue);
+                token = new Number(isNegative ? 0 - derivedVariableValue : derivedVariableValue);
             }
             else
             {
-                token = parameter;
+                token = isNegative ? new NegativeParameter("-" + parameter.ParameterName) { TokenIndex = token.TokenIndex } : parameter;
             }
         }
 

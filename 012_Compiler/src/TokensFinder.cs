@@ -235,6 +235,8 @@ namespace Compiler
                 if (tempToken is NegativeNumber)
                 {
                     tempToken = tokenFactory.GetNextToken(ref globalPosition, input);
+                    // The negated token is placed at its "(-".
+                    if (tempToken != null) { tempToken.TokenIndex = lastPosition; }
                     tempToken = GetNegativeNumber(tempToken);
                     // move locaition in the input string. 
                     globalPosition++;
@@ -383,8 +385,8 @@ namespace Compiler
         }
 
         /// <summary>
-        /// Makes a Number or Parameter token negative. Other tokens and null are returned
-        /// unchanged. The check compares type names, so a subclass does not match.
+        /// Makes a Number or Parameter token negative, at the token's index. Other tokens and null
+        /// are returned unchanged. The check compares type names, so a subclass does not match.
         /// </summary>
         public static Token GetNegativeNumber(Token last)
         {
@@ -394,11 +396,11 @@ namespace Compiler
                 {
                     if (last.GetType().Name == "Number")
                     {
-                        last = new NegativeNumber("-" + last.Entry);
+                        last = new NegativeNumber("-" + last.Entry) { TokenIndex = last.TokenIndex };
                     }
                     else if (last.GetType().Name == "Parameter")
                     {
-                        last = new NegativeParameter("-" + last.Entry);
+                        last = new NegativeParameter("-" + last.Entry) { TokenIndex = last.TokenIndex };
                     }
                 }
             }
