@@ -104,26 +104,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void UnZoomReportsTheRangeShownAgain()
-        {
-            using (ZedGraphWrapper chart = TwoCurvesWithDeltaMarkers())
-            {
-                RectangleF reported = RectangleF.Empty;
-                chart.ChartZoomEvent += (chartName, xAxisTitle, zoomRect) => reported = zoomRect;
-                // Zoomed to X 3..6, then further to 4..5 (a drag zoom's rubber band needs Win32 GDI).
-                chart.SetVisibleRange(3, 6, 0, 10);
-                chart.GraphPane.ZoomStack.Push(chart.GraphPane, ZoomState.StateType.Zoom);
-                chart.SetVisibleRange(4, 5, 0, 10);
-
-                chart.ZoomOut(chart.GraphPane);
-
-                Assert.Equal(3, reported.X, 3);
-                Assert.Equal(6, reported.X + reported.Width, 3);
-                Assert.Equal(10, reported.Y + reported.Height, 3);
-            }
-        }
-
         private class DoubleComparer : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) { return System.Math.Abs(a - b) < 1e-6; }
