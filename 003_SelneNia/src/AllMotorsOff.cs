@@ -83,7 +83,8 @@ namespace SelneNia
             switch(e.TheEventType){
                 case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                 {
-                    // Action messages need no handling; only responses advance the sequence.
+                    // A timeout takes the error path as the reply "Timeout" (ErrorEvent, no dialog).
+                    MessageReceived(new DalvaTroCommunicatorEventArgs(e.TheEventType, "Timeout", e.MessageSend));
                     break;
                 }
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
@@ -100,8 +101,8 @@ namespace SelneNia
         private void MessageReceived(DalvaTroCommunicatorEventArgs e)
         {
             bool isError=false;
-            // Any response containing "ERR" halts the sequence; later axes are not sent.
-            if ((e.MessageFromController.Contains("ERR")==true) )
+            // Any response containing "ERR", or a timeout, halts the sequence; later axes are not sent.
+            if ((e.MessageFromController.Contains("ERR")==true) || (e.MessageFromController == "Timeout") )
             {
                 isError=true;
             }
