@@ -49,10 +49,9 @@ namespace SelneNia
             {
                 parent.Items.Add(newItem);
             }
-            // Header text is the lookup key, so a duplicate name gets one leading space to stay
-            // unique. The check runs once only: a third item with the same text still collides on
-            // the space-prefixed key and Add throws.
-            if (m_ItemNameToTreeViewItem.ContainsKey((string)(newItem.Header)))
+            // Header text is the lookup key, so a duplicate name gets leading spaces, one at a
+            // time, until it is unique.
+            while (m_ItemNameToTreeViewItem.ContainsKey((string)(newItem.Header)))
             {
                 newItem.Header = " " + newItem.Header;
             }
@@ -73,7 +72,8 @@ namespace SelneNia
             TreeViewItem rootItem = new TreeViewItem();
             rootItem.Header = "All Tests";
             rootItem.IsExpanded = true;
-            // Each call adds a new root beside any earlier one, while both lookups are replaced.
+            // Each call replaces any earlier root, and both lookups are replaced.
+            treeView1.Items.Clear();
             treeView1.Items.Add(rootItem);
             // The root is mapped under "All Tests" so ResetAllColors and DoAllowClick can find it,
             // but it is left out of the index list.
@@ -222,7 +222,7 @@ namespace SelneNia
             else
             {
                 // A locked leaf is forced back to checked after any click.
-                if ((bool)(item.Tag))
+                if (item.Tag == null || (bool)(item.Tag))
                 {
                     OnChildCheckBoxClicked(checkBox, item);
                 }
