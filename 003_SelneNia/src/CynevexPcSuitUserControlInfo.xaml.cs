@@ -52,7 +52,7 @@ namespace SelneNia
                          new Action(
                              delegate
                              {
-                                 CTRL_InfoLeds.Disconnect(false);
+                                 CTRL_InfoLeds.Disconnect(isCommunicationError);
                              }));
         }
 
