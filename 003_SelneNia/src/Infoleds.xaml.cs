@@ -90,6 +90,7 @@ namespace SelneNia
             bool actionStarted					= GetIsUpdateInfoLeds();
             if ( actionStarted )
             {
+                m_Timer.Stop();
                 SendMessage();
             }
         }
@@ -187,11 +188,12 @@ namespace SelneNia
             int messageValue;
             if ( ! int.TryParse( messageFromController, out messageValue ) )
             {
+                m_Timer.Start();
                 return;
             }
 
             // The axis index only advances on a reply that parses as an integer; any other reply
-            // ends the chain here without sending again or restarting the timer.
+            // ends the chain here without sending again and restarts the timer for the next poll.
             m_AxisListIndex++;
 
             if ( messageToController.Contains( "MotorOn" ) )
