@@ -40,17 +40,16 @@ namespace SelneNia
 
         #region Public API
         /// <summary>
-        /// The setters do not invalidate the visual, so a new colour or text appears only after the
-        /// next render pass.
+        /// The setters invalidate the visual, so a new colour or text appears on the next render pass.
         /// </summary>
         public Brush LedColor
         {
-            set { m_LedColor = value; }
+            set { m_LedColor = value; InvalidateVisual(); }
             get { return m_LedColor; }
         }
         public string Text
         {
-            set { m_Text = value; }
+            set { m_Text = value; InvalidateVisual(); }
             get { return m_Text; }
         }
         #endregion
