@@ -21,6 +21,7 @@ namespace SelneNia {
 				// to 10 with three labels gives a frequency of 5 and ticks at 0, 5 and 10.
 				this.theSlider.TickFrequency = smallestTickValue / (this.theTickBar.LegendsList.Count -1);
 
+				this.theSlider.Ticks.Clear();
 				for (int i = 0; i < this.theTickBar.LegendsList.Count; i++) {
 					this.theSlider.Ticks.Add(this.theSlider.Minimum + (i*this.theSlider.TickFrequency));
 				}
