@@ -222,11 +222,11 @@ namespace SelneNia
 
                     double t_version;
                     bool t_isVersion = Double.TryParse(t_directoryName, out t_version);
-                    // A single folder whose name is not a number ends the whole scan, so versions
-                    // after it are never listed and no version is selected.
+                    // A folder whose name is not a number is skipped, and the scan goes on with
+                    // the remaining folders.
                     if (t_isVersion == false)
                     {
-                        return;
+                        continue;
                     }
 
                     // Version folders are named in thousandths, so a folder "1250" is listed as
