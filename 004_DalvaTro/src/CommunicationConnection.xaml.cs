@@ -306,10 +306,9 @@ namespace DalvaTro
 			{
 				Communication.CommHandler p_CommHandler = p_List[i];
 
-				if (p_CommHandler != null)
+				if (p_CommHandler != null && p_CommHandler.ConnectionData != null)
 				{
-					// Unlike the check above, a handler whose ConnectionData is null is still
-					// added here as a null item.
+					// As in the check above, a handler whose ConnectionData is null is skipped.
 					LBOX_Connections.Items.Add(p_CommHandler.ConnectionData);
 				}
 			}
@@ -424,14 +423,14 @@ namespace DalvaTro
 				return;
 			}
 
-			m_IsListSelectionChanged = true;
-
 			Communication.ConnectionData p_ConnectionData = LBOX_Connections.SelectedItem as Communication.ConnectionData;
 
 			if (p_ConnectionData == null)
 			{
 				return;
 			}
+
+			m_IsListSelectionChanged = true;
 
 			SetConnectionDataToControls(p_ConnectionData);
 			SetAllControlsForgroundColor(Brushes.Black);
@@ -624,9 +623,17 @@ namespace DalvaTro
 			if (!setCommunicationDataOnly)
 			{
 				TBOX_ConnName.Text = connectionData.m_Name;
-				// This expression is always 0, so every selected connection shows the first
-				// controller type whatever m_ControllerType holds.
-				CBOX_ControllerType.SelectedIndex = connectionData.m_ControllerType - connectionData.m_ControllerType;
+				// The controller type is shown at the position of its id in the product list.
+				int p_TypeIndex = 0;
+				foreach (var currId in GeneralServicesForTools.ProductsContainer.Instance.ProductIdToName.Keys)
+				{
+					if (currId.Equals(connectionData.m_ControllerType))
+					{
+						CBOX_ControllerType.SelectedIndex = p_TypeIndex;
+						break;
+					}
+					p_TypeIndex++;
+				}
 				CBOX_CommType.SelectedIndex = (int)connectionData.m_CommType;
 			}
 
