@@ -274,9 +274,9 @@ namespace DalvaTro
 
         private void BTN_ApplyChanges_Click(object sender, RoutedEventArgs e)
         {
-            // Controls are re-enabled before the panel applies, so Apply does not wait for an end
+            // Controls are locked before the panel applies and stay locked until an end or error
             // event.
-            EnableConnectedControl(true);
+            EnableConnectedControl(false);
 
             BRDR_Main.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                 delegate ()
