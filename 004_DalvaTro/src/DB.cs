@@ -85,7 +85,7 @@ namespace DalvaTro
 
         public bool AddGoods(string GoodsName, int id)
         {
-            string sql = "insert into 参数表 (参数名) values (?) WHERE ID=?";
+            string sql = "insert into 参数表 (参数名,ID) values (?,?)";
             OleDbCommand command = new OleDbCommand(sql, oleDb);
             command.Parameters.AddWithValue("@name", GoodsName ?? "");
             command.Parameters.AddWithValue("@id", id.ToString());
@@ -99,6 +99,8 @@ namespace DalvaTro
             string sql = "select ID from " + TableName(ID);
             OleDbCommand command = new OleDbCommand(sql, oleDb);
             oleDb.Open();
+            try
+            {
             OleDbDataReader reader = command.ExecuteReader();
             while (reader.Read())
             {
@@ -115,6 +117,11 @@ namespace DalvaTro
             int quantity = command.ExecuteNonQuery();
             oleDb.Close();
             return quantity > 0 ? true : false;
+            }
+            finally
+            {
+                oleDb.Close();
+            }
         }
         public bool Mark(string name, string id)
         {
