@@ -409,13 +409,22 @@ namespace DalvaTro
         // 그림 불러오기
         private void button2_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Media.Imaging.BitmapImage bmi = new System.Windows.Media.Imaging.BitmapImage();
-            bmi.BeginInit();
-            // The image is read from a fixed absolute path. If the file is not there, loading
-            // throws, since nothing here catches it.
-            bmi.UriSource = new Uri(@"E:\1.PNG", UriKind.RelativeOrAbsolute);
-            bmi.EndInit();
-            image1.Source = bmi;
+            try
+            {
+                System.Windows.Media.Imaging.BitmapImage bmi = new System.Windows.Media.Imaging.BitmapImage();
+                bmi.BeginInit();
+                // The image is read from a fixed absolute path. If the file is not there, loading
+                // throws, and the catch below shows that as a dialog.
+                bmi.UriSource = new Uri(@"E:\1.PNG", UriKind.RelativeOrAbsolute);
+                bmi.EndInit();
+                image1.Source = bmi;
+            }
+            catch (Exception exc)
+            {
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(4),
+                 MessBoxShowData.Instance.GetDataDescriptionByCode(33) + "button2_Click\r\n" + exc.Message + "\r\n"
+                  + MessBoxShowData.Instance.GetDataDescriptionByCode(35), EDialogTheme.INFO, "", "", false);
+            }
         }
 
         private void image1_MouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
@@ -425,6 +434,8 @@ namespace DalvaTro
         // ErrLog(64개) 확인 버튼
         private void BTN_Upload_Click(object sender, RoutedEventArgs e)
         {
+            // The text boxes exist only after InitCommandList has run on a connection.
+            if (TB[1] == null) return;
             // Detaching the grid before rebuilding means a press always shows a fresh set of eight
             // rows, never rows appended to an earlier upload.
             infoList = null;
