@@ -135,7 +135,7 @@ namespace DalvaTro
 				{
 					Services commandInteractionService = new Services();
 					commandInteractionService.HandlerErrorFromController(e, null);
-					PrepareForNextRun();
+					StopProcess();
 				}
 
 				return;
@@ -354,9 +354,10 @@ namespace DalvaTro
 				BTN_StartToDownload.IsEnabled = false;
 			}));
 			
-			CommHandler commHandler = ConnHandlerList.Instance.GetConnection(CBOX_SelectConnection.SelectedIndex);
+			CommHandler commHandler = ConnHandlerList.Instance.GetConnection(CBOX_SelectConnection.SelectedIndex - 1);
             if (commHandler == null)
             {
+                	PrepareForNextRun();
                 	return;
             }
 
@@ -453,7 +454,7 @@ namespace DalvaTro
 			
 			progressDownload.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => progressDownload.Value = 0));
 			int selectedConnctionIndex = 0;
-			TBOX_Status.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => selectedConnctionIndex = CBOX_SelectConnection.SelectedIndex));
+			TBOX_Status.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => selectedConnctionIndex = CBOX_SelectConnection.SelectedIndex - 1));
 			m_CommHandler = ConnHandlerList.Instance.GetConnection(selectedConnctionIndex);
 			if (m_CommHandler == null)
 			{
