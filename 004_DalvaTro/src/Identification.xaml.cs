@@ -764,7 +764,19 @@ namespace DalvaTro
                 else
                 {
                     // set new counter value
-                    m_FileReUsesCounter = GetLastIdentificationNumberFromFile();
+                    try
+                    {
+                        m_FileReUsesCounter = GetLastIdentificationNumberFromFile();
+                    }
+                    catch (Exception exception)
+                    {
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16),
+                                                                    exception.Message,
+                                                                    EDialogTheme.ERROR, "", "", false);
+                        m_IsAppend = false;
+                        EndRun();
+                        return;
+                    }
 
                     // Verifiy counter
                     if (m_FileReUsesCounter > 5)
