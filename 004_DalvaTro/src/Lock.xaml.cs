@@ -121,12 +121,15 @@ namespace DalvaTro
             // Status polling starts only after every child has connected and the controls are
             // enabled. If no connection is found at the current index, the method returns earlier
             // and polling is never started.
+            m_SimpleStatusHandler.Stop();
             m_SimpleStatusHandler.Start(m_CommandsList, m_CommandStringToControl);
 
         }
 
         public void Disconnect(bool isCommunicationError = false)
         {
+            m_SimpleStatusHandler.Stop();
+
             STATUS_VerySmallControl.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
             {
                 STATUS_VerySmallControl.Disconnect(false);
@@ -228,6 +231,8 @@ namespace DalvaTro
 
         public void Close()
         {
+            m_SimpleStatusHandler.Stop();
+
             DRECORD_GraphicViewerControl.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
             {
                 DRECORD_GraphicViewerControl.Close();
