@@ -71,9 +71,9 @@ namespace DalvaTro
             string selButton;
             try
             {
-                // Both branches pick the Jogging tab, so the page always opens on Jogging here
-                // regardless of the saved "Jogging_SubTool" value.
-                selButton = TabLikeButtonText.Instance.GetDataDescriptionByCode(61);
+                // The saved "Jogging_SubTool" value picks the tab; without one the page opens on
+                // Jogging.
+                selButton = SettingsHandler.Instance.GetSettingsData("Jogging_SubTool");
             }
             catch
             {
