@@ -58,12 +58,12 @@ namespace DalvaTro
             try
             {
                 // The value read here is never used. The read only checks whether a sub-tool was
-                // ever saved, and on failure a second Pulse/Direction button is added.
+                // ever saved, and on failure the Pulse/Direction tab is selected.
                 string tmp = SettingsHandler.Instance.GetSettingsData("Pulse_Direction_SubTool");
             }
             catch
             {
-                TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.PulseDirection));
+                TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.PulseDirection));
             }
             // This selects the Pulse/Direction tab. TAB_Buttons_Clicked may fire from it and save
             // it as "Pulse_Direction_SubTool", replacing the tab set by the view step above.
