@@ -154,6 +154,7 @@ namespace DalvaTro
         private void DG_Par_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             DataGrid dg = (DataGrid)sender;
+            if (dg.SelectedIndex < 0 || dg.SelectedIndex >= this.i) return;
             string s = ((e.EditingElement as TextBox).Text);
             TB[dg.SelectedIndex].Text = s;
             // Edited values turn RoyalBlue to mark them as changed until the next download.
