@@ -127,6 +127,7 @@ namespace DalvaTro
 					if (!IsYesPressed)
 					{
 						// User doesn't want to realy exit
+						m_IsDisconnecting = false;
 						return;
 					}
 				}
@@ -188,7 +189,7 @@ namespace DalvaTro
 
 		public bool IsDataChanged()
 		{
-			bool isDataChanged = this.UploadHandler.IsCanExitPage() || this.DownloadHandler.IsCanExitPage();
+			bool isDataChanged = !this.UploadHandler.IsCanExitPage() || !this.DownloadHandler.IsCanExitPage();
 			return isDataChanged;
 		}
 
