@@ -301,9 +301,10 @@ namespace DalvaTro
                 {
                     this.LB_Message.Visibility = Visibility.Visible;
                     this.LB_Message.Foreground = System.Windows.Media.Brushes.Red;
-                    // The unlock path does not return here, so the timer and the download below
-                    // still run after this message.
+                    // The unlock path returns here, so neither the timer nor the download below
+                    // runs after this message.
                     this.LB_Message.Content = "密码错误，请重新输入";
+                    return;
                 }
             }
             else
@@ -377,7 +378,7 @@ namespace DalvaTro
                 // The allowed range is 0..9999, which is at most four digits. The red foreground
                 // is the state that the OK handler and the timer read later, so it must stay in
                 // step with this check.
-                if ((password < 0) || (password > 9999))
+                if ((password < 0) || (password > 9999) || (TBOX_OldPassWord.Text.Length > 4))
                 {
                     this.TBOX_OldPassWord.Foreground = System.Windows.Media.Brushes.Red;
                     this.LB_Message.Visibility = Visibility.Visible;
@@ -441,7 +442,7 @@ namespace DalvaTro
                 // Same parse and range rules as the old-password box. Int16 overflow is caught as
                 // well.
                 int password = Convert.ToInt16(TBOX_NewPassWord.Text);
-                if ((password < 0) || (password > 9999))
+                if ((password < 0) || (password > 9999) || (TBOX_NewPassWord.Text.Length > 4))
                 {
                     this.TBOX_NewPassWord.Foreground = System.Windows.Media.Brushes.Red;
                     this.LB_Message.Visibility = Visibility.Visible;
