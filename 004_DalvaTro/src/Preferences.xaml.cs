@@ -377,7 +377,14 @@ namespace DalvaTro
             System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
             // The dialog starts in the folder stored under BROWSE_ReportFileDerectory, not in the
             // current recording directory.
-            folderBrowserDialog.SelectedPath = SettingsHandler.Instance.GetSettingsData("BROWSE_ReportFileDerectory");
+            try
+            {
+                folderBrowserDialog.SelectedPath = SettingsHandler.Instance.GetSettingsData("BROWSE_ReportFileDerectory");
+            }
+            catch (CynevexXmlHandler.CynevexXmlHandler_TagNotFound_Exception)
+            {
+                folderBrowserDialog.SelectedPath = "";
+            }
 
             System.Windows.Forms.DialogResult dialogResult = folderBrowserDialog.ShowDialog();
 
