@@ -51,7 +51,8 @@ namespace DalvaTro
             // enabled, and nothing is connected.
             if (battlestar == null)
             {
-                if (Terminal_Box.IsEnabled == true)
+                if ((bool)Terminal_Box.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    (Func<bool>)delegate() { return Terminal_Box.IsEnabled; }) == true)
                 {
                     Disconnect();
                 }
@@ -422,6 +423,8 @@ namespace DalvaTro
             // The collection instance is unchanged here, so this reassignment keeps the same
             // source.
             LBOX_ShortCuts.ItemsSource = ShortcutsListHandler.Instance.ShortcutItemsList;
+
+            m_IsCanExitPage = false;
         }
 
 
