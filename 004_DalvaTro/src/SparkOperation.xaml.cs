@@ -101,11 +101,12 @@ namespace DalvaTro
             //This condition says if this is the first time this Connect() function is called after 
             //this page is constructed. It is used to avoid double live data activation calls done
             //in the child controls, because a call is done in each of below two functions
-            this.m_IsStartUp = false;
+            this.m_IsStartUp = true;
 
             // The view is applied first, so the visible status or recording control is already set
             // up before the connect calls below run.
             this.SetControlsAcordingToView(SettingsHandler.Instance.GetSettingsData("SparkOperation"));
+            this.m_IsStartUp = false;
             this.Focus();
             string currentView = SettingsHandler.Instance.GetSettingsData("SparkOperation");
 
