@@ -74,7 +74,7 @@ namespace DalvaTro {
             if (thePage == null) { return true; }
 
             GeneralServices.CynevexPageBaseInterface theCynevexPageInterface = thePage as GeneralServices.CynevexPageBaseInterface;
-            if(theCynevexPageInterface != null) {theCynevexPageInterface.IsCanExitPage();}
+            if(theCynevexPageInterface != null) {return theCynevexPageInterface.IsCanExitPage();}
 
             return true;
         }
