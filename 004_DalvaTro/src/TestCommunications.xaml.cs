@@ -21,6 +21,7 @@ namespace DalvaTro
         /// </summary>
         ulong m_CommunicatorId;
         bool m_IsStopSending; 
+        bool m_IsReplyPending;
         //=============================
         public TestCommunications() 
         {
@@ -50,9 +51,11 @@ namespace DalvaTro
         public void Disconnect(bool isCommunicationError = false)
         {
             IsEnabled = false;
+            m_IsReplyPending = false;
         }
         private void MessageReceived(DalvaTroCommunicatorEventArgs e)
         {
+            m_IsReplyPending = false;
             // Any reply containing "ERR" ends the loop for this reply. No new query is sent, but
             // m_IsStopSending is unchanged, so the next good reply continues sending.
             if (e.MessageFromController.Contains("ERR"))
@@ -82,6 +85,7 @@ namespace DalvaTro
                     break;
                 case DalvaTroCommunicatorEventArgs.EventType.Timeout:
                     {
+                        m_IsReplyPending = false;
                     }
                     break;
                 default:
@@ -99,6 +103,7 @@ namespace DalvaTro
             }
             // The 3500 passed here is a timeout. If no connection is current, nothing is sent and
             // the loop stops.
+            m_IsReplyPending = true;
             DalvaTroCommunicator.Instance.Send(m_CommunicatorId, "AAccel" + "\r", connection, 3500d);
         }
         #endregion
@@ -107,7 +112,10 @@ namespace DalvaTro
         {
             m_IsStopSending = false;
             // Only the first query is sent from here. The rest are sent by MessageReceived.
-            Send();
+            if (!m_IsReplyPending)
+            {
+                Send();
+            }
         }
 
         private void BTN_StopSending_Click(object sender, RoutedEventArgs e)
