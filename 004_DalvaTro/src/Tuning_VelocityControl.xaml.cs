@@ -48,15 +48,15 @@ namespace DalvaTro
             string varToClick;
             try
             {
-                varToClick = TabLikeButtonText.Instance.GetDataDescriptionByCode(7);
+                varToClick = SettingsHandler.Instance.GetSettingsData("Velocity_SubTool");
             }
             catch
             {
                 varToClick = TabLikeButtonText.Instance.GetDataDescriptionByCode(7);
             }
 
-            // Clicking the first tab here navigates the frame to m_Velocity and stores it as the
-            // saved sub-tool.
+            // Clicking the saved tab, or the first one, here navigates the frame to it and stores it
+            // as the saved sub-tool.
             TAB_Buttons.ClickButton(varToClick);
 
             // The page starts with controls disabled until Connect or Disconnect decides the
