@@ -578,13 +578,13 @@ namespace DalvaTro
 
                 if (sender == this.VIBR_AutomaticVibrationSuppression)
                 {
-                    // Each colour list holds 10 entries, so the counter must stay in 0..9. A
-                    // higher value throws into the catch below.
-                    chartDataSource.Color = (Color)ColorConverter.ConvertFromString(m_OptionalColors_VibrationSuppression[m_ResultFileVectorsCounter]);
+                    // Each colour list holds 10 entries, so the colours repeat after the tenth
+                    // line.
+                    chartDataSource.Color = (Color)ColorConverter.ConvertFromString(m_OptionalColors_VibrationSuppression[m_ResultFileVectorsCounter % m_OptionalColors_VibrationSuppression.Count]);
                 }
                 else if (sender == this.VIBR_AutomaticTuningOfNotchFilter)
                 {
-                    chartDataSource.Color = (Color)ColorConverter.ConvertFromString(m_OptionalColors_TuningOfNotchFilter[m_ResultFileVectorsCounter]);
+                    chartDataSource.Color = (Color)ColorConverter.ConvertFromString(m_OptionalColors_TuningOfNotchFilter[m_ResultFileVectorsCounter % m_OptionalColors_TuningOfNotchFilter.Count]);
                 }
 
                 if (m_ResultFileVectorsCounter == 0)
@@ -759,7 +759,7 @@ namespace DalvaTro
             for (int i = 0; i < dataList.Length; ++i)
             {
                 Complex temp = dataList[i];
-                temp = Complex.Divide(temp, new Complex(SAMPLING_POINTS_NUMBER,SAMPLING_POINTS_NUMBER));
+                temp = Complex.Divide(temp, new Complex(SAMPLING_POINTS_NUMBER, 0));
                 // Each bin's magnitude is doubled because only one half of the symmetric spectrum
                 // is kept below.
                 abs.Data.Add(Complex.Abs(temp) * 2);
