@@ -430,9 +430,29 @@ namespace DalvaTro
 					));
 				}
 			}
-			// The strings are sent as shown in the cells. Factor cells therefore hold the scaled
-			// decimal text, not the raw fixed-point value.
+			// The factor cells show scaled decimal text, so they are converted back to the raw
+			// fixed-point value before sending.
+			ScaleFactorColumnsToRaw(tableData, 1);
 			m_DataDownloader.Start(tableData);
+		}
+
+		/// <summary>
+		/// Converts the shown factor texts in the given columns back to the controller's
+		/// fixed-point form with 16 fraction bits.
+		/// </summary>
+		private static void ScaleFactorColumnsToRaw(List<List<string>> tableData, params int[] columns)
+		{
+			foreach (List<string> theRow in tableData)
+			{
+				foreach (int col in columns)
+				{
+					double value;
+					if (col < theRow.Count && double.TryParse(theRow[col], out value))
+					{
+						theRow[col] = ((long)Math.Round(value * 65536.0)).ToString();
+					}
+				}
+			}
 		}
 
 		private void TableUploadEndedEvent_Table1(object sender, SimpleEvent_EventArgs e)
@@ -909,6 +929,7 @@ namespace DalvaTro
 				tableData = m_SimpleTable_Table3.GetTableTexts();
 			}
 			));
+			ScaleFactorColumnsToRaw(tableData, 1);
 
 			for (int row = 0; row < m_SimpleTable_Table3.NumberOfRows; ++row)
 			{
@@ -1390,6 +1411,7 @@ namespace DalvaTro
 				tableData = m_SimpleTable_Table2.GetTableTexts();
 			}
 			));
+			ScaleFactorColumnsToRaw(tableData, 1, 2);
 			
 			for (int row = 0; row < m_SimpleTable_Table2.NumberOfRows; ++row)
 			{
