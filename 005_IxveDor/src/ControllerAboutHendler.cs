@@ -351,9 +351,7 @@ namespace IxveDor
                 //Check message validance
                 if (messageData.Length != m_ParametersHeader.Length)
                 {
-                    if (ErrorEvent != null)
-                        ErrorEvent(this, new SimpleEvent_EventArgs(global::CyneTo.Properties.CyneTo_Strings.Default.MessageDataIsTooShort));
-                    return;
+                    throw new InvalidDataException(global::CyneTo.Properties.CyneTo_Strings.Default.MessageDataIsTooShort);
                 }
 
                 //"SOR_arm,<--b0,0,Write Pointer Enable,Code"
@@ -390,13 +388,11 @@ namespace IxveDor
         private void ParssAttributes(string attributsStr)
         {
             int value;
-            // If the text is not a number, an error is reported but the loop still runs with value
-            // 0, so every field is written as 0.
+            // If the text is not a number, an exception is thrown so the caller stops writing.
             bool parssDone = Int32.TryParse(attributsStr, out value);
             if (!parssDone)
             {
-                if (ErrorEvent != null)
-                    ErrorEvent(this, new SimpleEvent_EventArgs(global::CyneTo.Properties.CyneTo_Strings.Default.InvalidAtributeData));
+                throw new InvalidDataException(global::CyneTo.Properties.CyneTo_Strings.Default.InvalidAtributeData);
             }
 
             byte numberOfBitsSoFar = 0;
@@ -404,7 +400,10 @@ namespace IxveDor
             {
                 // Headers whose name contains "reserved" in any case get no element.
                 if (m_AtributesHeader[i].Name.ToUpper().Contains("RESERVED"))
+                {
+                    numberOfBitsSoFar += m_AtributesHeader[i].NumberOfBits;
                     continue;
+                }
 
                 //Remove leading 'b': "b0" -> "0"
                 char[] charFilter = { 'b' };
@@ -416,12 +415,12 @@ namespace IxveDor
                 m_MessagesFile.WriteWhitespace("\r\n\t\t\t");
                 m_MessagesFile.WriteStartElement(atributName);
 
-                Byte mask = 1;
+                int mask = 1;
                 // Builds a mask of NumberOfBits ones: for 3 bits it is 1 + 2 + 4 = 7. The mask is
-                // a byte, so a field wider than 8 bits cannot be covered.
+                // an int, so it covers fields wider than 8 bits.
                 for (int j = 1; j < m_AtributesHeader[i].NumberOfBits; j++)
                 {
-                    mask += (byte)Math.Pow(2, j);
+                    mask += (int)Math.Pow(2, j);
                 }
                 int valueMask = mask;
                 // Fields are packed from bit 0 upward in header order, so this field starts after
@@ -433,8 +432,7 @@ namespace IxveDor
 
                 m_MessagesFile.WriteString(res.ToString());
 
-                // The offset only grows when a field is written, since reserved headers hit the
-                // continue above first.
+                // Reserved headers add their bits to the offset before the continue above.
                 numberOfBitsSoFar += m_AtributesHeader[i].NumberOfBits;
                 m_MessagesFile.WriteEndElement(); 
             }
