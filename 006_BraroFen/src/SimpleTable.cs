@@ -233,6 +233,7 @@ namespace BraroFen
             // Matches the ScrollEventHandler signature, so it can be subscribed to another table's
             // ScrollEvent and keep both tables at the same horizontal offset. For example,
             // NewValue 120 sets the offset to 120.
+            if (e.ScrollOrientation != ScrollOrientation.HorizontalScroll) return;
             dataGridView1.HorizontalScrollingOffset = Math.Abs(e.NewValue);
         }
 
@@ -560,12 +561,14 @@ namespace BraroFen
 
             // Inserts at the index recorded by CellMouseUp, so the new row takes the clicked row's
             // place. For example, after a right-click on row 2 the new row is 2 and the old row
-            // becomes 3.
-            dataGridView1.Rows.Insert(m_RightClickedRowIndex, row);
+            // becomes 3. With no row recorded (a header or empty-area right-click) it goes at the end.
+            if (m_RightClickedRowIndex < 0) dataGridView1.Rows.Add(row);
+            else dataGridView1.Rows.Insert(m_RightClickedRowIndex, row);
         }
 
         private void DeleteEventHandler(Object sender, EventArgs e) 
         {
+            if (m_RightClickedRowIndex < 0) return;
             try
             {
                 dataGridView1.Rows.RemoveAt(m_RightClickedRowIndex);
