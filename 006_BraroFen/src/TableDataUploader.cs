@@ -178,9 +178,9 @@ namespace BraroFen
 
             m_TableRow.Add(receivedValue);
 
-            // A row closes when the reply belongs to the last column name, so every row gets one
+            // A row closes after the reply to the last column's query, so every row gets one
             // entry per column.
-            if (e.MessageSend.Contains(m_OriginalMessagesList[m_OriginalMessagesList.Count - 1]))
+            if ((m_MessagesIndex + 1) % m_OriginalMessagesList.Count == 0)
             {
                 m_TableData.Add(m_TableRow);
                 m_TableRow = null;
