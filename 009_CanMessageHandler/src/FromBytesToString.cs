@@ -17,16 +17,19 @@ namespace CanMessageHandler
             byte[] recievedMessage = null;
             int messageLength = 0;
             GetBytesFromString(inputMessage, ref recievedMessage, ref messageLength);
-            string continuousReplay = null;
-            // Continuous-reply state starts fresh on every call, so multi-frame replies are not
+            string continuousReplay = m_PendingContinuousReplay;
+            // Continuous-reply state is kept between calls, so multi-frame replies are
             // joined across calls.
             string convertedString = TranslateCanMessageToString(recievedMessage, messageLength, ref continuousReplay);
+            m_PendingContinuousReplay = continuousReplay;
             return convertedString;
         }
 
         #endregion
 
         #region Implementation
+
+        private string m_PendingContinuousReplay = null;
 
         private void GetBytesFromString(string message, ref byte[] messageBytes, ref int messageLength)
         {
