@@ -135,8 +135,8 @@ namespace Charter
             UInt32.TryParse(this.TBOX_BitsValue.Text, out bitSum);
 
             // Convert.ToUInt32 rounds to the nearest integer, with halves going to even. Negative
-            // samples, or samples of 2^32 and above, throw OverflowException, and nothing here
-            // catches it.
+            // samples, or samples of 2^32 and above, throw OverflowException; the add-vector click
+            // catches it and adds no vector.
             UInt32 data1 = Convert.ToUInt32(data);
 
             if (this.CBOX_BitOperation.SelectedIndex == 0)
@@ -239,7 +239,15 @@ namespace Charter
 
         private void BTN_AddVector_Click(object sender, RoutedEventArgs e)
         {
-            List<double> newData = this.GetVectorData();
+            List<double> newData;
+            try
+            {
+                newData = this.GetVectorData();
+            }
+            catch (OverflowException)
+            {
+                return;
+            }
             // The new vector gets its name from TBOX_NewVercorName as typed, with no check.
             this.m_Analysis_Base.AddNewVector(newData, this.TBOX_NewVercorName.Text, this.m_DataSourceComboLists);
         }
