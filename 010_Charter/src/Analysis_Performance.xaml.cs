@@ -305,7 +305,7 @@ namespace Charter
             int ixstart = 0;
             int ixend = 0;
             GetVerticalMarkersRangeIndexes(chart.ChartXAxis.Data, chart.GraphMarkerData.MajorX, chart.GraphMarkerData.MinorX, out ixstart, out ixend);
-            if (ixstart < 0 || ixstart >= chart.ChartXAxis.Data.Count || ixend < 0 || ixend >= chart.ChartXAxis.Data.Count)
+            if (ixstart < 0 || ixstart >= chart.ChartXAxis.Data.Count || ixend < 0 || ixend >= chart.ChartXAxis.Data.Count || ixstart > ixend)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(91), EDialogTheme.INFO, "", "", false);
                 return;
@@ -425,11 +425,11 @@ namespace Charter
                 {
                     return selectedDataSourceDataToHandle;
                 }
-                selectedDataSourceDataToHandle = selectedDataSource.Data.GetRange(startingIndex, endingIndex - startingIndex);
+                selectedDataSourceDataToHandle = selectedDataSource.Data.GetRange(startingIndex, endingIndex - startingIndex + 1);
 
-                if (selectedDataSourceDataToHandle.Count == 1 || selectedDataSourceDataToHandle.Count == 0)
+                if (selectedDataSourceDataToHandle.Count == 0)
                 {
-                    double rangeCenter = selectedChartData.GraphMarkerData.MinorX - selectedChartData.GraphMarkerData.MajorX;
+                    double rangeCenter = (selectedChartData.GraphMarkerData.MinorX - selectedChartData.GraphMarkerData.MajorX) / 2;
                     rangeCenter += selectedChartData.GraphMarkerData.MajorX;
                     nearXVal = selectedChartData.ChartXAxis.Data.Aggregate((x, y) => Math.Abs(x - rangeCenter) < Math.Abs(y - rangeCenter) ? x : y);
                     int nearXValIx = selectedChartData.ChartXAxis.Data.IndexOf(nearXVal);
@@ -468,10 +468,10 @@ namespace Charter
             {
                 return selectedDataSourceDataToHandle;
             }
-            selectedDataSourceDataToHandle = selectedDataSource.Data.GetRange(startingIndex, endingIndex - startingIndex);
+            selectedDataSourceDataToHandle = selectedDataSource.Data.GetRange(startingIndex, endingIndex - startingIndex + 1);
             if ((selectedDataSourceDataToHandle.Count == 0))
             {
-                double rangeCenter = selectedChartData.ChartZoomRect.Right - selectedChartData.ChartZoomRect.Left;
+                double rangeCenter = (selectedChartData.ChartZoomRect.Right - selectedChartData.ChartZoomRect.Left) / 2;
                 rangeCenter += selectedChartData.ChartZoomRect.Left;
                 nearXVal = selectedChartData.ChartXAxis.Data.Aggregate((x, y) => Math.Abs(x - rangeCenter) < Math.Abs(y - rangeCenter) ? x : y);
                 int nearXValIx = selectedChartData.ChartXAxis.Data.IndexOf(nearXVal);
