@@ -341,8 +341,8 @@ namespace Charter
         {
             Log4NetWrapper.Instance.LogDebug("ChartHandler", "LoadChart", "Start loading");
             // Must be set before the Charts tab is clicked below, so the click is not blocked when
-            // the frame still shows the chart properties page. Nothing in this class sets it back
-            // to false, so after the first load that guard never blocks again.
+            // the frame still shows the chart properties page. It is set back to false once that
+            // click has run, so the guard blocks again afterwards.
             m_IsFromLoadFunction = true;
             m_ChartListPropertiesHandler.LoadChart(filePath);
             // Tab buttons are disabled right after starting the load, and this class never enables
@@ -361,6 +361,7 @@ namespace Charter
             {
                 TAB_Buttons.ClickButton("图表");
             }
+            m_IsFromLoadFunction = false;
         }//LoadChart
 
         /// <summary>
