@@ -111,12 +111,6 @@ namespace Charter
 
             try
             {
-                // Save buttons are enabled before reading, so they stay enabled even when the read
-                // below throws.
-                BTN_Save.IsEnabled = true;
-                BTN_SaveAs.IsEnabled = true;
-                BTN_SaveAndUploadParam.IsEnabled = true;
-
                 List<ChartDataSource> dataSourceList = null;
                 List<ChartData> chartDataList = null;
                 UploadedDataHeader udh = null;
@@ -138,6 +132,11 @@ namespace Charter
                 // lists for this parent are already stored but the about data is not yet replaced.
                 CBOX_ChartsOrder.SelectedIndex = (int)chartsOrder;
                 LoadedGraphsData.Instance[GraphParent].GraphAboutData = graphAboutData;
+
+                // Save buttons are enabled only after the read has stored this parent's data.
+                BTN_Save.IsEnabled = true;
+                BTN_SaveAs.IsEnabled = true;
+                BTN_SaveAndUploadParam.IsEnabled = true;
 
                 LBOX_Charts.Items.Clear();
                 foreach (ChartData chartData in chartDataList)
@@ -323,7 +322,7 @@ namespace Charter
                 LoadedGraphsData.Instance[GraphParent].GraphAboutData);
 
             // Checks if the parameters should be uploaded after saving.
-            if (m_FileToUploadParameters != null)
+            if (!string.IsNullOrEmpty(m_FileToUploadParameters))
             {
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
@@ -370,6 +369,7 @@ namespace Charter
             if (fileName.ToLower().Contains(".xls"))
             {
                 GraphFileHandler.WriteDataSourcesToExcelFile(fileName, LoadedGraphsData.Instance[GraphParent].DataSourceList);
+                m_FileToUploadParameters = null;
             }
             else
             {
@@ -450,7 +450,7 @@ namespace Charter
 
         private void BTN_AddChart_Click(object sender, RoutedEventArgs e)
         {
-            if (LoadedGraphsData.Instance.Count == 0)
+            if (!LoadedGraphsData.Instance.IsContains(GraphParent))
             {
                 return;
             }
