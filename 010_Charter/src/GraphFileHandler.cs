@@ -52,6 +52,8 @@ namespace Charter
 
             //Open the file
             StreamWriter sw = new StreamWriter(writingFilePath + ".csv");
+            try
+            {
 
             string outputString = "";
 
@@ -77,8 +79,12 @@ namespace Charter
                 sw.WriteLine(outputString);
             }
 
-            //No need to write any more. Close the file
-            sw.Close();
+            }
+            finally
+            {
+                //No need to write any more. Close the file
+                sw.Close();
+            }
 
             //Now save  it as an excel file
             CynevexExcelHandler excelHandler = new CynevexExcelHandler();
@@ -1484,6 +1490,9 @@ namespace Charter
             {
                 doCatchAnException = true;
                 exceptionMessage = ioException.Message;
+
+                if (!doRetryToOpenFile)
+                    throw;
             }
             
             while (doCatchAnException && numberOfRetryToOpenFile < 10 && doRetryToOpenFile == true)
@@ -1515,6 +1524,8 @@ namespace Charter
                 }
             }
 
+            try
+            {
             textWriter.WriteStartDocument();
 
             textWriter.WriteWhitespace("\r\n");
@@ -1542,8 +1553,11 @@ namespace Charter
             textWriter.WriteEndElement();
 
             textWriter.WriteEndDocument();
-
-            textWriter.Close();
+            }
+            finally
+            {
+                textWriter.Close();
+            }
         }
 
         /// <summary>
@@ -1573,8 +1587,11 @@ namespace Charter
                 chartLinesNode = xmlDocument.CreateElement("ChartLines");
                 chartsNodeList[0].AppendChild(chartLinesNode);
 
-                chartLinesNode = xmlDocument.CreateElement("ChartLines");
-                chartsNodeList[1].AppendChild(chartLinesNode);
+                if (chartsNodeList.Count > 1)
+                {
+                    chartLinesNode = xmlDocument.CreateElement("ChartLines");
+                    chartsNodeList[1].AppendChild(chartLinesNode);
+                }
             }
 
             XmlNode chartNode = chartsNodeList[0];
