@@ -64,13 +64,29 @@ namespace Communication
         }
 
         /// <summary>
+        /// Detaches callback methods from the current socket and closes it
+        /// </summary>
+        private void ReleaseSocket()
+        {
+            if (m_SocketClient != null)
+            {
+                SocketClient oldClient = m_SocketClient;
+                m_SocketClient = null;
+                oldClient.MessageReceiveEvent -= new SocketReceiveEvent(SocketCallbackHandler);
+                oldClient.ErrorEvent -= new SocketReceiveEvent(SocketErrorEventHandler);
+                oldClient.CommunicatorClosedEvent -= new SimpleEvent(CommunicatorClosedEventHandler);
+                oldClient.Close();
+            }
+        }
+
+        /// <summary>
         /// Frees the current socket object and creates a new one
         /// </summary>
         public void ResetSocket()
         {
-            // Drops the old client without calling Close on it, then builds a fresh one with the
+            // Closes the old client, then builds a fresh one with the
             // same handlers attached.
-            m_SocketClient = null;
+            this.ReleaseSocket();
             this.OpenSocket();
         }
 
@@ -111,7 +127,7 @@ namespace Communication
             {								
                 // The client is replaced before the Timeout request is sent, so any reply still
                 // due on the old client is no longer handled here.
-                m_SocketClient = null;
+                this.ReleaseSocket();
                 this.OpenSocket();
 
                 string message1 = m_ConnectionData.ToString() + ";Timeout;>\r";
