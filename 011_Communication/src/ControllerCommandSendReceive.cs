@@ -32,6 +32,9 @@ namespace Communication
                 return;
             }
 
+            // end any wait still pending from a previous command
+            Stop();
+
             // save this here for use once the message is received asynchronously
             m_CommHandler = commHandler;
 
@@ -43,7 +46,12 @@ namespace Communication
 
             // set the timer that will generate a timeout if no reply is received
             m_WaitForReplayTimeout = waitForReplayTimeout;
-            // A new timer is made on every call, and the previous one is not stopped here.
+            // A new timer is made on every call; the previous one is released here.
+            if (m_WaitForReplayTimer != null)
+            {
+                m_WaitForReplayTimer.Elapsed -= TimeoutHandler;
+                m_WaitForReplayTimer.Dispose();
+            }
             m_WaitForReplayTimer = new System.Timers.Timer();
             m_WaitForReplayTimer.Interval = m_WaitForReplayTimeout;
             m_WaitForReplayTimer.Elapsed += new ElapsedEventHandler(TimeoutHandler);
