@@ -80,7 +80,7 @@ namespace Communication
                 {
                     m_Port.Dispose();
 
-                    m_Port = null;
+                    m_Port = new SerialPort();
                 }
             }
             catch (Exception error)
@@ -158,9 +158,13 @@ namespace Communication
                     m_UnFinishedMessage = "";
                 }
 
+                int lastSeperator = message.LastIndexOf('>');
+                m_UnFinishedMessage = message.Substring(lastSeperator + 1);
+                message = message.Substring(0, lastSeperator + 1);
+
                 char[] seperators = { '>' };
-                // Example: "A=1>B=2>C" gives "A=1", "B=2" and "C", each raised as a message; a
-                // tail after the last ">" is raised too rather than held.
+                // Example: "A=1>B=2>C" gives "A=1" and "B=2", each raised as a message; the
+                // tail "C" after the last ">" is held until the rest arrives.
                 string[] tokens = message.Split(seperators); // tokens is each one of the messages to Cynevex
                 foreach (string str in tokens)
                 {
