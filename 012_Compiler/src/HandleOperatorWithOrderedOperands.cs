@@ -172,7 +172,8 @@ namespace Compiler
 
         private bool IsInComment(string input, ref int currentIndex, ref bool isInMultiLineComment)
         {
-            if (input[currentIndex] == '/' && input[currentIndex - 1] == '/')
+            if (input[currentIndex] == '/' &&
+                (input[currentIndex - 1] == '/' || (currentIndex + 1 < input.Length && input[currentIndex + 1] == '/')))
             {
                 int lineEndIndex = input.IndexOf("\r\n", currentIndex);
                 currentIndex = lineEndIndex >= 0 ? lineEndIndex + "\r\n".Length : input.Length;
@@ -182,8 +183,16 @@ namespace Compiler
             if ((input[currentIndex] == '*' && input[currentIndex - 1] == '/') ||
                     (input[currentIndex] == '/' && input[currentIndex + 1] == '*'))
             {
-                isInMultiLineComment = true;
                 int lineEndIndex = input.IndexOf("\r\n", currentIndex);
+                int commentStart = input[currentIndex] == '*' ? currentIndex + 1 : currentIndex + 2;
+                int closeIndex = input.IndexOf("*/", commentStart);
+                if (closeIndex >= 0 && (lineEndIndex < 0 || closeIndex < lineEndIndex))
+                {
+                    currentIndex = closeIndex + 1;
+                    return true;
+                }
+
+                isInMultiLineComment = true;
                 // The index stops at the line break, not after it, so the loop's own increment
                 // moves past it.
                 currentIndex = lineEndIndex >= 0 ? lineEndIndex : input.Length;
