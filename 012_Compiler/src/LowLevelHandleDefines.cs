@@ -76,8 +76,11 @@ namespace Compiler
                 // Text between the brackets, e.g. "AVEL[3]" gives "3"; Substring throws when "]"
                 // is missing or comes before "[".
                 string indexString = nameWithoutAxisLetter.Substring(indexIndex, indexIndex2 - indexIndex);
-                // An index that does not parse leaves 0, not -1, so it still counts as indexed.
-                Int32.TryParse(indexString, out index);
+                // An index that does not parse makes the parameter invalid.
+                if (!Int32.TryParse(indexString, out index))
+                {
+                    throw new LowLevelExpressionBuilder_ParameterNotValid_Exception(token.TokenIndex, token.ParameterName);
+                }
             }
 
             string mnimonicName = nameWithoutAxisLetter.Substring(0, male);
