@@ -42,6 +42,10 @@ namespace Compiler
                     Token leftNumber = stack.Pop();
                     lowLevelCode = lowLevelCode + leftNumber.Entry + ", " + thisToken.Entry + "\r";
                 }
+                else
+                {
+                    stack.Push(thisToken);
+                }
 
                 commaFound = false;
             }
