@@ -75,9 +75,9 @@ namespace Compiler
             input = input.Insert(startIndex, "(");
             // Starts after the "(" and the "-"; a "-" followed directly by a non-name character
             // gets "()" round it alone.
-            for (int i = startIndex + 2; i < input.Length; i++)
+            for (int i = startIndex + 2; i <= input.Length; i++)
             {
-                char insertedChar = input[i];
+                char insertedChar = i < input.Length ? input[i] : '\0';
                 if (insertedChar >= '0' && insertedChar <= '9')
                 {
                     continue;
@@ -95,8 +95,7 @@ namespace Compiler
                     continue;
                 }
 
-                // When the run reaches the end of the input, no ")" is added and startIndex is
-                // unchanged.
+                // When the run reaches the end of the input, the ")" is added at the end.
                 input = input.Insert(i, ")");
                 startIndex = i + 1;
                 break;
@@ -123,8 +122,7 @@ namespace Compiler
                 if (negativeIndexInToret == 0 || negtivePrecedeCharInList >= 0)
                 {
                     this.AddBracketsToNegativeNumber(ref toret, ref negativeIndexInToret);
-                    // Goes on from past the new ")"; when none was added it resumes at the same
-                    // "-", now one place further on.
+                    // Goes on from past the new ")".
                     startIndex = negativeIndexInToret;
                 }
                 else
