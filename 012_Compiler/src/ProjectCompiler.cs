@@ -94,15 +94,18 @@ namespace Compiler
 
                 int currentIndex = 0;
                 int lineIndex = 0;
-                // Counts CRLF breaks before the index. For "a\r\nb\r\nc" and index 4, one break
-                // lies before it, so the result is 1.
+                // Counts CRLF breaks up to the one that ends the index's line, which gives the line
+                // number. For "a\r\nb\r\nc", index 4 gives 2 and index 6, on the last line with no
+                // break, gives 3.
                 while (currentIndex < value)
                 {
                     int newLineStart = fileData.IndexOf("\r\n", currentIndex);
                     if (newLineStart < 0)
                     {
-                        // If we are here we reached the end of the file and could not resolve the correct line
+                        // If we are here we reached the end of the file; text after the last break is one more line
                         //
+                        if (!fileData.EndsWith("\r\n", StringComparison.Ordinal))
+                            lineIndex++;
                         break;
                     }
 
