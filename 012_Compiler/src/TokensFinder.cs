@@ -152,7 +152,7 @@ namespace Compiler
                     {
                         output.Enqueue(stack.Pop());
                     }
-                    else if (o2Operator.Associativity == Associativity.Right && o2Operator.Precedence > o1.Precedence)
+                    else if (o1.Associativity == Associativity.Right && o2Operator.Precedence > o1.Precedence)
                     {
                         output.Enqueue(stack.Pop());
                     }
@@ -318,13 +318,13 @@ namespace Compiler
 
                 if (tempToken is EndOfLine)
                 {
-                    // At the end of a line, only the top stack item is popped, and deeper
-                    // operators stay on the stack. An unmatched '(' on top is dropped silently.
-                    if (stack.Count > 0 && !(stack.Peek() is LeftBracket)) // if there is smt in the stack and its not left bracket
+                    // At the end of a line, stack items above the nearest '(' are popped. An
+                    // unmatched '(' left on top is dropped silently.
+                    while (stack.Count > 0 && !(stack.Peek() is LeftBracket)) // if there is smt in the stack and its not left bracket
                     {
                         output.Enqueue(stack.Pop());
                     }
-                    else
+
                     {
                         if (stack.Count > 0 && stack.Peek() is LeftBracket)
                         {
