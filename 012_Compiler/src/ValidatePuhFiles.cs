@@ -57,6 +57,7 @@ namespace Compiler
 
                 if (line == null)
                 {
+                    reader.Close();
                     return;
                 }
 
@@ -78,9 +79,8 @@ namespace Compiler
                     }
                 }
 
-                // Lines of one char go past the end here; a single non-blank character throws
-                // IndexOutOfRange.
-                if (line[0] == '/' && line[1] == '*')
+                // A line starting with "/*" opens a block comment.
+                if (line.StartsWith("/*", StringComparison.Ordinal))
                 {
                     bool isContinue;
                     HandleEndOfComment(ref line, ref isInComment, out isContinue);
@@ -105,7 +105,7 @@ namespace Compiler
                 if (!isValidCommandLine)
                 {
                     // A "//" line comment is allowed; anything else fails.
-                    if ((line[0] != '/') || (line[1] != '/'))
+                    if (!line.StartsWith("//", StringComparison.Ordinal))
                     {
                         if ((line[0] != '\r') || (line[1] != '\n'))
                         {
