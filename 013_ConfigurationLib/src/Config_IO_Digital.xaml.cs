@@ -123,13 +123,13 @@ namespace ConfigurationLib
         /// <returns></returns>
         public bool IsCanExitPage()
         {
+            m_IsCanExitTool = true;
 
 
             this.CONF_DigitalOutput.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                // This ANDs into the field rather than a local. Once any sub-page reports false,
-                // the page stays non-exitable on later calls until an upload, download, error or
-                // disconnect sets the flag back to true.
+                // This ANDs into the field rather than a local. The field is set to true at the
+                // start of each call, so it holds the answer from the latest check.
                 m_IsCanExitTool &= this.CONF_DigitalOutput.IsCanExitPage();
             }
 
@@ -311,9 +311,8 @@ namespace ConfigurationLib
             }
             else
             {
-                // This resets the exit flag to true after any view finishes uploading. Because
-                // IsCanExitPage only ANDs into the flag, this reset is the only way, besides
-                // Disconnect and errors, for the page to become exitable again.
+                // This resets the exit flag to true after any view finishes uploading. Disconnect,
+                // errors and each new IsCanExitPage check also set the flag again.
                 m_IsCanExitTool = true; //外部的Tab按键根据此判断来给用户退出再进入这个Tab的答案
                 if (UploadEndedEvent != null)
                 {
