@@ -102,7 +102,6 @@ namespace ConfigurationLib
             // Both children's events go to shared handlers, which tell the children apart by the
             // sender's type.
             CONF_Position_Mode.UploadEndedEvent += new SimpleEvent(UserControlsUploadEndedEventHandle);
-            CONF_Position_Mode.UploadEndedEvent += new SimpleEvent(UserControlsUploadEndedEventHandle);
             CONF_Position_Mode.DownloadEndedEvent += new SimpleEvent(DownloadEndedEventHandler);
             CONF_Position_Mode.ErrorEvent += new SimpleEvent(ErrorEventHandler);
 
