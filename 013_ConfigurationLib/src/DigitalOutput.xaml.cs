@@ -213,9 +213,10 @@ namespace ConfigurationLib
 
         public bool IsCanExitPage()
         {
-            // Leaving the page always stops live status, even when leaving is refused because
-            // edits are unsaved.
-            m_StatusHandler.Disconnect(false);
+            // Live status is stopped only when leaving is allowed; while edits are unsaved the
+            // page stays open and keeps updating.
+            if (m_IsCanExitTool)
+                m_StatusHandler.Disconnect(false);
             return m_IsCanExitTool;
         }
 
@@ -782,9 +783,10 @@ namespace ConfigurationLib
 
                         // Setting Text here fires TextChanged, which paints the lamps blue and
                         // marks the page as edited again. The next call repaints the lamps green,
-                        // but m_IsCanExitTool stays false.
+                        // and m_IsCanExitTool is then reset.
                         TBOX_LogicContent.Text = ((uint)(number & 0x00FFFFFF)).ToString();
                         SetLogicLedsAcordingToNumber(number, false);
+                        m_IsCanExitTool = true;
                     }
                 ));  
 
