@@ -101,6 +101,7 @@ namespace DataRecordingLibrary
         }
         public void Disconnect(bool isCommunicationError = false)
         {
+            timer1.Stop();
             this.IsEnabled = false;
         }
         public void SetButtonsIsReady(bool isEnable)
