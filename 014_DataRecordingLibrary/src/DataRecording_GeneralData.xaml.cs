@@ -66,7 +66,7 @@ namespace DataRecordingLibrary
             DATAREC_ParametersList.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                 (Action)delegate()
                 {
-                    DATAREC_ParametersList.Disconnect(false);
+                    DATAREC_ParametersList.Disconnect(isCommunicationError);
                 });
             SetAllControlsToBlack();
         }
