@@ -128,9 +128,9 @@ namespace DataRecordingLibrary
             ParameterData m = (ParameterData)CBOX_ParametersList.SelectedItem;
             DATAREC_ParameterSelection.ParameterData = m.ParameterFullData;
             DATAREC_ParameterSelection.AxisLetter = m.ParameterAxis;
-            // An index of 0 is not pushed back to the selector, so its current array index stays
-            // as it is.
-            if (m.ParameterIndex > 0)
+            // For a non-array entry with index 0 the selector's current array index stays as it
+            // is.
+            if (m.ParameterIndex > 0 || ControllerMessagesData.BoolData.False != m.ParameterFullData.IsArray)
             {
                 DATAREC_ParameterSelection.ArrayIndex = m.ParameterIndex;
             }
@@ -529,9 +529,8 @@ namespace DataRecordingLibrary
              if (m.ParameterName == "PosRef" && m.ParameterAxis=="A")
              {
                  CBOX_ParametersList.Items.Add(m);
+                 CBOX_ParametersList.Foreground = Brushes.RoyalBlue;
              }
-
-            CBOX_ParametersList.Foreground = Brushes.RoyalBlue;
         }
    
     }
