@@ -60,9 +60,9 @@ namespace DataRecordingLibrary
             {
                 Charter.ChartDataSource line = new Charter.ChartDataSource();
                 line.Title = param.ToString();
-                // There are only six default colors, so a seventh parameter makes the index go
-                // past the list and throws ArgumentOutOfRangeException.
-                line.Color = m_DefaultLineColor[index++];
+                // There are only six default colors, so from the seventh parameter on
+                // the colors repeat from the start of the list.
+                line.Color = m_DefaultLineColor[index++ % m_DefaultLineColor.Count];
                 chartLinesList.Add(line);
             }
         }
