@@ -512,6 +512,14 @@ namespace DataRecordingLibrary
                 throw new GraphicViewerControl_Exception(DataRecordingLibrary.Properties.DataRecordingLibrary_Strings.Default.ExceptionOnSetTemplateToChartList + "\r\n" + error.Message);
             }
 
+            // Charts and order given to StartAutoRecording are used instead of the template ones,
+            // when they hold any; a tuning page without its display template gives none.
+            if (m_ExternalChartDataList != null && m_ExternalChartDataList.Count > 0)
+            {
+                newChartDataList = m_ExternalChartDataList;
+                chartsOrder = m_ExternalChartsOrder;
+            }
+
             string recordingFilesDirectory = GetRecordingFilesDirectory();
 
             // Indicate if its auto recording or not
@@ -1022,9 +1030,8 @@ namespace DataRecordingLibrary
 
             m_UploadingProgressBarTimer = new System.Timers.Timer();
             m_UploadingProgressBarTimer.Elapsed += TimerCallback;
-            // System.Timers.Timer takes milliseconds, so this asks for a tick every half
-            // millisecond; real ticks come as fast as the system timer allows.
-            m_UploadingProgressBarTimer.Interval = 0.5;
+            // System.Timers.Timer takes milliseconds, so half a second is given as 0.5 * 1000.
+            m_UploadingProgressBarTimer.Interval = 0.5 * 1000;
             m_UploadingProgressBarTimer.Start();
 
 
