@@ -47,6 +47,7 @@ namespace DataRecordingLibrary
             m_WaitForNextRequest = new System.Timers.Timer();
             //default timer
             m_WaitForNextRequest.Interval = 50;
+            m_WaitForNextRequest.AutoReset = false;
             m_WaitForNextRequest.Elapsed += new System.Timers.ElapsedEventHandler(TimerHandle);
         }
         #endregion
@@ -130,9 +131,9 @@ namespace DataRecordingLibrary
             // Now check if the controller was send error
             if (e.MessageFromController.Contains("ERR"))
             {                
-                // After an error report, processing continues, so the same reply is also parsed
-                // below and may send the next command.
+                // After an error report, processing stops and no further command is sent.
                 HandleError(e);
+                return;
             }
 
             //Treat the controller response
@@ -146,8 +147,8 @@ namespace DataRecordingLibrary
             //If the command sent was for the total numbers of data points.
             if (e.MessageSend.Contains("ARecData[1]\r"))
             {
-                // If this reply does not parse, the total becomes 0, and later percentages divide
-                // by zero and give infinity.
+                // If this reply does not parse, the total becomes 0, and later percentages are
+                // reported as 0.
                 double.TryParse(resultFromController, out m_TotalNumberOfRecordings);
                 
                 //Now we need to send "ARecStat", so that we know when the recording is over.
@@ -206,7 +207,7 @@ namespace DataRecordingLibrary
                     double percentageCompleted = 0;
 
                     //Only if it not zero, calculate the percentage.
-                    if (resultAfterTryingToConvert != 0)
+                    if (resultAfterTryingToConvert != 0 && m_TotalNumberOfRecordings != 0)
                     {
                         // For example, 250 saved points out of a total of 1000 gives 0.25, which
                         // becomes 25.
@@ -218,8 +219,8 @@ namespace DataRecordingLibrary
                     if(NumberOfPointsSavedReceivedEvent!= null)
                         NumberOfPointsSavedReceivedEvent(this, new SimpleEvent_EventArgs(percentageCompleted.ToString()));
 
-                    // The timer auto-resets, so it keeps firing ARecStat every 50 ms and does not
-                    // wait for each reply. It is stopped only by Stop.
+                    // The timer fires once, sending ARecStat after 50 ms; the next reply chain
+                    // starts it again.
                     m_WaitForNextRequest.Enabled = true;
                     m_WaitForNextRequest.Start();
                 }
