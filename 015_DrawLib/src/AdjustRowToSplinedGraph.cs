@@ -18,13 +18,15 @@ namespace DrawLib
                 return null;
             }
 
-            // When the flag is set, the first and last entries are removed from the caller's own
-            // list rather than a copy. With a single entry, the second RemoveAt gets index -1 and
-            // throws.
+            // When the flag is set, the first and last entries are removed from a copy of the
+            // list, so the caller's own list is left as it is. With a single entry, only that
+            // entry is removed.
             if (isNotMaturalInterpolation)
             {
+                slaveValuesRaw = new List<double>(slaveValuesRaw);
                 slaveValuesRaw.RemoveAt(0);
-                slaveValuesRaw.RemoveAt(slaveValuesRaw.Count - 1);
+                if (slaveValuesRaw.Count > 0)
+                    slaveValuesRaw.RemoveAt(slaveValuesRaw.Count - 1);
             }
 
 
