@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Globalization;
 
 namespace DrawLib
 {
@@ -338,6 +339,8 @@ namespace DrawLib
 
                     if (number == 0)
                     {
+                        this.IsEnabled = true;
+                        isReturn = true;
                         return;
                     }
 
@@ -423,11 +426,12 @@ namespace DrawLib
                 delegate()
                 {
                     m_ECAM_Master.SetMaster();
-                    // With no downloaded range, the AGenData read is skipped. IsEnabled is not
-                    // restored here.
+                    // With no downloaded range, the AGenData read is skipped and the page is
+                    // enabled again.
                     MotionLib.ECAM_TableDataEvent_Args args = m_ECAM_Table.GetDownloadedTable();
                     if (args == null)
                     {
+                        IsEnabled = true;
                         return;
                     }
 
@@ -633,6 +637,11 @@ namespace DrawLib
 
             if (doReturn)
             {
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Action(
+                    delegate()
+                    {
+                        IsEnabled = true;
+                    }));
                 return;
             }
 
@@ -831,11 +840,11 @@ namespace DrawLib
             {
                 char[] trimChars = { '\r', '>' };
                 string recievedString = e.MessageFromController.Trim(trimChars);
-                int number;
-                int.TryParse(recievedString, out number);
+                double number;
+                double.TryParse(recievedString, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
 
                 // A query reply is parsed into the next table value. A reply that does not parse
-                // as an integer is stored as 0, so each query still adds exactly one entry and
+                // as a number is stored as 0, so each query still adds exactly one entry and
                 // list positions stay aligned with table indexes.
                 m_TableDataList.Add(number);
             }
