@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using Colors = System.Drawing.Color;
 using SelneNia;
 using GeneralServicesForTools;
@@ -42,7 +43,7 @@ namespace DrawLib
                         string[] words = TempLine.Split(delimiterChars);
                         // A blank pair ends reading; returning leaves the using block, which still
                         // closes the reader.
-                        if (words[0] == "" && words[1] == "")
+                        if (words[0] == "" && (words.Length < 2 || words[1] == ""))
                         {
                             return;
                         }
@@ -52,14 +53,14 @@ namespace DrawLib
                         simpleTable_MasterSlave.AddRow();
 
                         double num = 0;
-                        // Parsing and Convert.ToString use the current culture, so the cell text
-                        // follows that culture's number format.
-                        bool bResult = double.TryParse(words[0], out num);
+                        // The file holds invariant numbers, as WriteMasterSlaveFile writes them;
+                        // the cell text follows the current culture, like the rest of the grid.
+                        bool bResult = double.TryParse(words[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
 
-                        if (bResult)
+                        if (bResult && words.Length > 1)
                         {
                             double num2 = 0;
-                            bResult = double.TryParse(words[1], out num2);
+                            bResult = double.TryParse(words[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num2);
                             if (bResult)
                             {
                                 simpleTable_MasterSlave.SetTextToCell(rowIndex, 0, Convert.ToString(num));
@@ -101,8 +102,9 @@ namespace DrawLib
             if (simpleTable_MasterSlave == null)
                 return;
 
-            // Replaces any existing file. Each cell is written as its raw grid text, with one row
-            // per line.
+            // Replaces any existing file, with one row per line. A pair of numbers is written in
+            // the invariant culture, so a decimal comma never splits a field; other cells are
+            // written as their raw grid text.
             StreamWriter MyStreamW = new StreamWriter(filePath);
             List<List<string>> table = simpleTable_MasterSlave.GetTableTexts();
             foreach (List<string> row in table)
@@ -110,7 +112,11 @@ namespace DrawLib
                 if (row[0] == "" && row[1] == "")
                     break;
 
-                MyStreamW.WriteLine(row[0] + "," + row[1]);
+                double num, num2;
+                if (double.TryParse(row[0], out num) && double.TryParse(row[1], out num2))
+                    MyStreamW.WriteLine(Convert.ToString(num, CultureInfo.InvariantCulture) + "," + Convert.ToString(num2, CultureInfo.InvariantCulture));
+                else
+                    MyStreamW.WriteLine(row[0] + "," + row[1]);
             }
             MyStreamW.Close();
         }//WriteMasterSlaveFile
