@@ -675,7 +675,7 @@ namespace FeedbackLib
             }
             catch (Exception ex)
             {
-
+                TBOX_PositionGap_um.Text = "";
             }  
         }
 
