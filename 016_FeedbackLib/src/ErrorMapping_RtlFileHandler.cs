@@ -29,6 +29,8 @@ namespace FeedbackLib
             }
            
             StreamReader streamReader = new StreamReader(filePath);
+            try
+            {
            
             string tempString = "";
             string[] tempArray;
@@ -64,6 +66,7 @@ namespace FeedbackLib
             List<double> target4_run = new List<double>();
             List<double> target5_run = new List<double>();
             List<double> target6_run = new List<double>();
+            string pendingLine = null;
             // Skips ahead to the "Run Target Data:" line, ignoring spaces in the match.
             do
             {
@@ -74,7 +77,8 @@ namespace FeedbackLib
             {
                 // Each data line splits as run#target#value and the value is taken from the third
                 // field.
-                tempString = new Regex("[\\s]+").Replace(streamReader.ReadLine(), "#");
+                tempString = new Regex("[\\s]+").Replace(pendingLine ?? streamReader.ReadLine(), "#");
+                pendingLine = null;
                 // A blank line only ends the data when the following line begins the ENVIRONMENT::
                 // or EQUIPMENT:: section; otherwise reading carries on.
                 if (tempString == "")
@@ -163,6 +167,7 @@ namespace FeedbackLib
                     }
                     break;
                 }
+                    pendingLine = endString;
                     continue;
                 }
                
@@ -196,7 +201,11 @@ namespace FeedbackLib
 
             }
 
-            streamReader.Close();
+            }
+            finally
+            {
+                streamReader.Close();
+            }
 
             string startIndexInMapTable = "0";
             WriteMapTable(DATA, encoderData_1, encoderData_2, errorMapping_Table, mappingType, startIndexInMapTable);
@@ -211,7 +220,7 @@ namespace FeedbackLib
                 encoderData_1.TBOX_TableLength.Text = Target_count.ToString();
                 // Gap is turned into a count: Gap*10*resolution/poleDistance, rounded with +0.5
                 // and shown without group separators; e.g. 10*10*10000/20 = 50000.
-                encoderData_1.TBOX_PositionGap.Text = (Gap * 10 * Convert.ToInt32(encoderData_1.TBOX_EncoderResolution.Text) / Convert.ToInt32(encoderData_1.TBOX_PoleDistance.Text) + 0.5).ToString("N0").Replace(",","");
+                encoderData_1.TBOX_PositionGap.Text = Math.Floor(Gap * 10.0 * Convert.ToInt32(encoderData_1.TBOX_EncoderResolution.Text) / Convert.ToInt32(encoderData_1.TBOX_PoleDistance.Text) + 0.5).ToString("N0").Replace(",","");
                 encoderData_1.TBOX_TableLength.Foreground = Brushes.RoyalBlue;
                 encoderData_1.TBOX_PositionGap.Foreground = Brushes.RoyalBlue;
 
