@@ -223,7 +223,7 @@ namespace FeedbackLib
         private void FindRowIndexRange(int firstEncoderStart, int firstEncoderEnd, out int firstEncoderStartIndex, out int firstEncoderEndIndex)
         {
             firstEncoderStartIndex = 0;
-            firstEncoderEndIndex = 0;
+            firstEncoderEndIndex = -1;
             for (int i = 0; i < m_SimpleTable.NumberOfRows; i++)//iterate on rows
             {
                 string rowHeader = m_SimpleTable.GetTextFromCell(i, 0);
