@@ -186,9 +186,8 @@ namespace FeedbackLib
             int encoderded_2nd_TableLength = 0;
             int encoderded_2nd_PositionGap = 0;
             // Second-encoder values are read only when the combo's item at index 2 is selected;
-            // otherwise they are passed as zeros. A conversion failure here does not stop the
-            // method: values converted before it are kept and the rest stay 0. For example, a bad
-            // table length passes the start position with length and gap both 0.
+            // otherwise they are passed as zeros. A conversion failure here returns and leaves
+            // the map table as it was.
             if (mappingType.SelectedIndex == 2)
             {
                 try
@@ -197,7 +196,10 @@ namespace FeedbackLib
                     encoderded_2nd_TableLength = Services.GetIntNumber(encoderData_2.TableLength, "2st encoder table length", true);
                     encoderded_2nd_PositionGap = Services.GetIntNumber(encoderData_2.PositionGap, "2st encoder position gap", true);
                 }
-                catch {}
+                catch
+                {
+                    return;
+                }
             }
 
             errorMapping_Table.SetMapTable(node.InnerText, encoderded_1st_StartPosition, encoderded_1st_TableLength, encoderded_1st_PositionGap,
