@@ -36,12 +36,17 @@ namespace FeedbackLib
             int lastIndex = 0;
             try
             {
-                // If either index fails to convert, Start returns with nothing sent and no
-                // ErrorEvent raised.
+                // If either index fails to convert, Start raises ErrorEvent and returns with
+                // nothing sent.
                 startIndex = Services.GetIntNumber(eventTableStart, "Tabel start index", true);
                 lastIndex = Services.GetIntNumber(eventTableEnd, "Tabel end index", true);
             }
-            catch{return;}
+            catch
+            {
+                if (ErrorEvent != null)
+                    ErrorEvent(this, new SimpleEvent_EventArgs());
+                return;
+            }
 
             if (startIndex != lastIndex)
             {
