@@ -93,12 +93,12 @@ namespace FeedbackLib
         private void UploadTableData()
         {
             // An empty range, or a zero for either index (zero also results from an unparsable
-            // reply), ends the upload at once. The list passed then is whatever the field holds:
-            // null before any data upload, otherwise the previous upload's values.
+            // reply), ends the upload at once. An empty list is passed then.
             if ((m_GenDataStartIndex == m_GenDataEndIndex)
                 || (m_GenDataStartIndex == 0)
                 || (m_GenDataEndIndex == 0))
             {
+                m_UploadedTableValues = new List<string>();
                 if (UploadingEndedEvent != null)
                 {
                     UploadingEndedEvent(this, new EventTableUploader_EventArgs(m_GenDataStartIndex, m_GenDataEndIndex, m_UploadedTableValues));
