@@ -279,6 +279,7 @@ namespace FeedbackLib
             CHECK_EnableLock.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
             {
                 CHECK_EnableLock.Background = System.Windows.Media.Brushes.White;
+                CBOX_LockSource.Foreground = System.Windows.Media.Brushes.Black;
             }));
 
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
