@@ -62,8 +62,8 @@ namespace GeneralServices
 
             if (File.Exists(filePath) == true)
             {
-                // If opening fails, the exception is swallowed and m_WorkBook stays null, so the
-                // ActiveSheet access below throws instead.
+                // If opening fails, Excel is closed, the culture is restored and the exception is
+                // rethrown to the caller.
                 try
                 {
                     m_WorkBook = m_ExcelApp.Workbooks.Open(
@@ -84,6 +84,8 @@ namespace GeneralServices
                 }
                 catch (Exception)
                 {
+                    CloseFile();
+                    throw;
                 }
             }
             else
@@ -113,6 +115,7 @@ namespace GeneralServices
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 // Drops the text from the last dot onward, e.g. "C:\data\log.csv" becomes
@@ -186,7 +189,7 @@ namespace GeneralServices
         }
 
         /// <summary>
-        /// Errors are swallowed, so a failed save gives the caller no signal.
+        /// Errors are passed on to the caller, so a failed save is signalled.
         /// </summary>
         public void Save()
         {
@@ -197,7 +200,7 @@ namespace GeneralServices
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
