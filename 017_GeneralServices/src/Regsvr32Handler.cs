@@ -50,7 +50,8 @@ namespace GeneralServices
         {
             try
             {
-                Process p = new Process(); 
+                using (Process p = new Process())
+                {
                 p.StartInfo.FileName = "Regsvr32.exe";
                 p.StartInfo.Verb = "runas";
                 p.StartInfo.Arguments = "/s /u " + QuoteArgument(fileToUnRegister);
@@ -59,6 +60,7 @@ namespace GeneralServices
                 // This exception is caught by the block below and wrapped again, keeping only its
                 // message.
                 if (!processStarted) throw new Regsvr32Handler_UnRegisterFailed_Exception("Ret if false");
+                }
             }
             catch (Exception ex)
             {
@@ -75,13 +77,15 @@ namespace GeneralServices
             try
             {
                
-                Process p = new Process(); 
+                using (Process p = new Process())
+                {
                 p.StartInfo.FileName = "Regsvr32.exe";
                 p.StartInfo.Verb = "runas";
                 p.StartInfo.Arguments = "/s " + QuoteArgument(fileToUnRegister);
                 p.StartInfo.UseShellExecute = true;
                 bool processStarted = p.Start();
                 if (!processStarted) throw new Regsvr32Handler_RegisterFailed_Exception("Ret if false");
+                }
             }
             catch (Exception ex)
             {
@@ -100,16 +104,19 @@ namespace GeneralServices
             try
             {
                 RegistryKey rkRoot = Microsoft.Win32.Registry.ClassesRoot;
-                RegistryKey rkCLSID = rkRoot.OpenSubKey("CLSID");
+                using (RegistryKey rkCLSID = rkRoot.OpenSubKey("CLSID"))
+                {
 
                 string[] rkSubKeys = rkCLSID.GetSubKeyNames();
                 foreach (string ssk in rkSubKeys)
                 {
-                    RegistryKey rkCLSIDsk = rkCLSID.OpenSubKey(ssk);
+                    using (RegistryKey rkCLSIDsk = rkCLSID.OpenSubKey(ssk))
+                    {
                     // Name is the full key path, so the brace test keeps only GUID-style subkeys.
                     if ((rkCLSIDsk != null) && (rkCLSIDsk.Name.Contains("{")) && (rkCLSIDsk.Name.Contains("}")))
                     {
-                        RegistryKey rkInprocServer32 = rkCLSIDsk.OpenSubKey("InprocServer32");
+                        using (RegistryKey rkInprocServer32 = rkCLSIDsk.OpenSubKey("InprocServer32"))
+                        {
                         if (rkInprocServer32 != null)
                         {
                             string[] names = rkInprocServer32.GetValueNames();
@@ -127,7 +134,10 @@ namespace GeneralServices
                                  }
                             }
                         }
+                        }
                     }
+                    }
+                }
                 }
             }
             catch (Regsvr32Handler_UnRegisterFailed_Exception)
