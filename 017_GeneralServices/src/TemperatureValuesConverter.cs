@@ -20,7 +20,7 @@ namespace GeneralServices
 			double lnRatio;
 
 			RT = 1.0 - (controllerSample / 4096.0);
-			Ratio = controllerSample / (4096.0 * RT);
+			Ratio = (VALUE3 / VALUE1) * controllerSample / (4096.0 * RT);
 
 			lnRatio = Math.Log (Ratio);
 
