@@ -60,13 +60,13 @@ namespace GeneralServicesForTools
             {
                 try
                 {
-                    // An open failure is swallowed, which leaves m_WorkBook null, and then the
-                    // ActiveSheet line throws a NullReferenceException.
+                    // An open failure is passed on to the caller with its original cause.
                     m_WorkBook = m_ExcelApp.Workbooks.Open(filePath, 0, readOnly, 5, "", "", true,
                     XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
             else
@@ -87,18 +87,18 @@ namespace GeneralServicesForTools
                 m_ExcelApp = new Application();
                 try
                 {
-                    // A failed open is swallowed, so SaveAs then throws on the null workbook; the
-                    // finally block still closes the application.
+                    // A failed open is passed on to the caller; the finally block still closes the
+                    // application.
                     m_WorkBook = m_ExcelApp.Workbooks._Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, false, Type.Missing, Type.Missing, false);
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
-                // Takes the text before the last dot, so "data.log.csv" saves as "data.log.xls". A
-                // path with no dot gives -1, and Substring then throws.
-                int index = filePath.LastIndexOf(@".");
-                string filePathWithOutExtention = filePath.Substring(0, index);
+                // Removes only the file name's last extension, so "data.log.csv" saves as
+                // "data.log.xls". A file name with no dot keeps its whole name.
+                string filePathWithOutExtention = Path.ChangeExtension(filePath, null);
                 m_WorkBook.SaveAs(filePathWithOutExtention + ".xls", Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
             finally
@@ -168,13 +168,14 @@ namespace GeneralServicesForTools
             try
             {
                 // Saves to the path given to OpenFile in the default format, and any save failure
-                // is silently ignored.
+                // is passed on to the caller.
                 m_WorkBook.SaveAs(m_FilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, 
                                   Type.Missing, XlSaveAsAccessMode.xlNoChange, 
                                   Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
