@@ -191,8 +191,8 @@ namespace GeneralServicesForTools
         /// <returns></returns>
         public XmlNode GetFileXmlData()
         {
-            // FirstChild is the XML declaration when the file has one, not the root element.
-            return m_XmlDocument.FirstChild;
+            // DocumentElement is the root element even when the file starts with an XML declaration.
+            return m_XmlDocument.DocumentElement;
         }
 
 
@@ -357,16 +357,18 @@ namespace GeneralServicesForTools
         public void SaveXml()
         {
             bool needToSaveAgain = true;
-            // The save is repeated after every IOException and the loop ends only once one attempt
-            // succeeds; any other exception propagates.
+            int attemptsLeft = 5;
+            // An IOException, such as a short lock by another process, is retried a few times; the
+            // last one propagates to the caller, as does any other exception.
             while (needToSaveAgain)
             {
                 try
                 {
                         m_XmlDocument.Save(m_XmlFilePath);
                 }
-                catch (IOException)
+                catch (IOException) when (--attemptsLeft > 0)
                 {
+                    System.Threading.Thread.Sleep(100);
                     continue;
                 }
                 needToSaveAgain = false;
