@@ -353,6 +353,8 @@ namespace IdentificationLib
                 allCurvesRange.AddRange(curveRange);
             }
             allCurvesRange.Sort((a, b) => a.X.CompareTo(b.X));
+            if (allCurvesRange.Count == 0 || allCurvesRange[0].X == allCurvesRange[allCurvesRange.Count - 1].X)
+                return;
 
 
             DenseVector RangeGain = GetRangeGain(allCurvesRange);
@@ -379,18 +381,28 @@ namespace IdentificationLib
             // values are truncated toward zero.
             TBOX_AutoIdenEstimatedGain.Text = ((int)(Kl + 0.5)).ToString();
             
-            double Jm = Services.GetDoubleNumber(TBOX_Jm.Text, "Jm", true);
+            double Jm;
+            try
+            {
+                Jm = Services.GetDoubleNumber(TBOX_Jm.Text, "Jm", true);
+            }
+            catch
+            {
+                return;
+            }
             if (Jm == 0)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(16), MessBoxShowData.Instance.GetDataDescriptionByCode(129), SelneNia.EDialogTheme.ERROR);
                 return;
             }
             
-            double Kt = Services.GetDoubleNumber(TBOX_Kt.Text, "Kt", true);
-            double wb = Services.GetDoubleNumber(TBOX_DesiredBandwidth.Text, "Desired bandwidth", true);
+            double Kt = 0;
+            double wb = 0;
             double encRes = 1;
             try
             {
+                Kt = Services.GetDoubleNumber(TBOX_Kt.Text, "Kt", true);
+                wb = Services.GetDoubleNumber(TBOX_DesiredBandwidth.Text, "Desired bandwidth", true);
                 encRes = Services.GetDoubleNumber(TBOX_EncRes.Text, "Encoder resolution", true);
             }
             catch
@@ -550,7 +562,7 @@ namespace IdentificationLib
             dataControlsDownloader.DownloadingEndedEvent += new SimpleEvent(DownloadEndedEventHandler);
             dataControlsDownloader.ErrorEvent += new SimpleEvent(ErrorEventHandler);
             // Sends the four controller boxes of the chosen set to the controller.
-            dataControlsDownloader.StartDownloading(m_StautsCommandsList, m_StatusCommandStringToControl, "A");
+            dataControlsDownloader.StartDownloading(m_StautsCommandsList, m_StatusCommandStringToControl, String.IsNullOrEmpty(m_Axis) ? "A" : m_Axis);
         }
         #endregion
 
@@ -558,6 +570,8 @@ namespace IdentificationLib
         {
             int autoUpdateParametersSetNo = CBOX_AutoUpdateParametersSetNo.SelectedIndex;
             StartStatusesReading(autoUpdateParametersSetNo + 1);  //sets are numbered from 1 through 5
+            if (m_Axis != null)
+                m_SimpleStatusHandler.Start(m_StautsCommandsList, m_StatusCommandStringToControl);
         }
 
         /// <summary>
