@@ -96,6 +96,8 @@ namespace IdentificationLib
             double.TryParse(TBOX_StartFrequency.Text, out sfreq);
             double.TryParse(TBOX_EndFrequency.Text, out efreq);
             double.TryParse(TBOX_NumOfPoints.Text, out nofp);
+            if (nofp == 0)
+                return;
 
             List<ExcitationTableData> exctb = new List<ExcitationTableData>();
             ExcitationTableData exctb_row;
@@ -286,6 +288,7 @@ namespace IdentificationLib
 
             // The Windows Forms grid is shown through the WPF host declared in the markup.
             TABLE_Excitation.Child = m_SimpleTable;
+            m_IsFirstUpload = false;
         }
 
         /// <summary>
