@@ -126,7 +126,11 @@ namespace IdentificationLib
         {
             m_IdentificationStart = DateTime.Now;
             m_Timer.Interval = 500;
-            m_Timer.Start();
+            lock (m_TimerLock)
+            {
+                m_IsTimerRunning = true;
+                m_Timer.Start();
+            }
             TBOX_Completed.Text = "0";
             if (ExecuteIdentificationEvent != null)
             {
@@ -154,7 +158,11 @@ namespace IdentificationLib
 
         public void ClearRun()
         {
-            m_Timer.Stop();
+            lock (m_TimerLock)
+            {
+                m_IsTimerRunning = false;
+                m_Timer.Stop();
+            }
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                 delegate()
                 {
@@ -263,6 +271,10 @@ namespace IdentificationLib
 
         private System.Timers.Timer m_Timer;
 
+        private readonly object m_TimerLock = new object();
+
+        private bool m_IsTimerRunning;
+
         public void Timeout(object sender, System.Timers.ElapsedEventArgs e)
         {
             m_Timer.Stop();
@@ -273,7 +285,13 @@ namespace IdentificationLib
                 {
                     TBOX_Completed.Text = ((int)diff.TotalSeconds).ToString();
                 }));
-            m_Timer.Start();
+            lock (m_TimerLock)
+            {
+                if (m_IsTimerRunning)
+                {
+                    m_Timer.Start();
+                }
+            }
         }
 
         private DateTime m_IdentificationStart;
