@@ -31,21 +31,18 @@ namespace IdentificationLib
                     // is no match.
                     int insertIndex = masterExcitationTableDataList.BinarySearch(exTableSample, comparer);
                     IdentificationOutputData idetificationOutputSample = null;
-                    // Cycle rows past the end of the output list are inserted without an output
-                    // entry.
+                    // Cycle rows past the end of the output list have no output and are not
+                    // inserted, so both master lists stay index-aligned.
                     if (i < cycleIdentificationOutputDataList.Count)
                     {
                         idetificationOutputSample = cycleIdentificationOutputDataList[i];
                     }
-                    if (insertIndex < 0)
+                    if (insertIndex < 0 && idetificationOutputSample != null)
                     {
                         // Example: if the comparer orders the master as 10, 20, 30, a new 25
                         // returns -3, and ~(-3) = 2 places it before 30.
                         masterExcitationTableDataList.Insert(~insertIndex, exTableSample);
-                        if (idetificationOutputSample != null)
-                        {
-                            masterIdentificationOutputDataList.Insert(~insertIndex, idetificationOutputSample);
-                        }                       
+                        masterIdentificationOutputDataList.Insert(~insertIndex, idetificationOutputSample);
                     }
                 }
             }
