@@ -8,10 +8,10 @@ namespace IdentificationLib
     public class ReadWriteAisFile
     {
         /// <summary>
-        /// Builds one excitation row per ExcitationData node. Within a node the children are
-        /// expected in the order Frequency, Amplitude, SettingTime: a Frequency element starts a
-        /// new row, the next elements fill that row, and the row is added to the list only when its
-        /// SettingTime element is reached. A row with no SettingTime is never added.
+        /// Builds one excitation row per ExcitationData node. Within a node the children may come
+        /// in any order: the first of Frequency, Amplitude or SettingTime starts a new row, the
+        /// others fill that row, and the row is added to the list only when its SettingTime element
+        /// is reached. A row with no SettingTime is never added.
         /// </summary>
         private static void ExcitationTableLisst(XmlNodeList xmlNodeList, out List<ExcitationTableData> excitationTableDataList)
         {
@@ -27,13 +27,13 @@ namespace IdentificationLib
                     if (xnode.HasChildNodes)
                     {
                         ExcitationTableData excitationTableData = null;
-                        // The loop variable is typed XmlElement, so each child node is cast to
-                        // XmlElement as the loop walks the children.
-                        foreach (XmlElement innerData in xnode.ChildNodes)
+                        // The loop variable is typed XmlNode, so child nodes that are not elements
+                        // are walked too and matched by name like the others.
+                        foreach (XmlNode innerData in xnode.ChildNodes)
                         {
                             if (innerData.Name == "Frequency")
                             {
-                                excitationTableData = new ExcitationTableData();
+                                excitationTableData = excitationTableData ?? new ExcitationTableData();
                                 // All three are parsed with Services.GetDoubleNumber, as they are
                                 // written (a calculated amplitude has a fraction). The label passed
                                 // with each value is the text those helpers associate with that field.
@@ -41,14 +41,17 @@ namespace IdentificationLib
                             }
                             else if (innerData.Name == "Amplitude")
                             {
+                                excitationTableData = excitationTableData ?? new ExcitationTableData();
                                 excitationTableData.Amplitude = Services.GetDoubleNumber(innerData.InnerText, "Excitation amplitude", true);
                             }
                             // This check is a separate if, not an else-if. It runs on every child,
                             // and only an element named SettingTime completes the row.
                             if (innerData.Name == "SettingTime")
                             {
+                                excitationTableData = excitationTableData ?? new ExcitationTableData();
                                 excitationTableData.SettingTime = Services.GetDoubleNumber(innerData.InnerText, "Setting time", true);
                                 excitationTableDataList.Add(excitationTableData);
+                                excitationTableData = null;
   
                             }
                         }
@@ -359,7 +362,7 @@ namespace IdentificationLib
 
         /// <summary>
         /// Writes one ExcitationData element with its children in the order Frequency, Amplitude,
-        /// SettingTime. ExcitationTableLisst relies on exactly this order when it rebuilds the row.
+        /// SettingTime; ExcitationTableLisst reads the children in any order.
         /// </summary>
         private void ExcitationTableData (XmlTextWriter textWriter, ExcitationTableData excitationTableData)
         {
