@@ -26,6 +26,7 @@ namespace IdentificationLib
         private int m_FrequencyIndex;
         private bool m_IsStopped;
         private bool m_IsPaused;
+        private bool m_IsFrequencyRunning;
 
         #region Events
 
@@ -52,6 +53,7 @@ namespace IdentificationLib
             m_LogIdentificationForDebug = logIdentificationForDebug;
             m_IsStopped = false;
             m_IsPaused = false;
+            m_IsFrequencyRunning = false;
 
             m_IdentificationOutputDataList = new List<IdentificationOutputData>();
 
@@ -97,6 +99,7 @@ namespace IdentificationLib
                     prevOutputData = m_IdentificationOutputDataList[m_FrequencyIndex - 1];
                 }
             }
+            m_IsFrequencyRunning = true;
             // The flag is true for the first frequency of any cycle and for every frequency after
             // the first cycle; only cycle 0 past its first item gets false.
             m_RunIdentification_FrequencyWithQualityAutomation.Start(m_Axis, currentTableItem, prevTableItem, prevOutputData, m_GeneralSetupData
@@ -127,6 +130,7 @@ namespace IdentificationLib
         }
         private void RunSingleFrequencyHandlingEndedEventHandler(object sender, SingleFrequencyRuningEndEvent_Args e)
         {
+            m_IsFrequencyRunning = false;
             // After Stop the cycle-end event fires here, yet the result is still stored below;
             // RunNextFrequency then returns early because of the stop flag.
             if (m_IsStopped && this.CycleEndedEvent != null)
@@ -205,7 +209,10 @@ namespace IdentificationLib
             if (m_IsPaused)
             {
                 m_IsPaused = false;
-                RunNextFrequency();
+                if (!m_IsFrequencyRunning)
+                {
+                    RunNextFrequency();
+                }
             }
             else
             {
