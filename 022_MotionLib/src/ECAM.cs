@@ -211,6 +211,7 @@ namespace MotionLib
         /// </summary>
         private void StartUploadingData()
         {
+            bool isAborted = false;
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
             new Action(() =>
             {
@@ -227,11 +228,12 @@ namespace MotionLib
                             tableNumber =this.CBOX_ActiveECAMTable.SelectedIndex + 1;  
                         }
                     ));
-                // With no selection, SelectedIndex is -1 and tableNumber is 0. This return only
-                // leaves the dispatched action, so the upload below still runs with the lists just
-                // emptied.
+                // With no selection, SelectedIndex is -1 and tableNumber is 0. The upload is then
+                // skipped and the control is enabled again.
                 if (tableNumber == 0)
                 {
+                    this.IsEnabled = true;
+                    isAborted = true;
                     return;
                 }
                 m_ECAM_Table.InitCommandList(tableNumber, ref m_CommandsList, ref m_CommandStringToControl);
@@ -239,6 +241,10 @@ namespace MotionLib
             }
                 ));
 
+            if (isAborted)
+            {
+                return;
+            }
             // An empty or null axis falls back to axis "A".
             string axis = Axis;
             if (axis == null || axis == "")
@@ -253,6 +259,7 @@ namespace MotionLib
         /// </summary>
         private void StartDownloading()
         {
+            bool isAborted = false;
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
             new Action(() =>
             {
@@ -270,12 +277,18 @@ namespace MotionLib
                     ));
                 if (tableNumber == 0)
                 {
+                    this.IsEnabled = true;
+                    isAborted = true;
                     return;
                 }
                 m_ECAM_Table.InitCommandList(tableNumber, ref m_CommandsList, ref m_CommandStringToControl);
                 m_ECAM_Master.InitCommandList(tableNumber, ref m_CommandsList, ref m_CommandStringToControl);
             }
                 ));
+            if (isAborted)
+            {
+                return;
+            }
             DataControlsDownloader downloader = new DataControlsDownloader();
             downloader.DownloadingEndedEvent += DownloadEndedEventHandler;
             downloader.ErrorEvent += ErrorEventHandler;
