@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -123,7 +124,7 @@ namespace MotionLib
             Char[] charsToTrim = { '\r', '>' };
             string valueAsString = e.MessageFromController.Trim(charsToTrim);
             double valueAsDouble;
-            bool ParseSuccessfuly = Double.TryParse(valueAsString, out valueAsDouble);
+            bool ParseSuccessfuly = Double.TryParse(valueAsString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out valueAsDouble);
 
             if (ParseSuccessfuly == false)
             {
