@@ -329,7 +329,7 @@ namespace MotionLib
             // the code, while Text shows its description.
             TBOX_Master.DataContext = data;
 
-            TBOX_Master.Text = data.ToString();
+            TBOX_Master.Text = data == null ? "" : data.ToString();
         }
 
         //
@@ -351,6 +351,7 @@ namespace MotionLib
                 canData.ParameterFullData.CANCode = 0;
                 canData.ParameterFullData.Mnemonic = "";
 
+                TBOX_Master.DataContext = canData;
                 TBOX_Master.Text = "No master";
             }
             else
@@ -381,6 +382,7 @@ namespace MotionLib
                 TBOX_Master.Text = canData.ToString();
                 // Blue marks the new master as a user change.
                 TBOX_Master.Foreground = Brushes.RoyalBlue;
+                m_IsCanExitTool = false;
             }
         }
 
