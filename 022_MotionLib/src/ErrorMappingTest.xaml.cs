@@ -228,9 +228,9 @@ namespace MotionLib
             if (Log4NetWrapper.Instance.OffLine_File == "" || Log4NetWrapper.Instance.OnLine)
                 return;
             string desktop_1 = System.Windows.Forms.Application.StartupPath + @"\PcSuiteData\par.txt";
-            StreamReader sr = new StreamReader(desktop_1);
-
-            StreamReader srr = new StreamReader(Log4NetWrapper.Instance.OffLine_File);
+            using (StreamReader sr = new StreamReader(desktop_1))
+            using (StreamReader srr = new StreamReader(Log4NetWrapper.Instance.OffLine_File))
+            {
 
             // par.txt maps the name of each screen slot to the key used in the offline file. Its
             // ErrorMappingTest section starts at the "#[ErrorMappingTest]" line and ends at the
@@ -309,6 +309,7 @@ namespace MotionLib
             }
             writeTB();
             m_IsCanExitTool = true;
+            }
         }
 
         private void writeTB()
