@@ -333,7 +333,7 @@ namespace MotionLib
             string str;
             int x;
             // readPar ends here when the file has no "#[Homing]" line. It also ends here when the
-            // offline file has more than 50 bad lines. In both cases neither reader is disposed,
+            // offline file has more than 50 bad lines. In both cases both readers are closed,
             // and the text boxes are left as they were.
             int error = 0;
             string temp1 = "";
@@ -346,8 +346,8 @@ namespace MotionLib
             // offline file is a list of "key=value" lines, and a value lands in TB at the index
             // whose key matches.
             string path = System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt";
-            StreamReader file = new StreamReader(path);
-            StreamReader file1 = new StreamReader(Log4NetWrapper.Instance.OffLine_File);
+            using (StreamReader file = new StreamReader(path), file1 = new StreamReader(Log4NetWrapper.Instance.OffLine_File))
+            {
 
             #region read par
 
@@ -444,6 +444,7 @@ namespace MotionLib
             #endregion
             #endregion
             m_IsCanExitTool = true;
+            }
         }
 
         /// <summary>
@@ -505,16 +506,16 @@ namespace MotionLib
                                                                         {   
                                                                             // The uploader leaves the raw drive value in Tag as
                                                                             // a boxed double. Any other type in Tag would throw
-                                                                            // on this cast. A method outside 0..39 falls back to
+                                                                            // on this cast. A method outside 0..38 falls back to
                                                                             // index 1, and it is drawn black so it does not show
                                                                             // as an unsaved edit.
                                                                             if (CBOX_HomingMode.Tag != null)
                                                                             {
                                                                                 double value = (double)CBOX_HomingMode.Tag;
-                                                                                // The combo has 39 items, 0..38. So a value of 39
-                                                                                // passes this check and still does not match an
-                                                                                // item.
-                                                                                if (value < 0 || value > 39)
+                                                                                // The combo has 39 items, 0..38. So any value
+                                                                                // above 38 does not match an item and takes the
+                                                                                // fallback.
+                                                                                if (value < 0 || value > 38)
                                                                                 { 
                                                                                     CBOX_HomingMode.SelectedIndex = 1;
                                                                                     CBOX_HomingMode.Foreground = Brushes.Black;
