@@ -194,7 +194,11 @@ namespace MotionLib
                 if (read == "#[IO_AbsTrgt_Control]")
                     break;
                 else if (read == null)
+                {
+                    f1.Close();
+                    f2.Close();
                     return;
+                }
 
             }
             // TB[i] first gets the name part of each entry and itemTemp[i] gets the key that the
@@ -251,6 +255,8 @@ namespace MotionLib
                         {
                             MessageBox.Show("文件选择有误，请重新选择");
                             Log4NetWrapper.Instance.OffLine_File = "";
+                            f1.Close();
+                            f2.Close();
                             return;
                         }
                         CountEr++;
@@ -271,6 +277,8 @@ namespace MotionLib
                 }
                 i++;
             }
+            f1.Close();
+            f2.Close();
             writeTB();
             m_IsCanExitTool = true;
         }
@@ -336,10 +344,10 @@ namespace MotionLib
                 if (CBOX_AbsModeSwitch.Tag != null)
                 {
                         // The uploader stores the raw value in Tag as a double. A value below 0 or
-                        // above 3 is not a valid mode, so the combo falls back to index 1 and is
+                        // above 2 is not a valid mode, so the combo falls back to index 1 and is
                         // shown black as unchanged.
                         double a = (double)CBOX_AbsModeSwitch.Tag;
-                        if (a < 0 || a > 3)
+                        if (a < 0 || a > 2)
                         {
                             CBOX_AbsModeSwitch.SelectedIndex = 1;
                             CBOX_AbsModeSwitch.Foreground = Brushes.Black;
@@ -500,8 +508,7 @@ namespace MotionLib
 
         /// <summary>
         /// Rebuilds the table from the checkbox and then uploads the number of rows typed in
-        /// CBOX_Num. Convert.ToInt32 throws on text that is not an integer, and an empty text also
-        /// throws.
+        /// CBOX_Num. Text that is not an integer, including an empty text, uploads nothing.
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
@@ -631,8 +638,11 @@ namespace MotionLib
         {
             // The row count comes from the typed number, and rows are added before the upload,
             // which fills them by index.
-            m_DataUploader = new TableDataUploader(m_TableCommandsList, Convert.ToInt32(num));
-            m_SimpleTable.AddRow(Convert.ToInt32(num));
+            int rows;
+            if (!int.TryParse(num, out rows))
+                return;
+            m_DataUploader = new TableDataUploader(m_TableCommandsList.Take(m_SimpleTable.NumberOfColumns).ToList(), rows);
+            m_SimpleTable.AddRow(rows);
             m_DataUploader.UploadEndedEvent += TableUploadEndedEvent;
             m_DataUploader.ErrorEvent += TableDataHandlingErrorEvent;
             m_DataUploader.Start();
@@ -646,7 +656,7 @@ namespace MotionLib
         /// </summary>
         private void StartDownloading_Table()
         {
-            m_DataDownloader = new TableDataDownloader(m_TableCommandsList);
+            m_DataDownloader = new TableDataDownloader(m_TableCommandsList.Take(m_SimpleTable.NumberOfColumns).ToList());
             m_DataDownloader.DownloadEndedEvent += TableDownloadEndedEvent;
             m_DataDownloader.ErrorEvent += TableDataHandlingErrorEvent;
             List<List<string>> tableData = null;
