@@ -242,6 +242,8 @@ namespace MotionLib
                 }
                 else if (sr == null)
                 {
+                    s1.Close();
+                    s2.Close();
                     return;
 
                 }
@@ -260,6 +262,7 @@ namespace MotionLib
                 TP = SUB_DOC[WR_INDX];
                 if (TP == null || TP.Contains("#") == true)
                 {
+                    s1.Close();
                     break;
                 }
                 else
@@ -321,6 +324,7 @@ namespace MotionLib
                         {
                             System.Windows.MessageBox.Show("文件选择有误，请重新选择");
                             Log4NetWrapper.Instance.OffLine_File = "";
+                            s2.Close();
                             return;
 
                         }
@@ -873,8 +877,8 @@ namespace MotionLib
                 if (t == 0)
                 {
                     col = new SimpleTableColumn();
-                    col.ColumnName = "FMoveRelTrgt";
-                    col.ColumnHeader = "FMoveRelTrgt";
+                    col.ColumnName = "RMoveRelTrgt";
+                    col.ColumnHeader = "RMoveRelTrgt";
                     col.IsCanResize = false;
                     cols.Add(col);
                 }
