@@ -64,7 +64,7 @@ namespace MotionLib
         public int GetJerkFromSlider(double sliderValue)
         {
             double presentag = m_JerkValuesList[m_JerkValuesList.Count - 1] * (sliderValue/100);
-            double closest = m_JerkValuesList.Aggregate((x, y) => Math.Abs(x - presentag) < Math.Abs(y - presentag) ? x : y);
+            double closest = m_JerkValuesList.Aggregate((x, y) => Math.Abs(x - presentag) <= Math.Abs(y - presentag) ? x : y);
             int currentJerk = m_JerkValuesList.IndexOf(closest);
             return currentJerk;
         }
