@@ -170,6 +170,8 @@ namespace MotionLib
                         // A moving axis is asked for its motion mode.
                         IxveDor.DalvaTroCommunicator.Instance.Send(m_CommunicatorId, m_Axis + "MotionMode" + "\r", m_CommHandler, 3500);
 
+                        return;
+
 
                     }                    
 
