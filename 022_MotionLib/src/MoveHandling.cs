@@ -74,9 +74,9 @@ namespace MotionLib
             {
                 return;
             }
-            // Replies are matched to the axis last passed to Start, not to the axis given to
-            // GetMotionStat.
-            if (e.MessageSend.Contains(m_Axis + "MotionStat"))
+            // MotionStat replies are matched for any axis; the other replies are matched to the
+            // axis last passed to Start.
+            if (e.MessageSend.Contains("MotionStat"))
             {
                 // Remove characters that shows end of message
                 char[] trimCharacters = { '>', '\r' };
