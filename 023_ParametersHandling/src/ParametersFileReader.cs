@@ -55,6 +55,7 @@ namespace ParametersHandling
                 if (indexOfMissingEqualSignIndex < 0)
                 {
                     //file format is not legal. the user probably changed it
+                    fileReader.Close();
                     throw new ParametersFileReader_InvalidLine_Exception();
                 }
 
