@@ -263,7 +263,7 @@ namespace ParametersHandling
             parametersHandlingStatus.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
                 parametersHandlingStatus.Status += errorMessage;
-                parametersHandlingStatus.ErrorButtonsVisibility(System.Windows.Visibility.Hidden);
+                parametersHandlingStatus.ErrorButtonsVisibility(System.Windows.Visibility.Visible);
             }));
         }
 
