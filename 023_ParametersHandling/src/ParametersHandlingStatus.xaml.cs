@@ -70,11 +70,6 @@ namespace ParametersHandling
             BTN_Cancel.Visibility = visibility;
             BTN_SkipAndContinue.Visibility = visibility;
             BTN_ContinueAndSkipSimillar.Visibility = visibility;
-
-            if (HandlingContinuedAndSkipSimillarEvent != null && visibility == Visibility.Visible)
-            {
-                HandlingContinuedAndSkipSimillarEvent(this, new SimpleEvent_EventArgs());
-            }
         }
 
         /// <summary>
