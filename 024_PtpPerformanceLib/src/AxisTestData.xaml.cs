@@ -81,9 +81,10 @@ namespace PtpPerformanceLib
                 numberOfAxes = GeneralServicesForTools.ControllerIdentityContainer.Instance.NumberOfAxes;
             }
 
-            // The combo always holds the strings A to D. SelectionChanged finds a stored axis with
-            // IndexOf on these strings, so any other axis value selects index -1.
-            for (char axis = 'A'; axis <= 'D'; ++axis)
+            // The combo holds one letter per controller axis, or A to D when the count is unknown.
+            // SelectionChanged finds a stored axis with IndexOf on these strings, so any other
+            // axis value selects index -1.
+            for (char axis = 'A'; axis < 'A' + (numberOfAxes > 0 ? numberOfAxes : 4); ++axis)
             {
                 CBOX_Axis.Items.Add(axis.ToString());
             }
@@ -151,6 +152,10 @@ namespace PtpPerformanceLib
 
             // Fills the remaining fields from the controls; the name was already set above.
             UpdateAxisTestDataFromControls(ref testAxisData);
+            if (testAxisData == null)
+            {
+                return;
+            }
 
             m_MotionNameToTestAxisData.Add(testAxisData.Name, testAxisData);
 
@@ -167,8 +172,8 @@ namespace PtpPerformanceLib
         }
 
         /// <summary>
-        /// Reads the controls in order. If any step throws, the exception is swallowed and every
-        /// field after it keeps the value testAxisData already had.
+        /// Reads the controls in order. A bad number is reported to the user and throws; any
+        /// exception is swallowed and testAxisData is set to null.
         /// </summary>
         private void UpdateAxisTestDataFromControls(ref MotionData testAxisData)
         {
@@ -177,20 +182,21 @@ namespace PtpPerformanceLib
                 // With no axis selected, SelectedItem is null and this line throws, so no field
                 // below is read.
                 testAxisData.Axis                        =                                               CBOX_Axis.SelectedItem.ToString();
-                testAxisData.RelativeDistanceToMove      = UIDataControls.Services.GetIntNumber(       TBOX_RelativeDistanceToMove.Text, "Relative distance to move", false);
-                testAxisData.Velocity                    = UIDataControls.Services.GetIntNumber(                       TBOX_Velocity.Text, "Velocity", false);
-                testAxisData.Acceleration                = UIDataControls.Services.GetIntNumber(                   TBOX_Acceleration.Text, "Acceleration", false);
-                testAxisData.Deceleration                = UIDataControls.Services.GetIntNumber(                   TBOX_Deceleration.Text, "Deceleration", false);
+                testAxisData.RelativeDistanceToMove      = UIDataControls.Services.GetIntNumber(       TBOX_RelativeDistanceToMove.Text, "Relative distance to move");
+                testAxisData.Velocity                    = UIDataControls.Services.GetIntNumber(                       TBOX_Velocity.Text, "Velocity");
+                testAxisData.Acceleration                = UIDataControls.Services.GetIntNumber(                   TBOX_Acceleration.Text, "Acceleration");
+                testAxisData.Deceleration                = UIDataControls.Services.GetIntNumber(                   TBOX_Deceleration.Text, "Deceleration");
                 // Stores the combo position, matching how InitSmoothCombo filled it.
                 testAxisData.Jerk                        =                                                 CBOX_Jerk.SelectedIndex;
-                testAxisData.TargetTolerance             = UIDataControls.Services.GetIntNumber(            TBOX_TargetTolerance.Text, "Target tolerance", false);
-                testAxisData.TargetTime                  = UIDataControls.Services.GetDoubleNumber(              TBOX_TargetTime.Text, "Target time", false);
-                testAxisData.MaximalAllowedMotionTime    = UIDataControls.Services.GetDoubleNumber(TBOX_MaximalAllowedAotionTime.Text, "Maximal allowed motion time", false);
-                testAxisData.NumberOfRepetitions         = UIDataControls.Services.GetIntNumber(         TBOX_NumberOfRepetitions.Text, "Number of repetitions", false);
-                testAxisData.WaitTimeBetweenRepetitions  = UIDataControls.Services.GetIntNumber(  TBOX_WaitTimeBetweenRepetitions.Text, "Wait time between repetitions", false);                                                            
+                testAxisData.TargetTolerance             = UIDataControls.Services.GetIntNumber(            TBOX_TargetTolerance.Text, "Target tolerance");
+                testAxisData.TargetTime                  = UIDataControls.Services.GetDoubleNumber(              TBOX_TargetTime.Text, "Target time");
+                testAxisData.MaximalAllowedMotionTime    = UIDataControls.Services.GetDoubleNumber(TBOX_MaximalAllowedAotionTime.Text, "Maximal allowed motion time");
+                testAxisData.NumberOfRepetitions         = UIDataControls.Services.GetIntNumber(         TBOX_NumberOfRepetitions.Text, "Number of repetitions");
+                testAxisData.WaitTimeBetweenRepetitions  = UIDataControls.Services.GetIntNumber(  TBOX_WaitTimeBetweenRepetitions.Text, "Wait time between repetitions");                                                            
             }
             catch
             {
+                testAxisData = null;
             }
         }
 
@@ -256,6 +262,10 @@ namespace PtpPerformanceLib
             MotionData testAxisData = new MotionData();
 
             UpdateAxisTestDataFromControls(ref testAxisData);
+            if (testAxisData == null)
+            {
+                return;
+            }
             testAxisData.Name = newMotionName;
 
             // Removing the old key before setting the new one handles both a rename and an
