@@ -273,6 +273,7 @@ namespace PtpPerformanceLib
             LBOX_Tests.Items.Insert(moveToIndex, ptpPerformanceTestData);
 
             LBOX_Tests.SelectedIndex = moveToIndex;
+            m_IsCanExit = false;
         }
 
         private void BTN_MoveDown_Click(object sender, RoutedEventArgs e)
@@ -295,6 +296,7 @@ namespace PtpPerformanceLib
             LBOX_Tests.Items.Insert(moveToIndex, ptpPerformanceTestData);
 
             LBOX_Tests.SelectedIndex = moveToIndex;
+            m_IsCanExit = false;
         }
 
         /// <summary>
@@ -388,6 +390,10 @@ namespace PtpPerformanceLib
             string fileName = openFileDialog.FileName;
 
             List<PtpPerformanceTestData> ptpPerformanceTestDataList = TestListFileHandler.ReadListFromFile(fileName);
+            if (ptpPerformanceTestDataList == null)
+            {
+                return;
+            }
             // All names are checked before anything is added. A single clash with an existing test
             // shows an error and appends nothing.
             foreach (PtpPerformanceTestData ptpPerformanceTestData in ptpPerformanceTestDataList)
@@ -421,6 +427,7 @@ namespace PtpPerformanceLib
             // After appending, the selection goes back to the first test, not to the appended
             // ones.
             LBOX_Tests.SelectedIndex = 0;
+            m_IsCanExit = false;
 
             PTPPERF_AxisTestData.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate ()
             {
