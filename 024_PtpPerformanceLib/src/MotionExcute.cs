@@ -78,6 +78,10 @@ namespace PtpPerformanceLib
             m_RelativeDistanceToMove = relativeDistanceToMove;
             m_MaximalMotinTime = maximalMotinTime;
 
+            // Clear the stages of any previous run.
+            m_WaitForMotionToEnd = null;
+            m_IsMotionEndedWithoutError = null;
+
             // Build the send class.
             m_CommandListSender = new CommandListSender();
             // Set Error event handler.
@@ -222,6 +226,12 @@ namespace PtpPerformanceLib
         /// </summary>
         private void StopMotion(string stopMode)
         {
+            // Stop sending, so no later command is sent and no wait for the motion starts.
+            if (m_CommandListSender != null)
+            {
+                m_CommandListSender.Stop();
+            }
+
             // Stop checking the movement status if it is in progress.
             if (m_WaitForMotionToEnd != null)
             {
