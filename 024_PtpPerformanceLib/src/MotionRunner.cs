@@ -102,10 +102,14 @@ namespace PtpPerformanceLib
 
         private void MotionEndedEventHandler(object sender, SimpleEvent_EventArgs e)
         {
-            // Checked before the direction test, so a pause after a forward move skips its timing.
-            // On resume the forward move runs again without the counter advancing.
+            // Checked before the direction test. A pause after a return move counts that
+            // repetition; after a forward move, Resume reads its timing and starts the return move.
             if (m_IsPauseRequested)
             {
+                if (m_ActualDistanceToMove != m_MotionData.RelativeDistanceToMove)
+                {
+                    ++m_RepetitionCoutner;
+                }
                 m_IsPaused = true;
                 if (PausedEvent != null)
                 {
@@ -209,10 +213,8 @@ namespace PtpPerformanceLib
             {
                 string str = e.MessageFromController.Trim('\r', '>');
                 int samples;
-                // If parsing fails, samples stays 0, so the time is 0 and the move counts as
-                // passed.
-                int.TryParse(str, out samples);
-                var passed = IsPassed(samples);
+                // If parsing fails, no time is recorded and the move counts as failed.
+                var passed = int.TryParse(str, out samples) && IsPassed(samples);
                 if (!passed)
                 {
                     ++m_FailedMotionsCounter;
@@ -299,7 +301,16 @@ namespace PtpPerformanceLib
             // running, clearing the request lets that cycle continue by itself.
             if (m_IsPaused)
             {
-                ExcuteNextMotion();
+                // Cleared first, so the reply to the sample query is not dropped.
+                m_IsPaused = false;
+                if (m_ActualDistanceToMove == m_MotionData.RelativeDistanceToMove)
+                {
+                    m_MotionGeneralServices.GetMotionSamples_2(m_MotionData.Axis);
+                }
+                else
+                {
+                    ExcuteNextMotion();
+                }
             }
 
             m_IsPaused = false;
