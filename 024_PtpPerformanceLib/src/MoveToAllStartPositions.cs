@@ -160,6 +160,8 @@ namespace PtpPerformanceLib
         /// </summary>
         private void EndedWithNoErrorEventHandler(object sender, SimpleEvent_EventArgs e)
         {
+            m_WaitForMotionToEnd = null;
+            m_IsMotionEndedWithoutError = null;
             m_StartPositionIndex++;
             MoveToNextStartPosition();
         }
@@ -185,6 +187,11 @@ namespace PtpPerformanceLib
                 return;
             }
 
+            if (m_IsStoped)
+            {
+                return;
+            }
+
             StartPositionData startPositionData = m_StartPositionDataList[m_StartPositionIndex];
             MotionLib.Move_Ptp_Absolute move_Ptp_Absolute = new MotionLib.Move_Ptp_Absolute();
             move_Ptp_Absolute.ErrorEvent += new SimpleEvent(ErrorEventHandler);
@@ -203,8 +210,8 @@ namespace PtpPerformanceLib
         }
 
         /// <summary>
-        /// Stop can raise StopedEvent twice: once here while waiting for motion, and again when
-        /// MoveToNextStartPosition later sees m_IsStoped.
+        /// Stop raises StopedEvent here; during the error check of an axis it is raised again
+        /// when the check reports the stop.
         /// </summary>
         public void Stop()
         {
@@ -233,6 +240,7 @@ namespace PtpPerformanceLib
         public void Abort()
         {
             m_IsAbort = true;
+            m_IsStoped = true;
             // The range check protects against the state where every position is already done and
             // the index equals Count.
             if (m_StartPositionIndex < m_StartPositionDataList.Count && m_StartPositionIndex >= 0)
