@@ -138,9 +138,12 @@ namespace PtpPerformanceLib
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // This selects one axis on load and triggers the first SelectionChanged, which is the
-            // one m_IsInitiating lets through.
-            CBOX_NumberOfAxes.SelectedIndex = 0;
+            // When nothing is selected yet, this selects one axis on load and triggers the first
+            // SelectionChanged, which is the one m_IsInitiating lets through.
+            if (CBOX_NumberOfAxes.SelectedIndex < 0)
+            {
+                CBOX_NumberOfAxes.SelectedIndex = 0;
+            }
         }
 
         public List<StartPositionData> GetStartPositionData()
