@@ -106,7 +106,8 @@ namespace PtpPerformanceLib
         {
             // Defin text writer.
             XmlTextWriter xmlTextWriter = new XmlTextWriter(filePath, null);
-
+            try
+            {
             // Start document.
             xmlTextWriter.WriteStartDocument();
             // The whitespace calls only lay the file out one element per line with tab indents.
@@ -186,9 +187,12 @@ namespace PtpPerformanceLib
 
             // End document.
             xmlTextWriter.WriteEndDocument();
-
-            // Close file.
-            xmlTextWriter.Close();
+            }
+            finally
+            {
+                // Close file.
+                xmlTextWriter.Close();
+            }
         }
 
     }
