@@ -25,6 +25,7 @@ namespace PtpPerformanceLib
 
         private bool m_IsStoped;
         private bool m_IsPaused;
+        private bool m_IsMotionListEnded;
 
 
         /// <summary>
@@ -41,6 +42,7 @@ namespace PtpPerformanceLib
             m_IsStartPositionPaused = false;
             m_IsStoped = false;
             m_IsPaused = false;
+            m_IsMotionListEnded = false;
             //Reset Memebers:
 
             this.m_PtpPerformanceTestData = ptpPerformanceTestData;
@@ -71,6 +73,7 @@ namespace PtpPerformanceLib
         //--------------------------------------------------------------------------------------
         private void MotionListRunningEndedEventHandler(object sender, SimpleEvent_EventArgs e)
         {
+            m_IsMotionListEnded = true;
             if (TestRunningEndedEvent != null)
                 TestRunningEndedEvent(this, e);
         }
@@ -187,9 +190,14 @@ namespace PtpPerformanceLib
             {
                 m_MotionListRunner.Resume();
             }
-            else if (m_MoveToAllStartPositions == null)
+            else if (m_MotionListRunner != null && m_IsMotionListEnded == false)
             {
-                // Reached when no start-position runner exists, which means the test is started
+                // The motion runner has not yet reported being paused, so it is continued.
+                m_MotionListRunner.Resume();
+            }
+            else if (m_MoveToAllStartPositions == null && m_MotionListRunner == null)
+            {
+                // Reached when no runner exists, which means the test is started
                 // from the beginning with the data stored by the last StartRunningTest.
                 StartRunningTest(m_PtpPerformanceTestData);
             }
