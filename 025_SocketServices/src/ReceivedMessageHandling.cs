@@ -15,12 +15,12 @@ namespace SocketServices
             }
             else
             {
-                messageToSend = partialReceivedMessage;
+                message = partialReceivedMessage + message;
             }
             int messageEndPos = message.IndexOf(endOfMessage);
             if (messageEndPos < 0)
             {
-                partialReceivedMessage = partialReceivedMessage + message;
+                partialReceivedMessage = message;
                 return "";
             }
             string partToSend = message.Substring(0, messageEndPos + endOfMessage.Length);
