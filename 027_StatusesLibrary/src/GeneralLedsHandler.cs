@@ -46,7 +46,7 @@ namespace StatusesLibrary
         {
             // The list is kept because replies are matched to LEDs by position, so it must not
             // change while a send is running.
-            m_GeneralLeds = generalLeds;
+            m_GeneralLeds = generalLeds.Where(led => !string.IsNullOrEmpty(led.ControllerCommand)).ToList();
             var commandsList = new List<string>();
             var axisLetter = "A";
             if (CBOX_SelectAxis != null)
