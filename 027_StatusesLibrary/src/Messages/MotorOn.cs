@@ -37,9 +37,8 @@ namespace StatusesLibrary.Messages
 
         public override void HandleMessage(string message, MessageHandlerFunInputs messageHandlerFunInputs, ref string textBoxData, ref Brush forground)
         {
-            // The returned description is discarded, so the displayed text never includes the
-            // operation mode.
-            GetOperationModeDescription(messageHandlerFunInputs);
+            // The returned description is appended to the displayed text after the status.
+            var operationModeDescription = GetOperationModeDescription(messageHandlerFunInputs);
             // Only "0" and "1" replace the text; any other reply keeps the raw text passed in.
             if(message == "0")
             {
@@ -51,6 +50,8 @@ namespace StatusesLibrary.Messages
                 textBoxData = StatusReport.DriverStatus_TextList[1];
                 forground = Brushes.Red;
             }
+
+            textBoxData += operationModeDescription;
 
             // If this is simulation, add a hint.
             if ((int)messageHandlerFunInputs.MotorType == 5)
