@@ -251,6 +251,7 @@ namespace StatusesLibrary
                 // An unparsable reply leaves currNumber at 0, and that 0 is stored for the limit
                 // commands below.
                 double.TryParse(receivedMessage, out currNumber);
+                handledCommand = handledCommand.ToUpper();
 
                 // Limit and mode queries only fill the shared inputs for later handlers and show
                 // an empty text. They must be listed before the commands whose handlers read them.
