@@ -57,7 +57,7 @@ namespace TesterUnit
             if (m_ActionsList != null)
             {
                 // Pushing the index to the end does not abort the running action; when it ends,
-                // RunSingleAction sees the index past the list and ends the test as passed.
+                // RunSingleAction sees the index beyond the end of the list and ends the test as failed.
                 m_CurrentActionIndex = m_ActionsList.Count;
             }
         }
@@ -106,7 +106,7 @@ namespace TesterUnit
             // earlier in ActionEndedEventHandler.
             if (m_CurrentActionIndex >= m_ActionsList.Count)
             {
-                EndTest(true, "", m_TestsMeasuredValues, m_IsTestsMeasuredValuesValid);
+                EndTest(m_CurrentActionIndex == m_ActionsList.Count, "", m_TestsMeasuredValues, m_IsTestsMeasuredValuesValid);
                 return;
             }
             try
