@@ -159,6 +159,7 @@ namespace TesterUnit
                 // Blocks the calling thread. The step then ends with IsValid true and value 0, and
                 // nothing is sent to the controller.
                 Thread.Sleep(m_Action.Value);
+                m_ActionInProcess = false;
                 ActionEndedEvent(this, new SingleActionHndler_EventArgs(m_Action, 0, true));
                 return;
             }
