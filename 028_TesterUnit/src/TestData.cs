@@ -219,9 +219,11 @@ namespace TesterUnit
                 }
                 else if (inNode.Name == "TestEstimatedTimeMilliSec")
                 {
-                    // An unparsable value leaves the field at 0, since TryParse writes 0 on
-                    // failure.
-                    int.TryParse(inNode.InnerText, out m_TestEstimatedTimeMilliSec);
+                    // An unparsable value sets the field to -1, meaning no per-test estimate.
+                    if (!int.TryParse(inNode.InnerText, out m_TestEstimatedTimeMilliSec))
+                    {
+                        m_TestEstimatedTimeMilliSec = -1;
+                    }
                 }
                 else if (inNode.Name == "IsCritical")
                 {
