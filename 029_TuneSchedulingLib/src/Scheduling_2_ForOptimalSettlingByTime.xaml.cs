@@ -129,9 +129,9 @@ namespace TuneSchedulingLib
 
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // Tab and LeftShift only move focus, as in Tab and Shift+Tab, so they leave the field
+            // Tab and either Shift key only move focus, as in Tab and Shift+Tab, so they leave the field
             // unmarked.
-            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift)) { return; }
+            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift) || (e.Key == Key.RightShift)) { return; }
 
             Control control = sender as Control;
             if (control == null) { return; }
