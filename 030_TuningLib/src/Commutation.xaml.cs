@@ -339,7 +339,11 @@ namespace TuningLib
                 if (line == "#[Commutation]")
                     break;
                 if (line == null)
+                {
+                    streamFile.Close();
+                    streamFile1.Close();
                     return;
+                }
             }
 
             IndexNumber = 0;
@@ -403,12 +407,16 @@ namespace TuningLib
                         {
                             MessageBox.Show("文件选择有误，请重新选择");
                             Log4NetWrapper.Instance.OffLine_File = ""; 
+                            streamFile.Close();
+                            streamFile1.Close();
                             return;
                         }
                         top ++;
                     }
                 }
             }
+            streamFile.Close();
+            streamFile1.Close();
             // Any value still containing "_" is shown as "***"; the scan stops at the first null
             // entry, just after the last line read from the section.
             IndexNumber = 0;
@@ -494,7 +502,7 @@ namespace TuningLib
             {
                 if (TBOX_HallSignals.SelectedIndex <0 || TBOX_HallSignals.SelectedIndex>1)
                 {
-                    TBOX_HallSignals.SelectedIndex = 1;
+                    TBOX_HallSignals.SelectedIndex = -1;
                 }
                 TBOX_HallSignals.Foreground = Brushes.Black;
             }));
@@ -502,7 +510,7 @@ namespace TuningLib
             {
                 if (TBOX_MotorDirPoles.SelectedIndex <0 || TBOX_MotorDirPoles.SelectedIndex>1)
                 {
-                    TBOX_MotorDirPoles.SelectedIndex = 1;
+                    TBOX_MotorDirPoles.SelectedIndex = -1;
                 }
                 TBOX_MotorDirPoles.Foreground = Brushes.Black;
             }));
@@ -535,7 +543,7 @@ namespace TuningLib
             {
                 if (TBOX_HallSignals.SelectedIndex < 0 || TBOX_HallSignals.SelectedIndex > 1)
                 {
-                    TBOX_HallSignals.SelectedIndex = 1;
+                    TBOX_HallSignals.SelectedIndex = -1;
                     TBOX_HallSignals.Foreground = Brushes.Black;
                 }
             }));
@@ -543,7 +551,7 @@ namespace TuningLib
             {
                 if (TBOX_MotorDirPoles.SelectedIndex < 0 || TBOX_MotorDirPoles.SelectedIndex > 1)
                 {
-                    TBOX_MotorDirPoles.SelectedIndex = 1;
+                    TBOX_MotorDirPoles.SelectedIndex = -1;
                     TBOX_MotorDirPoles.Foreground = Brushes.Black;
                 }
             }));
