@@ -293,6 +293,7 @@ namespace TuningLib
 
             m_Current_Motion.BTN_CancelChanges_Click();
             m_CurrentControl.BTN_CancelChanges_Click();
+            m_Current_Filters.BTN_CancelChanges_Click();
         }
         /// <summary>
         /// Apply Change button click event handler (SubToolInterface)
