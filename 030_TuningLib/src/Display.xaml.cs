@@ -275,7 +275,7 @@ namespace TuningLib
                                         csc.Color =  (Color)ColorConverter.ConvertFromString(chartSourceProperryNode.InnerText);
                                     }
                                 }
-                                if (j < chartSourceNode.ChildNodes.Count - 1)
+                                if (j < node.ChildNodes.Count - 1)
                                     contentString += " and ";
                                 chartData.ChartLines.Add(csc);
                             }
@@ -387,7 +387,7 @@ namespace TuningLib
 
             // The template and the stored checkbox state are reloaded on every call, so the
             // returned container reflects the file as it is now.
-            Initiate();
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() => Initiate()));
 
             return m_DisplayData;
         }
