@@ -67,7 +67,7 @@ namespace TuningLib
 
             // Runs once at the end so that only the parameters of the initial type (index 0, no
             // filter) are shown.
-            SelectionChangedHandler(comboBox);
+            SelectionChangedHandler(comboBox, false);
 
         }
 
@@ -286,11 +286,11 @@ namespace TuningLib
                     SetParemByNumber(false, 4, "", "", parentCanvas);
                     break;
 
-                case 7:     // All parameters                        Param_1 = Pole1 [Hz];  Param_2= Phase1 [def];  Param_3= Pole2 [Hz];   Param_4= Phase2 [def]
+                case 7:     // All parameters                        Param_1 = Pole1 [Hz];  Param_2= Phase1 [deg];  Param_3= Pole2 [Hz];   Param_4= Phase2 [deg]
                     SetParemByNumber(true, 1, "Pole1", "[Hz]", parentCanvas);
-                    SetParemByNumber(true, 2, "Phase1", "[def]", parentCanvas);
+                    SetParemByNumber(true, 2, "Phase1", "[deg]", parentCanvas);
                     SetParemByNumber(true, 3, "Pole2", "[Hz]", parentCanvas);
-                    SetParemByNumber(true, 4, "Phase2", "[def]", parentCanvas);
+                    SetParemByNumber(true, 4, "Phase2", "[deg]", parentCanvas);
                     break;
 
                 case 8:     // All parameters                        Param_1 = Freq. [Hz];  Param_2= Depth [db];  Param_3= Width [Hz] 
