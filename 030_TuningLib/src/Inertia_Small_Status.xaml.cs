@@ -54,9 +54,13 @@ namespace TuningLib
                 // command list and map as they are at that moment.
                 InitSupportDataCommandsList();
                 InitCommandList();
-                // The handler also gets the current axis later through the Axis setter, so an axis
-                // set before the first connect is not passed here.
+                // The handler also gets the current axis later through the Axis setter; an axis
+                // set before the first connect is passed here once the handler is built.
                 m_StatusHandler = new StatusHandler(m_CommandsList, m_CommandStringToControl, null, null, "StatusesEmbeddedInTools");
+                if (m_Axis != null)
+                {
+                    m_StatusHandler.Axis = m_Axis;
+                }
             }
 
             if (m_StatusHandler != null)
