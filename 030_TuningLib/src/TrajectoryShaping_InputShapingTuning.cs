@@ -233,8 +233,9 @@ namespace TuningLib
             // containing '#' or at end of file.
             string path = System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt";
 
-            System.IO.StreamReader parFile = new System.IO.StreamReader(path);
-            System.IO.StreamReader offLineFile = new System.IO.StreamReader(GeneralServicesForTools.Log4NetWrapper.Instance.OffLine_File);
+            using (System.IO.StreamReader parFile = new System.IO.StreamReader(path))
+            using (System.IO.StreamReader offLineFile = new System.IO.StreamReader(GeneralServicesForTools.Log4NetWrapper.Instance.OffLine_File))
+            {
 
             // Skip to the section of this page
             while (true)
@@ -339,6 +340,7 @@ namespace TuningLib
             // the page is marked unchanged only afterwards.
             writeTB();
             m_IsCanExitTool = true;
+            }
         }
 
         private void writeTB()
@@ -525,7 +527,8 @@ namespace TuningLib
             }
             // A combo showing "Not supported" or nothing is drawn black and does not count as an
             // edit; any other selection turns it blue and marks the page as changed.
-            if (((ComboBox)currentControl).Text == "Not supported" || ((ComboBox)currentControl).Text == "")
+            string newText = e.AddedItems.Count > 0 ? Convert.ToString(e.AddedItems[0]) : "";
+            if (newText == "Not supported" || newText == "")
             {
                 currentControl.Foreground = Brushes.Black;
                 m_IsCanExitTool = true;
