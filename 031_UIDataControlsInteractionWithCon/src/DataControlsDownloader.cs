@@ -160,7 +160,7 @@ namespace UIDataControlsInteractionWithController
                                         // The cast truncates toward zero, so 0.85 becomes 0 and
                                         // -1.7 becomes -1; with axis A and command ModRev the
                                         // queued text is AModRev=250 plus a carriage return.
-                                        m_CommandsList.Add(axis + command + "=" + ((int)temp).ToString() + "\r");
+                                        m_CommandsList.Add(axis + command + "=" + ((int)(decimal)temp).ToString() + "\r");
                                     }
                                 }
                                 else if (controlType.Name == "DecimalUpDown")
@@ -180,7 +180,7 @@ namespace UIDataControlsInteractionWithController
                                             temp /= tempCurrentData.DownloadFactor;
                                     }
 
-                                    m_CommandsList.Add(axis + command + "=" + ((int)temp).ToString() + "\r");
+                                    m_CommandsList.Add(axis + command + "=" + ((int)(decimal)temp).ToString() + "\r");
                                 }
                                 else if (controlType.Name == "ComboBox")
                                 {
