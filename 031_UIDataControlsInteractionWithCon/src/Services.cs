@@ -10,6 +10,7 @@ using Xceed.Wpf.Toolkit.Primitives;
 using Communication;
 using System;
 using System.Threading;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -363,7 +364,7 @@ namespace UIDataControlsInteractionWithController
                 {
                     string messageFromController = e.MessageFromController.Trim(new char[] { '>', '\r' });
                     double value;
-                    double.TryParse(messageFromController, out value);
+                    double.TryParse(messageFromController, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
 
                     if (control.ToolTip == null)
                     {
