@@ -213,7 +213,7 @@ namespace VibrationLib
 
             List<string> commandsList = new List<string>();
             commandsList.Add("ARecStop\r");
-            commandsList.Add("AMotorOn=0\r");
+            commandsList.Add(m_Axis + "MotorOn=0\r");
             m_CommandListSender.Send(commandsList, true);
         }
     }
