@@ -85,7 +85,7 @@ namespace ZedGraph
             double increment = range * 0.01;
             double traversedInc = 0;
         
-            while (traversedInc < xInitCenter)
+            while (traversedInc < range / 2.0)
             {
                 for (int i = 0; i < 2; ++i)
                 {
