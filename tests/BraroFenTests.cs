@@ -41,6 +41,21 @@ namespace Tests
                 Assert.Equal(new List<List<string>> { new List<string> { "100", "42" }, new List<string> { "200", "7" } }, table.GetTableTexts());
             }
         }
+
+        [Fact]
+        public void ContextMenuAddWithNoRowRightClickedAddsARow()
+        {
+            using (Form form = new Form())
+            {
+                SimpleTable table = new SimpleTable();
+                form.Controls.Add(table);
+                table.ColumnsList = new List<SimpleTableColumn> { new SimpleTableColumn() { ColumnName = "Speed", ColumnHeader = "Speed" } };
+                table.SetContextMenu();
+                int rows = table.NumberOfRows;
+                ((DataGridView)table.Controls[0]).ContextMenuStrip.Items[0].PerformClick();
+                Assert.Equal(rows + 1, table.NumberOfRows);
+            }
+        }
     }
 
     /// <summary>
@@ -77,6 +92,19 @@ namespace Tests
             uploader.Start();
             Assert.True(done.WaitOne(15000));
             Assert.Equal(new List<List<string>> { new List<string> { "10", "98304" }, new List<string> { "-7", "131072" } }, uploader.TableData);
+        }
+
+        [Fact]
+        public void ColumnNamedInsideAnotherStillGivesOneEntryPerColumn()
+        {
+            CommunicationTestHelper.Connect();
+            // "Pos" is also part of "IgnitPos": each row still holds one reply per column.
+            TableDataUploader uploader = new TableDataUploader(new List<string> { "IgnitPos", "Pos" }, 2);
+            ManualResetEvent done = new ManualResetEvent(false);
+            uploader.UploadEndedEvent += (s, e) => done.Set();
+            uploader.Start();
+            Assert.True(done.WaitOne(15000));
+            Assert.Equal(new[] { 2, 2 }, uploader.TableData.ConvertAll(row => row.Count));
         }
 
         [Fact]
