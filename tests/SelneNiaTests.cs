@@ -67,5 +67,24 @@ namespace Tests
                 ControllerStandIn.Instance.Handlers.Remove("MOTORON");
             }
         }
+
+        [Fact]
+        public void AllMotorsOff_ReportsTimeout()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn.Instance.Handlers["CLOSEALL"] = req => true;
+            try
+            {
+                AllMotorsOff allMotorsOff = new AllMotorsOff();
+                ManualResetEvent done = new ManualResetEvent(false);
+                allMotorsOff.ErrorEvent += (s, e) => done.Set();
+                allMotorsOff.Start();
+                Assert.True(done.WaitOne(15000));
+            }
+            finally
+            {
+                ControllerStandIn.Instance.Handlers.Remove("CLOSEALL");
+            }
+        }
     }
 }
