@@ -585,11 +585,12 @@ namespace Charter
         private void BTN_SaveAndUploadParam_Click(object sender, RoutedEventArgs e)
         {
             // An empty string, not null, arms the upload: Save As replaces it with the chosen file
-            // name, and Save then uploads that file and clears it back to null. If the Save As
-            // dialog is cancelled the flag stays armed, so a later Save As also uploads.
+            // name, and Save then uploads that file and clears it back to null. It is cleared
+            // afterwards too, so a cancelled Save As leaves no upload armed.
             m_FileToUploadParameters = "";
 
             BTN_SaveAs_Click(sender, null);
+            m_FileToUploadParameters = null;
         }
 
         #region UploadParameters events handlers
