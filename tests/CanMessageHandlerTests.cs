@@ -56,4 +56,12 @@ public class CanMessageHandlerTests
     {
         Assert.Equal(text, new FromBytesToString().ConvertString(frame));
     }
+
+    [Fact]
+    public void FromBytesToString_ContinuousReplyOverTwoCalls_IsJoined()
+    {
+        var converter = new FromBytesToString();
+        Assert.Equal("", converter.ConvertString("0-0-0-1-44,5"));
+        Assert.Equal("1,2>\r", converter.ConvertString("0-0-0-2-62,5"));
+    }
 }

@@ -101,6 +101,16 @@ public class SocketServicesTests
         Assert.Equal("", partial);
     }
 
+    [Fact]
+    public void GetMessageToSend_TerminatorSplitOverChunks_EndsTheFrameThere()
+    {
+        var handling = new ReceivedMessageHandling();
+        string partial = "";
+        Assert.Equal("", handling.GetMessageToSend("0;12>", ">\r", ref partial));
+        Assert.Equal("0;12>\r", handling.GetMessageToSend("\r1;OK", ">\r", ref partial));
+        Assert.Equal("1;OK", partial);
+    }
+
     private static void WaitForFreePort(int port)
     {
         Tests.CommunicationTestHelper.StopCommunicator();
