@@ -207,22 +207,23 @@ namespace ConfigurationLib
         }
 
         /// <summary>
-        /// Each child's answer is ANDed into the field itself rather than into a local, so one
-        /// false result stays for later calls.
+        /// Each child's answer is ANDed into a local that starts from this page's own edit state,
+        /// so a child's false result does not stay for later calls.
         /// </summary>
         public bool IsCanExitPage()
         {
+            bool isCanExitTool = m_IsCanExitTool;
             CONF_Position_Mode.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                m_IsCanExitTool &= CONF_Position_Mode.IsCanExitPage();
+                isCanExitTool &= CONF_Position_Mode.IsCanExitPage();
             }));
 
             CONF_Config_IO_Analog.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                m_IsCanExitTool &= CONF_Config_IO_Analog.IsCanExitPage();
+                isCanExitTool &= CONF_Config_IO_Analog.IsCanExitPage();
             }));
 
-            return m_IsCanExitTool;
+            return isCanExitTool;
         }
 
         public bool IsDataChanged()
