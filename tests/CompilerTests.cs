@@ -155,6 +155,7 @@ public class CompilerTests
     [InlineData("AXYZ=1\r\n", "@CompilerError: No data found for the messages \"AXYZ\"", 1)]
     [InlineData("#definevar a AGenData[3]\r\n#definevar b AGenData[3]\r\nAMO=1\r\n", "@CompilerError: Invalid definevar expression. The GenData array index is already in use", 2)]
     [InlineData("while (AMO==1)\r\nASP=1\r\n", "@CompilerError: While end not found", 1)]
+    [InlineData("ASP=1\r\nAXYZ=1", "@CompilerError: No data found for the messages \"AXYZ\"", 2)]
     public void FileCompile_BadSource_ThrowsCompilerError(string source, string description, int line)
     {
         var e = Assert.ThrowsAny<ProjectCompiler_Exception>(() => CompileText(source));
