@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using BraroFen;
 using DrawLib;
 using Xunit;
@@ -83,6 +85,36 @@ namespace Tests
             }
             finally
             {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void MasterSlaveCsv_CommaDecimalCulture_KeepsTwoFieldsAndReadsBack()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "DrawLibTests_MasterSlaveDe.csv");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                MasterSlaveTable table = new MasterSlaveTable();
+                SimpleTable grid = table.Init_MasterSlave(false, false, false);
+                table.SetValues(new List<double> { 0, 2.5 }, new List<double> { 0, 1.5 });
+                new MasterSlaveFileHandler().WriteMasterSlaveFile(file, grid);
+                Assert.Equal(new[] { "0,0", "2.5,1.5" }, File.ReadAllLines(file));
+
+                List<double> master = new List<double>();
+                List<double> slave = new List<double>();
+                new MasterSlaveFileHandler().ReadMasterSlaveFile(file, grid, ref master, ref slave);
+                master.Clear();
+                slave.Clear();
+                table.GetMasterSlaveFromTable(ref master, ref slave);
+                Assert.Equal(new List<double> { 0, 2.5 }, master);
+                Assert.Equal(new List<double> { 0, 1.5 }, slave);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
                 File.Delete(file);
             }
         }
