@@ -128,6 +128,23 @@ public class DataRecordingTests
     }
 
     [Fact]
+    public void RecordingEndIsReportedOnce()
+    {
+        CommHandler link = CommunicationTestHelper.Connect();
+        Send(link, "ARecLength=2", "ARecStart");
+
+        WaitForRecordingToEnd waiter = new WaitForRecordingToEnd();
+        int ends = 0;
+        ManualResetEvent ended = new ManualResetEvent(false);
+        waiter.RecordingEndedEvent += (s, e) => { Interlocked.Increment(ref ends); ended.Set(); };
+        waiter.Start();
+        Assert.True(ended.WaitOne(10000));
+        Thread.Sleep(1000);
+        waiter.Stop();
+        Assert.Equal(1, ends);
+    }
+
+    [Fact]
     public void CanDescriptionCarriesCodeAxisAndIndex()
     {
         CommunicationTestHelper.Connect();
