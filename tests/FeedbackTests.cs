@@ -40,6 +40,27 @@ namespace Tests
         }
 
         [Fact]
+        public void EventTableUpload_EmptyRangeAfterAnUpload_GivesNoValues()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn c = ControllerStandIn.Instance;
+            c.SetValue(0, "ETSTART", -1, 5);
+            c.SetValue(0, "ETEND", -1, 6);
+
+            EventTableUploader_EventArgs result = null;
+            AutoResetEvent done = new AutoResetEvent(false);
+            EventTableUploader uploader = new EventTableUploader();
+            uploader.UploadingEndedEvent += (s, e) => { result = e; done.Set(); };
+            uploader.Start("A");
+            Assert.True(done.WaitOne(30000));
+            c.SetValue(0, "ETEND", -1, 0);
+            uploader.Start("A");
+
+            Assert.True(done.WaitOne(30000));
+            Assert.Empty(result.UploadedTableValues);
+        }
+
+        [Fact]
         public void EventTableDownload_WritesIndexesAndRows()
         {
             CommunicationTestHelper.Connect();
