@@ -157,6 +157,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Temperature_DegreesToSamplesAndBack_GivesTheSameDegrees()
+        {
+            double samples = TemperatureValuesConverter.DegreesToControllerSamples(25.0);
+            Assert.Equal(25.0, TemperatureValuesConverter.ControllerSamplesToDegrees(samples), 6);
+        }
+
+        [Fact]
         public void Excel_CsvToXls_WritesTheCells()
         {
             string csv = Path.Combine(Path.GetTempPath(), "GeneralServicesTests_Graph.csv");
