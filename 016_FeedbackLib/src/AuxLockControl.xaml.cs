@@ -254,6 +254,7 @@ namespace FeedbackLib
             this.CHECK_EnableLock.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
             {
                 this.CHECK_EnableLock.Background = Brushes.White;
+                this.CBOX_LockSource.Foreground = Brushes.Black;
             }));
 
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
