@@ -137,11 +137,11 @@ namespace DataRecordingLibrary
         public void Disconnect(bool isCommunicationError = false)
         {
             m_DataRecording_GeneralData.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate {
-                m_DataRecording_GeneralData.Disconnect();
+                m_DataRecording_GeneralData.Disconnect(isCommunicationError);
                 m_DataRecording_GeneralData.Clear();
             }));
             m_DataRecording_Trigger.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate {
-                m_DataRecording_Trigger.Disconnect();
+                m_DataRecording_Trigger.Disconnect(isCommunicationError);
                 m_DataRecording_Trigger.Clear();
             }));
             IsEnabled = false;

@@ -207,7 +207,7 @@ namespace DataRecordingLibrary
                 delegate
                 {
 
-                    m_DataRecording.Disconnect(false);
+                    m_DataRecording.Disconnect(isCommunicationError);
                     m_DataRecording.Close();
 
                 }));
@@ -216,7 +216,7 @@ namespace DataRecordingLibrary
                 delegate
                 {
 
-                    DATAREC_RecordingControl.Disconnect(false);
+                    DATAREC_RecordingControl.Disconnect(isCommunicationError);
                     DATAREC_RecordingControl.SetStatusVisibility(Visibility.Hidden);
                 }));
 

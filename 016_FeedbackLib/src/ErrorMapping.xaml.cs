@@ -68,8 +68,8 @@ namespace FeedbackLib
         public void Disconnect(bool isCommunicationError = false)
         {
             m_DataControlsUploader.Disconnect();
-            ENCODER_1.Disconnect(false);
-            ENCODER_2.Disconnect(false);
+            ENCODER_1.Disconnect(isCommunicationError);
+            ENCODER_2.Disconnect(isCommunicationError);
         }
 
         public bool IsCanExitPage() { return ENCODER_1.IsCanExitPage() && ENCODER_2.IsCanExitPage(); }
