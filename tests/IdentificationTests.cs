@@ -56,6 +56,18 @@ public class IdentificationFileTests
         Assert.Equal(30, Assert.Single(readTable).Frequency);
     }
 
+    [Fact]
+    public void AisExcitationRowIsReadWithItsFieldsInAnyOrderAndAComment()
+    {
+        string path = TempFile("order.ais");
+        File.WriteAllText(path, "<IdentificationSetup><ExcitationTable><ExcitationData><!-- hand edited --><Amplitude>50</Amplitude><Frequency>30</Frequency><SettingTime>100</SettingTime></ExcitationData>"
+            + "<ExcitationData><Frequency>40</Frequency><Amplitude>60</Amplitude><SettingTime>90</SettingTime></ExcitationData></ExcitationTable></IdentificationSetup>");
+        GeneralSetupData setup; ProtectionsData protections; List<ExcitationTableData> table; AutomationData automation;
+        new ReadWriteAisFile().Read(path, out setup, out protections, out table, out automation);
+        Assert.Equal(new[] { 30.0, 40 }, table.Select(r => r.Frequency));
+        Assert.Equal(new[] { 50.0, 60 }, table.Select(r => r.Amplitude));
+    }
+
     /// <summary>
     /// A result file as InitiatAfrFile starts it (a Graph with the gain and the phase chart). The
     /// tests append to it: a new file needs Charter's ChartData, whose WPF colours cannot load
@@ -145,6 +157,17 @@ public class IdentificationCalculationTests
         new InsertAdditionalDataToOriginal().InsertExcitationTableData(added, addedOutputs, ref table, ref outputs);
         Assert.Equal(new[] { 10.0, 20, 30, 40, 60, 80 }, table.Select(r => r.Frequency));
         Assert.Equal(new[] { 0, -1, -5, -8, -8.5, -9 }, outputs.Select(o => o.Gain));
+    }
+
+    [Fact]
+    public void AMergedRowWithoutAnOutputIsLeftOutSoTheListsStayAligned()
+    {
+        List<ExcitationTableData> table = new List<ExcitationTableData> { Row(10), Row(40) };
+        List<IdentificationOutputData> outputs = new List<IdentificationOutputData> { Output(0, -10), Output(-8, -30) };
+        new InsertAdditionalDataToOriginal().InsertExcitationTableData(new List<ExcitationTableData> { Row(20), Row(30) },
+            new List<IdentificationOutputData> { Output(-1, -20) }, ref table, ref outputs);
+        Assert.Equal(new[] { 10.0, 20, 40 }, table.Select(r => r.Frequency));
+        Assert.Equal(new[] { 0.0, -1, -8 }, outputs.Select(o => o.Gain));
     }
 
     [Fact]
