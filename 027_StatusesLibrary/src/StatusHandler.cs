@@ -704,6 +704,7 @@ namespace StatusesLibrary
             // A reply that does not parse leaves recDouble at 0, so the matched property is set to
             // 0 rather than left unchanged.
             double.TryParse(receivedMessage, out recDouble);
+            handledCommand = handledCommand.ToUpper();
 
             if (handledCommand == ("PeakCL").ToUpper())
             {
