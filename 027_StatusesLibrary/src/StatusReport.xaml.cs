@@ -109,20 +109,21 @@ namespace StatusesLibrary
         };
 
         /// <summary>
-        /// The logger's MotorON flag tracks the displayed text. The comparisons must stay identical
-        /// to the DriverStatus_TextList entries.
+        /// The logger's MotorON flag tracks the start of the displayed text, which MotorOn follows
+        /// with the operation mode. The compared strings must stay identical to the
+        /// DriverStatus_TextList entries.
         /// </summary>
         private void TBOX_DriverStatus_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (TBOX_DriverStatus.Text == "Motor OFF")
+            if (TBOX_DriverStatus.Text.StartsWith("Motor OFF"))
             {
                 GeneralServicesForTools.Log4NetWrapper.Instance.MotorON = false;
                 return;
 
             }
-            // Any text other than the two known strings, including empty, leaves MotorON at its
-            // previous value.
-            if (TBOX_DriverStatus.Text == "Motor ON")
+            // Any text that starts with neither known string, including empty, leaves MotorON at
+            // its previous value.
+            if (TBOX_DriverStatus.Text.StartsWith("Motor ON"))
             {
                 GeneralServicesForTools.Log4NetWrapper.Instance.MotorON = true;
 
