@@ -169,6 +169,45 @@ namespace Tests
         }
     
         [Fact]
+        public void MotionPausedAfterItsForwardMove_ResumesWithTheReturnMove()
+        {
+            CommunicationTestHelper.Connect();
+            ControllerStandIn controller = ControllerStandIn.Instance;
+            controller.SetValue(0, "InTargetStat", -1, 4);
+            controller.SetValue(0, "MotionReason", -1, 0);
+            controller.SetValue(0, "MotionStat", -1, 0);
+            controller.SetValue(0, "MotionSamples", 2, 250);
+            ControllerIdentityContainer.Instance.CurrentLoopSampleRate = 1000;
+            MotionListRunner runner = new MotionListRunner();
+            ManualResetEvent paused = new ManualResetEvent(false), listEnded = new ManualResetEvent(false);
+            List<double> times = null;
+            runner.PausedEvent += (s, e) => paused.Set();
+            runner.MotionRunningEndedEvent += (s, e) => times = e.MotionsTimeList;
+            runner.MotionListRunningEndedEvent += (s, e) => listEnded.Set();
+            int begins = 0, sentBefore = controller.ReceivedCommands.Count;
+            controller.Handlers["BEGIN"] = request =>
+            {
+                if (Interlocked.Increment(ref begins) == 1) runner.Pause();
+                return false;
+            };
+            try
+            {
+                runner.StartRunningTestList(new List<MotionData> { Motion("M1", 100, 2, 300) });
+                Assert.True(paused.WaitOne(30000), "no pause");
+                runner.Resume();
+
+                Assert.True(listEnded.WaitOne(30000), "list did not end");
+                List<string> sent = controller.ReceivedCommands.GetRange(sentBefore, controller.ReceivedCommands.Count - sentBefore);
+                Assert.Equal(2, sent.FindAll(c => c == "ARELTRGT=100").Count);
+                Assert.Equal(new List<double> { 250, 250 }, times);
+            }
+            finally
+            {
+                controller.Handlers.Remove("BEGIN");
+            }
+        }
+
+        [Fact]
         public void MotionThatNeverEnds_TimesOutAfterItsMaximalTime()
         {
             CommunicationTestHelper.Connect();
