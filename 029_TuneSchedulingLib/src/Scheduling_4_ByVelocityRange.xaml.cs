@@ -141,9 +141,9 @@ namespace TuneSchedulingLib
 
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // Tab and LeftShift only move focus, as in Tab and Shift+Tab, so focus moves alone do
+            // Tab and either Shift key only move focus, as in Tab and Shift+Tab, so focus moves alone do
             // not flag an edit.
-            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift)) { return; }
+            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift) || (e.Key == Key.RightShift)) { return; }
 
             Control control = sender as Control;
             // Only a sender that is a Control can be recoloured; any other sender is ignored.

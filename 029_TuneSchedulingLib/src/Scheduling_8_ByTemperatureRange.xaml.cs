@@ -445,9 +445,9 @@ namespace TuneSchedulingLib
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
             // keys that only move the focus do not change the value
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
             {
-                // Tab and left Shift are ignored so that moving between fields does not mark the
+                // Tab and either Shift key are ignored so that moving between fields does not mark the
                 // page as edited; every other key, arrow keys included, does mark it.
                 return;
             }

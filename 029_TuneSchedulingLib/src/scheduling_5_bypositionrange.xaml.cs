@@ -238,9 +238,9 @@ namespace TuneSchedulingLib
         {
 
           
-            // Tab and LeftShift only move focus between the four boxes, so they do not mark an
+            // Tab and either Shift key only move focus between the four boxes, so they do not mark an
             // edit.
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 return;
 
             Control ctrl;

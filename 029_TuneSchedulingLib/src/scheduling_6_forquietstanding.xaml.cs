@@ -232,8 +232,8 @@ namespace TuneSchedulingLib
         {
 
           
-            // Tab and LeftShift only move focus, so they do not mark an edit.
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            // Tab and either Shift key only move focus, so they do not mark an edit.
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 return;
 
             Control ctrl;

@@ -238,9 +238,9 @@ namespace TuneSchedulingLib
         {
 
           
-            // Tab and LeftShift only move focus (Tab or Shift+Tab), so they do not count as an
+            // Tab and either Shift key only move focus (Tab or Shift+Tab), so they do not count as an
             // edit.
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 return;
 
             Control ctrl;
