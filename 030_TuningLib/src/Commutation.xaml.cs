@@ -849,12 +849,12 @@ namespace TuningLib
         }
 
         /// <summary>
-        /// Tab and LeftShift are ignored so that moving focus with the keyboard does not mark a box
+        /// Tab and either Shift key are ignored so that moving focus with the keyboard does not mark a box
         /// as edited; read-only boxes are ignored as well.
         /// </summary>
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 return;
             Control control = sender as Control;
             if (control == null)

@@ -172,7 +172,7 @@ namespace TuningLib
 
         protected void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 return;
             ((Control)sender).Foreground = System.Windows.Media.Brushes.RoyalBlue;
             MarkChanged();

@@ -822,7 +822,7 @@ namespace TuningLib
 
         private void TextBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift))
+            if ((e.Key == Key.Tab) || (e.Key == Key.LeftShift) || (e.Key == Key.RightShift))
             {
                 return;
             }

@@ -540,9 +540,9 @@ namespace TuningLib
 
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // Tab and left Shift only move focus or start a shifted key, so they neither colour
+            // Tab and either Shift key only move focus or start a shifted key, so they neither colour
             // the box nor mark the page as changed.
-            if (e.Key == Key.Tab || e.Key == Key.LeftShift)
+            if (e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift)
             {
                 return;
             }
@@ -692,7 +692,7 @@ namespace TuningLib
                     }
                 }
             }
-            // Every key except Tab and left Shift leaves the page marked as changed, including one
+            // Every key except Tab and either Shift key leaves the page marked as changed, including one
             // that only brought up the warning.
             m_IsCanExitTool = false;
         }
