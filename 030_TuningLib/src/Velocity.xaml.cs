@@ -239,6 +239,7 @@ namespace TuningLib
 
                 m_Velocity_Motion.BTN_CancelChanges_Click();
                 m_VelocityControl.BTN_CancelChanges_Click();
+                m_Velocity_Filters.BTN_CancelChanges_Click();
                 m_Scheduling.BTN_CancelChanges_Click();
             }
         }
@@ -246,7 +247,7 @@ namespace TuningLib
         {
             {
                 // Listeners hear the download ended before the pages apply; the filters page takes
-                // no part in cancel or offline.
+                // no part in offline.
                 m_IsCanExitTool = true;
                 if (DownloadEndedEvent != null)
                 {
