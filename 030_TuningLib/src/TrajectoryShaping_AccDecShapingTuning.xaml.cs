@@ -808,7 +808,8 @@ namespace TuningLib
             if ((control is ComboBox) && (((ComboBox)control).Items.Count == 1))
                 return;
 
-            if ((((ComboBox)control).Text == "Not supported") || (((ComboBox)control).Text == ""))
+            string newText = e.AddedItems.Count > 0 ? Convert.ToString(e.AddedItems[0]) : "";
+            if ((newText == "Not supported") || (newText == ""))
             {
                 control.Foreground = Brushes.Black;
                 m_IsCanExitTool = true;
