@@ -30,9 +30,9 @@ namespace VibrationLib
         {
             commandList.Add(axis + "VelFiltOn[2]=1" + "\r");
             commandList.Add(axis + "VelFiltDef[6]=8" + "\r");
-            commandList.Add(axis + "VelFiltDef[7]=" + (int)(frequency * 100) + "\r");
+            commandList.Add(axis + "VelFiltDef[7]=" + (int)(decimal)(frequency * 100) + "\r");
             commandList.Add(axis + "VelFiltDef[8]=" + (int)(depth + 0.5) + "\r");
-            commandList.Add(axis + "VelFiltDef[9]=" + (int)(width * 100) + "\r");
+            commandList.Add(axis + "VelFiltDef[9]=" + (int)(decimal)(width * 100) + "\r");
         }
     }
 }

@@ -30,9 +30,9 @@ namespace VibrationLib
         {
             commandList.Add(axis + "PosFiltOn[1]=1" + "\r");
             commandList.Add(axis + "PosFiltDef[1]=8" + "\r");
-            commandList.Add(axis + "PosFiltDef[2]=" + (int)(frequency * 100) + "\r");
+            commandList.Add(axis + "PosFiltDef[2]=" + (int)(decimal)(frequency * 100) + "\r");
             commandList.Add(axis + "PosFiltDef[3]=" + (int)(depth + 0.5) + "\r");
-            commandList.Add(axis + "PosFiltDef[4]=" + (int)(width * 100) + "\r");
+            commandList.Add(axis + "PosFiltDef[4]=" + (int)(decimal)(width * 100) + "\r");
         }
     }
 }
