@@ -208,4 +208,21 @@ public class TesterTests
         Assert.Equal(3, FirmwareStandIn.Firmware.Count);
         Directory.Delete(Path.GetDirectoryName(hex), true);
     }
+
+    [Fact]
+    public void StopDuringAStepEndsTheTestAsFailed()
+    {
+        TestData test = new TestData();
+        test.AddTestSingleAction(new TestSingleAction(TestSingleAction.TestActionType.Delay, "", 1000, 0, 0));
+        AutomatedTestHandling handling = new AutomatedTestHandling(3000, null, null);
+        bool? passed = null;
+        handling.EndOfTestEventHandler += (s, e) => passed = e.IsPassed;
+        // A Delay step blocks the starting thread, so Stop comes from this one while it waits.
+        Thread run = new Thread(() => handling.StartTest(test, "", "", "", 0));
+        run.Start();
+        Thread.Sleep(300);
+        handling.Stop();
+        run.Join();
+        Assert.False(passed);
+    }
 }
