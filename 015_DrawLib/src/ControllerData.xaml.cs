@@ -477,7 +477,7 @@ namespace DrawLib
                     for (int index = args.StartIndex; ((index <= args.EndIndex) && ((index - args.StartIndex) < slave.Count)); index++)
                     {
                         int i = index - args.StartIndex;
-                        m_CommandsList.Add("AGenData[" + index.ToString() + "]=" + slave[i].ToString() + "\r");
+                        m_CommandsList.Add("AGenData[" + index.ToString() + "]=" + slave[i].ToString(CultureInfo.InvariantCulture) + "\r");
                     }
 
                     StartSendingGenData();
