@@ -1,152 +1,364 @@
+/*
+ * Holds one controller command or parameter definition as read from the definitions XML, with
+ * flags kept as three-state BoolData. ReadParametersFromXmlFile builds a list of these by asking
+ * CynevexXmlHandler for the name/text pairs of every Message record and mapping each tag onto a
+ * field. GetCanMessage turns a definition into the CAN code for an axis and array index, and
+ * ToString renders it as tab-aligned text. Fields missing from a record keep their defaults: 0 for
+ * numbers, null for Mnemonic and NA for flags.
+ */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GeneralServicesForTools
 {
-    public class ControllerMessagesDataHandler_NoMessageDataFound_Exception : Exception
+    public class ControllerMessagesData
     {
-        public ControllerMessagesDataHandler_NoMessageDataFound_Exception()
-            : base()
-        {
-        }
-    }
 
-    public class ControllerMessagesDataHandler_InvalidDataInFile_Exception : Exception
-    {
-        public ControllerMessagesDataHandler_InvalidDataInFile_Exception()
-            : base()
-        {
-        }
-    }
-    
-    public class ControllerMessagesDataHandler_NoCommunication_Exception : Exception
-    {
-        public ControllerMessagesDataHandler_NoCommunication_Exception()
-            : base()
-        {
-        }
-    }
-
-    public class ControllerMessagesDataHandler
-    {
         /// <summary>
-        /// Fills the container from the XML file. The tables are reset before the existence check,
-        /// so a missing file still leaves them empty, not stale.
+        /// NA is the first member and so the default; it marks a flag that was absent or held
+        /// anything other than "0" or "1".
         /// </summary>
-        public void InitCommandsList(String controllerCommandsListFile, 
-                                     ControllerMessagesDataContainer controllerMessagesDataContainer)
+        public enum BoolData { NA, True, False };
+
+        public int CANCode;
+        public String Mnemonic;
+        public BoolData IsCommand;
+        public BoolData ReadOnly;
+        public BoolData OKInMotion;
+        public BoolData OKMotorOn;
+        public BoolData IsArray;
+        public BoolData IsSaveToFlash;
+        public BoolData IsAxisRelated;
+        public int MaxArrayIndex;
+        public int MinValue;
+        /// <summary>
+        /// Also read by GetJerkValuesList for the JERK entry, where it is capped at 16.
+        /// </summary>
+        public int MaxValue;
+        public int InUserUnits;
+        public int Implemented;
+        public int DefaultValue;
+        public int ScalingFact;
+
+        public BoolData IsParameter
         {
-            controllerMessagesDataContainer.ControllerMessagesList = new List<ControllerMessagesData>();
-            controllerMessagesDataContainer.MnemonicToData = new Dictionary<string, ControllerMessagesData>();
-            controllerMessagesDataContainer.CanCodeToData = new Dictionary<int, ControllerMessagesData>(); 
-            controllerMessagesDataContainer.AllMessagesMnemonic = new List<string>();
-
-            if (!System.IO.File.Exists(controllerCommandsListFile.Replace('\\', System.IO.Path.DirectorySeparatorChar)))
-            {
-                throw new System.IO.FileNotFoundException();
+            get {
+                // True only when IsCommand is explicitly False, so a definition whose IsCommand is
+                // NA is reported as not a parameter.
+                if (IsCommand == BoolData.False)
+                    return BoolData.True;
+                else
+                    return BoolData.False;
             }
+        }
 
-            List<ControllerMessagesData> commandsList = ControllerMessagesData.ReadParametersFromXmlFile(controllerCommandsListFile);
-            if (commandsList == null)
-            {
-                throw new ControllerMessagesDataHandler_NoMessageDataFound_Exception();
-            }
+        /// <summary>
+        /// Build the CAN message code for the given axis and array index
+        /// </summary>
+        public int GetCanMessage(int axisIndex, int arrayIndex)
+        {
+            int canMessage = CANCode;
+            // Same bit layout as CanDescriptionBuilder, but axisIndex is already numeric and the
+            // index is added only for True, not NA: CANCode 5, axis 2, index 3 gives 5 + 2048 +
+            // 196608 = 198661.
+            canMessage += axisIndex << 10;
+
+            if (IsArray == BoolData.True)
+                canMessage += arrayIndex << 16;
+
+            return canMessage;
+        }
+
+
+
+
+        #region Class Methods
+
+        /// <summary>
+        /// Get parameter of controller from xml file
+        /// </summary>
+        /// <param name="parametersFileNmae">the file name with the parameters</param>
+        /// <returns></returns>
+        public static List<ControllerMessagesData> ReadParametersFromXmlFile(String parametersFileNmae)
+        {
+            List<ControllerMessagesData> retList = new List<ControllerMessagesData>();
+
+            String paramFileFullPath = parametersFileNmae;
+
+            // The name is used as given, so a relative name resolves against the current
+            // directory; a missing or malformed file yields no records and an empty list.
+            CynevexXmlHandler xmlHandler = new CynevexXmlHandler(paramFileFullPath);
+
             
-            ControllerMessagesData controllerMessagesData = new ControllerMessagesData();
+            // The path starts at the root, so the root element must be ControllerCommand; each
+            // Message under MessagesList becomes one entry, in file order.
+            List<List<CynevexXmlHandler.TextNodeData>> messagesNodeList = xmlHandler.ReadSubNodesTextNodes("ControllerCommand/MessagesList/Message");
 
-            controllerMessagesData.CANCode = 0;
-            controllerMessagesData.Mnemonic = "None";
-            // Both "" and "NONE" map to the code-0 placeholder, so an empty mnemonic finds it.
-            controllerMessagesDataContainer.MnemonicToData.Add("", controllerMessagesData);
-            controllerMessagesDataContainer.MnemonicToData.Add(controllerMessagesData.Mnemonic.ToUpper(), controllerMessagesData);
-            controllerMessagesDataContainer.CanCodeToData.Add(0, controllerMessagesData);
-
-            controllerMessagesData = new ControllerMessagesData();
-            controllerMessagesData.CANCode = -1;
-            controllerMessagesData.Mnemonic = "All";
-            // "All" is stored without upper-casing, unlike the other keys, so a lookup on "ALL"
-            // can fall through to a file entry.
-            controllerMessagesDataContainer.MnemonicToData.Add("All", controllerMessagesData);
-            controllerMessagesDataContainer.CanCodeToData.Add(-1, controllerMessagesData);
-
-            // Every entry goes into ControllerMessagesList. Entries whose mnemonic contains the Z
-            // marker are left out of the lookups. For a repeated mnemonic or CAN code the first
-            // entry wins, and the file cannot override the 0 and -1 placeholders.
-            foreach (ControllerMessagesData controllerMessageData in commandsList)
+            foreach (List<CynevexXmlHandler.TextNodeData> currMessageList in messagesNodeList)
             {
-                controllerMessagesDataContainer.ControllerMessagesList.Add(controllerMessageData);
-                if (!controllerMessageData.Mnemonic.Contains("ZZZZZZZZZZZZZ"))
+                ControllerMessagesData currMessageData = new ControllerMessagesData();
+                // Tags match by exact, case-sensitive name; unknown tags are ignored and a
+                // repeated tag overwrites the earlier value.
+                foreach (CynevexXmlHandler.TextNodeData currNode in currMessageList)
                 {
-                    if (!controllerMessagesDataContainer.MnemonicToData.ContainsKey(controllerMessageData.Mnemonic.ToUpper()))
+                    if (currNode.m_NodeName == "CANCode")
                     {
-                        controllerMessagesDataContainer.MnemonicToData.Add(controllerMessageData.Mnemonic.ToUpper(),
-                                                                           controllerMessageData);
+                        // Convert.ToInt32 throws FormatException on non-numeric text, here and for
+                        // every numeric tag below, which aborts the whole load.
+                        currMessageData.CANCode = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
                     }
 
-                    if (!controllerMessagesDataContainer.CanCodeToData.ContainsKey(controllerMessageData.CANCode))
+                    if (currNode.m_NodeName == "Mnemonic")
                     {
-                        controllerMessagesDataContainer.CanCodeToData.Add(controllerMessageData.CANCode,
-                                                                          controllerMessageData);
+                        currMessageData.Mnemonic = currNode.m_NodeText;
+                        continue;
                     }
 
-                    if (!controllerMessagesDataContainer.AllMessagesMnemonic.Contains(controllerMessageData.Mnemonic.ToUpper()))
+                    if (currNode.m_NodeName == "IsCommand")
                     {
-                        controllerMessagesDataContainer.AllMessagesMnemonic.Add(controllerMessageData.Mnemonic.ToUpper());
+                        // Only exactly "1" and "0" are recognised; anything else, such as "true"
+                        // or text with spaces, gives NA.
+                        if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.IsCommand = BoolData.True;
+                        }
+                        else if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.IsCommand = BoolData.False;
+                        }
+                        else
+                            currMessageData.IsCommand = BoolData.NA;
+
+                        continue;
                     }
-                    
+
+                    if (currNode.m_NodeName == "ReadOnly")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.ReadOnly = BoolData.False;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.ReadOnly = BoolData.True;
+                        }
+                        else
+                            currMessageData.ReadOnly = BoolData.NA;
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "OKInMotion")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.OKInMotion = BoolData.False;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.OKInMotion = BoolData.True;
+                        }
+                        else
+                            currMessageData.OKInMotion = BoolData.NA;
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "OKMotorOn")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.OKMotorOn = BoolData.True;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.OKMotorOn = BoolData.False;
+                        }
+                        else
+                            currMessageData.OKMotorOn = BoolData.NA;
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "IsArray")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.IsArray = BoolData.False;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.IsArray = BoolData.True;
+                        }
+                        else
+                            currMessageData.IsArray = BoolData.NA;
+                        continue;
+                    }
+
+                    // The XML tag names differ from the field names here and for AxisRelated
+                    // below.
+                    if (currNode.m_NodeName == "SaveToFlash")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.IsSaveToFlash = BoolData.False;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.IsSaveToFlash = BoolData.True;
+                        }
+                        else
+                            currMessageData.IsSaveToFlash = BoolData.NA;
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "AxisRelated")
+                    {
+                        if (currNode.m_NodeText == "0")
+                        {
+                            currMessageData.IsAxisRelated = BoolData.False;
+                        }
+                        else if (currNode.m_NodeText == "1")
+                        {
+                            currMessageData.IsAxisRelated = BoolData.True;
+                        }
+                        else
+                            currMessageData.IsAxisRelated = BoolData.NA;
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "MaxArrayIndex")
+                    {
+                        currMessageData.MaxArrayIndex = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "MinValue")
+                    {
+                        currMessageData.MinValue = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "MaxValue")
+                    {
+                        currMessageData.MaxValue = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "InUserUnits")
+                    {
+                        currMessageData.InUserUnits = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+                    if (currNode.m_NodeName == "Implemented")
+                    {
+                        currMessageData.Implemented = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "DefaultValue")
+                    {
+                        currMessageData.DefaultValue = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
+
+                    if (currNode.m_NodeName == "ScalingFact")
+                    {
+                        currMessageData.ScalingFact = Convert.ToInt32(currNode.m_NodeText);
+                        continue;
+                    }
                 }
-                
+                // Added even when no known tag was found, leaving an all-default entry.
+                retList.Add(currMessageData);
             }
 
-            controllerMessagesDataContainer.CategoriesList = ReadCategories(controllerCommandsListFile, controllerMessagesDataContainer);
+            return retList;
         }
 
-        /// <summary>
-        /// Reads the Category nodes of the same file. CanCodeToData must already be filled, because
-        /// members are resolved through it.
-        /// </summary>
-        private List<MessageCategory> ReadCategories(string filePath, ControllerMessagesDataContainer controllerMessagesDataContainer)
+
+        public override string ToString()
         {
-            List<MessageCategory> categoriesList = new List<MessageCategory>();
 
-            CynevexXmlHandler xmlHandler = new CynevexXmlHandler(filePath);
+            String parameterDesc;
+            // Each label is followed by tabs to align values, lines end in \r\n and blank lines
+            // separate groups.
+            parameterDesc = "Mnemonic: \t\t\t" + Mnemonic + "\r\nCAN code: \t\t\t" + CANCode.ToString() + "\r\n\r\nType: \t\t\t\t";
 
-            List<List<CynevexXmlHandler.TextNodeData>> subNodes = xmlHandler.ReadSubNodesTextNodes("ControllerCommand/ControllerCommandCategoriesList/Category");
-            foreach (List<CynevexXmlHandler.TextNodeData> subNode in subNodes)
+            // Any value other than True, NA included, shows as the negative choice, here and for
+            // every flag below.
+            if (IsCommand == BoolData.True)
             {
-                MessageCategory messageCategory = new MessageCategory();
+                parameterDesc += "Command";
+                parameterDesc += "\r\n";
+            }
+            else
+                parameterDesc += "Parameter\r\n";
 
-                foreach (CynevexXmlHandler.TextNodeData nodeData in subNode)
-                {
-                    // A CategoryName node starts a new category. A member code that comes before
-                    // any name meets a null MessagesList and throws.
-                    if (nodeData.m_NodeName == "CategoryName")
-                    {
-                        messageCategory.CategoryName = nodeData.m_NodeText;
-                        messageCategory.MessagesList = new List<string>();
-                        categoriesList.Add(messageCategory);
-                    }
-                    else if (nodeData.m_NodeName == "CategoryMemberCanCode")
-                    {
-                        int cancode;
-                        bool canCodeConvertedToInt =  Int32.TryParse(nodeData.m_NodeText, out cancode);
-                        if (!canCodeConvertedToInt)
-                        {
-                            // A code that is not a number aborts the whole load. A numeric code
-                            // that is unknown is just skipped.
-                            throw new ControllerMessagesDataHandler_InvalidDataInFile_Exception();
-                        }
+            parameterDesc += "Access: \t\t\t\t";
+            if (ReadOnly == BoolData.True)
+                parameterDesc += "Read only\r\n\r\n";
+            else
+                parameterDesc += "Read / Write\r\n\r\n";
 
-                        if (controllerMessagesDataContainer.CanCodeToData.ContainsKey(cancode))
-                        {
-                            ControllerMessagesData controllerMessagesData = controllerMessagesDataContainer.CanCodeToData[cancode];
-                            messageCategory.MessagesList.Add(controllerMessagesData.Mnemonic);
-                        }
-                    }
-                }
+            parameterDesc += "Allowed in motion: \t\t";
+            if (OKInMotion == BoolData.True)
+                parameterDesc += "Yes\r\n";
+            else
+                parameterDesc += "No\r\n";
+
+            parameterDesc += "Allowed with motor on: \t\t";
+            if (OKMotorOn == BoolData.True)
+                parameterDesc += "Yes\r\n\r\n";
+            else
+                parameterDesc += "No\r\n\r\n";
+
+            if (IsArray == BoolData.True)
+            {
+                parameterDesc += "Array with index range of: \t\t";
+                // The range always starts at 1 and is shown only for arrays.
+                parameterDesc += "1" + " : " + MaxArrayIndex.ToString() + "\r\n\r\n";
             }
 
-            return categoriesList;
+            parameterDesc += "Save to flash: \t\t\t";
+            if (IsSaveToFlash == BoolData.True)
+                parameterDesc += "Yes\r\n\r\n";
+            else
+                parameterDesc += "No\r\n\r\n";
+
+            parameterDesc += "Axis related: \t\t\t";
+            if (IsAxisRelated == BoolData.True)
+                parameterDesc += "Yes\r\n\r\n";
+            else
+                parameterDesc += "No\r\n\r\n";
+
+            // "#,#0" groups thousands with the current culture's separator, e.g. 1234567 as
+            // 1,234,567, and still prints 0 for zero.
+            parameterDesc += "Min value: \t\t\t" + MinValue.ToString("#,#0") + "\r\nMax value: \t\t\t" + MaxValue.ToString("#,#0") + "\r\nDefault value: \t\t\t" + DefaultValue.ToString("#,#0") + "\r\n\r\n";
+
+            // Values outside 0-3 add no user-units line at all.
+            switch (InUserUnits)
+            {
+                case 0: parameterDesc += "User units: \t\t\tNo user units\r\n\r\n"; break;
+                case 1: parameterDesc += "User units: \t\t\tIn user units\r\n\r\n"; break;
+                case 2: parameterDesc += "User units: \t\t\tAux user units\r\n\r\n"; break;
+                case 3: parameterDesc += "User units: \t\t\tPulse direction user units\r\n\r\n"; break;
+            }
+            parameterDesc += "Implementation status: \t\t";
+
+            // 0 means future, 1 and 2 both mean implemented, and any other number, negatives
+            // included, reads Not implemented.
+            switch (Implemented)
+            {
+                case 0: parameterDesc += "For future implementation\r\n\r\n"; break;
+                case 1:
+                case 2: parameterDesc += "Implemented\r\n\r\n"; break;
+                default: parameterDesc += "Not implemented\r\n\r\n"; break;
+            }
+
+            return parameterDesc;
         }
+
+
+        #endregion
+
     }
 }
