@@ -130,11 +130,11 @@ namespace CanMessageHandler
 
             #region reading and check axis sign
 
-            char o = csInputString.ToUpper()[sCharBeingRead];
+            char axisLetter = csInputString.ToUpper()[sCharBeingRead];
             // Axis letter is taken from the upper-cased first character: 'A' is 0, 'B' is 1. With
             // 3 axes, 'C' (2) passes and 'D' (3) fails. Characters below 'A' wrap around as char
             // and also fail the upper bound.
-            cMessageAxis = (char)(o - ASCII_A_LUPPERCASE);
+            cMessageAxis = (char)(axisLetter - ASCII_A_LUPPERCASE);
             if (cMessageAxis < 0 || cMessageAxis > ((Char)(MAX_AXES_NUM - 1)))
             {
                 Log4NetWrapper.Instance.LogError("FromStringToByte", "CheckMessageValidity()", csInputString + " - axis byte=" + csInputString[sCharBeingRead]);
@@ -231,8 +231,8 @@ namespace CanMessageHandler
                     ilMessageRetVal = ROBO_CLOSING_BRACKET_EXCPECTED;
                     return ilMessageRetVal;
                 }
-                string o2 = csInputString.Substring(sArrayIndexStart, sCharBeingRead - sArrayIndexStart);
-                bool b = Int32.TryParse(o2.ToString(), out lArrayIndex);
+                string arrayIndexText = csInputString.Substring(sArrayIndexStart, sCharBeingRead - sArrayIndexStart);
+                bool b = Int32.TryParse(arrayIndexText.ToString(), out lArrayIndex);
                 if (!b)
                 {
                     Log4NetWrapper.Instance.LogError("FromStringToByte", "CheckMessageValidity()", csInputString + " - array index is invalid");
@@ -269,11 +269,11 @@ namespace CanMessageHandler
                 Log4NetWrapper.Instance.LogDebug("FromStringToByte", "CheckMessageValidity()", csInputString + " - message is assignment");
                 // Value text runs to the end of the string, including the trailing '\r';
                 // Int64.TryParse accepts the trailing whitespace.
-                string o3 = csInputString.Substring(sEndOfMnemonic + 1, 
+                string assignmentValueText = csInputString.Substring(sEndOfMnemonic + 1, 
                     csInputString.Length - (sEndOfMnemonic+1));
                 // Parsed as 64-bit so values just beyond the 32-bit range get their own
                 // out-of-range code instead of a generic invalid-value code.
-                bool b = Int64.TryParse(o3, out lAssigneValue);
+                bool b = Int64.TryParse(assignmentValueText, out lAssigneValue);
                 if (!b)
                 {
                     Log4NetWrapper.Instance.LogError("FromStringToByte", "CheckMessageValidity()", csInputString + " - assignment value is invalid");
@@ -306,14 +306,14 @@ namespace CanMessageHandler
 
             int indexOfArray = message.IndexOf("[");
             int indexOfAssignment = message.IndexOf("=");
-            int indexOfAssignment2 = message.IndexOf(",");
+            int indexOfCommaAssignment = message.IndexOf(",");
             int indexOfEnding = message.IndexOf("\r");
 
             int indexOfEndingOfMnemonic = 0;
             // Mnemonic ends at '[' if present, otherwise at '=', then ',', then '\r'.
             if (indexOfArray < 0)
             {
-                if (indexOfAssignment < 0 && indexOfAssignment2 < 0)
+                if (indexOfAssignment < 0 && indexOfCommaAssignment < 0)
                 {
                     indexOfEndingOfMnemonic = indexOfEnding;
                 }
@@ -321,9 +321,9 @@ namespace CanMessageHandler
                 {
                     indexOfEndingOfMnemonic = indexOfAssignment;
                 }
-                else if (indexOfAssignment2 >= 0)
+                else if (indexOfCommaAssignment >= 0)
                 {
-                    indexOfEndingOfMnemonic = indexOfAssignment2;
+                    indexOfEndingOfMnemonic = indexOfCommaAssignment;
                 }
             }
             else
@@ -356,11 +356,11 @@ namespace CanMessageHandler
                     throw new CanMessageHandler_InvalidAssignmentValue_Exception("PC Suite: ERR 8");
                 }
             }
-            else if (indexOfAssignment2 >= 0)
+            else if (indexOfCommaAssignment >= 0)
             {
                 isAssignment = true;
-                indexOfAssignment2 = indexOfAssignment2 + 1;
-                string assignmentValueStr = message.Substring(indexOfAssignment2, indexOfEnding - indexOfAssignment2);
+                indexOfCommaAssignment = indexOfCommaAssignment + 1;
+                string assignmentValueStr = message.Substring(indexOfCommaAssignment, indexOfEnding - indexOfCommaAssignment);
                 bool parseSuccess = Int32.TryParse(assignmentValueStr, out assignmentValue);
                 if (!parseSuccess)
                 {
