@@ -219,11 +219,11 @@ namespace Communicator
             if (indexOfSeparator < 0)
                 return null;
 
-            string tempStr = message.Substring(0, indexOfSeparator);
+            string counterStr = message.Substring(0, indexOfSeparator);
 
             // Writes the counter field directly, even when a later step rejects the message; text
             // that is not a number leaves 0.
-            Int32.TryParse(tempStr, out m_MessageCounter);
+            Int32.TryParse(counterStr, out m_MessageCounter);
 
             message = message.Substring(indexOfSeparator + 1);
 
@@ -356,8 +356,8 @@ namespace Communicator
                 // text resets the count.
                 string s =e.Message;
                 char[] c ={'”'};
-                string[] item = s.Split(c);
-                if (item.Length > 1 && item[1]=="的访问被拒绝。")
+                string[] messageParts = s.Split(c);
+                if (messageParts.Length > 1 && messageParts[1]=="的访问被拒绝。")
                 {
                     Com_ConNum++;
                     if (Com_ConNum>1)
@@ -366,7 +366,7 @@ namespace Communicator
                         this.Close();
                     }
                 }
-                else if (item.Length > 1 && item[1] == "不存在。")
+                else if (messageParts.Length > 1 && messageParts[1] == "不存在。")
                 {
                     Com_ConNum = 0;
                 }
@@ -570,13 +570,13 @@ namespace Communicator
                         return;
                 }
 
-                DateTime m_CurrentTime = DateTime.Now;
-                TimeSpan timeSendToReceive = m_CurrentTime - this.m_SendMessageTime;
+                DateTime currentTime = DateTime.Now;
+                TimeSpan timeSendToReceive = currentTime - this.m_SendMessageTime;
                 
                 string newMessageString = e.message;
                 if (newMessageString == "")
                     return;
-                this.WritToTextBox(m_CurrentTime.ToString("dd/MM/yyyy HH:mm:ss.fff") + " - " + newMessageString);
+                this.WritToTextBox(currentTime.ToString("dd/MM/yyyy HH:mm:ss.fff") + " - " + newMessageString);
                 this.WritToTextBox(Communicator_Strings.Default.TimeFromSendToReceive + timeSendToReceive.TotalMilliseconds.ToString("F02") + " millisec");
                 // Lines whose prefix before the first ": " contains "Bytes from controller" are
                 // only logged. Otherwise the prefix is removed unless the text contains a fixed
@@ -584,8 +584,8 @@ namespace Communicator
                 int indexOfCharPC = newMessageString.IndexOf(": ");
                 if (indexOfCharPC >= 0)
                 {
-                    string tempStringEndPrint = newMessageString.Substring(0, indexOfCharPC);
-                    if (tempStringEndPrint.Contains("Bytes from controller"))
+                    string prefix = newMessageString.Substring(0, indexOfCharPC);
+                    if (prefix.Contains("Bytes from controller"))
                         return;
                     if (!newMessageString.Contains("PC Suite:"))
                         newMessageString = newMessageString.Substring(indexOfCharPC + ": ".Length);
@@ -975,11 +975,11 @@ namespace Communicator
         {
             try
             {
-                StreamReader srr = new StreamReader("E:\\test.txt");
-                string sr = srr.ReadLine();
-                srr.Close();
+                StreamReader reader = new StreamReader("E:\\test.txt");
+                string firstLine = reader.ReadLine();
+                reader.Close();
 
-                if (sr == "0")
+                if (firstLine == "0")
                 {
                     this.m_CanHandleNextMessage = true;
                     this.m_MessagesQueue.Clear();
@@ -1024,12 +1024,12 @@ namespace Communicator
         private void button1_Click_1(object sender, EventArgs e)
         {
             
-            StreamReader srr = new StreamReader("E:\\test.txt");
-            string sr = srr.ReadLine();
-            srr.Close();
-            srr.Dispose();
+            StreamReader reader = new StreamReader("E:\\test.txt");
+            string firstLine = reader.ReadLine();
+            reader.Close();
+            reader.Dispose();
 
-            if (sr == "0")
+            if (firstLine == "0")
             {
                 this.Close();
             }
