@@ -398,14 +398,14 @@ namespace CymeRix
                 foreach (ProjectExplorerItem projElement in IDE_FileExplorer.GetProjectData.ProjectFilesList)
                 {
                     String projDir = System.IO.Path.GetDirectoryName(IDE_FileExplorer.GetProjectData.ProjectPath);
-                    String tempDir = projElement.FileDirectory;
+                    String fileDirectory = projElement.FileDirectory;
                     // A project entry whose stored directory no longer exists is looked up in the
                     // project file's own folder instead.
                     if (!Directory.Exists(projElement.FileDirectory))
                     {
-                        tempDir = projDir;
+                        fileDirectory = projDir;
                     }
-                    filesList.Add(tempDir + "\\" + projElement.FileName);
+                    filesList.Add(fileDirectory + "\\" + projElement.FileName);
                 }
 
                 LBOX_LowerErea.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(
@@ -736,11 +736,11 @@ namespace CymeRix
             // still choose to download the older output.
             if (m_IsProjectCompiled == false)
             {
-                bool secondRes = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
+                bool isDownloadConfirmed = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ProjectIsNotCompiled_DataDescriptionCode),
                     SelneNia.EDialogTheme.INFO, "Yes", "No", false);
-                if (!secondRes)
+                if (!isDownloadConfirmed)
                 {
                     return;
                 }

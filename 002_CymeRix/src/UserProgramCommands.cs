@@ -12,25 +12,25 @@ namespace CymeRix
     {
         public static List<string> GetDownloadCommands(string fileName, Communication.CommHandler currCommHandler)
         {
-            StreamReader sr = new StreamReader(fileName);
+            StreamReader reader = new StreamReader(fileName);
             List<string> UPCmdList = new List<string>();
             UPCmdList.Add("ADownloadUProg" + "\r");
-            string canId = "";
+            string linePrefix = "";
             // On a CAN connection every program line and the closing marker get the "@#Firmware:"
             // prefix. The opening "ADownloadUProg" command never gets it.
             if (currCommHandler is Communication.CommHandler_CAN)
             {
-                canId = "@#Firmware:";
+                linePrefix = "@#Firmware:";
             }
-            string temp = sr.ReadLine();
-            while (temp != null)
+            string line = reader.ReadLine();
+            while (line != null)
             {
-                UPCmdList.Add(canId + temp + "\r");
-                temp = sr.ReadLine();
+                UPCmdList.Add(linePrefix + line + "\r");
+                line = reader.ReadLine();
             }
             // Closing marker sent after the last program line.
-            UPCmdList.Add(canId + "#123" + "\r");
-            sr.Close();
+            UPCmdList.Add(linePrefix + "#123" + "\r");
+            reader.Close();
             return UPCmdList;
         }
     }
