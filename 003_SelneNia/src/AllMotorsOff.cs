@@ -36,18 +36,18 @@ namespace SelneNia
             m_MessagesList = new List<string>();
             // Axes are lettered from 'A', so axis 0 gets "ACloseAll=1\r", axis 1 "BCloseAll=1\r",
             // and so on.
-            char axisC='A';
+            char axisLetter='A';
             for (int i = 0; i < ControllerIdentityContainer.Instance.NumberOfAxes; i++)
             {
-                string messageStr = axisC + "CloseAll=1\r";
+                string messageStr = axisLetter + "CloseAll=1\r";
         
                 // The value written to each axis follows the CloseAll setting: 1 when set, 0 when
                 // not.
                 if (Log4NetWrapper.Instance.CloseAll==false){
-                    messageStr = axisC + "CloseAll=0\r";
+                    messageStr = axisLetter + "CloseAll=0\r";
                 }
                 m_MessagesList.Add(messageStr);
-                axisC += (char)1;
+                axisLetter += (char)1;
             }
             return;
         }

@@ -43,16 +43,16 @@ namespace SelneNia
 			if(m_MessagesDataContainer.CategoriesList == null)
 				return;
 
-			ComboBoxItem  m_comboContainerItem;
+			ComboBoxItem  comboContainerItem;
 
 			foreach (MessageCategory msgCat in m_MessagesDataContainer.CategoriesList )
 			{
 				if (msgCat.CategoryName.Contains ("*") || msgCat.CategoryName.Contains ("FIFO") || msgCat.CategoryName.Contains ("Auto Gain"))
 					continue;
 
-				m_comboContainerItem = new ComboBoxItem();
-				m_comboContainerItem.Content = msgCat;
-				CBOX_SelectMessagesCategory.Items.Add(m_comboContainerItem);	
+				comboContainerItem = new ComboBoxItem();
+				comboContainerItem.Content = msgCat;
+				CBOX_SelectMessagesCategory.Items.Add(comboContainerItem);	
 			}
 			// Selecting the first item raises SelectionChanged, which fills the message combo
 			// straight away; if every category was filtered out this sets -1 and the handler
@@ -69,8 +69,8 @@ namespace SelneNia
 			if(CBOX_SelectMessagesCategory.SelectedIndex < 0)
 			    return;
 
-			ComboBoxItem  m_comboContainerItem = (ComboBoxItem)CBOX_SelectMessagesCategory.SelectedItem;
-			MessageCategory msgCat = (MessageCategory)m_comboContainerItem.Content;
+			ComboBoxItem  comboContainerItem = (ComboBoxItem)CBOX_SelectMessagesCategory.SelectedItem;
+			MessageCategory msgCat = (MessageCategory)comboContainerItem.Content;
 			this.CBOX_SelectMessages.Items.Clear();
 
 		    List<string> msgsToShow;

@@ -70,14 +70,14 @@ namespace SelneNia
 
         private Paragraph GetConnectionChannelData(Communication.CommHandler comm)
         {
-            Paragraph t_suiteDescription = new Paragraph();
+            Paragraph t_channelDescription = new Paragraph();
 
-            t_suiteDescription.Inlines.Add(new Underline(new Run("Communication Channel")));
+            t_channelDescription.Inlines.Add(new Underline(new Run("Communication Channel")));
 
             if (comm == null)
             {
-                t_suiteDescription.Inlines.Add(new Run("\r\n" + "No connection"));
-                return t_suiteDescription;
+                t_channelDescription.Inlines.Add(new Run("\r\n" + "No connection"));
+                return t_channelDescription;
             }
 
             string info =
@@ -103,21 +103,21 @@ namespace SelneNia
                         "\r\n" + "Stop bit:\t\t" + comm.ConnectionData.m_Rs232_StopBit;
             }
 
-            t_suiteDescription.Inlines.Add(new Run(info));
+            t_channelDescription.Inlines.Add(new Run(info));
 
-            return t_suiteDescription;
+            return t_channelDescription;
         }
 
         private Paragraph GetControllerData(Communication.CommHandler comm)
         {
-            Paragraph t_suiteDescription = new Paragraph();
+            Paragraph t_controllerDescription = new Paragraph();
 
-            t_suiteDescription.Inlines.Add(new Underline(new Run("Connected Controller")));
+            t_controllerDescription.Inlines.Add(new Underline(new Run("Connected Controller")));
 
             if (comm == null)
             {
-                t_suiteDescription.Inlines.Add(new Run("\r\n" + "Information not available, no connection"));
-                return t_suiteDescription;
+                t_controllerDescription.Inlines.Add(new Run("\r\n" + "Information not available, no connection"));
+                return t_controllerDescription;
             }
 
             // get the versions of the hardware.
@@ -128,7 +128,7 @@ namespace SelneNia
 
             // Values come from the shared identity container regardless of which connection was
             // passed; comm is only tested for null.
-            t_suiteDescription.Inlines.Add(new Run(
+            t_controllerDescription.Inlines.Add(new Run(
                 "\r\n" + "Product type:\t\t\t\t" + ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType] +
                 "\r\n" + "Serial number:\t\t\t\t" + "N/A" +
                 "\r\n" + "Hardware version:\t\t\t" + t_hardwareVer.ToString("F03") +
@@ -147,7 +147,7 @@ namespace SelneNia
                 "\r\n" + "Number of axes:\t\t\t" + ControllerIdentityContainer.Instance.NumberOfAxes +
                 "\r\n" + "Boot firmware version:\t\t\t" + t_bootFirmwareVer.ToString("F03")));
 
-            return t_suiteDescription;
+            return t_controllerDescription;
         }
 
         private void LABLE_Info_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

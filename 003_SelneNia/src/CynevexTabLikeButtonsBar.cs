@@ -54,13 +54,13 @@ namespace SelneNia
             // The bar width is split evenly. For example, 600 px with 3 buttons gives 200 px each,
             // at 0, 200 and 400. The control needs an explicit Width and Height, or the sizes come
             // out NaN.
-            double x = this.Width / BAR_Main.Children.Count;
+            double buttonWidth = this.Width / BAR_Main.Children.Count;
             double curLeft = 0;
             TextBox textBlock;
             foreach (Viewbox vb in BAR_Main.Children)
             {
                 textBlock = (TextBox)vb.Child;
-                vb.Width = x;
+                vb.Width = buttonWidth;
                 vb.Height = this.Height;
                 textBlock.Width = vb.Width;
                 textBlock.TextAlignment = TextAlignment.Center;
@@ -75,7 +75,7 @@ namespace SelneNia
 
                 Canvas.SetLeft(vb, curLeft);
                 Canvas.SetTop(vb, 0);
-                curLeft += x;
+                curLeft += buttonWidth;
             }
         }
 

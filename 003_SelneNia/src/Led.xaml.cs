@@ -33,9 +33,9 @@ namespace SelneNia
             drawingContext.DrawText(lFormattedText, new Point(15, 0));
 
             Pen myPen = new Pen(System.Windows.Media.Brushes.Black, 0.5);
-            Rect rect1 = new Rect(2, 2, 10, 10);
+            Rect ledSquare = new Rect(2, 2, 10, 10);
             // A null LedColor leaves the square with only its black outline.
-            drawingContext.DrawRectangle(m_LedColor, myPen, rect1);
+            drawingContext.DrawRectangle(m_LedColor, myPen, ledSquare);
         }
 
         #region Public API

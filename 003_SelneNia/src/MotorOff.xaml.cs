@@ -46,13 +46,13 @@ namespace SelneNia
 				return;
 			if (PressedEvent != null)
 				PressedEvent(this, new SimpleEvent_EventArgs());
-			MotorsOff m_MotorsOff = new MotorsOff();
-			m_MotorsOff.AllMotorsOffEndedEvent += new SimpleEvent(AllMotorsOffEndedEventHandler);
-			m_MotorsOff.ErrorEvent += new SimpleEvent(AllMotorsOffErrorEventHandler);
+			MotorsOff motorsOff = new MotorsOff();
+			motorsOff.AllMotorsOffEndedEvent += new SimpleEvent(AllMotorsOffEndedEventHandler);
+			motorsOff.ErrorEvent += new SimpleEvent(AllMotorsOffErrorEventHandler);
 			// Cleared before Start so the logger already treats motors as off while the sequence
 			// runs.
 			Log4NetWrapper.Instance.MotorON = false;
-			m_MotorsOff.Start();
+			motorsOff.Start();
 		}
 
 		/// <summary>

@@ -51,12 +51,12 @@ namespace SelneNia
 
             // Axis letters start at 'A' and step by one, so three axes give "AMotorOn=0\r",
             // "BMotorOn=0\r", "CMotorOn=0\r".
-            char i = 'A';
+            char axisLetter = 'A';
             for (int j = 0; j < ControllerIdentityContainer.Instance.NumberOfAxes; j++)
             {
-                string msg = i + "MotorOn=0" + "\r";
+                string msg = axisLetter + "MotorOn=0" + "\r";
                 m_MessagesList.Add(msg);
-                i = (char)((int)i + 1);
+                axisLetter = (char)((int)axisLetter + 1);
             }
         }
 
@@ -155,35 +155,35 @@ namespace SelneNia
                 return;
             }
 
-            string str = errorMessage;
+            string descriptionText = errorMessage;
             if (errorMessage.Contains("PC Suite ERROR:") == false)
             {
                 int errCode = ControllerErrorInterpreter.Instance.GetErrorCodeFromErrorString(errorMessage);
                 messageSend = messageSend.Trim(new char[] { '>', '\r' });
-                str = messageSend + " returned error" + "\r\n";
+                descriptionText = messageSend + " returned error" + "\r\n";
 
                 try
                 {
-                    str += ControllerErrorInterpreter.Instance.GetErrorDescriptionByCode(errCode);
+                    descriptionText += ControllerErrorInterpreter.Instance.GetErrorDescriptionByCode(errCode);
                 }
                 catch (FormatException)
                 {
                     // A null here makes the text fall back to the raw controller reply alone.
-                    str = null;
+                    descriptionText = null;
                 }
                 
-                if (str == null)
+                if (descriptionText == null)
                 {
-                    str = "\r\n" + errorMessage + "\r\n";
+                    descriptionText = "\r\n" + errorMessage + "\r\n";
                 }
                 else
                 {                    
-                    str = errorMessage + "\r\n" + str;
+                    descriptionText = errorMessage + "\r\n" + descriptionText;
                 }
             }
 
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetDataDescriptionByCode(12),
-                                                                        str, EDialogTheme.ERROR, "", "", false);
+                                                                        descriptionText, EDialogTheme.ERROR, "", "", false);
         }
 
         #endregion //DalvaTroCommunicator

@@ -209,10 +209,10 @@ namespace SelneNia
         /// </summary>
         private void SideBarItemUnpin(object sender, MenuItemDescriptionEventArgs e)
         {
-            int lIndex = m_MenuItemsDescriptoinList.Length - 1;
-            for (int index = e.SubMenuItemDescription.Index; index < lIndex; index++)
+            int lastIndex = m_MenuItemsDescriptoinList.Length - 1;
+            for (int index = e.SubMenuItemDescription.Index; index < lastIndex; index++)
                 SetItemInNewIndex(index + 1, index);
-            m_MenuItemsDescriptoinList[lIndex] = null;
+            m_MenuItemsDescriptoinList[lastIndex] = null;
             SetIcons();
         }
 

@@ -16,10 +16,10 @@ namespace SelneNia {
 			set {
 				this.theTickBar.LegendsList = value;
 
-				double smallestTickValue = (this.theSlider.Maximum - this.theSlider.Minimum); 
+				double range = (this.theSlider.Maximum - this.theSlider.Minimum); 
 				// Labels sit at both ends, so the range splits into Count - 1 gaps. For example, 0
 				// to 10 with three labels gives a frequency of 5 and ticks at 0, 5 and 10.
-				this.theSlider.TickFrequency = smallestTickValue / (this.theTickBar.LegendsList.Count -1);
+				this.theSlider.TickFrequency = range / (this.theTickBar.LegendsList.Count -1);
 
 				this.theSlider.Ticks.Clear();
 				for (int i = 0; i < this.theTickBar.LegendsList.Count; i++) {
