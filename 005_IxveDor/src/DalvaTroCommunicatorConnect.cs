@@ -212,8 +212,8 @@ namespace IxveDor
                 // Strips the carriage return, prompt and null characters so the reply parses as a
                 // plain number.
                 message = message.Trim(new char[] { '\r', '>', '\0' });
-                int result = 0;
-                bool flag = int.TryParse(message, out result);
+                int controllerType = 0;
+                bool flag = int.TryParse(message, out controllerType);
                 if (!flag)
                 {
                     this.m_CommHandler.Disconnect();
@@ -221,7 +221,7 @@ namespace IxveDor
                     this.m_ConnectEnded.Set();
                     throw new Exception();
                 }
-                if (result != this.m_CommHandler.ConnectionData.m_ControllerType)
+                if (controllerType != this.m_CommHandler.ConnectionData.m_ControllerType)
                 {
                     this.m_CommHandler.Close();
                     this.m_FailMessage = global::CyneTo.Properties.CyneTo_Strings.Default.ConnectingInvalidControllerType;

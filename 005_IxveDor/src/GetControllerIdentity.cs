@@ -12,9 +12,9 @@ namespace IxveDor
     public class GetControllerIdentity
     {
         /// <summary>
-        /// Also used as the upper bound on the reported number of axes.
+        /// The upper bound on the reported number of axes.
         /// </summary>
-        private const int LAST_ITEM_INDEX = 20;
+        private const int MAX_NUMBER_OF_AXES = 20;
         private ulong m_CommunicatorId;
         private List<string> m_ParametersList;
         private int m_ParametersIndex;
@@ -197,9 +197,9 @@ namespace IxveDor
 
                 case 16:
                     int.TryParse(answer, out value);
-                    if (value > LAST_ITEM_INDEX)
+                    if (value > MAX_NUMBER_OF_AXES)
                     {
-                        value = LAST_ITEM_INDEX;
+                        value = MAX_NUMBER_OF_AXES;
                     }
                     ControllerIdentityContainer.Instance.NumberOfAxes = value;
                     break;

@@ -113,15 +113,15 @@ namespace BraroFen
 
         public void SetCellEditMode(int row, int col, bool isInEditMode)
         {
-            DataGridViewCell temp = GetCell(row, col);
-            if (temp == null) return;
-            DataGridViewCell a = dataGridView1.CurrentCell;
+            DataGridViewCell cell = GetCell(row, col);
+            if (cell == null) return;
+            DataGridViewCell previousCurrentCell = dataGridView1.CurrentCell;
             // The target cell becomes current only for the BeginEdit call. Its flag is BeginEdit's
             // select-all argument. The earlier current cell, possibly null, is restored
             // afterwards.
-            dataGridView1.CurrentCell = temp;
+            dataGridView1.CurrentCell = cell;
             dataGridView1.BeginEdit(isInEditMode);
-            dataGridView1.CurrentCell = a;
+            dataGridView1.CurrentCell = previousCurrentCell;
         }
 
         public void SetCellBeginEditHandler(DataGridViewCellCancelEventHandler beginEditHandler)
@@ -169,15 +169,15 @@ namespace BraroFen
 
                 for (int c = 0; c < this.NumberOfColumns; c++)
                 {
-                    DataGridViewCell cellTemp= this.GetCell(r, c);
+                    DataGridViewCell cell= this.GetCell(r, c);
 
-                    if (cellTemp != null)
+                    if (cell != null)
                     {
-                        if (cellTemp.IsInEditMode)
+                        if (cell.IsInEditMode)
                         {
                             // Commits any in-progress edit first, so the text read next matches
                             // what the user sees.
-                            cellTemp.Value = cellTemp.EditedFormattedValue;
+                            cell.Value = cell.EditedFormattedValue;
                         }
                         
                         string text = this.GetTextFromCell(r, c);
@@ -534,15 +534,15 @@ namespace BraroFen
             // Starts with no recorded row. A new menu is built on each call and replaces any
             // earlier one.
             m_RightClickedRowIndex = -1;
-            ContextMenuStrip men= new ContextMenuStrip();
-            ToolStripMenuItem temp = new ToolStripMenuItem("Add");
-            temp.Click += new EventHandler(this.AddEventHandler);
-            men.Items.Add(temp);
-            temp = new ToolStripMenuItem("delete");
-            temp.Click += new EventHandler(this.DeleteEventHandler);
-            men.Items.Add(temp);
+            ContextMenuStrip menu= new ContextMenuStrip();
+            ToolStripMenuItem menuItem = new ToolStripMenuItem("Add");
+            menuItem.Click += new EventHandler(this.AddEventHandler);
+            menu.Items.Add(menuItem);
+            menuItem = new ToolStripMenuItem("delete");
+            menuItem.Click += new EventHandler(this.DeleteEventHandler);
+            menu.Items.Add(menuItem);
            
-            dataGridView1.ContextMenuStrip=men;
+            dataGridView1.ContextMenuStrip=menu;
         }
 
         private void AddEventHandler(Object sender, EventArgs e)
