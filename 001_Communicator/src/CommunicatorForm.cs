@@ -48,8 +48,7 @@ namespace Communicator
             /// </summary>
             public override string ToString()
             {
-                string str = m_ConnectionDataDescription + " - " + m_SocketMessageTypes + " - " + m_SocketMessageData;
-                return str;
+                return m_ConnectionDataDescription + " - " + m_SocketMessageTypes + " - " + m_SocketMessageData;
             }
         }
         
@@ -354,9 +353,8 @@ namespace Communicator
                 // part after the first quote, when there is one, with two fixed texts. The first
                 // text raises Com_ConNum and closes the form on its second occurrence; the second
                 // text resets the count.
-                string s =e.Message;
                 char[] c ={'”'};
-                string[] messageParts = s.Split(c);
+                string[] messageParts = e.Message.Split(c);
                 if (messageParts.Length > 1 && messageParts[1]=="的访问被拒绝。")
                 {
                     Com_ConNum++;

@@ -63,13 +63,12 @@ namespace SelneNia
         }
 public void SetAxisCombo(int numOfAxises)
 {
-    Action action_SetAxisCombo = null;
     try
     {
         // Invoke at Send priority runs the refill on the UI thread and waits for it, so the list
         // is complete when Connect raises ConnectEndedEvent.
         comboBox1.Dispatcher.Invoke(DispatcherPriority.Send,
-                action_SetAxisCombo = new Action(
+                new Action(
                     delegate()
                     {
                         int selectedIndex = comboBox1.SelectedIndex;

@@ -15,7 +15,7 @@ namespace SelneNia
         static FixedWidthColumn()
         {
             // Default NaN means an auto-sized column until FixedWidth is set.
-            FixedWidthProperty = DependencyProperty.Register("FixedWidth",typeof(double),typeof(FixedWidthColumn),new FrameworkPropertyMetadata((double)double.NaN, new PropertyChangedCallback(OnFixedWidthChanged)));
+            FixedWidthProperty = DependencyProperty.Register("FixedWidth",typeof(double),typeof(FixedWidthColumn),new FrameworkPropertyMetadata(double.NaN, new PropertyChangedCallback(OnFixedWidthChanged)));
             // Override the default coercion callback for the Width to always return fixed width.
             WidthProperty.OverrideMetadata(typeof(FixedWidthColumn), new FrameworkPropertyMetadata(null, new CoerceValueCallback(OnCoerceWidth)));
         }
@@ -31,7 +31,7 @@ namespace SelneNia
                 return column.FixedWidth;
             }
 
-            return (double)0.0;
+            return 0.0;
         }
         #endregion
         #region Properties

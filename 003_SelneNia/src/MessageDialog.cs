@@ -64,8 +64,7 @@ namespace SelneNia
                 // Lines stay in one paragraph, joined by CRLF runs, so no paragraph spacing is
                 // added between them.
                 myParagraph.Inlines.Add(new Run("\r\n"));
-                string newLine = lines[i];
-                myParagraph.Inlines.Add(new Run(newLine));
+                myParagraph.Inlines.Add(new Run(lines[i]));
             }
             mcFlowDoc.Blocks.Add(myParagraph);
             MsgBody.Document = mcFlowDoc;

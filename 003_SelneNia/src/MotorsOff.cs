@@ -56,7 +56,7 @@ namespace SelneNia
             {
                 string msg = axisLetter + "MotorOn=0" + "\r";
                 m_MessagesList.Add(msg);
-                axisLetter = (char)((int)axisLetter + 1);
+                axisLetter = (char)(axisLetter + 1);
             }
         }
 

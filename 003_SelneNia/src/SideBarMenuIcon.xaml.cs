@@ -111,7 +111,7 @@ namespace SelneNia
 
             // Language 0 gives English headers and language 1 gives Chinese headers. Any other
             // value leaves the menu empty.
-            if ((int)MainMenu.LanguageType == 0)
+            if (MainMenu.LanguageType == 0)
             {
                 if (isPinToFav)
                 {
@@ -146,7 +146,7 @@ namespace SelneNia
                 this.BRD_Icon.ContextMenu.Items.Add(item);
             }
 
-            if ((int)MainMenu.LanguageType == 1)
+            if (MainMenu.LanguageType == 1)
             {
                 if (isPinToFav)
                 {

@@ -82,8 +82,7 @@ namespace IxveDor
             }
             if (this.m_FullConnectProcess)
             {
-                bool flag = this.IsAboutFileValid();
-                if (!flag)
+                if (!this.IsAboutFileValid())
                 {
                     bool retryResult = false;
                     if (this.m_ConnectiongCounter < 1)
@@ -213,8 +212,7 @@ namespace IxveDor
                 // plain number.
                 message = message.Trim(new char[] { '\r', '>', '\0' });
                 int controllerType = 0;
-                bool flag = int.TryParse(message, out controllerType);
-                if (!flag)
+                if (!int.TryParse(message, out controllerType))
                 {
                     this.m_CommHandler.Disconnect();
                     this.m_FailMessage = global::CyneTo.Properties.CyneTo_Strings.Default.FailedGetControllerType;
@@ -409,7 +407,7 @@ namespace IxveDor
             if (!File.Exists(filePath))
             {
                 path = Path.Combine("PcSuiteData", "ControllerMessagesList.xml");
-                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.ToString(), path);
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
                 filePath = path;
             }
             return filePath;

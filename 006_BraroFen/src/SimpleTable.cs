@@ -346,8 +346,7 @@ namespace BraroFen
             DataGridViewRow r = dataGridView1.Rows[row];
             if (col < 0 || col >= r.Cells.Count)
                 return null;
-            DataGridViewCell c = r.Cells[col];
-            return c;
+            return r.Cells[col];
         }
 
 

@@ -17,15 +17,14 @@ namespace CanCommunicator
             string message = "";
 
 
-            // errorCode and c are Int16, so codes above 32767 show as negative numbers.
-            Int16 errorCode, c;
+            // errorCode is Int16, so codes above 32767 show as negative numbers.
+            Int16 errorCode;
 
             int number;
 
             Char recievedCharConent;
 
-            int length = messageLength;
-            switch (length)
+            switch (messageLength)
             {
                 case 1: //End of transmission character '>'
                     if (Convert.ToChar(recievedMessage[0]) == '>')
@@ -62,8 +61,7 @@ namespace CanCommunicator
                     // reversed like other values; the third byte is not read.
                     errorCode = BitConverter.ToInt16(recievedMessage, 0);
                     errorCode = GeneralServices.ReversDataBytes.ReverseBytesInt16(errorCode);
-                    c = errorCode;
-                    message = "ERR " + c.ToString() + ">\r";
+                    message = "ERR " + errorCode.ToString() + ">\r";
                     Log4NetWrapper.Instance.LogDebug("CanCommunicator_Receiver", "TranslateCanMessageToString()", message.Substring(0, message.Length - 2) + "> received");
                     break;
                 case 4: //Error in boot

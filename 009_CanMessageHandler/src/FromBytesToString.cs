@@ -100,8 +100,7 @@ namespace CanMessageHandler
                         // big-endian code. Example: 0x00, 0x0D gives "ERR 13>".
                         int16Payload = System.BitConverter.ToInt16(recievedMessage, 0);
                         int16Payload = ReversDataBytes.ReverseBytesInt16(int16Payload);
-                        Int16 i16Tmp = int16Payload;
-                        message = "ERR " + i16Tmp.ToString() + ">\r";
+                        message = "ERR " + int16Payload.ToString() + ">\r";
                         Log4NetWrapper.Instance.LogDebug("CanCommunicator_Receiver", "TranslateCanMessageToString()", " " + message.Substring(0, message.Length - 2) + "> received");
                         break;
                     }

@@ -232,7 +232,7 @@ namespace CanMessageHandler
                     return ilMessageRetVal;
                 }
                 string arrayIndexText = csInputString.Substring(sArrayIndexStart, sCharBeingRead - sArrayIndexStart);
-                bool b = Int32.TryParse(arrayIndexText.ToString(), out lArrayIndex);
+                bool b = Int32.TryParse(arrayIndexText, out lArrayIndex);
                 if (!b)
                 {
                     Log4NetWrapper.Instance.LogError("FromStringToByte", "CheckMessageValidity()", csInputString + " - array index is invalid");
