@@ -80,7 +80,7 @@ namespace SelneNia
             // not stored.
             if (index >= m_MenuItemsDescriptoinList.Length)
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(3), MessBoxShowData.Instance.GetDataDescriptionByCode(15), EDialogTheme.ERROR, "", "", false);
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.ERROR), MessBoxShowData.Instance.GetDataDescriptionByCode(15), EDialogTheme.ERROR, "", "", false);
             }
         }
 

@@ -228,7 +228,7 @@ namespace SelneNia
         /// </summary>
         private void SideBarItemMoreInfo(object sender, RoutedEventArgs e)
         {
-            ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode(2),
+            ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.HeaderEnumCodes.Information),
                 GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode(14) + " \"" + this.IconeName + "\" ", EDialogTheme.INFO, "","",false);
         }
     }

@@ -101,7 +101,7 @@ namespace SelneNia
         {
             // Title and message prefix come from MessBoxShowData codes 2 and 14; the item name is
             // appended to the message.
-            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(2),
+            ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.Information),
                                                         MessBoxShowData.Instance.GetDataDescriptionByCode(14) + "\"" + IconeName + "\" ",
                                                         EDialogTheme.INFO,
                                                         "",

@@ -220,7 +220,7 @@ namespace CanMessageHandler
                 Log4NetWrapper.Instance.LogDebug("FromStringToByte", "CheckMessageValidity()", csInputString + " - message is array");
                 // Index text runs from just after '[' up to ']' or '\r'; reaching '\r' first means
                 // the bracket was never closed.
-                while ((csInputString[sCharBeingRead] != ']') && (csInputString[sCharBeingRead] != '\r'))
+                while ((csInputString[sCharBeingRead] != ASCII_RIGHT_SQ_PARENTH) && (csInputString[sCharBeingRead] != ASCII_END_OF_STR))
                 {
                     sCharBeingRead++;
                     continue;
