@@ -45,11 +45,11 @@ namespace DalvaTro
 
         public void Connect()
         {
-            int hconn = ConnHandlerList.Instance.CurrentConnectionIndex;
-            CommHandler battlestar = ConnHandlerList.Instance.GetConnection(hconn);
+            int connectionIndex = ConnHandlerList.Instance.CurrentConnectionIndex;
+            CommHandler commHandler = ConnHandlerList.Instance.GetConnection(connectionIndex);
             // With no current connection the terminal is disconnected, but only if it is still
             // enabled, and nothing is connected.
-            if (battlestar == null)
+            if (commHandler == null)
             {
                 if ((bool)Terminal_Box.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     (Func<bool>)delegate() { return Terminal_Box.IsEnabled; }) == true)
@@ -199,7 +199,7 @@ namespace DalvaTro
                 return;
             }
 
-            int radiodummy = LBOX_ShortCuts.SelectedIndex;
+            int selectedIndex = LBOX_ShortCuts.SelectedIndex;
 
 
 
@@ -237,7 +237,7 @@ namespace DalvaTro
             LBOX_ShortCuts.ItemsSource = ShortcutsListHandler.Instance.ShortcutItemsList;
             // Rebinding drops the selection, so the saved index is restored. This also refills the
             // edit boxes from the updated item.
-            LBOX_ShortCuts.SelectedIndex = radiodummy;
+            LBOX_ShortCuts.SelectedIndex = selectedIndex;
 
             m_IsCanExitPage = false;
         }
@@ -250,7 +250,7 @@ namespace DalvaTro
                 return;
             }
 
-            int radiodummy = LBOX_ShortCuts.SelectedIndex;
+            int selectedIndex = LBOX_ShortCuts.SelectedIndex;
             
             ShortcutsListHandler.Instance.ShortcutItemsList.RemoveAt(LBOX_ShortCuts.SelectedIndex);
 
@@ -259,13 +259,13 @@ namespace DalvaTro
             // After a removal the old index may be one past the end. For example, deleting index 4
             // of 5 leaves 4 items, so the selection moves to 3. When the list becomes empty, Count
             // - 1 is -1, which clears the selection.
-            if (radiodummy > (LBOX_ShortCuts.Items.Count - 1) )
+            if (selectedIndex > (LBOX_ShortCuts.Items.Count - 1) )
             {
                 LBOX_ShortCuts.SelectedIndex = LBOX_ShortCuts.Items.Count - 1;
             }
             else
             {
-                LBOX_ShortCuts.SelectedIndex = radiodummy;
+                LBOX_ShortCuts.SelectedIndex = selectedIndex;
             }
             
 
@@ -287,7 +287,7 @@ namespace DalvaTro
             }
 
 
-            int radiodummy = LBOX_ShortCuts.SelectedIndex;
+            int selectedIndex = LBOX_ShortCuts.SelectedIndex;
             
 
             // The item is captured before RemoveAt, because removing it changes SelectedItem.
@@ -300,12 +300,12 @@ namespace DalvaTro
 
             // Removing and then reinserting at index - 1 swaps it with its upper neighbour. For
             // example, index 3 goes to 2 and the item at 2 moves to 3.
-            ShortcutsListHandler.Instance.ShortcutItemsList.RemoveAt(radiodummy);
-            ShortcutsListHandler.Instance.ShortcutItemsList.Insert(radiodummy - 1, tempshortcut);
+            ShortcutsListHandler.Instance.ShortcutItemsList.RemoveAt(selectedIndex);
+            ShortcutsListHandler.Instance.ShortcutItemsList.Insert(selectedIndex - 1, tempshortcut);
 
             // to update the data on the listbox.
             LBOX_ShortCuts.ItemsSource = ShortcutsListHandler.Instance.ShortcutItemsList;
-            LBOX_ShortCuts.SelectedIndex = radiodummy - 1;
+            LBOX_ShortCuts.SelectedIndex = selectedIndex - 1;
 
 
             m_IsCanExitPage = false;
@@ -325,7 +325,7 @@ namespace DalvaTro
                 return;
             }
 
-            int radiodummy = LBOX_ShortCuts.SelectedIndex;
+            int selectedIndex = LBOX_ShortCuts.SelectedIndex;
 
 
             ShortcutItem tempshortcut = LBOX_ShortCuts.SelectedItem as ShortcutItem;
@@ -335,14 +335,14 @@ namespace DalvaTro
                 return;
             }
 
-            ShortcutsListHandler.Instance.ShortcutItemsList.RemoveAt(radiodummy);
+            ShortcutsListHandler.Instance.ShortcutItemsList.RemoveAt(selectedIndex);
             // After the removal the list is one shorter, so index + 1 is at most Count and Insert
             // stays in range.
-            ShortcutsListHandler.Instance.ShortcutItemsList.Insert(radiodummy + 1, tempshortcut);
+            ShortcutsListHandler.Instance.ShortcutItemsList.Insert(selectedIndex + 1, tempshortcut);
 
             // to update the data on the listbox.
             LBOX_ShortCuts.ItemsSource = ShortcutsListHandler.Instance.ShortcutItemsList;
-            LBOX_ShortCuts.SelectedIndex = radiodummy + 1;
+            LBOX_ShortCuts.SelectedIndex = selectedIndex + 1;
 
             m_IsCanExitPage = false;
 
@@ -415,9 +415,9 @@ namespace DalvaTro
             // The file's items are added after the existing ones in file order, without replacing
             // the list.
             ObservableCollection<ShortcutItem> tempCol = ShortcutsListHandler.Instance.ReadShortcutsFromFile(filenameToLoad);
-            foreach (ShortcutItem shcuts in tempCol)
+            foreach (ShortcutItem shortcut in tempCol)
             {
-                ShortcutsListHandler.Instance.ShortcutItemsList.Add(shcuts);
+                ShortcutsListHandler.Instance.ShortcutItemsList.Add(shortcut);
             }
 
             // The collection instance is unchanged here, so this reassignment keeps the same

@@ -45,18 +45,18 @@ namespace DalvaTro
 
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(35));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
-            string sss;
+            string subToolToClick;
             try
             {
-                sss = SettingsHandler.Instance.GetSettingsData("Event_SubTool");
+                subToolToClick = SettingsHandler.Instance.GetSettingsData("Event_SubTool");
             }
             catch
             {
-                sss = "Main Position Event";
+                subToolToClick = "Main Position Event";
             }
 
 
-            TAB_Buttons.ClickButton(sss);
+            TAB_Buttons.ClickButton(subToolToClick);
             if (Log4NetWrapper.Instance.OffLine)
             {
                 EnableConnectedControl(true);

@@ -585,24 +585,24 @@ namespace DalvaTro
 				m_SimpleTable_Table1.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Black.A, Colors.Black.R, Colors.Black.G, Colors.Black.B);
 			}
 
-			int dummy1;
-			double dummy2;
+			int intValue;
+			double doubleValue;
 			switch (e.ColumnIndex)
 			{
 				case 0:
 					// The temperature column accepts any integer, including zero and negatives.
-					bool canConvert1 = Int32.TryParse(newStr, out dummy1);
+					bool canConvert1 = Int32.TryParse(newStr, out intValue);
 					if ((canConvert1 == false))
 					{
 						m_SimpleTable_Table1.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
 					break;
 				case 1:
-					bool canConvert2 = Double.TryParse(newStr, out dummy2);
+					bool canConvert2 = Double.TryParse(newStr, out doubleValue);
 					// An injection factor must be a positive number. Zero, negative and
 					// non-numeric entries are shown red, but they are not blocked from the
 					// download.
-					if ((canConvert2 == false) || (dummy2 == 0) || (dummy2 < 0))
+					if ((canConvert2 == false) || (doubleValue == 0) || (doubleValue < 0))
 					{
 						m_SimpleTable_Table1.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
@@ -817,22 +817,22 @@ namespace DalvaTro
 				m_SimpleTable_Table4.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Black.A, Colors.Black.R, Colors.Black.G, Colors.Black.B);
 			}
 			
-			int dummy;
+			int intValue;
 			bool canConvert;
 			switch (e.ColumnIndex)
 			{
 				case 0:
-					canConvert = Int32.TryParse(newStr, out dummy);
+					canConvert = Int32.TryParse(newStr, out intValue);
 					// A sensor reading in millivolts must be zero or positive. Zero is allowed
 					// here, unlike the Vin and pressure axes.
-					if ((canConvert == false) || (dummy < 0))
+					if ((canConvert == false) || (intValue < 0))
 					{
 						m_SimpleTable_Table4.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
 					break;
 				case 1:
 					// The temperature value accepts any integer, including negatives.
-					canConvert = Int32.TryParse(newStr, out dummy);
+					canConvert = Int32.TryParse(newStr, out intValue);
 					if ((canConvert == false))
 					{
 						m_SimpleTable_Table4.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
@@ -1052,21 +1052,21 @@ namespace DalvaTro
 				m_SimpleTable_Table3.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Black.A, Colors.Black.R, Colors.Black.G, Colors.Black.B);
 			}
 
-			int dummy1;
-			double dummy2;
+			int intValue;
+			double doubleValue;
 			switch (e.ColumnIndex)
 			{
 				case 0:
-					bool canConvert1 = Int32.TryParse(newStr, out dummy1);
+					bool canConvert1 = Int32.TryParse(newStr, out intValue);
 					// The pressure axis must be a positive integer, so zero is marked red.
-					if ((canConvert1 == false) || (dummy1 == 0) || (dummy1 < 0))
+					if ((canConvert1 == false) || (intValue == 0) || (intValue < 0))
 					{
 						m_SimpleTable_Table3.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
 					break;
 				case 1:
-					bool canConvert2 = Double.TryParse(newStr, out dummy2);
-					if ((canConvert2 == false) || (dummy2 == 0) || (dummy2 < 0))
+					bool canConvert2 = Double.TryParse(newStr, out doubleValue);
+					if ((canConvert2 == false) || (doubleValue == 0) || (doubleValue < 0))
 					{
 						m_SimpleTable_Table3.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
@@ -1285,21 +1285,21 @@ namespace DalvaTro
 				m_SimpleTable_Table5.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Black.A, Colors.Black.R, Colors.Black.G, Colors.Black.B);
 			}
 			
-			int dummy;
+			int intValue;
 			bool canConvert;
 			switch (e.ColumnIndex)
 			{
 				case 0:
-					canConvert = Int32.TryParse(newStr, out dummy);
+					canConvert = Int32.TryParse(newStr, out intValue);
 					// The pressure sensor reading may be zero but not negative.
-					if ((canConvert == false) || (dummy < 0))
+					if ((canConvert == false) || (intValue < 0))
 					{
 						m_SimpleTable_Table5.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
 					break;
 				case 1:
 					// The pressure value accepts any integer.
-					bool canConvert1 = Int32.TryParse(newStr, out dummy);
+					bool canConvert1 = Int32.TryParse(newStr, out intValue);
 					if ((canConvert1 == false))
 					{
 						m_SimpleTable_Table5.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
@@ -1533,14 +1533,14 @@ namespace DalvaTro
 				m_SimpleTable_Table2.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Black.A, Colors.Black.R, Colors.Black.G, Colors.Black.B);
 			}
 
-			int dummy1;
-			double dummy2;
+			int intValue;
+			double doubleValue;
 			switch (e.ColumnIndex)
 			{
 				case 0:
-					bool canConvert1 = Int32.TryParse(newStr, out dummy1);
+					bool canConvert1 = Int32.TryParse(newStr, out intValue);
 					// The Vin axis must be a positive integer.
-					if ((canConvert1 == false) || (dummy1 == 0) || (dummy1 < 0))
+					if ((canConvert1 == false) || (intValue == 0) || (intValue < 0))
 					{
 						m_SimpleTable_Table2.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
@@ -1548,8 +1548,8 @@ namespace DalvaTro
 				case 1:
 				// Both factor columns share the positive-number rule.
 				case 2:
-					bool canConvert2 = Double.TryParse(newStr, out dummy2);
-					if ((canConvert2 == false) || (dummy2 == 0) || (dummy2 < 0))
+					bool canConvert2 = Double.TryParse(newStr, out doubleValue);
+					if ((canConvert2 == false) || (doubleValue == 0) || (doubleValue < 0))
 					{
 						m_SimpleTable_Table2.SetCellForeColor(e.RowIndex, e.ColumnIndex, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 					}
