@@ -85,7 +85,7 @@ namespace DalvaTro
             if (m_IsCanExitPage == false)
             {
                 bool k;
-                k = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO, "Yes", "No");
+                k = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(11), EDialogTheme.INFO, "Yes", "No");
                 if (k == false)
                 {
                     return false;
@@ -156,7 +156,7 @@ namespace DalvaTro
                 // as well. An empty key skips this check.
                 if (TB_ShortcutChar.Text.Length > 0 && currchr == TB_ShortcutChar.Text[0])
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -167,7 +167,7 @@ namespace DalvaTro
                 // count as duplicates.
                 if (currShcut.Key == TB_ShortcutChar.Text)
                 {
-                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
+                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
                     return;
                 }
             }
@@ -211,7 +211,7 @@ namespace DalvaTro
                 {
                     if (TB_ShortcutChar.Text.Length > 0 && currchr == TB_ShortcutChar.Text[0])
                     {
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(64), EDialogTheme.ERROR);
                         return;
                     }
                 }
@@ -220,7 +220,7 @@ namespace DalvaTro
                 {
                     if (currShcut.Key == TB_ShortcutChar.Text)
                     {
-                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
+                        ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(65), EDialogTheme.ERROR);
                         return;
                     }
                 }
@@ -352,7 +352,7 @@ namespace DalvaTro
         private void BTN_LoadShortcut_Click(object sender, RoutedEventArgs e)
         {            
             // Loading replaces the whole list, so the user must confirm first.
-            bool answer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), (object)MessBoxShowData.Instance.GetDataDescriptionByCode(66), EDialogTheme.INFO, "Yes", "No");
+            bool answer = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(20), MessBoxShowData.Instance.GetDataDescriptionByCode(66), EDialogTheme.INFO, "Yes", "No");
             if (answer == false)
             {
                 return;

@@ -158,7 +158,7 @@ namespace DalvaTro {
             if (!isCanExitPage)
             {
                 bool canDoAction = SelneNia.ModalDialogHandler.Instance.ShowModalWindow(GeneralServicesForTools.MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.HeaderEnumCodes.SomeChangesWhereDone),
-																				          (object)GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.DataEnumCodes.DoYouAcceptToLosData),
+																				          GeneralServicesForTools.MessBoxShowData.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.MessBoxShowData.DataEnumCodes.DoYouAcceptToLosData),
 																						  SelneNia.EDialogTheme.INFO, 
 																						  "Yes",
 																						  "No",
