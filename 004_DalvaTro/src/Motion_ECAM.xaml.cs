@@ -50,7 +50,7 @@ namespace DalvaTro
             // throw too and escape the constructor.
             try
             {
-                string str1 = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition);
+                TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition);
             }
             catch{
                 TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Definition));
