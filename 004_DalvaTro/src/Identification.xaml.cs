@@ -93,7 +93,7 @@ namespace DalvaTro
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(27));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(28));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(23));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             // start with identification frame
             TAB_Buttons.ClickButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(24));

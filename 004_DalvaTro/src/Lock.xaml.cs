@@ -49,7 +49,7 @@ namespace DalvaTro
 
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(33));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(34));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             // The last chosen sub-tool is restored from settings. If reading the setting throws,
             // the page falls back to the main lock tab, so the frame never starts out empty.
@@ -456,7 +456,7 @@ namespace DalvaTro
                     this.FRAME_Main.Navigate(this.m_Lock);
                 if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode(34)))
                     this.FRAME_Main.Navigate(this.m_AuxLock);
-                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal))
                     this.FRAME_Main.Navigate(this.m_Terminal);
             }));
             // The clicked text is stored as given, so the constructor's ClickButton later receives

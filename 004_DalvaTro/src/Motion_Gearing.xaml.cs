@@ -57,16 +57,16 @@ namespace DalvaTro
 
 
             TAB_Buttons.ClearButtons();
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(62));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Gearing));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
             string curText = "";
             try
             {
-                curText = TabLikeButtonText.Instance.GetDataDescriptionByCode(62);
+                curText = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Gearing);
             }
             catch
             {
-                curText = TabLikeButtonText.Instance.GetDataDescriptionByCode(62);
+                curText = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Gearing);
             }
             TAB_Buttons.ClickButton(curText);
 
@@ -356,11 +356,11 @@ namespace DalvaTro
             {
                 // The terminal tab is matched by containment and the gearing tab by exact text.
                 // Text matching neither changes no page but is still saved.
-                if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode(5)))
+                if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal)))
                 {
                     FRAME_Main.Navigate(m_Terminal);
                 }
-                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(62))
+                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Gearing))
                 {
                     FRAME_Main.Navigate(m_Gearing);
                 }

@@ -65,8 +65,8 @@ namespace DalvaTro
             // These buttons are added after the view is applied, so a tab selection made inside
             // SetControlsAcordingToView happens before the bar is filled with these two entries.
             TAB_Buttons.ClearButtons();
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(61));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Jogging));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             string selButton;
             try
@@ -77,7 +77,7 @@ namespace DalvaTro
             }
             catch
             {
-                selButton = TabLikeButtonText.Instance.GetDataDescriptionByCode(61);
+                selButton = TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Jogging);
             }
             TAB_Buttons.ClickButton( selButton );
 
@@ -505,11 +505,11 @@ namespace DalvaTro
                 (Action)(
                     () =>
                     {
-                        if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode(5)))  //Terminal
+                        if (e.Message.Contains(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal)))  //Terminal
                         {
                             this.FRAME_Main.Navigate(m_Terminal);
                         }
-                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(61))   //Jogging
+                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Jogging))   //Jogging
                         {
                             this.FRAME_Main.Navigate(m_Jogging);
                         }

@@ -35,8 +35,8 @@ namespace DalvaTro
             // messages against these same codes.
             TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(2));
             TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(3));
-            TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(71));
-            TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.CurrentFilters));
+            TAB_Buttons.AddButton(GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.Terminal));
 			string settingsToolString;
 			// Both branches read code 2, so the first tab opened is always the enhanced current
 			// one, whether or not the lookup throws.
@@ -386,13 +386,13 @@ namespace DalvaTro
                     FRAME_Main.Navigate(m_Current);
                 }
 
-                else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(71))
+                else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.CurrentFilters))
                 {
                     m_Current.MoreData = TuningLib.Current.SHOW_VALUES.VELOCITY_CURRENT_VALUES;
                     FRAME_Main.Navigate(m_Current);
                 }
 
-                else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                else if (e.Message == GeneralServicesForTools.TabLikeButtonText.Instance.GetDataDescriptionByCode((int)GeneralServicesForTools.TabLikeButtonText.ECODES.Terminal))
                 {
                     // MoreData is still set for the terminal tab, but the frame shows the terminal
                     // control and not m_Current.

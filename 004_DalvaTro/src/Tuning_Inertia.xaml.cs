@@ -72,7 +72,7 @@ namespace DalvaTro
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(13));
             // Tab text comes from TabLikeButtonText code 13 (inertia) and code 5 (terminal).
             // TAB_Buttons_Clicked compares against the same codes, so they must stay in step.
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             string RetreivedString;
 
@@ -475,7 +475,7 @@ namespace DalvaTro
                     return;
                 }
                 // Terminal
-                if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal))
                 {
                     m_Inertia.MoreData = 5;
                     FRAME_Main.Navigate(m_Terminal);

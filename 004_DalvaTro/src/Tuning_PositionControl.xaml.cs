@@ -62,7 +62,7 @@ namespace DalvaTro
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(11));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(12));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(10));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
 
             string initialPageToLoad;
             // Both branches pick the code 11 tab, so the page always opens on that tab whether or
@@ -484,7 +484,7 @@ namespace DalvaTro
                         m_Position.MoreData = 4;
                         FRAME_Main.Navigate(m_Position);
                     }
-                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                    else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal))
                     {
                         // MoreData is set even though the terminal, not m_Position, is shown in
                         // the frame.

@@ -41,9 +41,9 @@ namespace DalvaTro
             // description codes.
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(7));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(8));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(73));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VelocityFilters));
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(10));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
             
             string varToClick;
             try
@@ -517,7 +517,7 @@ namespace DalvaTro
                             m_Velocity.MoreData = 1;
                             FRAME_Main.Navigate(m_Velocity);
                         }
-                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(73))
+                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.VelocityFilters))
                         {
                             m_Velocity.MoreData = 2;
                             FRAME_Main.Navigate(m_Velocity);
@@ -527,7 +527,7 @@ namespace DalvaTro
                             m_Velocity.MoreData = 4;
                             FRAME_Main.Navigate(m_Velocity);
                         }
-                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                        else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal))
                         {
                             // The terminal tab still sets MoreData to 5 on m_Velocity, but the
                             // frame shows m_Terminal instead.

@@ -44,7 +44,7 @@ namespace DalvaTro
             m_Terminal = new TerminalControl();
 
             TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(35));
-            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode(5));
+            TAB_Buttons.AddButton(TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal));
             string subToolToClick;
             try
             {
@@ -406,7 +406,7 @@ namespace DalvaTro
                 {
                     FRAME_Main.Navigate(m_Event);
                 }
-                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode(5))
+                else if (e.Message == TabLikeButtonText.Instance.GetDataDescriptionByCode((int)TabLikeButtonText.ECODES.Terminal))
                 {
                     FRAME_Main.Navigate(m_Terminal);
                 }
