@@ -93,7 +93,7 @@ namespace DalvaTro
         }
         #endregion
 
-        #region public Implemented methods of the AgitoUserControlBaseInterface
+        #region public Implemented methods of the CynevexPageCommunicationInterface and CynevexPageBaseInterface
         public void Connect()
         {
             // Controls are disabled first so nothing can be edited while the sub-controls connect;

@@ -780,18 +780,18 @@ namespace DalvaTro
             // at least two samples and a constant spacing. A null source throws into the caller's
             // catch.
             double T = recordingTimeDataSource.Data[1] - recordingTimeDataSource.Data[0];
-            double num = 1 / T;// numAlPointsForFFT
+            double samplingFrequency = 1 / T;
 
             List<double> freqs = new List<double>();
 
-            double temp = 0;
+            double frequency = 0;
             // This produces exactly dataList.Length / 2 frequencies, starting at 0 Hz.
             for (int i = 0; i < (dataList.Length / 2); ++i)
             {
-                freqs.Add(temp);
+                freqs.Add(frequency);
                 // The bin spacing is fs / 8192. For example, T = 0.0001 s gives fs = 10000 Hz and
                 // a step of about 1.2207 Hz, so bin 100 is about 122.07 Hz.
-                temp += (double)(num) / (double)(dataList.Length);
+                frequency += (double)(samplingFrequency) / (double)(dataList.Length);
             }
             return freqs;
         }
