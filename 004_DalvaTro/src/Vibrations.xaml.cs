@@ -791,7 +791,7 @@ namespace DalvaTro
                 freqs.Add(frequency);
                 // The bin spacing is fs / 8192. For example, T = 0.0001 s gives fs = 10000 Hz and
                 // a step of about 1.2207 Hz, so bin 100 is about 122.07 Hz.
-                frequency += (double)(samplingFrequency) / (double)(dataList.Length);
+                frequency += samplingFrequency / dataList.Length;
             }
             return freqs;
         }
