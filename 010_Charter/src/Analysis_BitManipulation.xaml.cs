@@ -111,17 +111,17 @@ namespace Charter
 
             for (int i = 0; i < vectorToManipulate.Data.Count; i++)
             {
-                double handledData2 = GetBitHandling(vectorToManipulate.Data[i]);
+                double handledData = GetBitHandling(vectorToManipulate.Data[i]);
                 // The math step is applied after the bit step, for each sample.
                 if (this.CBOX_MathOperation2.SelectedIndex != 0)
                 {
                     // The cast drops any fraction, but the bit result is already a whole number.
                     // Index 0 is "None", so with that choice the value from the bit step passes
                     // through unchanged.
-                    handledData2 = GetConstantHandling((UInt32)handledData2);
+                    handledData = GetConstantHandling((UInt32)handledData);
                 }
 
-                newData.Add(handledData2);
+                newData.Add(handledData);
             }
 
             return newData;

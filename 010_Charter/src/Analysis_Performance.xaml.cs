@@ -348,8 +348,8 @@ namespace Charter
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(33), MessBoxShowData.Instance.GetDataDescriptionByCode(93), EDialogTheme.INFO, "", "", false);
                 return;
             }
-            double temp1 = Math.Log(overshoot) * Math.Log(overshoot);
-            double damping = Math.Sqrt(temp1 / (temp1 + Math.Pow(3.1416, 2)));
+            double logOvershootSquared = Math.Log(overshoot) * Math.Log(overshoot);
+            double damping = Math.Sqrt(logOvershootSquared / (logOvershootSquared + Math.Pow(3.1416, 2)));
             double bandwidth = 0;
             if (peakTime != 0)
             {

@@ -130,10 +130,10 @@ namespace Communication
                 this.ReleaseSocket();
                 this.OpenSocket();
 
-                string message1 = m_ConnectionData.ToString() + ";Timeout;>\r";
+                string timeoutRequest = m_ConnectionData.ToString() + ";Timeout;>\r";
                 try
                 {
-                    m_SocketClient.Send(message1);
+                    m_SocketClient.Send(timeoutRequest);
                 }
                 catch (SocketClient.SocketClient_NotConnected_Exception)
                 {
@@ -159,10 +159,10 @@ namespace Communication
             if (m_SocketClient != null)
             {
                 // Ended by ">\r" like the other requests, so the Communicator cuts it as its own frame.
-                string message3 = m_ConnectionData.ToString() + ";Close;>\r";
+                string closeRequest = m_ConnectionData.ToString() + ";Close;>\r";
                 try
                 {
-                    m_SocketClient.Send(message3);
+                    m_SocketClient.Send(closeRequest);
                 }
                 catch (SocketClient.SocketClient_NotConnected_Exception)
                 {
@@ -225,11 +225,11 @@ namespace Communication
                 System.Threading.Thread.Sleep(10);
             }
 
-            string message2 = m_ConnectionData.ToString() + ";Message;" + message + ">\r";
+            string messageRequest = m_ConnectionData.ToString() + ";Message;" + message + ">\r";
 
             try
             {
-                m_SocketClient.Send(message2);
+                m_SocketClient.Send(messageRequest);
             }
             catch (SocketClient.SocketClient_NotConnected_Exception)
             {

@@ -62,8 +62,8 @@ namespace Compiler
                 string define = fileData.Substring(definePos, endOfDefine - definePos);
                 
                 // Filter out #definevar
-                int definevardef = define.IndexOf("#definevar");
-                if (definevardef >= 0)
+                int definevarPos = define.IndexOf("#definevar");
+                if (definevarPos >= 0)
                 {
                     idx = endOfDefine;
                     continue;

@@ -166,8 +166,8 @@ namespace Compiler
             char[] trimChars = { (char)' ', (char)'\t' };
             includeFile = includeFile.Trim(trimChars);
 
-            char[] trimChars1 = { (char)'"' };
-            includeFile = includeFile.Trim(trimChars1);
+            char[] quoteChars = { (char)'"' };
+            includeFile = includeFile.Trim(quoteChars);
 
             return includeFile;
         }

@@ -64,13 +64,13 @@ namespace Compiler
             string axisLetter = token.ParameterName.Substring(0, 1);
             string nameWithoutAxisLetter = token.ParameterName.Substring(1);
             // Length of the mnemonic; cut back to before "[" when an index is present.
-            int male = nameWithoutAxisLetter.Length;
+            int mnemonicLength = nameWithoutAxisLetter.Length;
 
             int indexIndex = nameWithoutAxisLetter.IndexOf("[");
             int index = -1;
             if (indexIndex >= 0)
             {
-                male = indexIndex;
+                mnemonicLength = indexIndex;
                 int indexIndex2 = nameWithoutAxisLetter.IndexOf("]");
                 indexIndex++;
                 // Text between the brackets, e.g. "AVEL[3]" gives "3"; Substring throws when "]"
@@ -83,7 +83,7 @@ namespace Compiler
                 }
             }
 
-            string mnimonicName = nameWithoutAxisLetter.Substring(0, male);
+            string mnimonicName = nameWithoutAxisLetter.Substring(0, mnemonicLength);
 
             ControllerMessagesData messagesData = null;
             // A missing key raises KeyNotFoundException, which becomes a compiler error with the
