@@ -152,7 +152,7 @@ namespace Charter
                 //this is the AND operator and the shift it to the first high logic
                 for (int j = 0; j < sizeof(UInt32) * 8; j++)
                 {
-                    if ((data1 & (UInt32)0x01) == 0x01)
+                    if ((data1 & 0x01) == 0x01)
                     {
                         break;
                     }
@@ -164,11 +164,11 @@ namespace Charter
                 // XOR with all ones is the bitwise complement of the mask, so this mode keeps
                 // every bit except the chosen ones. Example: mask 0x0F turns into 0xFFFFFFF0, and
                 // data 0x3C gives 0x30.
-                UInt32 data1_lowLogic = bitSum ^ (UInt32)0xFFFFFFFF;
+                UInt32 data1_lowLogic = bitSum ^ 0xFFFFFFFF;
                 data1 = data1 & data1_lowLogic;
             }
 
-            data = (double)data1;
+            data = data1;
 
             return data;
         }

@@ -1649,7 +1649,7 @@ namespace Charter
             
             for (int i=0; i<dataSource.Data.Count; i++)
             {
-                double data = (double)dataSource.Data[i];
+                double data = dataSource.Data[i];
 
                 XmlNode newDataSingleSourceNode = xmlDocument.CreateElement("Data" + (i + 1));
                 newDataSingleSourceNode.InnerText = data.ToString();

@@ -163,10 +163,10 @@ namespace Compiler
             if (newLineIndex >= 0)
                 includeFile = includeFile.Substring(0, newLineIndex);
 
-            char[] trimChars = { (char)' ', (char)'\t' };
+            char[] trimChars = { ' ', '\t' };
             includeFile = includeFile.Trim(trimChars);
 
-            char[] quoteChars = { (char)'"' };
+            char[] quoteChars = { '"' };
             includeFile = includeFile.Trim(quoteChars);
 
             return includeFile;

@@ -289,7 +289,7 @@ namespace Compiler
         {
             // Leading line breaks are trimmed too, so a directive on a later line after blank
             // lines is detected from here.
-            rest=rest.TrimStart(new char[] {' ',(char)'\t',(char)'\r',(char)'\n' });
+            rest=rest.TrimStart(new char[] {' ','\t','\r','\n' });
             if (rest == "") return false;
             if (rest[0] == '#') return true;
             return false;
@@ -300,7 +300,7 @@ namespace Compiler
         /// </summary>
         private bool IsCommentLine(string rest)
         {
-            rest = rest.TrimStart(new char[] { ' ', (char)'\t' });
+            rest = rest.TrimStart(new char[] { ' ', '\t' });
             if (rest == "") return false;
             if (rest.Length < 2) return false;
             if (rest.IndexOf("//") == 0) return true;
