@@ -962,13 +962,11 @@ namespace Charter
 
                     foreach (double dataSourceData in chartDataSource.Data)
                     {
-                        double doubleData = (double)dataSourceData;
-
                         textWriter.WriteWhitespace("\r\n\t\t\t");
                         textWriter.WriteStartElement("Data" + dataIndex.ToString() + "");
                         dataIndex++;
 
-                        textWriter.WriteString(doubleData.ToString());
+                        textWriter.WriteString(dataSourceData.ToString());
 
                         textWriter.WriteEndElement(); /* Data */
                     }
@@ -1385,12 +1383,9 @@ namespace Charter
 
                 foreach (double ridersPosition in ridersData.RidersXPosition)
                 {
-                    double toWrite;
-                    toWrite = (double)ridersPosition;
-
                     textWriter.WriteWhitespace("\r\n\t\t\t\t");
                     textWriter.WriteStartElement("Position");
-                    textWriter.WriteString(toWrite.ToString());
+                    textWriter.WriteString(ridersPosition.ToString());
                     textWriter.WriteEndElement();
                 }
 
