@@ -13,6 +13,6 @@ namespace Compiler
                 return 3;
             }
         }
-        public Pi(string value) : base((3.141592653589793).ToString()){}
+        public Pi(string value) : base(System.Math.PI.ToString()){}
     }
 }
