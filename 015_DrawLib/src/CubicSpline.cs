@@ -210,11 +210,11 @@ namespace DrawLib
 
 
             MathNet.Numerics.LinearAlgebra.Double.DenseMatrix mat1 = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(n, n);
-            for (int m335 = 0; m335 < n ; m335++)
+            for (int row = 0; row < n ; row++)
             {
                 for (int i = 0; i < n; i++)
                 {
-                    mat1[m335, i] = 0 ;
+                    mat1[row, i] = 0 ;
                 }    
             }
             for (int j = 0; j < n ; j++)
@@ -234,11 +234,11 @@ namespace DrawLib
 
 
             MathNet.Numerics.LinearAlgebra.Double.DenseMatrix mat2 = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(n, n);
-            for (int m335 = 0; m335 < n ; m335++)
+            for (int row = 0; row < n ; row++)
             {
                 for (int i = 0; i < n; i++)
                 {
-                    mat2[m335, i] = 0 ;
+                    mat2[row, i] = 0 ;
                 }    
             }
             for (int j = 0; j < n ; j++)

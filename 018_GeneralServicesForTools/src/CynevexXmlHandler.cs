@@ -47,11 +47,11 @@ namespace GeneralServicesForTools
             OpenXmlDocument(xmlFilePath); 
         }
 
-        public CynevexXmlHandler(String xmlFilePath, bool temPFlage)
+        public CynevexXmlHandler(String xmlFilePath, bool openFile)
         {
             // Only true sets anything up; with false both fields stay null and every other member
             // fails with a NullReferenceException.
-            if (temPFlage)
+            if (openFile)
             {
                 m_XmlFilePath = xmlFilePath;
                 m_XmlDocument = new XmlDocument();
