@@ -52,27 +52,27 @@ namespace DrawLib
                         // for it, and the unfilled rows gather at the end of the grid.
                         simpleTable_MasterSlave.AddRow();
 
-                        double num = 0;
+                        double masterValue = 0;
                         // The file holds invariant numbers, as WriteMasterSlaveFile writes them;
                         // the cell text follows the current culture, like the rest of the grid.
-                        bool bResult = double.TryParse(words[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num);
+                        bool bResult = double.TryParse(words[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out masterValue);
 
                         if (bResult && words.Length > 1)
                         {
-                            double num2 = 0;
-                            bResult = double.TryParse(words[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out num2);
+                            double slaveValue = 0;
+                            bResult = double.TryParse(words[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out slaveValue);
                             if (bResult)
                             {
-                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 0, Convert.ToString(num));
+                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 0, Convert.ToString(masterValue));
                                 simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.RoyalBlue.A, Colors.RoyalBlue.R, Colors.RoyalBlue.G, Colors.RoyalBlue.B);
 
-                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 1, Convert.ToString(num2));
+                                simpleTable_MasterSlave.SetTextToCell(rowIndex, 1, Convert.ToString(slaveValue));
                                 simpleTable_MasterSlave.SetCellForeColor(rowIndex, 1, Colors.RoyalBlue.A, Colors.RoyalBlue.R, Colors.RoyalBlue.G, Colors.RoyalBlue.B);
 
                                 // The first valid row must have a master value of 0. Otherwise its
                                 // cell turns red and ArgumentException reaches the caller, which
                                 // leaves the grid partly filled and that row out of the lists.
-                                if (rowIndex == 0 && (num != 0))
+                                if (rowIndex == 0 && (masterValue != 0))
                                 {
                                     ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_MasterSlaveFirstVal), EDialogTheme.INFO, "", "");
                                     simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
@@ -80,8 +80,8 @@ namespace DrawLib
                                     throw new System.ArgumentException(); 
                                 }
 
-                                master.Add(num);
-                                slave.Add(num2);
+                                master.Add(masterValue);
+                                slave.Add(slaveValue);
                                 rowIndex++;
                             }
                         }
@@ -112,9 +112,9 @@ namespace DrawLib
                 if (row[0] == "" && row[1] == "")
                     break;
 
-                double num, num2;
-                if (double.TryParse(row[0], out num) && double.TryParse(row[1], out num2))
-                    MyStreamW.WriteLine(Convert.ToString(num, CultureInfo.InvariantCulture) + "," + Convert.ToString(num2, CultureInfo.InvariantCulture));
+                double masterValue, slaveValue;
+                if (double.TryParse(row[0], out masterValue) && double.TryParse(row[1], out slaveValue))
+                    MyStreamW.WriteLine(Convert.ToString(masterValue, CultureInfo.InvariantCulture) + "," + Convert.ToString(slaveValue, CultureInfo.InvariantCulture));
                 else
                     MyStreamW.WriteLine(row[0] + "," + row[1]);
             }
