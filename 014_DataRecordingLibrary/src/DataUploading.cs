@@ -190,7 +190,7 @@ namespace DataRecordingLibrary
         {
             // Example: rowIndex 5, gap 2 and a loop rate of 1000 give 0.01 as the row time. A zero
             // rate gives infinity or NaN rather than an exception.
-            var returnValue = (rowIndex*(double)m_RecGap)/((double)(ControllerIdentityContainer.Instance.CurrentLoopSampleRate));
+            var returnValue = (rowIndex*(double)m_RecGap)/ControllerIdentityContainer.Instance.CurrentLoopSampleRate;
             return returnValue;
         }
         private void GetRecordedData(string[] recordedDataValues , ref List<ChartDataSource> dataSourceList)

@@ -211,7 +211,7 @@ namespace DataRecordingLibrary
                     {
                         // For example, 250 saved points out of a total of 1000 gives 0.25, which
                         // becomes 25.
-                        percentageCompleted = (double)resultAfterTryingToConvert / (double)m_TotalNumberOfRecordings;
+                        percentageCompleted = resultAfterTryingToConvert / m_TotalNumberOfRecordings;
                         percentageCompleted *= 100;
                     }
 

@@ -328,7 +328,7 @@ namespace DrawLib
                     {
                         if (XX[k] < X[j + 1] && XX[k] >= X[j])
                         {
-                            double temp = (double)(Ytemp[j] + d[j] * (XX[k] - X[j]) + mat3[j] / 2 * Math.Pow(XX[k] - X[j], 2) + c[j] / 6 * Math.Pow(XX[k] - X[j], 3));
+                            double temp = Ytemp[j] + d[j] * (XX[k] - X[j]) + mat3[j] / 2 * Math.Pow(XX[k] - X[j], 2) + c[j] / 6 * Math.Pow(XX[k] - X[j], 3);
                             YY.Add(temp);
                         }
                     }

@@ -21,7 +21,7 @@ namespace DrawLib
         {
             if (filePath == "")
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
             }
             else
             {
@@ -74,7 +74,7 @@ namespace DrawLib
                                 // leaves the grid partly filled and that row out of the lists.
                                 if (rowIndex == 0 && (masterValue != 0))
                                 {
-                                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_MasterSlaveFirstVal), EDialogTheme.INFO, "", "");
+                                    ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_MasterSlaveFirstVal), EDialogTheme.INFO, "", "");
                                     simpleTable_MasterSlave.SetCellForeColor(rowIndex, 0, Colors.Red.A, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 
                                     throw new System.ArgumentException(); 
@@ -96,7 +96,7 @@ namespace DrawLib
         {
             if (filePath == "")
             {
-                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), (String)MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
+                ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((ushort)MessBoxShowData.HeaderEnumCodes.Err_ErrorTop), MessBoxShowData.Instance.GetDataDescriptionByCode((ushort)MessBoxShowData.DataEnumCodes.Err_NoFilesFound), EDialogTheme.INFO, "", "");
                 return;
             }
             if (simpleTable_MasterSlave == null)
