@@ -8,9 +8,9 @@ namespace GeneralServices
 {
 	public class TemperatureValuesConverter
 	{
-		const double VALUE1 = 5000.0;
-		const double VALUE2 = 3435.0;
-		const double VALUE3 = 5110.0;
+		const double NOMINAL_RESISTANCE = 5000.0;
+		const double BETA = 3435.0;
+		const double DIVIDER_RESISTANCE = 5110.0;
 
 		public static double ControllerSamplesToDegrees (double controllerSample)
 		{
@@ -20,11 +20,11 @@ namespace GeneralServices
 			double lnRatio;
 
 			RT = 1.0 - (controllerSample / 4096.0);
-			Ratio = (VALUE3 / VALUE1) * controllerSample / (4096.0 * RT);
+			Ratio = (DIVIDER_RESISTANCE / NOMINAL_RESISTANCE) * controllerSample / (4096.0 * RT);
 
 			lnRatio = Math.Log (Ratio);
 
-			T = 1.0 / ((lnRatio / VALUE2) + (1.0 / (273.0 + 25.0)));
+			T = 1.0 / ((lnRatio / BETA) + (1.0 / (273.0 + 25.0)));
 
 			T = T - 273.0;
 
@@ -33,15 +33,15 @@ namespace GeneralServices
 
 		public static double DegreesToControllerSamples (double tempInDegree)
 		{
-			double	our;
+			double	resistance;
 			double	temp;
 
-			our = VALUE1 * Math.Exp (VALUE2 * (1.0 / (tempInDegree + 273.0) - 1.0 / (273.0 + 25.0)));
-			temp = 3.3 * our / (our + VALUE3);
+			resistance = NOMINAL_RESISTANCE * Math.Exp (BETA * (1.0 / (tempInDegree + 273.0) - 1.0 / (273.0 + 25.0)));
+			temp = 3.3 * resistance / (resistance + DIVIDER_RESISTANCE);
 
 			// Multiplying by 3.3 and then dividing by it cancels out, so the result is
-			// our/(our+VALUE3)*4096. At 25 degrees, the exponent is 0, so our is 5000 and the
-			// result is about 2025.8.
+			// resistance/(resistance+DIVIDER_RESISTANCE)*4096. At 25 degrees, the exponent is 0, so
+			// resistance is 5000 and the result is about 2025.8.
 			temp /= 3.3;
 			temp *= 4096.0;
 
