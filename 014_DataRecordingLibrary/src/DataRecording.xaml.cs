@@ -18,53 +18,53 @@ namespace DataRecordingLibrary
     /// </summary>
     public partial class DataRecording : UserControl, CynevexPageCommunicationInterface
     {
-        private SimpleEvent ErrorEvent_seu = null;
+        private SimpleEvent errorEvent = null;
         public event SimpleEvent ErrorEvent
         {
             add
             {
-                SimpleEvent seu;
+                SimpleEvent currentHandlers;
 
                 do
                 {
-                    seu = ErrorEvent_seu;
+                    currentHandlers = errorEvent;
                 }
-                while (Interlocked.CompareExchange(ref ErrorEvent_seu, (SimpleEvent)System.Delegate.Combine(seu, value), seu) != seu);
+                while (Interlocked.CompareExchange(ref errorEvent, (SimpleEvent)System.Delegate.Combine(currentHandlers, value), currentHandlers) != currentHandlers);
             }
 
             remove
             {
-                SimpleEvent seu;
+                SimpleEvent currentHandlers;
 
                 do
                 {
-                    seu = ErrorEvent_seu;
+                    currentHandlers = errorEvent;
                 }
-                while (Interlocked.CompareExchange(ref ErrorEvent_seu, (SimpleEvent)System.Delegate.Remove(seu, value), seu) != seu);
+                while (Interlocked.CompareExchange(ref errorEvent, (SimpleEvent)System.Delegate.Remove(currentHandlers, value), currentHandlers) != currentHandlers);
             }
         }
 
-        private SimpleEvent DataDownloadEndedEvent_seu = null;
+        private SimpleEvent dataDownloadEndedEvent = null;
         public event SimpleEvent DataDownloadEndedEvent
         {
             add
             {
-                SimpleEvent seu;
+                SimpleEvent currentHandlers;
                 do
                 {
-                    seu = DataDownloadEndedEvent_seu;
+                    currentHandlers = dataDownloadEndedEvent;
                 }
-                while (Interlocked.CompareExchange(ref DataDownloadEndedEvent_seu, (SimpleEvent)System.Delegate.Combine(seu, value), seu) != seu);
+                while (Interlocked.CompareExchange(ref dataDownloadEndedEvent, (SimpleEvent)System.Delegate.Combine(currentHandlers, value), currentHandlers) != currentHandlers);
             }
 
             remove
             {
-                SimpleEvent seu;
+                SimpleEvent currentHandlers;
                 do
                 {
-                    seu = DataDownloadEndedEvent_seu;
+                    currentHandlers = dataDownloadEndedEvent;
                 }
-                while (Interlocked.CompareExchange(ref DataDownloadEndedEvent_seu, (SimpleEvent)System.Delegate.Remove(seu, value), seu) != seu);
+                while (Interlocked.CompareExchange(ref dataDownloadEndedEvent, (SimpleEvent)System.Delegate.Remove(currentHandlers, value), currentHandlers) != currentHandlers);
             }
         }
 
@@ -186,9 +186,9 @@ namespace DataRecordingLibrary
         {
             if (e.Message == "")
             {
-                if (ErrorEvent_seu != null)
+                if (errorEvent != null)
                 {
-                    ErrorEvent_seu(sender, e);
+                    errorEvent(sender, e);
                 }
 
                 return;
@@ -196,9 +196,9 @@ namespace DataRecordingLibrary
             
             if (e.Message == "Timeout")
             {
-                if (ErrorEvent_seu != null)
+                if (errorEvent != null)
                 {
-                    ErrorEvent_seu(sender, e);
+                    errorEvent(sender, e);
                 }
 
                 return;
@@ -238,9 +238,9 @@ namespace DataRecordingLibrary
             SelneNia.ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(34),
                                                                             displayMessage, EDialogTheme.INFO);
 
-            if (ErrorEvent_seu != null)
+            if (errorEvent != null)
             {
-                ErrorEvent_seu(sender, e);
+                errorEvent(sender, e);
             }
         }
 
@@ -257,9 +257,9 @@ namespace DataRecordingLibrary
                 }
                 else
                 {
-                    if (DataDownloadEndedEvent_seu != null)
+                    if (dataDownloadEndedEvent != null)
                     {
-                        DataDownloadEndedEvent_seu(sender, e);
+                        dataDownloadEndedEvent(sender, e);
                     }
                 }
             }
