@@ -565,8 +565,8 @@ namespace DataRecordingLibrary
                 graphAboutData.ControllerType = ProductsContainer.Instance.ProductIdToName[ControllerIdentityContainer.Instance.ProductType];
                 // The firmware version is stored in thousandths. Example: 2045 gives 2.045,
                 // written as "2.045".
-                double temp1 = ((double)ControllerIdentityContainer.Instance.FirmwareVersion / 1000);
-                graphAboutData.ControllerFwVersion = temp1.ToString("F03");
+                double firmwareVersion = ((double)ControllerIdentityContainer.Instance.FirmwareVersion / 1000);
+                graphAboutData.ControllerFwVersion = firmwareVersion.ToString("F03");
             }
 
             // set the time of recording
@@ -1160,11 +1160,11 @@ namespace DataRecordingLibrary
             // auto recording repeats.
             EndProcess();
 
-            DateTime time2 = DateTime.Now;
+            DateTime writingStart = DateTime.Now;
             PostHandling(e.DataSourceList, e.UploadedDataHeader);
-            TimeSpan timeW = DateTime.Now - time2;
+            TimeSpan writingTime = DateTime.Now - writingStart;
 
-            Log4NetWrapper.Instance.LogDebug("GraphicViewerControl", "UploadingEndedEventHandler()", "Writing time=" + timeW.TotalMilliseconds.ToString());
+            Log4NetWrapper.Instance.LogDebug("GraphicViewerControl", "UploadingEndedEventHandler()", "Writing time=" + writingTime.TotalMilliseconds.ToString());
 
             m_DataUploading = null;
         }
