@@ -231,29 +231,29 @@ namespace DataRecordingLibrary
                 FreezAxesChangedEvent(this, new SimpleEvent_EventArgs(false.ToString()));
         }
 
-        private int C = 0;
+        private int m_ClickCount = 0;
 
 
         /// <summary>
-        /// C picks which shared string gets filled: 0 fills str2, 1 fills str3, and 2 or more fills
-        /// str4 every time after that. C only goes up, so each of the first two branches runs once
-        /// per control.
+        /// m_ClickCount picks which shared string gets filled: 0 fills str2, 1 fills str3, and 2 or
+        /// more fills str4 every time after that. m_ClickCount only goes up, so each of the first
+        /// two branches runs once per control.
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            if (C == 0)
+            if (m_ClickCount == 0)
                 {
                     Log4NetWrapper.Instance.str2 = ",20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000,20000";
                 }
-            else if (C == 1)
+            else if (m_ClickCount == 1)
                 {
                     Log4NetWrapper.Instance.str3 = ",30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000,30000";
                 }
-            else if (C >= 2)
+            else if (m_ClickCount >= 2)
                 {
                     Log4NetWrapper.Instance.str4 = ",40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000,40000";
                 }
-            C++;
+            m_ClickCount++;
         }
     }
 }
