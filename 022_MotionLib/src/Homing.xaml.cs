@@ -329,7 +329,7 @@ namespace MotionLib
                 return;
             }
             string[] tmp = new string[50];
-            string[] tmpn = new string[50];
+            string[] keys = new string[50];
             string str;
             int x;
             // readPar ends here when the file has no "#[Homing]" line. It also ends here when the
@@ -342,7 +342,7 @@ namespace MotionLib
 
             
             // The par.txt file is the key map. In its "#[Homing]" section, each line is
-            // "slot=key". The slot text is kept in TB, and the key in tmpn, at the same index. The
+            // "slot=key". The slot text is kept in TB, and the key in keys, at the same index. The
             // offline file is a list of "key=value" lines, and a value lands in TB at the index
             // whose key matches.
             string path = System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt";
@@ -364,7 +364,7 @@ namespace MotionLib
             // Read the section until a line with "#", which starts the next section, or the end of
             // the file. Each line must hold an "=". If one does not, temp2[1] throws, and nothing
             // here catches it. There is no bound on x, so more than 50 lines in the section would
-            // run past the end of tmp, tmpn and TB.
+            // run past the end of tmp, keys and TB.
             while (true)
             {
                 tmp[x] = file.ReadLine();
@@ -372,13 +372,13 @@ namespace MotionLib
                 if ((str == null) || str.Contains("#")) break;
                 string[] temp2 = str.Split('=');
                 TB[x] = temp2[0];
-                tmpn[x] = temp2[1];
+                keys[x] = temp2[1];
                 x++;
             }
             #endregion
 
             #region resd 文件
-            // x is the scan index into tmpn. It goes back to 0 after each match, so every key
+            // x is the scan index into keys. It goes back to 0 after each match, so every key
             // lookup starts from the front. The inner scan always ends, because the Contains check
             // above it has already shown the key is present. If the same key appears twice in the
             // map, the first slot always wins.
@@ -399,11 +399,11 @@ namespace MotionLib
                     string[] temp2 = temp1.Split('=');
                     temp3 = temp2[0];
                     temp4 = temp2[1];
-                    if (tmpn.Contains(temp3))
+                    if (keys.Contains(temp3))
                     {
                         while (true)
                         {
-                            if (tmpn[x] == temp3)
+                            if (keys[x] == temp3)
                             {
                                 TB[x] = temp4;
                                 x = 0;
