@@ -224,7 +224,7 @@ namespace MotionLib
             string MNEMONIC = "";
             string VALUE = "";
 
-            string VALUE2 = "";
+            string KEY = "";
 
             Par_File_Path = System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt";
 
@@ -291,23 +291,23 @@ namespace MotionLib
                 }
                 else
                 {
-                    // A line without '=' throws on sstr1[1] and lands in the catch. After more
+                    // A line without '=' throws on keyValue[1] and lands in the catch. After more
                     // than 50 such lines, the offline file is treated as the wrong file: its path
                     // is cleared and reading stops without updating the window.
                     try
                     {
-                        string[] sstr1 = MNEMONIC.Split('=');
-                        VALUE2 = sstr1[0];
-                        VALUE = sstr1[1];
+                        string[] keyValue = MNEMONIC.Split('=');
+                        KEY = keyValue[0];
+                        VALUE = keyValue[1];
                         // Only keys listed in this tool's section of par.txt are copied. The inner
                         // loop scans SUB_MNEMONIC from index 0 for the first match, writes the
                         // value into TB at that index, and then resets WR_INDX so the next lookup
                         // starts from 0 again.
-                        if (SUB_MNEMONIC.Contains<string>(VALUE2))
+                        if (SUB_MNEMONIC.Contains<string>(KEY))
                         {
                             while (true)
                             {
-                                if (SUB_MNEMONIC[WR_INDX] == VALUE2)
+                                if (SUB_MNEMONIC[WR_INDX] == KEY)
                                 {
                                     TB[WR_INDX] = VALUE;
                                     WR_INDX = 0;
