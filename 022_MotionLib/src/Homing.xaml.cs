@@ -236,8 +236,8 @@ namespace MotionLib
         {
             // With no current connection, nothing is done. The status poll and upload need an open
             // link.
-            Communication.CommHandler ycHandler = Communication.ConnHandlerList.Instance.GetConnection(Communication.ConnHandlerList.Instance.CurrentConnectionIndex);
-            if (ycHandler == null)
+            Communication.CommHandler commHandler = Communication.ConnHandlerList.Instance.GetConnection(Communication.ConnHandlerList.Instance.CurrentConnectionIndex);
+            if (commHandler == null)
                 return;
 
             m_StatusHandler.Connect();
