@@ -227,8 +227,8 @@ namespace MotionLib
             // online. Otherwise the button does nothing.
             if (Log4NetWrapper.Instance.OffLine_File == "" || Log4NetWrapper.Instance.OnLine)
                 return;
-            string desktop_1 = System.Windows.Forms.Application.StartupPath + @"\PcSuiteData\par.txt";
-            using (StreamReader sr = new StreamReader(desktop_1))
+            string parFilePath = System.Windows.Forms.Application.StartupPath + @"\PcSuiteData\par.txt";
+            using (StreamReader sr = new StreamReader(parFilePath))
             using (StreamReader srr = new StreamReader(Log4NetWrapper.Instance.OffLine_File))
             {
 
