@@ -132,9 +132,9 @@ namespace IdentificationLib
                 {
                     this.m_LogIdentificationForDebug.LogOnError(this.m_FrequencyIndex, this.m_CurrentExcitationTableItem, null);
                 }
-                catch (Exception exception3)
+                catch (Exception logException)
                 {
-                    ShowLogException("ConFlt Exception on Log " + exception3.Message);
+                    ShowLogException("ConFlt Exception on Log " + logException.Message);
                 }
                 // The dialog is shown before ErrorEvent fires, so listeners see the error only
                 // after the user has closed the modal window.
