@@ -155,7 +155,7 @@ namespace ParametersHandling
         private void ShowMessage(string message)
         {
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                (object)message, EDialogTheme.INFO, "", "", false);
+                message, EDialogTheme.INFO, "", "", false);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace ParametersHandling
             }
 
             bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                (object)ParametersHandling_Strings.Default.ConfirmSaveToFlash.Replace("\\r\\n", "\r\n"),
+                ParametersHandling_Strings.Default.ConfirmSaveToFlash.Replace("\\r\\n", "\r\n"),
                 EDialogTheme.INFO, "Yes", "No", false);
             if (!isOk)
                 return;
@@ -368,7 +368,7 @@ namespace ParametersHandling
         private void BTN_Cancel_Click(object sender, RoutedEventArgs e)
         {
             bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(51),
-                (object)ParametersHandling_Strings.Default.AreYouSureYouWishToCancel,
+                ParametersHandling_Strings.Default.AreYouSureYouWishToCancel,
                 EDialogTheme.INFO, "Yes", "No", false);
             if (!isOk)
                 return;

@@ -324,7 +324,7 @@ namespace ParametersHandling
             catch (XmlException)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(162),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(162),
                      EDialogTheme.INFO, "", "", false);
 
                 return;
@@ -332,7 +332,7 @@ namespace ParametersHandling
             catch (IOException)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(163),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(163),
                      EDialogTheme.INFO, "", "", false);
 
                 return;
@@ -357,7 +357,7 @@ namespace ParametersHandling
             if (filePath == "")
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(157),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(157),
                      EDialogTheme.INFO, "", "", false);
                 return false;
             }
@@ -366,7 +366,7 @@ namespace ParametersHandling
             if (!Directory.Exists(dir))
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(152),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(152),
                      EDialogTheme.INFO, "", "", false);
                 return false;
             }
@@ -374,7 +374,7 @@ namespace ParametersHandling
             if (File.Exists(filePath))
             {
                 bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(164),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(164),
                      EDialogTheme.INFO, "Yes",
                      "No", false);
 
@@ -670,7 +670,7 @@ namespace ParametersHandling
         private void BTN_Cancel_Click(object sender, RoutedEventArgs e)
         {
             bool isOk = ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(51),
-                (object)MessBoxShowData.Instance.GetDataDescriptionByCode(159),
+                MessBoxShowData.Instance.GetDataDescriptionByCode(159),
                  EDialogTheme.INFO, "Yes",
                  "No", false);
             if (!isOk)
@@ -744,7 +744,7 @@ namespace ParametersHandling
             catch (XmlException)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(162),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(162),
                      EDialogTheme.INFO, "", "", false);
 
                 return;
@@ -752,7 +752,7 @@ namespace ParametersHandling
             catch (IOException)
             {
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(42),
-                    (object)MessBoxShowData.Instance.GetDataDescriptionByCode(163),
+                    MessBoxShowData.Instance.GetDataDescriptionByCode(163),
                      EDialogTheme.INFO, "", "", false);
 
                 return;
