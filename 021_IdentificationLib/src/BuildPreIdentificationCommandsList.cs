@@ -161,10 +161,10 @@ namespace IdentificationLib
         {
             // Length is the record time in seconds for NumberOfPeriodsToAnalyze periods, e.g. 10
             // Hz and 5 periods gives 0.5 s.
-            double length = 1 / (double)currentExcitationTableItem.Frequency * generalSetupData.NumberOfPeriodsToAnalyze;
+            double length = 1 / currentExcitationTableItem.Frequency * generalSetupData.NumberOfPeriodsToAnalyze;
             // Gap is the time between recorded points, e.g. 10 Hz and 20 points per period gives
             // 0.005 s.
-            double gap = 1 / (double)currentExcitationTableItem.Frequency / generalSetupData.NumberOfPoitsPerPeriod;
+            double gap = 1 / currentExcitationTableItem.Frequency / generalSetupData.NumberOfPoitsPerPeriod;
             
             gap = gap * ControllerIdentityContainer.Instance.CurrentLoopSampleRate;
             int lengh = (int)(length);

@@ -36,12 +36,12 @@ namespace IdentificationLib
                 // either side skips that pair, so no midpoint is added there.
                 for (int i = 1; i < identificationOutputDataList.Count &&  i < excitationTableDataList.Count; i++)
                 {
-                    IdentificationOutputData iod = (IdentificationOutputData)identificationOutputDataList[i];
+                    IdentificationOutputData iod = identificationOutputDataList[i];
                     if (iod == null)
                     {
                         continue;
                     }
-                    IdentificationOutputData iodprevious = (IdentificationOutputData)identificationOutputDataList[i - 1];
+                    IdentificationOutputData iodprevious = identificationOutputDataList[i - 1];
                     if (iodprevious == null)
                     {
                         continue; 

@@ -391,7 +391,7 @@ namespace IdentificationLib
             List<double> phaseVector = new List<double>();
             for (int i = 0; i < m_MasterIdentificationOutputDataList.Count; i++)
             {
-                IdentificationOutputData iod = (IdentificationOutputData)m_MasterIdentificationOutputDataList[i];
+                IdentificationOutputData iod = m_MasterIdentificationOutputDataList[i];
                 if (iod != null)
                 {
                     phaseVector.Add(iod.Phase);
@@ -453,7 +453,7 @@ namespace IdentificationLib
             {
                 return null;
             }
-            return (IdentificationOutputData)m_CycleIdentificationOutputDataList[index];
+            return m_CycleIdentificationOutputDataList[index];
         }
 
         void OneFrequencyHandledEventHandler(object sender, SimpleEvent_EventArgs e)
