@@ -177,7 +177,7 @@ namespace ParametersHandling
 
                 // The firmware version is kept as an integer in thousandths; for example, 1234 is
                 // shown as 1.234.
-                double version = (double)ControllerIdentityContainer.Instance.FirmwareVersion / 1000.0;
+                double version = ControllerIdentityContainer.Instance.FirmwareVersion / 1000.0;
                 TBOX_FirmwareVersion.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate() 
                 { 
                     TBOX_FirmwareVersion.Content = version.ToString();
