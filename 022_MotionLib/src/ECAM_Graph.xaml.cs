@@ -195,8 +195,7 @@ namespace MotionLib
 
             foreach (double val in valuesList)
             {
-                double valAsDouble = (double)val;
-                chartDataSource.Data.Add(valAsDouble);
+                chartDataSource.Data.Add(val);
             }
 
             chartDataSource.Color = lineColor;
