@@ -33,19 +33,19 @@ namespace IdentificationLib
             List<double> list = new List<double>();
             for (int i = 0; i < (originalPhase.Count - 1); i++)
             {
-                double num2 = originalPhase[i + 1] - originalPhase[i];
-                if (num2 < 0.0)
+                double phaseDelta = originalPhase[i + 1] - originalPhase[i];
+                if (phaseDelta < 0.0)
                 {
-                    if (num2 < -180.0)
+                    if (phaseDelta < -180.0)
                     {
-                        num2 += 360.0;
+                        phaseDelta += 360.0;
                     }
                 }
-                else if (num2 > 180.0)
+                else if (phaseDelta > 180.0)
                 {
-                    num2 -= 360.0;
+                    phaseDelta -= 360.0;
                 }
-                list.Add(num2);
+                list.Add(phaseDelta);
             }
             return list;
         }
