@@ -203,12 +203,12 @@ namespace IdentificationLib
             // The plus one widens the step: 10 to 19 Hz with 5 points gives a step of 2 and rows
             // 10, 12, 14, 16, 18.
             double step = (endFrequency - startFrequency + 1) / numberOfPoints;
-            double startFrequency2 = startFrequency;
+            double frequency = startFrequency;
             for (int i = startRowInTable; i < numberOfPoints + startRowInTable; i++)
             {
                 m_SimpleTable.InsertRow(i);
-                m_SimpleTable.SetTextToCell(i, 0, startFrequency2.ToString());
-                startFrequency2 += step;
+                m_SimpleTable.SetTextToCell(i, 0, frequency.ToString());
+                frequency += step;
             }
         }
 
