@@ -62,7 +62,7 @@ namespace SocketServices
 
                      for (int ind = 0; ind < m_ClientSocketList.Count; ind++ )
                     {
-                    SocketServerClient client = (SocketServerClient)m_ClientSocketList[ind];
+                    SocketServerClient client = m_ClientSocketList[ind];
                         client.Close();
                         client = null; 
                     }
@@ -181,7 +181,7 @@ namespace SocketServices
                 return;
             if (userId < 0 || userId >= m_ClientSocketList.Count)
                 return;
-            SocketServerClient client = (SocketServerClient)m_ClientSocketList[userId];
+            SocketServerClient client = m_ClientSocketList[userId];
             client.Sock.Send(Encoding.ASCII.GetBytes(message));
         }
     }
