@@ -267,9 +267,9 @@ namespace MotionLib
                 }
                 else
                 {
-                    string[] ss1 = TP.Split('=');
-                    TB[WR_INDX] = ss1[0];
-                    SUB_MNEMONIC[WR_INDX] = ss1[1];
+                    string[] mnemonicKey = TP.Split('=');
+                    TB[WR_INDX] = mnemonicKey[0];
+                    SUB_MNEMONIC[WR_INDX] = mnemonicKey[1];
                 }
                 WR_INDX++;
             }
