@@ -320,78 +320,78 @@ namespace TuningLib
                 return;
             }
 
-            string[] TN = new string[50];
-            string[] TN1 = new string[50];
-            string S;
-            int top = 0;
+            string[] parLines = new string[50];
+            string[] parKeys = new string[50];
+            string parLine;
+            int errorCounter = 0;
             int IndexNumber = 0;
-            string S1 = "";
-            string TN2, TN3;
+            string offLineLine = "";
+            string offLineKey, offLineValue;
             string path = System.Windows.Forms.Application.StartupPath + "\\PcSuiteData\\par.txt";
-            StreamReader streamFile = new StreamReader(path);
-            StreamReader streamFile1 = new StreamReader(Log4NetWrapper.Instance.OffLine_File);
+            StreamReader parFile = new StreamReader(path);
+            StreamReader offLineFile = new StreamReader(Log4NetWrapper.Instance.OffLine_File);
 
             // Skips the template up to its "#[Commutation]" header; a template without that header
             // ends the method with the controls unchanged.
             while (true)
             {
-                string line = streamFile.ReadLine();
+                string line = parFile.ReadLine();
                 if (line == "#[Commutation]")
                     break;
                 if (line == null)
                 {
-                    streamFile.Close();
-                    streamFile1.Close();
+                    parFile.Close();
+                    offLineFile.Close();
                     return;
                 }
             }
 
             IndexNumber = 0;
 
-            // Reads each "left=right" line of the section into TB (left) and TN1 (right) until the
+            // Reads each "left=right" line of the section into TB (left) and parKeys (right) until the
             // file ends or a line containing "#" starts the next section; entry order here is the
             // order writeTB later uses.
             do
             {
-                TN[IndexNumber] = streamFile.ReadLine();
-                S = TN[IndexNumber];
-                if (S == null)
+                parLines[IndexNumber] = parFile.ReadLine();
+                parLine = parLines[IndexNumber];
+                if (parLine == null)
                     break;
-                if (S.Contains("#"))
+                if (parLine.Contains("#"))
                     break;
-                String[] substrings = S.Split('=');
+                String[] substrings = parLine.Split('=');
                 TB[IndexNumber] = substrings[0];
-                TN1[IndexNumber] = substrings[1];
+                parKeys[IndexNumber] = substrings[1];
                 IndexNumber++;
             }
             while (true);
 
             IndexNumber = 0;
 
-            // For each "key=value" line of the offline file whose key appears in TN1, the matching
+            // For each "key=value" line of the offline file whose key appears in parKeys, the matching
             // TB entry is replaced; for example, a template line "a=b" stores "a" in TB and "b" in
-            // TN1, and a file line "b=7" then turns that TB entry into "7".
+            // parKeys, and a file line "b=7" then turns that TB entry into "7".
             while (true)
             {
-                S1 = streamFile1.ReadLine();
-                if (S1 == null)
+                offLineLine = offLineFile.ReadLine();
+                if (offLineLine == null)
                     break;
                 // Empty lines are skipped; a line without '=' makes substrings[1] throw, and the
                 // catch counts it.
-                if (S1 != "")
+                if (offLineLine != "")
                 {
                     try
                     {
-                        String[] substrings = S1.Split('=');
-                        TN2 = substrings[0];
-                        TN3 = substrings[1];
-                        if (TN1.Contains(TN2))
+                        String[] substrings = offLineLine.Split('=');
+                        offLineKey = substrings[0];
+                        offLineValue = substrings[1];
+                        if (parKeys.Contains(offLineKey))
                         {
                             while (true)
                             {
-                                if (TN1[IndexNumber] == TN2)
+                                if (parKeys[IndexNumber] == offLineKey)
                                 {
-                                    TB[IndexNumber] = TN3;
+                                    TB[IndexNumber] = offLineValue;
                                     IndexNumber = 0;
                                     break;//因为是要完全一一对应的，所以当找到那个相同的值就把它改为新值，退出循环，继续往下判断。
                                 }
@@ -403,20 +403,20 @@ namespace TuningLib
                     {
                         // More than 51 unparsable lines are taken as the wrong file: the user is
                         // told, the offline file path is cleared, and no control is changed.
-                        if (top > 50)
+                        if (errorCounter > 50)
                         {
                             MessageBox.Show("文件选择有误，请重新选择");
                             Log4NetWrapper.Instance.OffLine_File = ""; 
-                            streamFile.Close();
-                            streamFile1.Close();
+                            parFile.Close();
+                            offLineFile.Close();
                             return;
                         }
-                        top ++;
+                        errorCounter ++;
                     }
                 }
             }
-            streamFile.Close();
-            streamFile1.Close();
+            parFile.Close();
+            offLineFile.Close();
             // Any value still containing "_" is shown as "***"; the scan stops at the first null
             // entry, just after the last line read from the section.
             IndexNumber = 0;
