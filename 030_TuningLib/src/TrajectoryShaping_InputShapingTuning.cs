@@ -348,12 +348,12 @@ namespace TuningLib
             // The first four TB entries go to the boxes in the order first frequency, first
             // damping, second frequency, second damping, so the par.txt lines must keep that
             // order; the fifth entry selects the combo item.
-            int xx = 0;
-            TBOX_FirstFrequency.Text = TB[xx++];
-            TBOX_FirstDampingFactor.Text = TB[xx++];
+            int i = 0;
+            TBOX_FirstFrequency.Text = TB[i++];
+            TBOX_FirstDampingFactor.Text = TB[i++];
 
-            TBOX_SecondFrequency.Text = TB[xx++];
-            TBOX_SecondDampingFactor.Text = TB[xx++];
+            TBOX_SecondFrequency.Text = TB[i++];
+            TBOX_SecondDampingFactor.Text = TB[i++];
 
             // Placeholders become "-1" only after the text boxes were written, so the boxes show
             // "***" while the combo gets index -1, which in WPF leaves no item selected.
@@ -364,7 +364,7 @@ namespace TuningLib
                     TB[j] = "-1";
                 }
             }
-            CBOX_InputShaping.SelectedIndex = Convert.ToInt16(TB[xx++]);
+            CBOX_InputShaping.SelectedIndex = Convert.ToInt16(TB[i++]);
         }
 
 
