@@ -50,7 +50,7 @@ namespace StatusesLibrary
                         }
                         else
                         {
-                            axisLetter = (string)CBOX_SelectAxis.Text;
+                            axisLetter = CBOX_SelectAxis.Text;
                             return;
                         }
                     }));
