@@ -93,8 +93,7 @@ namespace TesterUnit
                 return null;
             }
 
-            TestData m_TestData = m_TestsDataList[index];
-            return m_TestData;
+            return m_TestsDataList[index];
         }
 
         public int GetNumberOfTestItems()

@@ -59,8 +59,7 @@ namespace TuningLib
         {
             get
             {
-                bool result = this.CHECK_UsePredefinedDataDisplaySetting.IsChecked == true;
-                return result;
+                return this.CHECK_UsePredefinedDataDisplaySetting.IsChecked == true;
             }
 
             set
