@@ -319,7 +319,7 @@ namespace TuningLib
             {
                 // The value is cast straight to the tab enum with no range check; a value matching
                 // no case leaves the canvas empty.
-                m_TabToShow = (TuningTabsType)(int)value;
+                m_TabToShow = (TuningTabsType)value;
 
                 // Only one panel is hosted at a time; clearing first keeps a panel from being
                 // added twice, since a WPF element cannot have two parents.

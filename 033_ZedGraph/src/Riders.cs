@@ -221,7 +221,7 @@ namespace ZedGraph
 
             // Converts the mouse pixel into graph coordinates; only x is used, and each rider
             // finds its own y from its curve.
-            PointF p = new PointF((float)e.X, (float)e.Y);
+            PointF p = new PointF(e.X, e.Y);
             double x, y;
             m_Pane.ReverseTransform(p, out x, out y);
 

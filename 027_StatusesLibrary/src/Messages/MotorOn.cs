@@ -54,7 +54,7 @@ namespace StatusesLibrary.Messages
             textBoxData += operationModeDescription;
 
             // If this is simulation, add a hint.
-            if ((int)messageHandlerFunInputs.MotorType == 5)
+            if (messageHandlerFunInputs.MotorType == 5)
             {
                 textBoxData += ", Simulation";
             }
