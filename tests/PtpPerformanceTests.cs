@@ -97,8 +97,9 @@ namespace Tests
             Assert.Null(MotionData.FromString("Axis: A; Distance: far"));
         }
     
-        [Fact]
-        public void TestListRun_OnStandIn_PassedFailedPerMotion_PauseResumeStop()
+        // Connects to the controller stand-in, set so that each motion ends in target and
+        // reports 250 samples, at 1000 samples a second.
+        private static ControllerStandIn ConnectForMotionsOf250Samples()
         {
             CommunicationTestHelper.Connect();
             ControllerStandIn controller = ControllerStandIn.Instance;
@@ -107,6 +108,13 @@ namespace Tests
             controller.SetValue(0, "MotionStat", -1, 0);
             controller.SetValue(0, "MotionSamples", 2, 250);
             ControllerIdentityContainer.Instance.CurrentLoopSampleRate = 1000;
+            return controller;
+        }
+
+        [Fact]
+        public void TestListRun_OnStandIn_PassedFailedPerMotion_PauseResumeStop()
+        {
+            ControllerStandIn controller = ConnectForMotionsOf250Samples();
 
             TestListRunner runner = new TestListRunner();
             List<MotionEndedEvent_Args> ended = new List<MotionEndedEvent_Args>();
@@ -171,13 +179,7 @@ namespace Tests
         [Fact]
         public void MotionPausedAfterItsForwardMove_ResumesWithTheReturnMove()
         {
-            CommunicationTestHelper.Connect();
-            ControllerStandIn controller = ControllerStandIn.Instance;
-            controller.SetValue(0, "InTargetStat", -1, 4);
-            controller.SetValue(0, "MotionReason", -1, 0);
-            controller.SetValue(0, "MotionStat", -1, 0);
-            controller.SetValue(0, "MotionSamples", 2, 250);
-            ControllerIdentityContainer.Instance.CurrentLoopSampleRate = 1000;
+            ControllerStandIn controller = ConnectForMotionsOf250Samples();
             MotionListRunner runner = new MotionListRunner();
             ManualResetEvent paused = new ManualResetEvent(false), listEnded = new ManualResetEvent(false);
             List<double> times = null;
