@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
+using System.Security.Cryptography;
 using System.Windows;
 
 
@@ -61,7 +62,14 @@ namespace DalvaTro
                 command.CommandText = "insert into 名单 (姓名,密码,电话) " +
                     "values (?,?,?)";
                 command.Parameters.AddWithValue("@name", RegID ?? "");
-                command.Parameters.AddWithValue("@password", RegPassWord ?? "");
+                // Stored as a salted PBKDF2 hash: 16 bytes of salt then 20 of hash, in Base64.
+                byte[] saltAndHash = new byte[36];
+                using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(RegPassWord ?? "", 16, 10000))
+                {
+                    kdf.Salt.CopyTo(saltAndHash, 0);
+                    kdf.GetBytes(20).CopyTo(saltAndHash, 16);
+                }
+                command.Parameters.AddWithValue("@password", Convert.ToBase64String(saltAndHash));
                 command.Parameters.AddWithValue("@phone", RegPhoneNum ?? "");
                 oleDb.Open();
                 int quantity = command.ExecuteNonQuery();
