@@ -323,6 +323,7 @@ namespace DalvaTro
                 if(null == testData)
                 {
                     m_CurrentIndex++;
+                    RunCurrentTest();   // Recursive call.
                     return;                    
                 }
 
