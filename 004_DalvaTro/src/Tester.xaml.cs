@@ -212,7 +212,6 @@ namespace DalvaTro
         /// </summary>
         private void StartBtnEvent(object sender, EventArgs e)
         {
-            m_IsCanExitPage = false;
             m_IsExiting = false;
             // m_IndexOfCurrentTest starts at 0 and is raised before each test is shown, so the
             // first test shows as 1.
@@ -291,11 +290,15 @@ namespace DalvaTro
                 m_CommRs232Handler = null;
                 m_CommCanHandler = null;
                                 
+                // Set only once the start is past its checks, so a refused or failed start leaves
+                // the page free to exit.
+                m_IsCanExitPage = false;
                 RunCurrentTest();
             }
             catch (Exception ex)
             {
                 Log4NetWrapper.Instance.LogError("Tester", "StartBtnEvent", DalvaTro.Properties.DalvaTro_Strings.Default.ErrorOnStart + " - " + ex);
+                m_IsCanExitPage = true;
                 ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE), MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.INITIALIZE_TESTS_FAILED) + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE), EDialogTheme.INFO, "", "", false);
             }
         }
