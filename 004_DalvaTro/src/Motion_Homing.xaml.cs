@@ -5,7 +5,7 @@
  * error events. All of them go to handlers that re-enable the controls, so an action usually
  * disables the controls, the sub-tool works, and its ended or error event turns them back on. The
  * IO_Trgt flag, set by the tab handler, decides which IO target control is refreshed on connect
- * and whether the relative one is applied. Every call into a child goes through that child's
+ * and which one is applied. Every call into a child goes through that child's
  * dispatcher, so these calls may start on a non-UI thread.
  */
 using System;
@@ -501,12 +501,19 @@ namespace DalvaTro
             });
 
             // m_IO_RelTrgt_Control is applied only while IO_Trgt is true, that is, after its tab
-            // was the last one selected.
+            // was the last one selected; otherwise m_IO_AbsTrgt_Control is, as in readTXT.
             if (IO_Trgt)
             {
                 m_IO_RelTrgt_Control.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate()
                 {
                     m_IO_RelTrgt_Control.BTN_ApplyChanges_Click();
+                });
+            }
+            else
+            {
+                m_IO_AbsTrgt_Control.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate()
+                {
+                    m_IO_AbsTrgt_Control.BTN_ApplyChanges_Click();
                 });
             }
 
