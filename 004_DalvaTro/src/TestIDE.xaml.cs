@@ -146,14 +146,26 @@ namespace DalvaTro
 			TBOX_TestsScriptsFolder.Dispatcher.Invoke(DispatcherPriority.Normal, 
 				(System.Action)(() => { testsScriptsFolder = TBOX_TestsScriptsFolder.Text; }));
 
-			// An empty folder text makes this throw, and nothing here catches it, so the progress
-			// bar stays visible.
-			string[] testsProjects = Directory.GetDirectories(testsScriptsFolder);
+			// An empty or missing folder makes this throw; it is reported and the run ends as not
+			// passed, with no project compiled.
+			bool allTestsPassed = true;
+			string[] testsProjects = new string[0];
+			try
+			{
+				testsProjects = Directory.GetDirectories(testsScriptsFolder);
+			}
+			catch (Exception e)
+			{
+				ModalDialogHandler.Instance.ShowModalWindow("Test IDE",
+					"Folder:\t\t" + testsScriptsFolder +
+					"\r\nException:\t" + e.Message,
+					EDialogTheme.INFO);
+				allTestsPassed = false;
+			}
 			// Each project advances the bar by an equal share, for example 4 projects give 25 per
 			// step. With no subfolders this is infinity, but the loop body never runs.
 			double progressSteps = 100.0 / testsProjects.Length;
 
-			bool allTestsPassed = true;
 			foreach (string testProject in testsProjects)
 			{
 				progressBar.Dispatcher.Invoke(DispatcherPriority.Normal, ((System.Action)(() =>
