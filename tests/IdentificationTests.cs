@@ -321,6 +321,29 @@ public class IdentificationRunTests
         }
     }
 
+    [Theory]
+    [InlineData("INJECTFREQ")]   // a pre-identification command
+    [InlineData("CALCIDEN")]
+    [InlineData("IDENRESULTS")]  // a result read
+    public void CommandTheControllerLeavesUnansweredEndsTheRunOnError(string mnemonic)
+    {
+        ControllerStandIn controller = PrepareController();
+        controller.Handlers[mnemonic] = request => true;   // no reply: the command times out
+        try
+        {
+            RunIdentification run = new RunIdentification();
+            ManualResetEvent ended = new ManualResetEvent(false);
+            run.IdentificationEndedEvent += (s, e) => ended.Set();
+            run.Start("A", new GeneralSetupData(), new ProtectionsData(), Table(100), new AutomationData(), true, IdentificationFileTests.AfrFile("timeout.afr"), 0);
+            Assert.True(ended.WaitOne(30000));
+            Assert.True(run.IsEndedWithError);
+        }
+        finally
+        {
+            controller.Handlers.Remove(mnemonic);
+        }
+    }
+
     [Fact]
     public void BadQualityIsRetriedWithALargerAmplitudeThenKeptOrAlarmed()
     {

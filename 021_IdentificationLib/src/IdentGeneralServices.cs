@@ -120,9 +120,12 @@ namespace IdentificationLib
 		{
 			switch (e.TheEventType)
 			{
-				// Communicator-level errors are ignored here; only finished services are passed
-				// on.
+				// A command left unanswered is passed on as an error, as an error reply is.
 				case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+					if (mErrorEvent != null)
+					{
+						mErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
+					}
 					break;
 				case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
 					MessageReceived(e);

@@ -178,9 +178,13 @@ namespace IdentificationLib
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
-                // A timeout is ignored, so the sequence waits with no further command and no
-                // event.
+                // A command left unanswered ends the sequence on ErrorEvent, as an error reply
+                // does.
                 case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    if (!m_IsStopped && this.ErrorEvent != null)
+                    {
+                        this.ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
+                    }
                     break;
             }
         }

@@ -100,7 +100,12 @@ namespace IdentificationLib
             switch (e.TheEventType)
             {
                 case DalvaTroCommunicatorEventArgs.EventType.Timeout:
-                    //control is not in use. do nothing.
+                    // A command left unanswered ends the sequence on ErrorEvent, as an error reply
+                    // does.
+                    if (!m_IsStopped && ErrorEvent != null)
+                    {
+                        ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
+                    }
                     break;
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
