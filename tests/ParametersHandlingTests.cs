@@ -37,6 +37,9 @@ public class ParametersHandlingTests
         File.WriteAllText(path, "\r\n\t// comment\r\nA Kp = 1 0\r\n");
         Assert.Equal(new List<string> { "AKp=10" }, new ParametersFileReader().ReadAllParameters(path));
 
+        File.WriteAllText(path, "AKp=10\r\n \t\r\nAKi=5\r\n  \r\n");   // lines of blanks only are skipped as empty ones
+        Assert.Equal(new List<string> { "AKp=10", "AKi=5" }, new ParametersFileReader().ReadAllParameters(path));
+
         File.WriteAllText(path, "AKp=10\r\nAKi 5\r\n");
         Assert.Throws<ParametersFileReader.ParametersFileReader_InvalidLine_Exception>(
             () => new ParametersFileReader().ReadAllParameters(path));

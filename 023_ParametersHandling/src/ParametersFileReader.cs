@@ -23,9 +23,8 @@ namespace ParametersHandling
             string line = fileReader.ReadLine();
             while (line != null)
             {
-                // Only truly empty lines are skipped here. A line made only of spaces becomes
-                // empty after stripping, has no =, and throws.
-                if (line == string.Empty)
+                // Empty lines, and lines made only of spaces and tabs, are skipped here.
+                if (line.Trim(' ', '\t') == string.Empty)
                 {
                     line = fileReader.ReadLine();
                     continue;
