@@ -99,6 +99,28 @@ public class CompilerTests
         }
     }
 
+    // Compiles the source after code already in the output, as files are chained.
+    static string CompileAfter(string output, string source)
+    {
+        var file = new FileDependencyData() { FilePath = "Chained.pup" };
+        var names = new Dictionary<string, int>();
+        var map = new Dictionary<int, LocationInHighCode>();
+        int line = 0;
+        var occupied = new bool[1001];
+        var compiler = new FileCompiler();
+        compiler.PreProcess(source, new FilePreProcessor(), ref file, ref occupied);
+        compiler.CompileToLowLevel(source, file, LoadTable(), ref output, ref names, ref map, ref line);
+        return output;
+    }
+
+    [Theory]
+    // exit (5) past the back jump to 11; back jump (10) to the test at 2
+    [InlineData("for (i=0;i<4;)\r\ni=i+1\r\nend\r\n", "5>11 10>2")]
+    public void FileCompile_ForLoopAfterEarlierCode_JumpsLandInItsOwnLines(string loop, string jumps)
+    {
+        Assert.Equal(jumps, Jumps(CompileAfter("AMO=1\r", "#definevar i AGenData[3]\r\n" + loop)));
+    }
+
     [Fact]
     public void FileCompile_IfClosedInsideOuterElse_LeavesOuterThenJumpToOuterEnd()
     {

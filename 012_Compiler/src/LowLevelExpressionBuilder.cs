@@ -467,7 +467,7 @@ namespace Compiler
             }
 
             // _loop-body-start
-            forToken.LoopBodyStart = lowLevelCode.Length;
+            forToken.LoopBodyStart = lowLevelCode.Length + initialIndex;
 
             // _loop-variables-increasing
             lowLevelCode = lowLevelCode + forToken.VariableIncreasing;
