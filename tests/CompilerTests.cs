@@ -116,6 +116,8 @@ public class CompilerTests
     [Theory]
     // exit (5) past the back jump to 11; back jump (10) to the test at 2
     [InlineData("for (i=0;i<4;)\r\ni=i+1\r\nend\r\n", "5>11 10>2")]
+    // jump (2) over the increment to the test at 7; continue (15) and back jump (18) to the increment at 3
+    [InlineData("for (i=0;i<4;i=i+1)\r\nif (i==2)\r\ncontinue\r\nend\r\nASP=i\r\nend\r\n", "2>7 10>19 14>16 15>3 18>3")]
     public void FileCompile_ForLoopAfterEarlierCode_JumpsLandInItsOwnLines(string loop, string jumps)
     {
         Assert.Equal(jumps, Jumps(CompileAfter("AMO=1\r", "#definevar i AGenData[3]\r\n" + loop)));

@@ -461,8 +461,8 @@ namespace Compiler
             if (forToken.VariableIncreasing != null && forToken.VariableIncreasing != "")
             {
                 // Skips this jump (17 chars) and the increment; e.g. 30 chars before plus a
-                // 12-char increment gives 59.
-                jumpToBool       = lowLevelCode.Length + "AJump[1], 000000\r".Length + forToken.VariableIncreasing.Length;
+                // 12-char increment gives 59, plus initialIndex to make it absolute.
+                jumpToBool       = lowLevelCode.Length + initialIndex + "AJump[1], 000000\r".Length + forToken.VariableIncreasing.Length;
                 lowLevelCode     = lowLevelCode + "AJump[1], " + jumpToBool.ToString("000000") + "\r";
             }
 
