@@ -164,6 +164,14 @@ public class CompilerTests
     }
 
     [Fact]
+    public void DependencyOrgenize_CommentedInclude_IsNoDependency()
+    {
+        var files = new DependencyOrgenizer().Orgenize(DataDir, ProjectFiles("Commented.pup", "Lib.puh"));
+        Assert.EndsWith("Lib.puh", files[0].FilePath);
+        Assert.Same(files[0], Assert.Single(files[1].FilesThisFileDependsOn));
+    }
+
+    [Fact]
     public void FileCompile_DefinesAndNotEquals_GivesCodeWithoutHeader()
     {
         var table = LoadTable();

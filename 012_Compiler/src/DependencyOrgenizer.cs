@@ -61,9 +61,9 @@ namespace Compiler
         }
 
         /// <summary>
-        /// Fills FilesThisFileDependsOn from every #include in the file. The include path is
-        /// matched as an exact string key, so it must be written exactly as it appears in the
-        /// project file list.
+        /// Fills FilesThisFileDependsOn from every #include in the file that no "//" before it on
+        /// its line comments out. The include path is matched as an exact string key, so it must
+        /// be written exactly as it appears in the project file list.
         /// </summary>
         private void GetIncludedFiles(FileDependencyData currentFile, string projectDirectory, Dictionary<string, FileDependencyData> filePathToDependencyData)
         {
@@ -88,6 +88,11 @@ namespace Compiler
                 }
 
                 i = index;
+                if (DefineHandlersServices.IsDefineCommentedOut(currentFileData, i))
+                {
+                    continue;
+                }
+
                 string includeFile = this.GetIncludeFileFromExpression(currentFileData, i);
                 if (!Path.IsPathRooted(includeFile))
                 {
