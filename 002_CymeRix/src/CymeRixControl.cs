@@ -762,6 +762,8 @@ namespace CymeRix
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ErrorOccurred_HeaderDescriptionCode),
                     MessBoxShowData.Instance.GetDataDescriptionByCode(SelneNia.EModalWinodwCodes.MSG_ControllerIsNotConnected_DataDescriptionCode),
                     SelneNia.EDialogTheme.INFO, "", "", false);
+                // Nothing is sent: the statuses paused above are restarted.
+                ErrorEventHandler(this, new SimpleEvent_EventArgs());
                 return;
             }
 
