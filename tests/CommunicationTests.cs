@@ -139,6 +139,41 @@ namespace Tests
         }
 
         [Fact]
+        public void Reply_ToAClientThatCanNoLongerBeSentTo_IsLoggedAndTheRelayKeepsRunning()
+        {
+            CommunicatorForm form = CommunicationTestHelper.StartCommunicator();
+            CommHandler can = CommunicationTestHelper.Connect();
+            ListBox log = (ListBox)Member(form, "listLog");
+            form.Invoke((Action)(() => ((CheckBox)Member(form, "checkActivateCommLog")).Checked = true));
+            var clients = (System.Collections.IList)Member(Member(form, "m_SocketMultiClientListner"), "m_ClientSocketList");
+            int before = clients.Count;
+            TcpClient raw = new TcpClient();
+            try
+            {
+                raw.Connect(System.Net.Dns.GetHostName(), 399);
+                for (int i = 0; i < 50 && clients.Count == before; i++)
+                    Thread.Sleep(100);
+                // The relay's side of the new client can no longer send, as when that client is gone.
+                ((SocketServices.SocketServerClient)clients[clients.Count - 1]).Sock.Shutdown(SocketShutdown.Send);
+
+                raw.Client.Send(System.Text.Encoding.ASCII.GetBytes("0;" + can.ConnectionData + ";Message;ASP=3\r,0-45-0-0-0-3,6>\r"));
+
+                bool logged = false;
+                for (int i = 0; i < 50 && !logged; i++)
+                {
+                    Thread.Sleep(100);
+                    logged = (bool)form.Invoke((Func<bool>)(() => log.Items.Cast<string>().Any(item => item.StartsWith("Exception on receive message: "))));
+                }
+                Assert.True(logged);
+            }
+            finally
+            {
+                raw.Close();
+                CommunicationTestHelper.StopCommunicator();
+            }
+        }
+
+        [Fact]
         public void CommunicationLog_ActivateSaveAsTextAndClear()
         {
             CommunicatorForm form = CommunicationTestHelper.StartCommunicator();

@@ -602,7 +602,7 @@ namespace Communicator
             }
             catch (Exception ex)
             {
-                WritToTextBox(Communicator_Strings.Default.ExceptionReceiveMessage + ex.Message, true);
+                WritToTextBox(Communicator_Strings.Default.ExceptionReceiveMessage + ex.Message);
             }
         }
 
