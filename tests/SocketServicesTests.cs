@@ -59,6 +59,42 @@ public class SocketServicesTests
     }
 
     [Fact]
+    public void Listener_ReplyAfterAnEarlierClientLeft_ReachesTheClientThatAsked()
+    {
+        WaitForFreePort(399);
+        var requests = new BlockingCollection<SocketReceiveEventArgs>();
+        var listener = new SocketMultiClientListner((s, e) => requests.Add(e));
+        var first = new SocketClient();
+        var second = new SocketClient();
+        var third = new SocketClient();
+        try
+        {
+            var secondReplies = new BlockingCollection<string>();
+            var thirdReplies = new BlockingCollection<string>();
+            second.MessageReceiveEvent += (s, e) => secondReplies.Add(e.Message);
+            third.MessageReceiveEvent += (s, e) => thirdReplies.Add(e.Message);
+            second.Send("Conn2;Message;ASP\r>\r");
+            Assert.True(requests.TryTake(out SocketReceiveEventArgs request, 5000));
+
+            // The first client leaves before the reply is sent.
+            first.Close();
+            Thread.Sleep(300);
+            listener.Send("0;ASP OK>\r", request.UserId);
+
+            Assert.True(secondReplies.TryTake(out string reply, 5000));
+            Assert.Equal("ASP OK>\r", reply);
+            Assert.Equal(0, thirdReplies.Count);
+        }
+        finally
+        {
+            second.Close();
+            third.Close();
+            Thread.Sleep(300);
+            listener.Close();
+        }
+    }
+
+    [Fact]
     public void Listener_FrameSplitOverChunks_IsDeliveredAndReadingGoesOn()
     {
         WaitForFreePort(399);

@@ -63,7 +63,8 @@ namespace SocketServices
                      for (int ind = 0; ind < m_ClientSocketList.Count; ind++ )
                     {
                     SocketServerClient client = m_ClientSocketList[ind];
-                        client.Close();
+                        if (client != null)
+                            client.Close();
                         client = null; 
                     }
                 
@@ -112,7 +113,7 @@ namespace SocketServices
                         client.Close();
                         if (m_ClientSocketList != null && index >= 0 && index < m_ClientSocketList.Count)
                         {
-                            m_ClientSocketList.RemoveAt(index);
+                            m_ClientSocketList[index] = null;
                         }
                         return;
                     }
@@ -158,7 +159,7 @@ namespace SocketServices
                         client.Close();
                         if (m_ClientSocketList != null && clientIndex >= 0 && clientIndex < m_ClientSocketList.Count)
                         {
-                            m_ClientSocketList.RemoveAt(clientIndex);
+                            m_ClientSocketList[clientIndex] = null;
                         }
                         return;
                     }
@@ -179,7 +180,7 @@ namespace SocketServices
         {
             if (m_Listener == null)
                 return;
-            if (userId < 0 || userId >= m_ClientSocketList.Count)
+            if (userId < 0 || userId >= m_ClientSocketList.Count || m_ClientSocketList[userId] == null)
                 return;
             SocketServerClient client = m_ClientSocketList[userId];
             client.Sock.Send(Encoding.ASCII.GetBytes(message));
