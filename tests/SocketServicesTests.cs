@@ -95,6 +95,37 @@ public class SocketServicesTests
     }
 
     [Fact]
+    public void Client_RepliesSentBackToBack_ArriveWholeAndInOrder()
+    {
+        WaitForFreePort(399);
+        var requests = new BlockingCollection<SocketReceiveEventArgs>();
+        var listener = new SocketMultiClientListner((s, e) => requests.Add(e));
+        var client = new SocketClient();
+        try
+        {
+            var replies = new BlockingCollection<string>();
+            client.MessageReceiveEvent += (s, e) => replies.Add(e.Message);
+            client.Send("Conn1;Message;ASP\r>\r");
+            Assert.True(requests.TryTake(out SocketReceiveEventArgs request, 5000));
+
+            for (int i = 0; i < 10000; i++)
+                listener.Send("0;" + i + ">\r", request.UserId);
+
+            for (int i = 0; i < 10000; i++)
+            {
+                Assert.True(replies.TryTake(out string reply, 5000));
+                Assert.Equal(i + ">\r", reply);
+            }
+        }
+        finally
+        {
+            client.Close();
+            Thread.Sleep(300);
+            listener.Close();
+        }
+    }
+
+    [Fact]
     public void Listener_FrameSplitOverChunks_IsDeliveredAndReadingGoesOn()
     {
         WaitForFreePort(399);

@@ -188,7 +188,6 @@ namespace SocketServices
                 SetupRecieveCallback(m_Socket);
                 return;
             }
-            SetupRecieveCallback(sock);
             int nBytesRec = 0;
             try
             {
@@ -235,6 +234,7 @@ namespace SocketServices
                 }
                 Log4NetWrapper.Instance.LogDebug("SocketClient", "OnReceivedData()", message ?? "");
                 HandleReceivedMessage(message);
+                SetupRecieveCallback(sock);
             }
             else
             {
