@@ -59,6 +59,7 @@ namespace IxveDor
             // sequence, including identity and description steps that do not use that timer.
             if (!this.m_ConnectEnded.WaitOne(10000))
             {
+                this.m_CommHandler.MessageReceivedEvent -= new SimpleEvent(this.MsgReceivEventHandler);
                 this.m_FailMessage = "Timeout on connect";
                 DalvaTroCommunicator.Instance.ClearQueue();
                 this.m_CommHandler.TimeoutMessage();
