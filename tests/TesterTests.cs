@@ -184,6 +184,11 @@ public class TesterTests
         message = Download(can, hex, FirmwareStandIn.Password, out isOk);
         Assert.False(isOk);
         Assert.StartsWith("VersionRequest reply", message);
+        // Reported 100 reads 0.1, a text the package's 0.120 also holds: still another version.
+        File.WriteAllText(Path.ChangeExtension(hex, ".ver"), (reportedVersion + 20).ToString());
+        message = Download(can, hex, FirmwareStandIn.Password, out isOk);
+        Assert.False(isOk);
+        Assert.StartsWith("VersionRequest reply", message);
         Directory.Delete(Path.GetDirectoryName(hex), true);
     }
 

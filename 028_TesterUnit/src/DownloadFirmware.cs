@@ -361,10 +361,10 @@ namespace TesterUnit
                             if (version != 999)
                             {
                                 version /= 1000;
-                                // The expected text must contain the reported version. Reply
-                                // "1234" becomes 1.234 and is found in "1.234". Reply "1200"
-                                // becomes 1.2, whose text "1.2" is found in "1.200".
-                                if (!m_FirmwareVersion.Contains(version.ToString()))
+                                // The reported version, with the version file's three
+                                // decimals, must equal the expected text. Reply "1234" gives
+                                // "1.234" and reply "1200" gives "1.200".
+                                if (m_FirmwareVersion != version.ToString("F03"))
                                 {
                                     HandleError("VersionRequest reply", version.ToString());
                                 }
