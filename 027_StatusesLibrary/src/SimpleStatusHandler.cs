@@ -327,13 +327,14 @@ namespace StatusesLibrary
         {
             switch (e.TheEventType)
             {
-                // Only responses advance polling; an Error event neither advances the index nor
-                // sends the next command.
+                // A timeout advances the index as an error reply does, so polling goes on.
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     MessageReceived(e);
                     break;
 
                 case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    m_CommandsIndex++;
+                    SendNextCommand();
                     break;
 
                 default:
