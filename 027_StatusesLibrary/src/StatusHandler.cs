@@ -1171,6 +1171,8 @@ namespace StatusesLibrary
             ModalDialogHandler.Instance.ShowModalWindow(MessBoxShowData.Instance.GetHeaderDescriptionByCode(5),
                             MessBoxShowData.Instance.GetDataDescriptionByCode(179) + " - " + e.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode(23),
                             EDialogTheme.INFO, "", "");
+            // A failed read moves on from the ErrorLog case as a finished one does.
+            StateMachineHandler();
             return;
         }
 
