@@ -833,7 +833,12 @@ namespace StatusesLibrary
 
             switch (e.TheEventType)
             {
+                // A command that timed out in the list moves the cycle on, as an error reply does.
                 case IxveDor.DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    if (m_State == StatusHandlerStates.CommandList)
+                    {
+                        StateMachineHandler();
+                    }
                     break;
 
                 case IxveDor.DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
