@@ -130,6 +130,13 @@ namespace StatusesLibrary
                 case DalvaTroCommunicatorEventArgs.EventType.MessageReceived:
                     GetGeneralLedsValues(e);
                     break;
+                // A timed-out query is reported, so the status cycle moves on.
+                case DalvaTroCommunicatorEventArgs.EventType.Timeout:
+                    if (ErrorEvent != null)
+                    {
+                        ErrorEvent(this, new SimpleEvent_EventArgs("Timeout"));
+                    }
+                    break;
                 default:
                     break;
             }
