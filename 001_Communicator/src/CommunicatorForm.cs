@@ -289,7 +289,7 @@ namespace Communicator
 
                 if (messageConnectionData == null)
                 {
-                    WritToTextBox(Communicator_Strings.Default.FailedInitCommunicator + socketMessageData.m_ConnectionDataDescription);
+                    WritToTextBox(Communicator_Strings.Default.FailedInitCommunicator + socketMessageData.m_ConnectionDataDescription, true);
                     return;
                 }
                 // CommTypes [RS-232 、CAN] 
@@ -297,7 +297,8 @@ namespace Communicator
                 {
                     // Only Rs232 and Can build a communicator; any other type leaves it null for
                     // the check below. Both subscribe MsgReceivEventHandler so controller replies
-                    // reach the socket client.
+                    // reach the socket client. A failure here, like a failed open below, goes back
+                    // to the client as the reply, which reopens the gate for the next request.
                     switch (messageConnectionData.m_CommType)
                     {
                         case CommHandler.CommTypes.RS_232:
@@ -315,7 +316,7 @@ namespace Communicator
                 {
                     WritToTextBox(Communicator_Strings.Default.FailedInitCommunicator +
                                                          socketMessageData.m_ConnectionDataDescription +
-                                                         " - " + e1.Message);   
+                                                         " - " + e1.Message, true);   
                     if (m_ConnDataDescToCommunicator.ContainsKey(messageConnectionData.GetImportantDataDescription()))
                     {
                         m_ConnDataDescToCommunicator.Remove(messageConnectionData.GetImportantDataDescription());
@@ -326,7 +327,7 @@ namespace Communicator
 
                 if (newCommunicator == null)
                 {
-                    WritToTextBox(Communicator_Strings.Default.FailedInitCommunicator + socketMessageData.m_ConnectionDataDescription);
+                    WritToTextBox(Communicator_Strings.Default.FailedInitCommunicator + socketMessageData.m_ConnectionDataDescription, true);
                     if (m_ConnDataDescToCommunicator.ContainsKey(messageConnectionData.GetImportantDataDescription()))
                     {
                         m_ConnDataDescToCommunicator.Remove(messageConnectionData.GetImportantDataDescription());
