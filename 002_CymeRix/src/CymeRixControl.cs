@@ -703,7 +703,12 @@ namespace CymeRix
                 return;
             }
             string projFilePath = currItem.Substring(0, filePathEndIndx);
-            // Assumes a project is open; GetProjectData is dereferenced without a null check.
+            // The path is rebuilt from the open project's folder; once the project is closed the
+            // error line stays in the list but leads nowhere.
+            if (IDE_FileExplorer.GetProjectData == null)
+            {
+                return;
+            }
             int indxLastBackslash = IDE_FileExplorer.GetProjectData.ProjectPath.LastIndexOf("\\");
             string dir = @".";
             if (indxLastBackslash >= 0)
