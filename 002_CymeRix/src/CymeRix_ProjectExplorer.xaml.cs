@@ -130,6 +130,7 @@ namespace CymeRix
             projectRoot.Items.RemoveAt(m_ClickedTreeViewItem);
             //Remove item from file
             m_ProjectData.ProjectFilesList.RemoveAt(m_ClickedTreeViewItem);
+            m_ClickedTreeViewItem = -1;
 
             //Save to file
             SaveProject();
@@ -169,7 +170,8 @@ namespace CymeRix
             if (clickedTVItem == null)
             {
                 // When the click is not on a tree item, the event is marked handled and the index
-                // from the previous right-click is kept.
+                // from the previous right-click is kept, unless that item was removed or its
+                // project closed or replaced since.
                 e.Handled = true;
                 return;
             }
@@ -240,6 +242,7 @@ namespace CymeRix
             m_ProjectData = ProjectFileHandler.ReadProjectData(projectFilePath);
 
             TVIEW_ProjectFiles.Items.Clear();
+            m_ClickedTreeViewItem = -1;
             //Add the root node
             ProjectExplorerItem rootItem = new ProjectExplorerItem();
             rootItem.FileName = m_ProjectData.ProjectName;
@@ -288,6 +291,7 @@ namespace CymeRix
             
             m_ProjectData = null;
             TVIEW_ProjectFiles.Items.Clear();
+            m_ClickedTreeViewItem = -1;
             // This restores the placeholder that Add checks for.
             TVIEW_ProjectFiles.Items.Add("No project");
         }
