@@ -151,6 +151,15 @@ namespace CymeRix
             renameDialog.ShowDialog();
             if (!renameDialog.IsOk)
                 return;
+            // An unchanged name needs no rename, and a file that already has the new name is not
+            // overwritten.
+            if (renameDialog.TBOX_Name.Text == fileExplorerItem.FileName)
+                return;
+            if (File.Exists(fileExplorerItem.FileDirectory + "\\" + renameDialog.TBOX_Name.Text))
+            {
+                System.Windows.MessageBox.Show("The file " + fileExplorerItem.FileDirectory + "\\" + renameDialog.TBOX_Name.Text + " already exists", "Warning");
+                return;
+            }
             //Rename file
             File.Copy(fileExplorerItem.FileDirectory + "\\" + fileExplorerItem.FileName, fileExplorerItem.FileDirectory + "\\" + renameDialog.TBOX_Name.Text);
             File.Delete(fileExplorerItem.FileDirectory + "\\" + fileExplorerItem.FileName);
