@@ -349,9 +349,11 @@ namespace DalvaTro
 			SplitHeaderFromLowLevel(lowLevelCode, out compiledHeader, out compiledCleanLowLevelCode, out numberOfCompiledHeaderLines);
 
 			// The expected file is read in full and its header is removed the same way, so only
-			// the code bodies are compared and header differences are ignored.
+			// the code bodies are compared and header differences are ignored. A file saved with
+			// CRLF line endings is brought to the compiler's '\r' first, so each of its header
+			// lines still starts with '%' and its lines compare with the compiled ones.
 			StreamReader sr = new StreamReader(projectLowLevelFilePath);
-			string fileLowLevelFile = sr.ReadToEnd();
+			string fileLowLevelFile = sr.ReadToEnd().Replace("\r\n", "\r");
 			sr.Close();
 
 			string fileHeader;
