@@ -365,13 +365,11 @@ namespace DalvaTro
             }
             catch (Exception ex)
             {
-                // A start failure is recorded as a failed test through the normal end path.
-                // Setting the index to the last item makes the following step reach the end of the
-                // run.
+                // A start failure is recorded as a failed test through the normal end path, which
+                // marks this item and already moves the run on (to its end for a critical test),
+                // so the index is left as that path set it.
                 TestEndedEvent(this, new SingleTestHandler_EventArgs(testData, TestsDocxReportHandler.TestResultTypes.Failed, ""));
 
-                m_CurrentIndex = m_TotalNumOfTests - 1;
-                
                 ModalDialogHandler.Instance.ShowModalWindow(
                     MessBoxShowData.Instance.GetHeaderDescriptionByCode((int)MessBoxShowData.HeaderEnumCodes.FAILURE),
                     MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.TEST_RUN_FAILED_ON) + " - " + testData.TestName + " - " + ex.Message + "\r\n" + MessBoxShowData.Instance.GetDataDescriptionByCode((int)MessBoxShowData.DataEnumCodes.PLEASE_CONTACT_SERVICE),
