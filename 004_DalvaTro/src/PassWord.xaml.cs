@@ -158,6 +158,10 @@ namespace DalvaTro
         private void DownloadEndedEventHandler(object sender, SimpleEvent_EventArgs e)
         {
             m_IsCanExitTool = true;
+            // Every reply is in, so the timer can now judge the OK click (CanExitPage is set by OK,
+            // which also hooks the timer's Tick).
+            if (CanExitPage)
+                Dispatcher.BeginInvoke(new Action(ErrTimer.Start));
             if (DownloadEndedEvent != null)
             {
                 DownloadEndedEvent(sender, e);
@@ -167,6 +171,13 @@ namespace DalvaTro
         private void ErrorEventHandler(object sender, SimpleEvent_EventArgs e)
         {
             m_IsCanExitTool = true;
+            // A failed transfer is never reported as a success; the timer still judges the OK
+            // click, so an error 115 reply shows the wrong-password message and clears its flag.
+            if (CanExitPage)
+            {
+                CanExitPage = false;
+                Dispatcher.BeginInvoke(new Action(ErrTimer.Start));
+            }
             if (ErrorEvent != null)
             {
                 ErrorEvent(sender, e);
@@ -245,7 +256,8 @@ namespace DalvaTro
                 if (this.TBOX_NewPassWord.Visibility == Visibility.Visible)
                 {
                     // Success is reported only if no error message is showing and neither box is
-                    // red. Any TextChanged failure during the 0.1 s wait blocks the green message.
+                    // red. Any TextChanged failure before the timer judges the click blocks the
+                    // green message.
                     if (CanExitPage
                     && (this.TBOX_OldPassWord.Foreground != System.Windows.Media.Brushes.Red)
                     && (this.TBOX_NewPassWord.Foreground != System.Windows.Media.Brushes.Red)
@@ -335,12 +347,11 @@ namespace DalvaTro
             // LB_Message visibility sees only messages raised after this point.
             LB_Message.Visibility = Visibility.Hidden;
             CanExitPage = true;
-            // A short delay gives the device reply, which can set err115, time to arrive before
-            // the result is chosen.
+            // The timer is started by the download's end or error handler, so the result is
+            // chosen only after the device reply, which can set err115, has arrived.
             ErrTimer.Interval = TimeSpan.FromSeconds(0.1);
             ErrTimer.Tick -= ErrTimer_Tick;
             ErrTimer.Tick += new EventHandler(ErrTimer_Tick);
-            ErrTimer.Start();
 
             // LB_PassWord is visible only in unlock mode, and LB_OldPassWord only in change mode.
             // The two cases send the same command list, and both boxes go out.
