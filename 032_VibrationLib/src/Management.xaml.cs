@@ -388,8 +388,8 @@ namespace VibrationLib
         }
         
         /// <summary>
-        /// For each stored chart, removes at most one line whose title contains the decimal text of
-        /// the number, since the inner loop stops at the first match.
+        /// For each stored chart, removes at most one line whose title ends with "_" and the number
+        /// (e.g. Gain_1, not Gain_10), since the inner loop stops at the first match.
         /// </summary>
         private void RemoveLineFromChart(int identificationNumber)
         {
@@ -400,7 +400,7 @@ namespace VibrationLib
                  List<ChartDataSource> listToRemove=new List<ChartDataSource>();
                  foreach (ChartDataSource dataSource in chart.ChartLines)
                  {
-                     if (dataSource.Title.Contains(identificationNumber.ToString()))
+                     if (dataSource.Title.EndsWith("_" + identificationNumber.ToString()))
                      {
                          listToRemove.Add(dataSource);
                          break;
@@ -417,9 +417,9 @@ namespace VibrationLib
         }
 
         /// <summary>
-        /// Scans every stored data source whose title contains the number and sorts it by title
-        /// into the x-axis source (Frequency), gain or phase, with later matches replacing earlier
-        /// ones. It then adds a copy of the gain source to every chart titled Gain and a copy of
+        /// Scans every stored data source whose title ends with "_" and the number (so measurement 1
+        /// takes Gain_1, not Gain_10) and sorts it by title into the x-axis source (Frequency), gain
+        /// or phase. It then adds a copy of the gain source to every chart titled Gain and a copy of
         /// the phase source to every chart titled Phase.
         /// </summary>
         private void AddLineFromChart(int identificationNumber)
@@ -429,7 +429,7 @@ namespace VibrationLib
             ChartDataSource phase = null;
             foreach (ChartDataSource dataSource in LoadedGraphsData.Instance[GraphParent].DataSourceList)
             {
-                if (dataSource.Title.Contains(identificationNumber.ToString()))
+                if (dataSource.Title.EndsWith("_" + identificationNumber.ToString()))
                 {
                     // Frequency is checked first, so a title that holds both Frequency and Gain
                     // counts as the x-axis source.
