@@ -177,7 +177,8 @@ namespace TuningLib
         /// <summary>
         /// Second download stage, run after the combo has been written. The table texts are read on
         /// the UI thread, the factor column is scaled to the controller's fixed-point form, and all
-        /// cells are reset to black before sending.
+        /// cells are reset to black before sending; a factor that does not parse stops it before
+        /// anything is sent.
         /// </summary>
         private void StartDownloading_Table()
         {
@@ -208,6 +209,13 @@ namespace TuningLib
                         // Only column 1, the factor, is scaled; the distances in column 0 are sent
                         // as typed.
                         theRow[col] = GetValueDuplicatedBy65536(theRow[col]);
+                        // A factor that does not parse has already been reported in a dialog; the
+                        // cell is marked red, the host gets ErrorEvent, and no cell is written.
+                        if (theRow[col] == null)
+                        {
+                            TableDataHandlingErrorEvent(this, new SimpleEvent_EventArgs(row.ToString() + ", " + col.ToString()));
+                            return;
+                        }
 					}
 
                     // Each Invoke is synchronous, so the lambda reads row and col before the loops
@@ -227,7 +235,7 @@ namespace TuningLib
 		/// <summary>
 		/// Converts a factor to a 16.16 fixed-point integer. For example, "1.5" becomes 1.5 × 65536
 		/// = 98304. For "0.3", 19660.8 is cut to 19660 by the int cast. Text that GetDoubleNumber
-		/// rejects leaves tempValue at 0 and yields "0".
+		/// rejects yields null.
 		/// </summary>
 		private string GetValueDuplicatedBy65536(string valueStr)
 		{
@@ -238,7 +246,7 @@ namespace TuningLib
 			}
 			catch
 			{
-
+				return null;
 			}
 			tempValue = tempValue * 65536;
 			valueStr = ((int)tempValue).ToString();
