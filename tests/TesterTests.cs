@@ -67,7 +67,8 @@ public class TesterTests
         TestsDocxReportHandler report = new TestsDocxReportHandler(reportPath);
         string hex = WriteFirmwareFiles("1234");
         string package = Path.Combine(Path.GetDirectoryName(hex), "pkg.pac");
-        File.WriteAllText(package, "FIRMWARE: " + hex + "\r\n");
+        // A blank line and a line without a colon in the package are no file entries.
+        File.WriteAllText(package, "FIRMWARE: " + hex + "\r\n\r\nPackage notes\r\n");
         report.WriteHeader("18/12/2026 12:00", "Tech", package, "1-2-3", "2");
 
         SingleTestHandler_EventArgs passed = Run(can, canTest, report, standardTime);

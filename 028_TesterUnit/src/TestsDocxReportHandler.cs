@@ -244,8 +244,8 @@ namespace TesterUnit
         }
 
         /// <summary>
-        /// An empty path skips the section; each line of the package file adds one file entry with
-        /// its version.
+        /// An empty path skips the section; each "Type: path" line of the package file adds one
+        /// file entry with its version, and a blank line or one without a colon is skipped.
         /// </summary>
         void GetBurnFile(string burnFilePackagePath)
         {
@@ -260,7 +260,10 @@ namespace TesterUnit
                 string fileType=null;
                 string filePath=null;
                 GetFileData(tmp, ref fileType, ref filePath);
-                WriteBurnFile(fileType, filePath);
+                if (filePath != null)
+                {
+                    WriteBurnFile(fileType, filePath);
+                }
                 tmp = sr.ReadLine();
             }
         }
