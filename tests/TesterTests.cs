@@ -145,9 +145,9 @@ public class TesterTests
         return hex;
     }
 
-    private static string Download(CommHandler can, string hex, string password, out bool isOk)
+    private static string Download(CommHandler can, string hex, string password, out bool isOk, DownloadFirmware download = null)
     {
-        DownloadFirmware download = new DownloadFirmware();
+        download = download ?? new DownloadFirmware();
         string result = null;
         bool ok = false;
         ManualResetEvent done = new ManualResetEvent(false);
@@ -170,9 +170,16 @@ public class TesterTests
         FirmwareStandIn.Firmware = null;
         bool isOk;
 
-        string message = Download(can, hex, FirmwareStandIn.Password, out isOk);
+        DownloadFirmware firstDownload = new DownloadFirmware();
+        string message = Download(can, hex, FirmwareStandIn.Password, out isOk, firstDownload);
         Assert.True(isOk, message);
         Assert.Equal(File.ReadAllLines(hex).Where(l => l != "").ToList(), FirmwareStandIn.Firmware);
+
+        // A second download on the same object sends its download command as the first did.
+        FirmwareStandIn.Firmware = null;
+        message = Download(can, hex, FirmwareStandIn.Password, out isOk, firstDownload);
+        Assert.True(isOk, message);
+        Assert.Equal(3, FirmwareStandIn.Firmware.Count);
 
         FirmwareStandIn.Firmware = null;
         message = Download(can, hex, "wrong", out isOk);

@@ -151,6 +151,8 @@ namespace TesterUnit
             DalvaTroCommunicator.Instance.Register(new DalvaTroCommunicatorEvent(DalvaTroCommunicatorEvent), ref m_CommunicatorId);
             m_DownloadFwStage = DownloadFwStage.DownloadCommand;
             m_FileCurrentLineIndex = 0;
+            // A download before this one on a CAN link left the prefix set.
+            m_FrimwareModeIndicator = "";
             Send("AdownloadFW\r");
             if (m_CommHandler.CommType == CommHandler.CommTypes.CAN)
             {
@@ -257,7 +259,7 @@ namespace TesterUnit
 
         /// <summary>
         /// Pauses 3 s by default before the request. The request goes out directly rather than
-        /// through Send, so it never carries the TCP prefix and always uses a 3000 ms reply
+        /// through Send, so it never carries the CAN prefix and always uses a 3000 ms reply
         /// timeout.
         /// </summary>
         public void SendRequestForVersion(bool doSleep = true)
