@@ -180,6 +180,11 @@ public class TesterTests
         message = Download(can, hex, FirmwareStandIn.Password, out isOk, firstDownload);
         Assert.True(isOk, message);
         Assert.Equal(3, FirmwareStandIn.Firmware.Count);
+        // A command later queued for a link that is not open is no error of the ended download.
+        string lateError = null;
+        firstDownload.ErrorEvent += (s, e) => lateError = e.Message;
+        IxveDor.DalvaTroCommunicator.Instance.Send(0, "AVER\r", null);
+        Assert.Null(lateError);
 
         FirmwareStandIn.Firmware = null;
         message = Download(can, hex, "wrong", out isOk);

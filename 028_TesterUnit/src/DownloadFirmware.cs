@@ -452,11 +452,15 @@ namespace TesterUnit
         }
 
         /// <summary>
-        /// A link that is not open aborts the download with an error.
+        /// A link that is not open aborts a download under way with an error; one that has ended
+        /// or stopped has nothing to report.
         /// </summary>
         private void CommunicationNotOpentEventHandler(object sender, SimpleEvent_EventArgs e)
         {
-            HandleError("DownloadFirmware", "Communication not open");
+            if (m_DownloadFwStage != DownloadFwStage.None)
+            {
+                HandleError("DownloadFirmware", "Communication not open");
+            }
         }
     }
 }
