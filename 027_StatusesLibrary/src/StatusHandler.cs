@@ -211,14 +211,16 @@ namespace StatusesLibrary
 
         public void Close()
         {
-            // Close does nothing after Disconnect or when the handler never connected. It also
-            // leaves the communicator registration in place.
+            // Close does nothing after Disconnect or when the handler never connected. Like
+            // Disconnect it gives up the communicator registration, which Connect makes again.
             if (m_IsDisconnected)
             {
                 return;
             }
 
             Log4NetWrapper.Instance.LogDebug("StatusHandler " + m_CommandsList.Count.ToString(), "Close", "");
+            IxveDor.DalvaTroCommunicator.Instance.UnRegister(m_CommunicatorId);
+            m_CommunicatorId = 0;
             m_IsDisconnected = true;
 
             if (m_Timer != null)
