@@ -210,6 +210,38 @@ namespace Tests
         }
 
         [Fact]
+        public void PauseAndResumeWhileMovingToTheStartPosition_MovesThereOnceThenRunsTheTest()
+        {
+            ControllerStandIn controller = ConnectForMotionsOf250Samples();
+            // The move to the start position has not reached its target yet.
+            controller.SetValue(0, "InTargetStat", -1, 0);
+            TestRunner runner = new TestRunner();
+            ManualResetEvent ended = new ManualResetEvent(false);
+            runner.TestRunningEndedEvent += (s, e) => ended.Set();
+            int begins = 0;
+            controller.Handlers["BEGIN"] = request => { Interlocked.Increment(ref begins); return false; };
+            try
+            {
+                runner.StartRunningTest(Test("T", Motion("M1", 100, 1, 300)));
+                Thread.Sleep(1000);
+                runner.Pause();
+                runner.Resume();
+                Thread.Sleep(1000);
+                // Neither a second move to the start position nor the test motion has begun.
+                Assert.Equal(1, begins);
+
+                controller.SetValue(0, "InTargetStat", -1, 4);
+                Assert.True(ended.WaitOne(30000), "test did not end");
+                // The move to the start position, then the motion there and back.
+                Assert.Equal(3, begins);
+            }
+            finally
+            {
+                controller.Handlers.Remove("BEGIN");
+            }
+        }
+
+        [Fact]
         public void MotionThatNeverEnds_TimesOutAfterItsMaximalTime()
         {
             CommunicationTestHelper.Connect();

@@ -26,6 +26,7 @@ namespace PtpPerformanceLib
         private bool m_IsPaused;
         private bool m_IsStoped;
         private bool m_IsAbort;
+        private bool m_IsHeldByPause;
         private WaitForMotionToEnd m_WaitForMotionToEnd;
         private IsMotionEndedWithoutError m_IsMotionEndedWithoutError;
         
@@ -46,6 +47,7 @@ namespace PtpPerformanceLib
             m_IsPaused = false;
             m_IsStoped = false;
             m_IsAbort = false;
+            m_IsHeldByPause = false;
             // A fresh services object is created on each Start, so handlers added here do not pile
             // up on an earlier instance.
             m_MotionGeneralServices = new MotionLib.MotionGeneralServices();
@@ -77,6 +79,7 @@ namespace PtpPerformanceLib
 
             if (m_IsPaused)
             {
+                m_IsHeldByPause = true;
                 if (PausedEvent != null)
                 {
                     PausedEvent(this, new SimpleEvent_EventArgs());
@@ -260,13 +263,17 @@ namespace PtpPerformanceLib
         }
 
         /// <summary>
-        /// Calling this when the run is not paused restarts the current step. While motion is still
-        /// active, this could command the axis a second time.
+        /// The chain goes on from here only where the pause has held it. While a step is still
+        /// running, the pause is only cleared and the step goes on by itself.
         /// </summary>
         public void Resume()
         {
             m_IsPaused = false;
-            MoveToNextStartPosition();
+            if (m_IsHeldByPause)
+            {
+                m_IsHeldByPause = false;
+                MoveToNextStartPosition();
+            }
         }
     }
 }

@@ -26,6 +26,7 @@ namespace PtpPerformanceLib
         private bool m_IsStoped;
         private bool m_IsPaused;
         private bool m_IsMotionListEnded;
+        private bool m_IsStartPositionEnded;
 
 
         /// <summary>
@@ -43,6 +44,7 @@ namespace PtpPerformanceLib
             m_IsStoped = false;
             m_IsPaused = false;
             m_IsMotionListEnded = false;
+            m_IsStartPositionEnded = false;
             //Reset Memebers:
 
             this.m_PtpPerformanceTestData = ptpPerformanceTestData;
@@ -112,6 +114,7 @@ namespace PtpPerformanceLib
             // A pause or stop issued during the start-position phase must not let its completion
             // launch the motion phase; Resume calls this handler again once it is clear to
             // proceed.
+            m_IsStartPositionEnded = true;
             if (m_IsStoped || m_IsPaused)
                 return;
 
@@ -182,8 +185,10 @@ namespace PtpPerformanceLib
         public void Resume()
         {
             m_IsPaused = false;
-            if (m_IsStartPositionPaused == true)
+            if (m_IsStartPositionPaused == true || (m_MoveToAllStartPositions != null && m_IsStartPositionEnded == false))
             {
+                // A start-position runner that has not ended goes on where its pause held it, or,
+                // with its step still running, only has its pause cleared.
                 m_MoveToAllStartPositions.Resume();
             }
             else if (m_IsMotionPaused == true)
