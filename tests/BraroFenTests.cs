@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 using BraroFen;
 using CanCommunicator;
+using Communication;
 using Xunit;
 
 namespace Tests
@@ -149,6 +150,27 @@ namespace Tests
             finally
             {
                 ControllerStandIn.Instance.Handlers.Remove("IGNITTABLEA");
+            }
+        }
+
+        [Fact]
+        public void WriteAndReadWithNoConnectionReportAnError()
+        {
+            CommunicationTestHelper.Connect();
+            int current = ConnHandlerList.Instance.CurrentConnectionIndex;
+            ConnHandlerList.Instance.CurrentConnectionIndex = -1;
+            try
+            {
+                Assert.Equal("error Communication not open", Download(new List<List<string>> { new List<string> { "10", "1" } }));
+                TableDataUploader uploader = new TableDataUploader(Columns, 2);
+                ManualResetEvent done = new ManualResetEvent(false);
+                uploader.ErrorEvent += (s, e) => done.Set();
+                uploader.Start();
+                Assert.True(done.WaitOne(5000), "the read raised no error");
+            }
+            finally
+            {
+                ConnHandlerList.Instance.CurrentConnectionIndex = current;
             }
         }
     }

@@ -107,7 +107,12 @@ namespace BraroFen
 
             if (commHandler == null)
             {
-                // With no current connection the write stops silently, with no end or error event.
+                // With no current connection the write stops, and the caller gets ErrorEvent with no
+                // cell in it.
+                if (ErrorEvent != null)
+                {
+                    ErrorEvent(this, new SimpleEvent_EventArgs("Communication not open"));
+                }
                 return;
             }
 

@@ -78,8 +78,12 @@ namespace BraroFen
 
             if (commHandler == null)
             {
-                // With no current connection nothing is sent and no event is raised, so the read
-                // simply stops.
+                // With no current connection the read stops, and the caller gets ErrorEvent with no
+                // cell in it.
+                if (ErrorEvent != null)
+                {
+                    ErrorEvent(this, new SimpleEvent_EventArgs("Communication not open"));
+                }
                 return;
             }
 
