@@ -101,4 +101,29 @@ public class CharterUploadParametersTests
         Assert.Equal(parametersFile + ";" + lines.Count, endMessage);
         File.Delete(parametersFile);
     }
+
+    [Fact]
+    public void AReplyThatIsNoIntegerStopsTheUploadWithAnError()
+    {
+        CommunicationTestHelper.Connect();
+        ControllerStandIn.Instance.Handlers["SPEED"] = request => { ControllerStandIn.Instance.ReplyText("12.5"); return true; };
+        try
+        {
+            string graphFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".agf");
+            UploadParameters upload = new UploadParameters();
+            bool isEnded = false;
+            ManualResetEvent error = new ManualResetEvent(false);
+            upload.UploadParametersEndedEvent += (s, e) => isEnded = true;
+            upload.ErrorEvent += (s, e) => error.Set();
+
+            upload.Start(graphFile, 1);
+
+            Assert.True(error.WaitOne(60000));
+            Assert.False(isEnded);
+        }
+        finally
+        {
+            ControllerStandIn.Instance.Handlers.Remove("SPEED");
+        }
+    }
 }

@@ -157,9 +157,17 @@ namespace Charter
                 return;
             }
             int intVal;
-            // A reply that does not parse as an integer is stored as 0, and the upload still moves
-            // on to the next parameter.
-            int.TryParse(renode, out intVal);
+            // A reply that does not parse as an integer stops the upload as an error reply does.
+            if (!int.TryParse(renode, out intVal))
+            {
+                GeneralServicesForTools.Log4NetWrapper.Instance.LogError("UploadParameters", "MsgReceivEvent()", renode);
+                if (this.ErrorEvent != null)
+                {
+                    SimpleEvent_EventArgs es = new SimpleEvent_EventArgs();
+                    this.ErrorEvent(this, es);
+                }
+                return;
+            }
             m_ParametersFileWriter.AddParameter(m_ParametersToHandleList[m_ParametersToHandleIndex], intVal);
             // The index moves on only after a reply is stored, so every reply is paired with the
             // query that was last sent.
