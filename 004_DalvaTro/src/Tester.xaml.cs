@@ -100,11 +100,15 @@ namespace DalvaTro
             {
                 m_IsExiting = true;
                 CancelBtnEvent(this, new EventArgs());
+                m_IsExiting = false;
             }
 
-            // Stop runs whatever the answer, so the current single test is halted even when the
-            // page stays open.
-            Stop();
+            // The current single test is halted only when the page may be left; after a No the
+            // run goes on.
+            if (m_IsCanExitPage)
+            {
+                Stop();
+            }
 
             return m_IsCanExitPage;
         }
@@ -418,6 +422,12 @@ namespace DalvaTro
             else
             {
                 m_CurrentIndex = m_TotalNumOfTests - 1;
+                // The running test is halted, unsubscribed first so its end does not move the run on.
+                if (null != m_SingleTestHandler)
+                {
+                    m_SingleTestHandler.TestEndedEvent -= TestEndedEvent;
+                }
+                Stop();
                 RunCurrentTest();
             }
         }
