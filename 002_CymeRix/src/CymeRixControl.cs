@@ -460,11 +460,15 @@ namespace CymeRix
             if (fileName == null || fileName == "")
             {
                 // An unsaved file with text must be saved before it can be compiled. An empty
-                // unsaved editor is not compiled at all.
+                // unsaved editor, or a cancelled Save As, is not compiled at all.
                 if (IDE_Editor.EditorText != "")
                 {
                     IDE_Editor.Menu_File_SaveAs_Click(this, new RoutedEventArgs());
                     fileName = IDE_Editor.LoadedFilePath;
+                    if (fileName == null || fileName == "")
+                    {
+                        return;
+                    }
                     FileLoadedEvent(this, new SimpleEvent_EventArgs(System.IO.Path.GetFileName(fileName)));
                 }
                 else
