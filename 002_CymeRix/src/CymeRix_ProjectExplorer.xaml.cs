@@ -362,7 +362,12 @@ namespace CymeRix
                 item.FileName = newFileName;
                 item.FileDirectory = projectFolderPath;
                 string newFilePath = item.FileDirectory + "\\" + newFileName;
-                File.Copy(oldFilePath, newFilePath);
+                // A file already in the target folder (a second Save As to the same name) is
+                // overwritten, or kept where it is when it is that same file.
+                if (oldFilePath != newFilePath)
+                {
+                    File.Copy(oldFilePath, newFilePath, true);
+                }
             }
 
             // The flag is cleared here, and SaveProject clears it again after writing.
