@@ -114,8 +114,8 @@ namespace StatusesLibrary
             m_StatRegLedsHandler.ErrorEvent += new SimpleEvent(GeneralLedsHandleErrorEventHndler);
 
 
-            // Axis is still null here because properties are set after the constructor, so the I/O
-            // handler gets a null axis.
+            // Axis is still null here because properties are set after the constructor; it is
+            // handed on again before each I/O request.
             m_DigitalIOHandler.Axis = Axis;
             m_DigitalIOHandler.LedsList = m_LedsList;
 
@@ -347,6 +347,7 @@ namespace StatusesLibrary
                         }
                     case StatusHandlerStates.DigitalIO:
                         {
+                            m_DigitalIOHandler.Axis = Axis;
                             m_DigitalIOHandler.SendRequestForDigitalIOs();
                             break;
                         }
