@@ -71,8 +71,12 @@ namespace Communication
             }
 
             string sDataNumber = message.Substring(start + 1, end - start - 1);
-            // Parsed as an integer, so "2.356" or any text that does not parse gives 0.
-            int.TryParse(sDataNumber,out result);
+            // Parsed as an integer; "2.356" or any text that does not parse throws rather than
+            // giving 0.
+            if (!int.TryParse(sDataNumber,out result))
+            {
+                throw new CommHandler_DataNotFound_Exception();
+            }
             return result;
         }
 
