@@ -590,8 +590,13 @@ namespace ParametersHandling
                 m_ProgressBarUpdatingCounter = 0;
             }
 
-            // The reply must be plain integer text; anything else makes Convert.ToInt32 throw.
-            int paramValue = Convert.ToInt32(msg);
+            // The reply must be plain integer text; anything else goes to the error path.
+            int paramValue;
+            if (!int.TryParse(msg, out paramValue))
+            {
+                HandleError(msg);
+                return;
+            }
             // The value is stored under the current name before the index moves on, and then the
             // next parameter is requested.
             m_ParametersFileWriter.AddParameter(m_ParametersToHandleList[m_CurrentParameterIndex], paramValue);
